@@ -1,0 +1,69 @@
+using Vectrosity;
+using UnityEngine;
+
+namespace Dranonor
+{
+    public class CmdChangeBundleColor : BaseCommand
+    {
+        private string bid = string.Empty;
+        private bool changeMat = false;
+
+        private string mat = "标准";
+
+        private bool changeClr = false;
+
+        private Color color = Color.white;
+
+        public CmdChangeBundleColor()
+            : base()
+        {
+           
+        }
+
+        public override void Execute()
+        {
+            for (int i = 0; i < ObjectManager.Instance.objectList.Count; ++i)
+            {
+                BaseObject bo = ObjectManager.Instance.objectList[i];
+                if (bo is Placement)
+                {
+                    Placement plc = bo as Placement;
+                }
+            }
+        }
+
+        public override void UnExecute()
+        {
+        }
+
+
+        public override void FromJson(LitJson.JsonData jsonData)
+        {
+            base.FromJson(jsonData);
+            if (jsonData.ContainsKey("bid"))
+            {
+                bid = jsonData["bid"].ToString();
+            }
+
+            // Reset before reading, so a reused command changes the material only when "mat" is
+            // present. The flag marks the change, not the material name.
+            changeMat = false;
+            mat = "标准";
+            if (jsonData.ContainsKey("mat"))
+            {
+                mat = jsonData["mat"].ToString();
+                changeMat = true;
+            }
+
+            // Only the flag is cleared. color keeps its earlier value when "color" is absent.
+            changeClr = false;
+            if (jsonData.ContainsKey("color"))
+            {
+                color = StringConverter.ParseColor(jsonData["color"].ToString());
+                changeClr = true;
+            }
+            
+            
+        }
+    }
+}

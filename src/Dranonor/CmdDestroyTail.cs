@@ -1,0 +1,44 @@
+using UnityEngine;
+using LitJson;
+
+namespace Dranonor
+{
+    class CmdDestroyTail : BaseCommand
+    {
+
+        public CmdDestroyTail()
+        {
+
+        }
+
+        public override void Execute()
+        {
+
+            //尝试找到并删除飘字
+            UiTail tail = null;
+            // Only a direct child named "Tail" under the billboard root is searched.
+            Transform tf = GUIManager.Instance.BillboardRoot.transform.FindChild("Tail");
+            GameObject o = null;
+            // With no such child, the command does nothing.
+            if (tf != null)
+            {
+                o = tf.gameObject;
+                tail = o.GetComponent<UiTail>();
+                tail.DestroyTail();
+            }
+
+        }
+
+
+        public override void UnExecute()
+        {
+            
+        }
+
+        public override void FromJson(JsonData jsonData)
+        {
+            base.FromJson(jsonData);
+        }
+
+    }
+}

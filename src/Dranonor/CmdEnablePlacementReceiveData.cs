@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using Vectrosity;
+using UnityEngine;
+
+namespace Dranonor
+{
+    public class CmdEnablePlacementReceiveData : ObjectCommand
+    {
+        private bool enable = true;
+
+        public CmdEnablePlacementReceiveData()
+            : base()
+        {
+        }
+
+        /// <summary>
+        /// Only resolved objects that are Placements are changed; others are skipped without error.
+        /// enable is true unless "enable" says otherwise.
+        /// </summary>
+        public override void Execute()
+        {
+            List<BaseObject> _list = FindObjects();
+            if (_list.Count == 0)
+                return;
+            for (int i = 0; i < _list.Count; ++i)
+            {
+                Placement plc = _list[i] as Placement;
+                if (plc != null)
+                {
+                    plc.ReceiveDataEnabled = enable;
+                }
+            }
+        }
+
+        public override void UnExecute()
+        {
+
+        }
+
+        public override void FromJson(LitJson.JsonData jsonData)
+        {
+            base.FromJson(jsonData);
+            if (jsonData.ContainsKey("enable"))
+            {
+                enable = bool.Parse(jsonData["enable"].ToString());
+            }
+        }
+    }
+}

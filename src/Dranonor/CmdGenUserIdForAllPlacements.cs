@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using Vectrosity;
+using UnityEngine;
+
+namespace Dranonor
+{
+    public class CmdGenUserIdForAllPlacements : ObjectCommand
+    {
+        public CmdGenUserIdForAllPlacements()
+            : base()
+        {
+        }
+
+        /// <summary>
+        /// Ignores the inherited id and buffer fields and visits every Placement. Only a blank user
+        /// id is filled, with the object's own id. Existing user ids are kept, so a second run
+        /// changes nothing.
+        /// </summary>
+        public override void Execute()
+        {
+            List<Placement> _list = ObjectManager.Instance.FindAllObjectByType<Placement>();
+            for (int i = 0; i < _list.Count; ++i)
+            {
+                Placement temp = _list[i];
+                if (string.IsNullOrEmpty(temp.UserID))
+                {
+                    temp.UserID = temp.ID;
+                }
+            }
+        }
+
+        public override void UnExecute()
+        {
+
+        }
+
+        public override string ToJson()
+        {
+            LitJson.JsonWriter write = new LitJson.JsonWriter();
+            return write.ToString();
+        }
+
+        public override void FromJson(LitJson.JsonData jsonData)
+        {
+            base.FromJson(jsonData);
+        }
+    }
+}

@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dranonor
+{
+    internal class CommandTask
+    {
+        private CommandTaskState state;
+        private Queue<BaseCommand> cmdQueue = new Queue<BaseCommand>();
+
+        public CommandTask()
+        {
+        }
+
+        public CommandTaskState State => state;
+
+        public void Add(LitJson.JsonData jsonData)
+        {
+            // Input without a "cmd" key is ignored and nothing is queued.
+            if (!jsonData.Inst_Object.ContainsKey("cmd"))
+                return;
+            string strT = jsonData.Inst_Object["cmd"].ToString();
+
+            string typeNameL = null;
+            System.Type cmdType = null;
+            typeNameL = "Dranonor.Cmd" + strT;
+            // Lookup order is Dranonor, then GallaTo or QuameLor by mode, then the
+            // registry. The first type found wins.
+            cmdType = System.Type.GetType(typeNameL); if(cmdType == null) {
+                if(BaseApp.Instance.IsEditing) {
+                    typeNameL = "GallaTo.Cmd" + strT;
+                }
+                else {
+                    typeNameL = "QuameLor.Cmd" + strT;
+                }
+                cmdType = System.Type.GetType(typeNameL);
+            }
+            if (cmdType == null) {
+                cmdType = CommandManager.Instance.GetRigesterCmdType(strT);
+            }
+            if (cmdType != null)
+            {
+                var obj = System.Activator.CreateInstance(cmdType);
+                var cmd = obj as BaseCommand;
+                if (cmd == null) {
+                    Debug.LogError("RunJson Error Activator.CreateInstance: " + typeNameL + " not found");
+                }
+                else
+                {
+                    cmd.FromJson(jsonData);
+                    cmdQueue.Enqueue(cmd);
+                }
+            }
+            else
+            {
+                Debug.LogError("RunJson Error type not found: " + typeNameL + " not found");
+            }
+        }
+
+        public void Run()
+        {
+            state = CommandTaskState.Running;
+
+            // Each call does at most one step of an ongoing command, then breaks. One-shot
+            // commands ahead of it run back to back in this same call.
+            while (cmdQueue.Count > 0) {
+                BaseCommand tempC = cmdQueue.Peek();
+                if (tempC.OneShot)
+                {
+                    try {
+                        tempC.Execute();
+                    }catch(System.Exception e) {
+                        Debug.LogError(e);
+                        // A throwing one-shot command is dropped and the call stops. The rest wait
+                        // for the next Run.
+                        cmdQueue.Dequeue();
+                        break;
+                    }
+                    cmdQueue.Dequeue();
+                }
+                else
+                {
+                    if (tempC.Update()) {
+                        cmdQueue.Dequeue();
+                    }else {
+                        // An unfinished command goes to the back of the queue, so ongoing commands
+                        // take turns across calls instead of keeping their place.
+                        cmdQueue.Dequeue();
+                        cmdQueue.Enqueue(tempC);
+                    }
+                    break;
+                }
+            }
+
+            if (cmdQueue.Count == 0) {
+                state = CommandTaskState.Completed;
+            }
+        }
+
+        /// <summary>
+        /// Execute is called on every command, ongoing ones included. An exception here leaves the
+        /// rest queued and the state unchanged.
+        /// </summary>
+        public void RunImmediate()
+        {
+            while (cmdQueue.Count > 0)
+            {
+                BaseCommand tempC = cmdQueue.Dequeue();
+                tempC.Execute();
+            }
+            state = CommandTaskState.Completed;
+        }
+    }
+}

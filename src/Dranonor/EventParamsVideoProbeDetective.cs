@@ -1,0 +1,16 @@
+namespace Dranonor {
+    /// <summary>
+    /// 设置取证组件信息
+    /// </summary>
+    public class EventParamsVideoProbeDetective : EventParams {
+        // 取证组件
+        public BaseObject baseObject;
+
+        /// <summary>
+        /// Stores the given object unchanged as this event's payload.
+        /// </summary>
+        public EventParamsVideoProbeDetective(BaseObject bo) {
+            this.baseObject = bo;
+        }
+    }
+}

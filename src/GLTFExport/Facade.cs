@@ -1,0 +1,23 @@
+using UnityEngine;
+using LitJson;
+
+namespace GLTFExport
+{
+	namespace All
+	{
+		/// <summary>
+		/// Parses exactly like Placement, and Building assigns CorePlacement after parsing.
+		/// </summary>
+		public class Facade : Placement
+		{
+			private Dranonor.Facade uFacade;
+
+            public override void Parse(Dranonor.BaseObject uBaseObj)
+			{
+				base.Parse (uBaseObj);
+			}
+		}
+	}
+
+
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using Dranonor;
+using LitJson;
+
+namespace GLTFExport.Split
+{
+    /// <summary>
+    /// ClsID 24 maps here through the Dranonor.BaseObject overload of CreateObject. All behaviour
+    /// comes from BaseObject.
+    /// </summary>
+    public class LeakWaterLine : BaseObject
+    {
+
+        public LeakWaterLine()
+        {
+            
+        }
+    }
+}

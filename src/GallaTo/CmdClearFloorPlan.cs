@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+using Dranonor;
+
+namespace GallaTo
+{
+    class CmdClearFloorPlan : BaseCommand
+    {
+        public static string CmdName = "ClearFloorPlan";
+
+        public CmdClearFloorPlan()
+        {
+
+        }
+
+        /// <summary>
+        /// The child commands are built here from the floor's current contents, so the clear always
+        /// removes exactly what was on it when the command was made.
+        /// </summary>
+        public CmdClearFloorPlan(FloorPlan plan)
+        {
+            planId = plan.ID;
+            int cnt = plan.placementList.Count;
+
+            for (int i = 0; i < cnt; i++)
+            {
+                Placement placement = plan.placementList[i];
+                // Placements are queued first and groups next; Execute runs the list in this order
+                // and UnExecute replays it in the same order.
+                cmdList.Add(new CmdDestroyObject(placement));
+            }
+
+            cnt = plan.groupList.Count;
+            for (int i = 0; i < cnt; i++)
+            {
+                PlacementGroup group = plan.groupList[i];
+                cmdList.Add(new CmdDestroyObject(group));
+            }
+
+            cnt = plan.wallList.Count;
+            for (int i = 0; i < cnt; i++)
+            {
+                Wall wall = plan.wallList[i];
+                cmdList.Add(new CmdDestroyWall(wall));
+            }
+
+            cnt = plan.roomList.Count;
+            for (int i = 0; i < cnt; i++)
+            {
+                Room room = plan.roomList[i];
+                cmdList.Add(new CmdDestroyRoom(room));
+            }
+
+            cnt = plan.text3DList.Count;
+            for (int i = 0; i < cnt; i++)
+            {
+                cmdList.Add(new CmdDestoryText3D(plan.text3DList[i].ID));
+            }
+            cnt = plan.pipeLineList.Count;
+            for (int i = 0; i < cnt; i++)
+            {
+                cmdList.Add(new CmdDestroyPipeLine(plan.pipeLineList[i]));
+            }
+            cnt = plan.routeList.Count;
+            for (int i = 0; i < cnt; i++)
+            {
+                cmdList.Add(new CmdDestroyRoute(plan.routeList[i]));
+            }
+            cnt = plan.leakWaterLineList.Count;
+            for (int i = 0; i < cnt; i++)
+            {
+                cmdList.Add(new CmdDestroyLeakWaterLine(plan.leakWaterLineList[i].ID));
+            }
+        }
+
+
+        string planId;
+        bool savedCube;
+        /// <summary>
+        /// Only planId is written by ToJson, so a command loaded through FromJson has an empty list
+        /// and clears nothing.
+        /// </summary>
+        List<BaseCommand> cmdList = new List<BaseCommand>();
+
+
+        public override void Execute()
+        {
+            FloorPlan plan = ObjectManager.Instance.FindObject<FloorPlan>(planId);
+       
+            for (int i = 0; i < cmdList.Count; i++)
+                cmdList[i].Execute();
+            // The floor is rebuilt once after all removals instead of once per removed item.
+            plan.Build();
+      
+    
+        }
+
+        public override void UnExecute()
+        {
+            FloorPlan plan = ObjectManager.Instance.FindObject<FloorPlan>(planId);
+
+            // Undo walks the child commands in the same order as Execute, not in reverse, so items
+            // come back in the order they were queued.
+            for (int i = 0; i < cmdList.Count; i++)
+                cmdList[i].UnExecute();
+        }
+
+        public override string ToJson()
+        {
+            JsonWriter writer = new JsonWriter();
+            writer.WriteObjectStart();
+
+            writer.WritePropertyName("cmd");
+            writer.Write(CmdName);
+
+            writer.WritePropertyName("id");
+            writer.Write(planId);
+
+            writer.WriteObjectEnd();
+
+
+            return writer.ToString();
+        }
+
+        public override void FromJson(JsonData jsonData)
+        {
+            base.FromJson(jsonData);
+            planId = jsonData["id"].ToString();
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using UnityEngine;
+using UnityEngine.UI;
+using GallaTo;
+using GallaTo.Export;
+namespace GallaTo
+{
+    /// <summary>
+    /// Export panel. type1 exports the whole scene, type2 only buildings, type3 the layout.
+    /// </summary>
+    public class ExportDcvPanel : MonoBehaviour
+    {
+        public static ExportDcvPanel Instance { get; private set; }
+        public Toggle type1;
+        public Toggle type2;
+        public Toggle type3;
+
+        void Awake()
+        {
+            Instance = this;
+        }
+
+        public void Export() {
+            // A buildings-only export with no buildings closes the panel without uploading
+            // anything.
+            if (type2.isOn && Dranonor.World.current.buildingList.Count == 0) {
+                Dranonor.InfoPushPanel.Instance.ShowInfo(Language.get("场景没有自定义建筑，请添加建筑并重试!"), 3.0f);
+                Close();
+            }
+            else
+            {
+                string strJson = string.Empty;
+                if (type1.isOn) {
+                    strJson = ExportToDCV.ExportToString();
+                }
+                else if (type2.isOn) {
+                    strJson = ExportToDCV.ExportOnlyBuildingsToString();
+                }
+                else if (type3.isOn) {
+                    strJson = ExportToDCV.ExportLayoutToString();
+                }
+                // If no toggle is on, an empty string is uploaded.
+                Dranonor.WebWork.Instance.UploadExportJsonData(strJson);
+                
+            }
+            
+        }
+
+        public void Show()
+        {
+            this.gameObject.SetActive(true);
+        }
+
+        public void Close() {
+            this.gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using LitJson;
+using Dranonor;
+using UnityEngine;
+
+namespace QuameLor
+{
+	/// <summary>
+	/// For each found Placement, every descendant named in childNameList is moved under a new
+	/// wrapper GameObject and registered as its own Placement that shares the source's bundle.
+	/// </summary>
+	public class CmdCreatePlacementFromChildren : ObjectCommand
+	{
+		protected bool receiveData;
+
+		protected List<string> childNameList = new List<string>();
+
+		public CmdCreatePlacementFromChildren()
+		{
+		}
+
+		public override void Execute()
+		{
+			List<BaseObject> list = FindObjects();
+			List<BaseObject> list2 = new List<BaseObject>();
+			ObjectManager instance = ObjectManager.Instance;
+			int i = 0;
+			for (int count = list.Count; i < count; i++)
+			{
+				int j = 0;
+				for (int count2 = childNameList.Count; j < count2; j++)
+				{
+					string childName = childNameList[j];
+					BaseObject baseObject = list[i];
+					Placement placement = baseObject as Placement;
+					// Objects that are not Placements are skipped.
+					if (placement == null)
+					{
+						continue;
+					}
+					// Taken again for each child name, so a child moved out for an earlier name is
+					// no longer in the array.
+					Transform[] componentsInChildren = baseObject.gameObject.GetComponentsInChildren<Transform>();
+					foreach (Transform transform in componentsInChildren)
+					{
+						if (!(childName == transform.name))
+						{
+							continue;
+						}
+						string iD = instance.GenObjectID();
+						GameObject gameObject = new GameObject(transform.name);
+						// The wrapper keeps the child's original name, and the child itself
+						// becomes "RealObject".
+						transform.parent = gameObject.transform;
+						transform.name = "RealObject";
+						Placement placement2 = instance.CreateObjectFrom<Placement>(iD, baseObject.ParentObject, gameObject);
+						// Example: source UserID "Pump1" and child "Motor" give "Pump1_Motor",
+						// used as both the object name and the UserID.
+						string text = (placement2.name = baseObject.UserID + "_" + childName);
+						// Passing true also caches inactive renderers.
+						Renderer[] componentsInChildren2 = placement2.GetComponentsInChildren<Renderer>(true);
+						placement2.cachedRenderers = new RendererWrapper[componentsInChildren2.Length];
+						for (int k = 0; k < placement2.cachedRenderers.Length; k++)
+						{
+							placement2.cachedRenderers[k] = new RendererWrapper();
+							placement2.cachedRenderers[k].Init(componentsInChildren2[k]);
+						}
+						placement2.BundleObj = placement.BundleObj;
+						placement2.BundleId = placement.BundleId;
+						placement2.UserID = text;
+						placement2.ReceiveDataEnabled = receiveData;
+						list2.Add(placement2);
+					}
+					// Rebuilt after moving children out, so the source's cache drops their
+					// renderers. This runs once per child name, even when nothing matched.
+					Renderer[] componentsInChildren3 = placement.GetComponentsInChildren<Renderer>(true);
+					placement.cachedRenderers = new RendererWrapper[componentsInChildren3.Length];
+					for (int l = 0; l < placement.cachedRenderers.Length; l++)
+					{
+						placement.cachedRenderers[l] = new RendererWrapper();
+						placement.cachedRenderers[l].Init(componentsInChildren3[l]);
+					}
+				}
+			}
+			// The buffer is written only when at least one placement was created.
+			if (list2.Count > 0)
+			{
+				SaveToBuffer(base.toBuffer, list2);
+			}
+		}
+
+		public override void UnExecute()
+		{
+		}
+
+		public override string ToJson()
+		{
+			JsonWriter jsonWriter = new JsonWriter();
+			jsonWriter.WriteObjectStart();
+			jsonWriter.WriteObjectEnd();
+			return jsonWriter.ToString();
+		}
+
+		public override void FromJson(JsonData jsonData)
+		{
+			base.FromJson(jsonData);
+			if (jsonData.ContainsKey("childNameList"))
+			{
+				JsonData jsonData2 = jsonData["childNameList"];
+				for (int i = 0; i < jsonData2.Count; i++)
+				{
+					string item = jsonData2[i].ToString();
+					childNameList.Add(item);
+				}
+			}
+			if (jsonData.ContainsKey("receiveData"))
+			{
+				// An unparseable value sets receiveData to false.
+				bool.TryParse(jsonData["receiveData"].ToString(), out receiveData);
+			}
+		}
+	}
+}

@@ -1,0 +1,142 @@
+using UnityEngine;
+using QuameLor;
+using System;
+using Dranonor;
+
+namespace QuameLor
+{
+    /// <summary>
+    /// Adapter for pipelines. Radius changes rebuild the mesh.
+    /// </summary>
+    [Beebyte.Obfuscator.Skip]
+    public class PipelineProp : ObjectProp
+    {
+        public string Title = "管线属性设置";
+        PipeLine target;
+
+        string tempID;
+
+        public PipelineProp(PipeLine line)
+        {
+            SetTarget(line);
+        }
+
+        public void SetTarget(PipeLine line)
+        {
+            if (line != null && target != line)
+            {
+                target = line;
+                tempID = target.UserID;
+            }
+        }
+
+        public override void Reset()
+        {
+            target = null;
+            tempID = string.Empty;
+        }
+
+        [Prop("自定义ID", "EditEndUseID")]
+        public string UserID
+        {
+            get
+            {
+                return tempID;
+            }
+            set
+            {
+                tempID = value;
+            }
+        }
+        /// <summary>
+        /// Same rules as placements: an empty ID clears, an unused ID applies, and a clashing ID is
+        /// refused with the owner flashing.
+        /// </summary>
+        public object EditEndUseID(object uid)
+        {
+            string value = ((string)uid).Trim();
+            if (string.IsNullOrEmpty(value))
+            {
+                if (target.UserID != value)
+                {
+                    Dranonor.CommandManager.Instance.Execute(new CmdChangeUserID(target, string.Empty));
+                }
+
+                return uid;
+            }
+
+            Dranonor.BaseObject cur = Dranonor.UserObjectManager.Instance.FindObject(value);
+            if (cur == null)
+            {
+                if (target.UserID != value)
+                {
+                    Dranonor.CommandManager.Instance.Execute(new CmdChangeUserID(target, value));
+                    return uid;
+                }
+            }
+            else if (cur != target)
+            {
+                if(Dranonor.InfoPushPanel.Instance != null)
+                {
+                    Dranonor.InfoPushPanel.Instance.ShowInfo(Language.get("存在同名的自定义ID : ") + value, 3.0f);
+                }
+                else
+                {
+                    Debug.Log("存在同名的UserID : " + value);
+                }
+                
+                Dranonor.ColorFlash cf = cur.gameObject.AddComponent<Dranonor.ColorFlash>();
+                cf.id = cur.ID;
+            }
+
+            return target.UserID;
+
+        }
+
+        [Prop("半径")]
+        public float Rauis
+        {
+            get
+            {
+                return target.SectionRadius;
+            }
+            set
+            {
+                // The radius is set before Build so the rebuilt mesh uses it. Equal values skip
+                // the rebuild.
+                if(Util.FloatEqual(target.SectionRadius, value) == false)
+                {
+                    target.SetSectionRadius(value);
+                    target.Build();
+                }
+            }
+        }
+
+        [Prop("预览时隐藏")]
+        public bool PreviewHide
+        {
+            get
+            {
+                // Stored in the scene's display setting, keyed by the pipeline's ID.
+                return Dranonor.SceneLoader.Instance.GetDisplaySetting().GetHidden(target.ID);
+            }
+            set
+            {
+                Dranonor.SceneLoader.Instance.GetDisplaySetting().SetHidden(target.ID, value);
+            }
+        }
+
+        [Prop("预览时可选")]
+        public bool PickEnabled
+        {
+            get
+            {
+                return Dranonor.SceneLoader.Instance.GetDisplaySetting().GetPickable(target.ID);
+            }
+            set
+            {
+                Dranonor.SceneLoader.Instance.GetDisplaySetting().SetPickable(target.ID, value);
+            }
+        }
+    }
+}
