@@ -8,7 +8,7 @@ using Jurassic.Library;
 using Beebyte.Obfuscator;
 using Dranonor;
 using QuameLor;
-using Dranonor.LoftSection;
+using static Dranonor.LoftSection;
 using UnityEngine.Profiling;
 
 /// <summary>

@@ -5,11 +5,9 @@ using System.Diagnostics;
 using System.Collections.Generic;
 
 
-using pathologic;
 using TorveLin.Passive;
 using LitJson;
 using System;
-using ProgressBar;
 
 namespace Dranonor{
 public class BaseApp : MonoBehaviour {
@@ -239,7 +237,7 @@ public class BaseApp : MonoBehaviour {
         guiManagerObj.AddComponent<GUIManager>();
 
         GameObject progObj=GUIManager.Instance.AddUI("uGUI/Prefabs/ProgressBar");
-        progObj.AddComponent<ProgressBar.ProgressBar>();
+        progObj.AddComponent<Dranonor.ProgressBar>();
 
         yield return StartCoroutine(SetupGlobal());
         yield return StartCoroutine(SetupBundleLibrary());
@@ -661,7 +659,7 @@ public class BaseApp : MonoBehaviour {
 
         // Shows the mouse prompt after the progress bar fades out, but only if a PromptPanel
         // exists.
-        ProgressBar.ProgressBar.Instance.FadeOutCallback=delegate(){
+        Dranonor.ProgressBar.Instance.FadeOutCallback=delegate(){
             if(PromptPanel.Instance)
                 PromptPanel.Instance.ShowImage(PromptImageType.Mouse,10);
         };
@@ -759,7 +757,7 @@ public class BaseApp : MonoBehaviour {
         {
             dumpProgressPercent += Time.deltaTime * 0.02f;
             progressPercent = dumpProgressPercent;
-            ProgressBar.ProgressBar.Instance.SetProgressBar(dumpProgressPercent * 100, progressText);
+            Dranonor.ProgressBar.Instance.SetProgressBar(dumpProgressPercent * 100, progressText);
         }
     }
 
@@ -799,8 +797,8 @@ public class BaseApp : MonoBehaviour {
     {
         LevelManager.Instance.Reset();
 
-        ProgressBar.ProgressBar.Instance.gameObject.SetActive(true);
-        ProgressBar.ProgressBar.Instance.Progress.value = 0.0f;
+        Dranonor.ProgressBar.Instance.gameObject.SetActive(true);
+        Dranonor.ProgressBar.Instance.Progress.value = 0.0f;
         progressPercent = 0.0f;
         yield return StartCoroutine(SetupScene());
         yield return StartCoroutine(WaitingBundleDownload());
@@ -829,9 +827,9 @@ public class BaseApp : MonoBehaviour {
         progressText = stepName;
         if (progressPercent < 0.75f)
             return;
-        ProgressBar.ProgressBar.Instance.SetProgressBar(percent * 100, stepName);
+        Dranonor.ProgressBar.Instance.SetProgressBar(percent * 100, stepName);
         if (percent * 100 >= 100)
-            ProgressBar.ProgressBar.Instance.Hide();
+            Dranonor.ProgressBar.Instance.Hide();
     }
 
     /// <summary>

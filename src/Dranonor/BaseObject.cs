@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using LitJson;
 using Scorpio;
 using Scorpio.Exception;
-using Scorpio.Commons;
 using Jurassic.Library;
 using Jurassic;
 using System;

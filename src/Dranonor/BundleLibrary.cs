@@ -301,7 +301,7 @@ namespace Dranonor
         /// later ones are not read. If none is found the material is null, yet Complete still
         /// fires.
         /// </summary>
-        private void InitMaterial(WWW www, AssetBundle assetBundle, BundleObj bundleObj, WebRequest rq)
+        private void InitMaterial(WWW www, UnityEngine.AssetBundle assetBundle, BundleObj bundleObj, WebRequest rq)
         {
             Material mat = null;
             foreach (UnityEngine.Object ao in assetBundle.LoadAllAssets())
@@ -348,7 +348,7 @@ namespace Dranonor
         /// The first GameObject becomes the prefab. Without one the method returns early: the entry
         /// stays not ready, the WWW is not disposed and no callback fires.
         /// </summary>
-        private void InitBundle(WWW www, AssetBundle assetBundle, BundleObj bundleObj, WebRequest rq)
+        private void InitBundle(WWW www, UnityEngine.AssetBundle assetBundle, BundleObj bundleObj, WebRequest rq)
         {
             foreach (UnityEngine.Object ao in assetBundle.LoadAllAssets())
             {

@@ -1,11 +1,4 @@
 using UnityEngine;
-using Scorpio;
-using PathologicalGames;
-using DG.Tweening;
-using QK;
-using QK.Control;
-using QK.Entities;
-using MHLab.PATCH.Utilities;
 using LitJson;
 
 namespace Dranonor

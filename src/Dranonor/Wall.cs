@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using Scorpio;
-using Scorpio.Unity.Util;
 using TorveLin;
 using System.Linq;
 using UnityEngine.UI;
@@ -13,7 +12,7 @@ namespace Dranonor
     /// <summary>
     /// 墙体的基类
     /// </summary>
-    public abstract class Wall : BaseObject
+    public abstract partial class Wall : BaseObject
     {
         public static UnityEngine.Vector3 OrgScale= new UnityEngine.Vector3(1,1,1);
         public static GameObject StartMoveIconObj;//墙体起点移动箭头

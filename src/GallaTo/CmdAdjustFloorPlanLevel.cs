@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Dranonor.Walk;
-using HTC.UnityPlugin.Pointer3D;
 using Dranonor;
 using LitJson;
 using System;

@@ -5,7 +5,6 @@ using LitJson;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
-using Assets.Scripts.Common;
 
 
 

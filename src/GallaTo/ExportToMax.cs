@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using Dranonor;
 using Jurassic;
-using Scorpio.Userdata;
 using LitJson;
 
 namespace GallaTo

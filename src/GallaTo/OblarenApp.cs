@@ -3,7 +3,6 @@ using Dranonor;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using SimpleJSON;
 
 namespace GallaTo
 {

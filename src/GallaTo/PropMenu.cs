@@ -1,4 +1,5 @@
 using UnityEngine;
+using Dranonor;
 using System;
 using System.Collections;
 using System.Collections.Generic;

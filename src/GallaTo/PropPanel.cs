@@ -3,7 +3,6 @@ using UnityEngine;
 namespace GallaTo
 {
     using Dranonor;
-    using GallaTo.UIEditor;
     using Beebyte.Obfuscator;
 
     public class PropPanel : GUIPanel

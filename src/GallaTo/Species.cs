@@ -1,5 +1,4 @@
 using UnityEngine;
-using Scp = Scorpio.CsScript;
 using System;
 using Dranonor;
 using LitJson;

@@ -1,7 +1,6 @@
 using Dranonor;
 using System.Collections.Generic;
 using UnityEngine;
-using FastMesh;
 using LitJson;
 
 namespace GallaTo

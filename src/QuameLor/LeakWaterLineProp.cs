@@ -9,7 +9,7 @@ namespace QuameLor
     /// Adapter for leak water lines: ID and pickability only, with no preview-hide row.
     /// </summary>
     [Beebyte.Obfuscator.Skip]
-    public class LeakWaterLineProp : ObjectProp
+    public partial class LeakWaterLineProp : ObjectProp
     {
         public string Title = "漏水线属性设置";
         LeakWaterLine target;

@@ -2,11 +2,10 @@ using UnityEngine;
 
 using Dranonor;
 namespace QuameLor{
-	[Beebyte.Obfuscator.Skip]
 	/// <summary>
 	/// 模型墙的属性设置
 	/// </summary>
-	public class PrefabWallProp :ObjectProp
+	public partial class PrefabWallProp :ObjectProp
 	{
 		Wall target;
 		public string Title = "模型墙属性设置";

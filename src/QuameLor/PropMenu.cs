@@ -1,10 +1,10 @@
 using UnityEngine;
+using Dranonor;
 using System.Collections;
 using System;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using uGUICompose;
 namespace QuameLor
 {
     /// <summary>

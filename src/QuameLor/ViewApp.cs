@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using HighlightingSystem;
 using Dranonor;
 using QuameLor;
 using Beebyte.Obfuscator;

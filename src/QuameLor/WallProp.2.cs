@@ -3,14 +3,11 @@ using UnityEngine;
 using Dranonor;
 
 namespace QuameLor{
-	[Beebyte.Obfuscator.Skip]
 	/// <summary>
 	/// STraight 直线墙的属性设置
 	/// </summary>
-	public class WallProp :ObjectProp
+	public partial class WallProp :ObjectProp
 	{
-		Wall target;
-		public string Title = "墙属性设置";
 		//墙面拼接参数
 		StraightWallDecorateParam smParam;
 

@@ -8,20 +8,10 @@ namespace QuameLor
     /// Adapter for walls: thickness, height, top, slope and texture rows.
     /// </summary>
     [Beebyte.Obfuscator.Skip]
-    public class WallProp : ObjectProp
+    public partial class WallProp : ObjectProp
     {
         public string Title = "墙体属性设置";
         Wall target;
-
-        public WallProp(Wall wall)
-        {
-            SetTarget(wall);
-        }
-
-        public void SetTarget(Wall wall)
-        {
-            target = wall;
-        }
 
         [Prop("墙宽度")]
         public float Width

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using Dranonor;
 using TelnerioCore.Reality;
-using Dranonor.MatManager;
+using static Dranonor.MatManager;
 
 namespace TorveLin
 {

@@ -1,0 +1,174 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Dranonor
+{
+    /// <summary>
+    /// The viewer's property list of the prefab "PropListPanel": a title, rows of key and value
+    /// and a column of buttons that the commands fill (CmdShowPropListPanel,
+    /// CmdSetPropListPanelKeyValue, CmdChangePropListPanelItems). The controls are the Text
+    /// "Title", the Text pairs under "Items" (key, value, key, value ...) and the WidgetButtons
+    /// under "Buttons"; those the prefab lacks are made.
+    /// </summary>
+    public class PropListPanel : MonoBehaviour
+    {
+        public static PropListPanel Instance { get; private set; }
+
+        /// <summary>
+        /// Tint of a pressed and of a released button, for buttons with a colour transition.
+        /// </summary>
+        public Color clickedColor = new Color(0.337f, 0.666f, 0.372f, 1);
+        public Color unclickedColor = new Color(0.415f, 0.839f, 0.462f, 1);
+
+        /// <summary>
+        /// Sprites of a released and of a pressed button, for buttons with a sprite swap.
+        /// </summary>
+        public Sprite spriteDefault;
+        public Sprite spriteClick;
+
+        /// <summary>
+        /// How many rows and buttons are made when the prefab has none.
+        /// </summary>
+        public int defaultRowCount = 10;
+        public int defaultButtonCount = 8;
+
+        Text title;
+        List<Text> rowTexts = new List<Text>();
+        List<WidgetButton> buttons = new List<WidgetButton>();
+
+        void Awake()
+        {
+            Instance = this;
+
+            if (spriteDefault == null)
+                spriteDefault = Resources.Load<Sprite>("uGUI/PropListPanel/不按下");
+            if (spriteClick == null)
+                spriteClick = Resources.Load<Sprite>("uGUI/PropListPanel/按下");
+
+            title = FindOrMake(transform, "Title").GetComponent<Text>();
+            if (title == null)
+                title = FindOrMake(transform, "Title").gameObject.AddComponent<Text>();
+
+            Transform items = FindOrMake(transform, "Items");
+            rowTexts.AddRange(items.GetComponentsInChildren<Text>(true));
+            if (rowTexts.Count == 0)
+            {
+                for (int i = 0; i < defaultRowCount * 2; i++)
+                {
+                    Transform t = FindOrMake(items, (i % 2 == 0 ? "Key" : "Value") + (i / 2));
+                    rowTexts.Add(t.gameObject.AddComponent<Text>());
+                }
+            }
+
+            Transform btns = FindOrMake(transform, "Buttons");
+            buttons.AddRange(btns.GetComponentsInChildren<WidgetButton>(true));
+            if (buttons.Count == 0)
+            {
+                for (int i = 0; i < defaultButtonCount; i++)
+                {
+                    Transform b = FindOrMake(btns, "Button" + (i + 1));
+                    Image img = b.gameObject.AddComponent<Image>();
+                    img.sprite = spriteDefault;
+                    Transform label = FindOrMake(b, "Text");
+                    label.gameObject.AddComponent<Text>();
+                    WidgetButton wb = b.gameObject.AddComponent<WidgetButton>();
+                    wb.ExternalImage = img;
+                    wb.transition = Selectable.Transition.SpriteSwap;
+                    buttons.Add(wb);
+                }
+            }
+
+            DefaultValues();
+        }
+
+        static Transform FindOrMake(Transform parent, string childName)
+        {
+            Transform tf = parent.Find(childName);
+            if (tf == null)
+            {
+                GameObject go = new GameObject(childName);
+                go.AddComponent<RectTransform>();
+                go.transform.SetParent(parent, false);
+                tf = go.transform;
+            }
+            return tf;
+        }
+
+        public void Show(bool show)
+        {
+            gameObject.SetActive(show);
+        }
+
+        public void SetTitle(string text)
+        {
+            title.text = text == null ? string.Empty : text;
+        }
+
+        /// <summary>
+        /// Puts the panel at the given screen position (x and y).
+        /// </summary>
+        public void SetPresetPos(Vector3 pos)
+        {
+            RectTransform rt = transform as RectTransform;
+            if (rt != null)
+                rt.anchoredPosition = new Vector2(pos.x, pos.y);
+            else
+                transform.position = pos;
+        }
+
+        /// <summary>
+        /// Empties every row and hides it.
+        /// </summary>
+        public void DefaultValues()
+        {
+            for (int i = 0; i < rowTexts.Count; i++)
+            {
+                rowTexts[i].text = string.Empty;
+                rowTexts[i].gameObject.SetActive(false);
+            }
+        }
+
+        public void SetValues(Dictionary<string, string> values)
+        {
+            List<string> keyValues = new List<string>();
+            foreach (KeyValuePair<string, string> item in values)
+            {
+                keyValues.Add(item.Key);
+                keyValues.Add(item.Value);
+            }
+            SetValues(keyValues);
+        }
+
+        /// <summary>
+        /// keyValues alternates key and value; pairs beyond the rows are left out.
+        /// </summary>
+        public void SetValues(List<string> keyValues)
+        {
+            DefaultValues();
+            for (int i = 0; i + 1 < keyValues.Count && i + 1 < rowTexts.Count; i += 2)
+            {
+                rowTexts[i].text = keyValues[i];
+                rowTexts[i + 1].text = keyValues[i + 1];
+                rowTexts[i].gameObject.SetActive(true);
+                rowTexts[i + 1].gameObject.SetActive(true);
+            }
+        }
+
+        public List<WidgetButton> GetButtons()
+        {
+            return buttons;
+        }
+
+        /// <summary>
+        /// Shows the first count buttons and hides the others.
+        /// </summary>
+        public void SetButtonCount(int count)
+        {
+            for (int i = 0; i < buttons.Count; i++)
+            {
+                buttons[i].gameObject.SetActive(i < count);
+            }
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+
+namespace Dranonor
+{
+    /// <summary>
+    /// The top of a room, seen from above: the outline facing up at the height of the floor plan's
+    /// ceiling, with a coarser texture block than the floor.
+    /// </summary>
+    public class Roof : Floor
+    {
+        public static new Vector2 DefaultBlockSize = new Vector2(2f, 2f);
+
+        public Roof() : base()
+        {
+        }
+
+        public override string Cls
+        {
+            get { return "Roof"; }
+        }
+
+        public override int ClsID
+        {
+            get { return (int)BaseTypeID.CLASS_ROOF; }
+        }
+
+        public override string TagString
+        {
+            get { return "Roof"; }
+        }
+
+        public override string GetDefaultTextureID()
+        {
+            return DefaultResources.DefaultRoofID;
+        }
+
+        public override Texture2D GetDefaultTexture()
+        {
+            return DefaultTexture != null ? DefaultTexture : DefaultResources.RoofTexture;
+        }
+
+        /// <summary>
+        /// 0.1 below the floor plan's height, like the ceiling; 2.9 when the room is not on a
+        /// floor plan.
+        /// </summary>
+        protected override float GetDefaultHeight()
+        {
+            Room room = GetRoom();
+            FloorPlan fp = room != null ? room.ParentObject as FloorPlan : null;
+            if (fp == null)
+            {
+                return FloorPlan.DefaultHeight - 0.1f;
+            }
+            return fp.Height - 0.1f;
+        }
+
+        protected override Vector2 GetDefaultBlockSize()
+        {
+            return DefaultBlockSize;
+        }
+
+        /// <summary>
+        /// Unlike the floor, this keeps the texture and the visibility as they are.
+        /// </summary>
+        public override void BuildParam()
+        {
+            blockSize = DefaultBlockSize;
+            height = GetDefaultHeight();
+            blockAngle = 0f;
+            blockOffset = Vector2.zero;
+        }
+
+        /// <summary>
+        /// The outline facing up, with no bottom.
+        /// </summary>
+        public override void CreateMesh(Vector3[] vertices, Vector3[] normals, Vector2[] uvs, int[] tris)
+        {
+            CreateMesh(vertices, normals, DivideByBlock(uvs), tris, gameObject, texture);
+            CacheRenderers();
+        }
+
+        private void Awake()
+        {
+            bundleID = GetDefaultTextureID();
+            blockSize = GetDefaultBlockSize();
+            height = FloorPlan.DefaultHeight - 0.1f;
+            DefaultTexture = DefaultResources.RoofTexture;
+        }
+    }
+}

@@ -1,0 +1,291 @@
+// Stand-in for the Unity engine: Resources. Assets are files under a resources folder that ships with the code
+// (Resources.Folder, by default <AppContext.BaseDirectory>/Resources), found by their path without extension:
+// images load as Texture2D (or Sprite), text and data files as TextAsset. An asset the folder lacks is a blank
+// placeholder: a prefab an empty GameObject named after it, a texture an empty Texture2D, and so on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    internal static class AssetRegistry
+    {
+        static readonly List<Object> s_Loaded = new List<Object>();
+
+        internal static void Add(Object o) { if (!s_Loaded.Contains(o)) s_Loaded.Add(o); }
+
+        internal static void Remove(Object o) { s_Loaded.Remove(o); }
+
+        internal static IEnumerable<Object> Loaded() { return s_Loaded.ToArray(); }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        internal Object m_Asset;
+
+        public Object asset { get { return m_Asset; } }
+    }
+
+    public sealed class Resources
+    {
+        static string s_Folder;
+        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+        static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".bmp", ".gif", ".psd", ".tif", ".tiff", ".exr", ".hdr" };
+        static readonly string[] TextExtensions = { ".txt", ".json", ".xml", ".bytes", ".csv", ".html", ".htm", ".yaml", ".yml", ".fnt", ".js", ".lua", ".md" };
+
+        // The folder the assets are read from.
+        public static string Folder
+        {
+            get { return s_Folder ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
+            set
+            {
+                s_Folder = value;
+                s_Cache.Clear();
+            }
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null) throw new ArgumentNullException("path");
+            if (systemTypeInstance == null) systemTypeInstance = typeof(Object);
+            path = Normalize(path);
+            string key = systemTypeInstance.FullName + "|" + path;
+            Object cached;
+            if (s_Cache.TryGetValue(key, out cached) && cached != null) return cached;
+            string file = FindFile(path, systemTypeInstance);
+            Object asset = file != null ? LoadFile(file, path, systemTypeInstance) : null;
+            if (asset == null) asset = Placeholder(path, systemTypeInstance);
+            if (asset != null)
+            {
+                s_Cache[key] = asset;
+                AssetRegistry.Add(asset);
+            }
+            return asset;
+        }
+
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            ResourceRequest r = new ResourceRequest();
+            r.m_Asset = Load(path, type);
+            r.SetDone();
+            return r;
+        }
+
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            List<T> list = new List<T>();
+            foreach (Object o in LoadAll(path, typeof(T))) list.Add((T)o);
+            return list.ToArray();
+        }
+
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            if (systemTypeInstance == null) systemTypeInstance = typeof(Object);
+            path = Normalize(path);
+            List<Object> result = new List<Object>();
+            string dir = path.Length == 0 ? Folder : Path.Combine(Folder, path);
+            if (Directory.Exists(dir))
+            {
+                SortedSet<string> assets = new SortedSet<string>(StringComparer.OrdinalIgnoreCase);
+                foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                {
+                    if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                    string rel = Path.GetRelativePath(Folder, f).Replace('\\', '/');
+                    string ext = Path.GetExtension(rel);
+                    assets.Add(rel.Substring(0, rel.Length - ext.Length));
+                }
+                foreach (string a in assets)
+                {
+                    string file = FindFile(a, systemTypeInstance);
+                    if (file == null) continue;
+                    Object o = Load(a, systemTypeInstance);
+                    if (o != null && systemTypeInstance.IsInstanceOfType(o) && !IsPlaceholder(o)) result.Add(o);
+                }
+            }
+            else if (FindFile(path, systemTypeInstance) != null)
+            {
+                Object o = Load(path, systemTypeInstance);
+                if (o != null && systemTypeInstance.IsInstanceOfType(o)) result.Add(o);
+            }
+            return result.ToArray();
+        }
+
+        public static T GetBuiltinResource<T>(string path) where T : Object { return (T)GetBuiltinResource(typeof(T), path); }
+
+        public static Object GetBuiltinResource(Type type, string path)
+        {
+            Object o = Placeholder(Normalize(path), type);
+            if (o != null) o.name = Path.GetFileNameWithoutExtension(path);
+            return o;
+        }
+
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            return new List<Object>(SceneRegistry.FindAll(type, true, true)).ToArray();
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            List<T> list = new List<T>();
+            foreach (Object o in SceneRegistry.FindAll(typeof(T), true, true)) list.Add((T)o);
+            return list.ToArray();
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            if (ReferenceEquals(assetToUnload, null)) return;
+            foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(s_Cache))
+                if (ReferenceEquals(kv.Value, assetToUnload)) s_Cache.Remove(kv.Key);
+            AssetRegistry.Remove(assetToUnload);
+        }
+
+        // Nothing is held that a run could miss: the operation is done at once.
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            op.SetDone();
+            return op;
+        }
+
+        // ---- Files ----
+
+        static string Normalize(string path)
+        {
+            path = path.Replace('\\', '/').Trim();
+            while (path.StartsWith("/")) path = path.Substring(1);
+            return path.TrimEnd('/');
+        }
+
+        static bool Has(string[] list, string ext)
+        {
+            foreach (string e in list) if (string.Equals(e, ext, StringComparison.OrdinalIgnoreCase)) return true;
+            return false;
+        }
+
+        static bool IsImageType(Type t) { return typeof(Texture).IsAssignableFrom(t) || t == typeof(Sprite); }
+
+        // The file for the asset path (its name with any extension), preferring one that fits the type.
+        static string FindFile(string path, Type type)
+        {
+            if (path.Length == 0) return null;
+            string full = Path.Combine(Folder, path);
+            string dir = Path.GetDirectoryName(full);
+            string name = Path.GetFileName(full);
+            if (!Directory.Exists(dir)) return null;
+            string any = null;
+            foreach (string f in Directory.GetFiles(dir))
+            {
+                string ext = Path.GetExtension(f);
+                if (string.Equals(ext, ".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                string stem = Path.GetFileNameWithoutExtension(f);
+                if (!string.Equals(stem, name, StringComparison.OrdinalIgnoreCase) && !string.Equals(Path.GetFileName(f), name, StringComparison.OrdinalIgnoreCase)) continue;
+                bool image = Has(ImageExtensions, ext), text = Has(TextExtensions, ext);
+                if (IsImageType(type) && image) return f;
+                if (type == typeof(TextAsset) && (text || !image)) return f;
+                if (type == typeof(GameObject) && string.Equals(ext, ".prefab", StringComparison.OrdinalIgnoreCase)) return f;
+                if (any == null) any = f;
+            }
+            if (any != null && (type == typeof(Object) || (IsImageType(type) && Has(ImageExtensions, Path.GetExtension(any)))))
+                return any;
+            return type == typeof(Object) || type == typeof(TextAsset) ? any : null;
+        }
+
+        static string AssetName(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            return slash < 0 ? path : path.Substring(slash + 1);
+        }
+
+        static Object LoadFile(string file, string path, Type type)
+        {
+            string ext = Path.GetExtension(file);
+            string name = AssetName(path);
+            byte[] bytes;
+            try { bytes = File.ReadAllBytes(file); }
+            catch (IOException e) { Debug.LogWarning("Resources: can't read " + file + ": " + e.Message); return null; }
+            catch (UnauthorizedAccessException e) { Debug.LogWarning("Resources: can't read " + file + ": " + e.Message); return null; }
+            if (Has(ImageExtensions, ext))
+            {
+                Texture2D tex = new Texture2D(2, 2);
+                tex.LoadImage(bytes);
+                tex.name = name;
+                if (type == typeof(Sprite))
+                {
+                    Sprite sp = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                    sp.name = name;
+                    return sp;
+                }
+                return type.IsInstanceOfType(tex) ? tex : null;
+            }
+            if (type == typeof(TextAsset) || type == typeof(Object))
+            {
+                if (string.Equals(ext, ".prefab", StringComparison.OrdinalIgnoreCase) && type == typeof(Object)) return null;
+                return new TextAsset(bytes, name);
+            }
+            return null;
+        }
+
+        static readonly HashSet<Object> s_Placeholders = new HashSet<Object>();
+
+        static bool IsPlaceholder(Object o) { return s_Placeholders.Contains(o); }
+
+        // The kind of asset a path names when the caller gives no type, judged by its folders and name.
+        static Type Guess(string path)
+        {
+            string p = path.ToLowerInvariant();
+            if (p.Contains("prefab")) return typeof(GameObject);
+            if (p.Contains("skin")) return typeof(GUISkin);
+            if (p.StartsWith("materials/") || p.Contains("/materials/") || p.StartsWith("material/")) return typeof(Material);
+            if (p.StartsWith("shaders/") || p.Contains("/shaders/")) return typeof(Shader);
+            if (p.StartsWith("fonts/") || p.Contains("/fonts/")) return typeof(Font);
+            return typeof(Texture2D);
+        }
+
+        static Object Placeholder(string path, Type type)
+        {
+            if (type == typeof(Object)) type = Guess(path);
+            string name = AssetName(path);
+            Object o;
+            if (type == typeof(GameObject)) o = GameObject.CreateAsset(name);
+            else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(1, 1);
+            else if (type == typeof(Sprite))
+            {
+                Texture2D tex = new Texture2D(1, 1);
+                tex.name = name;
+                o = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+            }
+            else if (type == typeof(TextAsset)) return null;
+            else if (type == typeof(Material)) o = new Material(Shader.Find("Standard"));
+            else if (type == typeof(Shader)) o = Shader.Find(path);
+            else if (type == typeof(Cubemap)) o = new Cubemap(1, TextureFormat.RGBA32, false);
+            else if (typeof(Component).IsAssignableFrom(type))
+            {
+                GameObject go = GameObject.CreateAsset(name);
+                o = go.AddComponent(type);
+                if (o == null) return null;
+                s_Placeholders.Add(o);
+                return o;
+            }
+            else if (type.IsAbstract) return null;
+            else
+            {
+                try { o = (Object)Activator.CreateInstance(type, true); }
+                catch (MissingMethodException) { return null; }
+            }
+            if (type != typeof(Shader)) o.name = name;
+            s_Placeholders.Add(o);
+            return o;
+        }
+    }
+}
