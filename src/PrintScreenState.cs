@@ -1,4 +1,5 @@
 using UnityEngine;
+using Dranonor;
 
 public class PrintScreenState : MonoBehaviour {
 

@@ -41,14 +41,14 @@ namespace Dranonor
 
         public void OnBeginDrag(PointerEventData eventData)
         {
-            Canvas topCanvas = Util.Util.FindInParents<Canvas>(gameObject);
+            Canvas topCanvas = Util.FindInParents<Canvas>(gameObject);
             // Without a Canvas or ScrollRect ancestor the drag never starts. Dragging stays false,
             // so OnEndDrag fires no event.
             if (topCanvas == null)
             {
                 return;
             }
-            ScrollRect scroll = Util.Util.FindInParents<ScrollRect>(gameObject);
+            ScrollRect scroll = Util.FindInParents<ScrollRect>(gameObject);
             if (scroll == null)
                 return;
 

@@ -242,8 +242,7 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// A click on a label opens its measurement for editing, unless a measuring state is
-        /// already on.
+        /// A click on a label, in one of the selection states, opens its measurement for editing.
         /// </summary>
         void Update()
         {
@@ -251,7 +250,10 @@ namespace Dranonor
             {
                 return;
             }
-            if (StateManager.Instance.CompareCurState("MeasureState") || StateManager.Instance.CompareCurState("MeasureModifyState"))
+            // Only from the idle selection states; the tools keep their clicks.
+            StateManager sm = StateManager.Instance;
+            if (!sm.CompareCurState(typeof(SelectState).Name) && !sm.CompareCurState("PreviewState")
+                && !sm.CompareCurState("DeploySelectState"))
             {
                 return;
             }

@@ -53,7 +53,7 @@ namespace Dranonor
         /// World box around the enabled colliders under trans, trans included. Without colliders it
         /// falls back to the renderers' box, so an object that is not pickable still has a size.
         /// </summary>
-        public static Bounds CalculateColliderBounds(Transform trans)
+        public static Bounds CalculateColliderBounds(this Transform trans)
         {
             if (trans == null)
             {

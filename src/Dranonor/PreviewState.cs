@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Util;
+using static Dranonor.Util;
 
 
 namespace Dranonor{
@@ -98,8 +98,8 @@ public class PreviewState : MonoBehaviour
 				}
 
 				// Snapshot {A,B} with current {B,C} gives new {C} and removed {A}.
-				List<BaseObject> newSelection = Util.Util.SubtractList(selList, snapList);
-				List<BaseObject> removedSelection = Util.Util.SubtractList(snapList, selList);
+				List<BaseObject> newSelection = Util.SubtractList(selList, snapList);
+				List<BaseObject> removedSelection = Util.SubtractList(snapList, selList);
 				EventParamsChangedSelection eventParams = new EventParamsChangedSelection(selList, snapList, newSelection,
 					                            removedSelection);
 				EventManager.Instance.FireEvent(null, EventType.ChangedSelection, eventParams);

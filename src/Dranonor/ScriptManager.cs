@@ -37,12 +37,12 @@ namespace Dranonor
         private const string ScriptExtension = ".js";
         private const string DefaultFileName = "Core/default";
 
-        private Script script = new Script();
+        private Scorpio.Script script = new Scorpio.Script();
         private Dictionary<GameObject, Dictionary<string, ScriptTable>> components =
             new Dictionary<GameObject, Dictionary<string, ScriptTable>>();
         private Dictionary<string, BaseObject> objectsBornInScript = new Dictionary<string, BaseObject>();
 
-        public Script GetScript()
+        public Scorpio.Script GetScript()
         {
             return script;
         }

@@ -307,8 +307,8 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// Candidates whose bounds centre is on screen inside rect. Additive, they join the
-        /// selection held when the drag began; otherwise they replace it.
+        /// Candidates whose bounds centre is on screen inside rect. With MultiSelect or Ctrl they
+        /// join the selection held when the drag began; otherwise they replace it.
         /// </summary>
         private void RectSelect(Rect rect)
         {
@@ -341,8 +341,10 @@ namespace Dranonor
                 }
             }
 
+            // Shift may be what started the rectangle, so only Ctrl (or MultiSelect) adds here.
+            bool additive = MultiSelect || Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
             List<BaseObject> result = new List<BaseObject>();
-            if (IsAdditive())
+            if (additive)
             {
                 result.AddRange(rectBaseSelection);
             }

@@ -11,7 +11,8 @@ namespace Dranonor
     /// Vector3, "0,0,0,1" for a Quaternion (x, y, z, w) and "1,0.5,0,1" for a Color (r, g, b, a).
     /// Numbers use the invariant culture and the shortest form that reads back to the same float,
     /// so ToString followed by the matching Parse gives the value back unchanged.
-    /// The parsers also accept the engine's own ToString form, "(1.0, 2.0, 3.0)", and brackets;
+    /// The parsers also accept the engine's own ToString form, "(1.0, 2.0, 3.0)", brackets, and
+    /// components separated by spaces instead of commas;
     /// missing trailing components read as 0 (a Color's alpha as 1), and an empty text gives the
     /// zero value (the identity for a Quaternion).
     /// </summary>
@@ -26,19 +27,9 @@ namespace Dranonor
             return Join(null, v.x, v.y);
         }
 
-        public static string ToString(Vector2 v, string format)
-        {
-            return Join(format, v.x, v.y);
-        }
-
         public static string ToString(Vector3 v)
         {
             return Join(null, v.x, v.y, v.z);
-        }
-
-        public static string ToString(Vector3 v, string format)
-        {
-            return Join(format, v.x, v.y, v.z);
         }
 
         public static string ToString(Vector4 v)
@@ -46,19 +37,9 @@ namespace Dranonor
             return Join(null, v.x, v.y, v.z, v.w);
         }
 
-        public static string ToString(Vector4 v, string format)
-        {
-            return Join(format, v.x, v.y, v.z, v.w);
-        }
-
         public static string ToString(Quaternion q)
         {
             return Join(null, q.x, q.y, q.z, q.w);
-        }
-
-        public static string ToString(Quaternion q, string format)
-        {
-            return Join(format, q.x, q.y, q.z, q.w);
         }
 
         public static string ToString(Color c)
@@ -183,7 +164,10 @@ namespace Dranonor
                 return result;
             }
             string t = s.Trim().Trim('"').Trim().TrimStart('(', '[').TrimEnd(')', ']');
-            string[] parts = t.Split(Separator);
+            // Comma-separated as written; text without commas may use spaces between components.
+            string[] parts = t.IndexOf(Separator) >= 0
+                ? t.Split(Separator)
+                : t.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < parts.Length && i < count; i++)
             {
                 string p = parts[i].Trim();
@@ -212,14 +196,6 @@ namespace Dranonor
             jsonWriter.WriteArrayEnd();
         }
 
-        public static void ToJsonArray(JsonWriter jsonWriter, Vector2 v)
-        {
-            jsonWriter.WriteArrayStart();
-            jsonWriter.Write(ToDouble(v.x));
-            jsonWriter.Write(ToDouble(v.y));
-            jsonWriter.WriteArrayEnd();
-        }
-
         /// <summary>
         /// Writes the rotation as a JSON array of numbers, [x, y, z, w].
         /// </summary>
@@ -230,16 +206,6 @@ namespace Dranonor
             jsonWriter.Write(ToDouble(q.y));
             jsonWriter.Write(ToDouble(q.z));
             jsonWriter.Write(ToDouble(q.w));
-            jsonWriter.WriteArrayEnd();
-        }
-
-        public static void ToJsonArray(JsonWriter jsonWriter, Color c)
-        {
-            jsonWriter.WriteArrayStart();
-            jsonWriter.Write(ToDouble(c.r));
-            jsonWriter.Write(ToDouble(c.g));
-            jsonWriter.Write(ToDouble(c.b));
-            jsonWriter.Write(ToDouble(c.a));
             jsonWriter.WriteArrayEnd();
         }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 using LitJson;
 
-using Util;
+using static Dranonor.Util;
 
 namespace Dranonor
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using LitJson;
-using Util;
+using static Dranonor.Util;
 
 namespace Dranonor{
 /// <summary>

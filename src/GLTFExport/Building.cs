@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LitJson;
+using GLTFExport.Split;
 
 namespace GLTFExport
 {
@@ -74,7 +75,7 @@ namespace GLTFExport
 				jsonWriter.WritePropertyName("position");
                 // This position is local, relative to the building's parent transform, not a world
                 // position.
-                StringConverter.ToJsonArray(jsonWriter, baseObject.transform.localPosition);
+                Dranonor.StringConverter.ToJsonArray(jsonWriter, baseObject.transform.localPosition);
 
 				// An empty list omits its key entirely rather than writing an empty array.
 				if(plans.Count > 0 )

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.Networking;
+using GLTFExport.Split;
 namespace GLTFExport
 {
 	namespace All

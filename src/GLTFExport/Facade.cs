@@ -1,5 +1,6 @@
 using UnityEngine;
 using LitJson;
+using GLTFExport.Split;
 
 namespace GLTFExport
 {

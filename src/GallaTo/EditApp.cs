@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using DragIcon = QuameLor.DragIcon;
 using Dranonor;
 using LitJson;
 using GallaTo;

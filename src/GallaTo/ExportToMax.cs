@@ -133,7 +133,7 @@ namespace GallaTo
 		/// Same per-placement output as the group exporter, but placements and top-level groups are
 		/// parented straight to paretid.
 		/// </summary>
-		private JsonData ExportplanToMAXFile(JsonData opdata, FloorPlan opplan,string paretid)
+		private JsonData ExportplanToMAXFile(JsonData opdata, Dranonor.FloorPlan opplan,string paretid)
 		{
 			for (int placementIndex = 0; placementIndex < opplan.placementList.Count; placementIndex++)
 			{
@@ -197,7 +197,7 @@ namespace GallaTo
         /// merged room meshes and rooms with floor meshes into data2. inout is written to mesh
         /// entries as "True"/"False" and also gates the merged room meshes.
         /// </summary>
-        private void Exportallwall(FloorPlan fp,string parentid,bool inout)
+        private void Exportallwall(Dranonor.FloorPlan fp,string parentid,bool inout)
         {
 
             List<CombineObject> groupObjList = CombineManager.Instance.GetCombineStraightWalls(fp);
@@ -516,7 +516,7 @@ namespace GallaTo
             // LitJson's JsonData takes double but not float, hence the casts.
             data2["sky"]["tl"] =(double)( Sky.Timeline);
             data2["sky"]["sd"] =(double)( Sky.SunDirection);
-            FloorPlan outdoorFloorPlan = World.current.plan;
+            Dranonor.FloorPlan outdoorFloorPlan = World.current.plan;
 			string outdoorFloorID = outdoorFloorPlan.ID;
 
 
@@ -552,7 +552,7 @@ namespace GallaTo
 
 				for (int floorIndex = 0; floorIndex < building.planList.Count; floorIndex++)
 				{
-					FloorPlan floor = building.planList[floorIndex];
+					Dranonor.FloorPlan floor = building.planList[floorIndex];
 					string floorID = floor.ID;
 
                     data2[floorID] = new JsonData();

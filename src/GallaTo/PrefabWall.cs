@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Dranonor;
 using TorveLin;
+using WallDecorateParam = Dranonor.WallDecorateParam;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Vectrosity;

@@ -4,9 +4,10 @@ using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using WallInfoStruct = Dranonor.Wall.WallInfoStruct;
+using WallDecorateParam = Dranonor.WallDecorateParam;
+using BundleLibrary = Dranonor.BundleLibrary;
 using TorveLin;
 using ICSharpCode.SharpZipLib.Zip;
-using TelnerioMobile;
 
 namespace GallaTo
 {

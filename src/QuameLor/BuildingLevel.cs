@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Dranonor;
 using UnityEngine;
+using SkyBoxManager = GallaTo.SkyBoxManager;
 using Dranonor.AssetBundle;
 
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Dranonor;
 using System;
-using TelnerioCommon.CApp.Undo.CmdPipelines;
 
 
 namespace QuameLor

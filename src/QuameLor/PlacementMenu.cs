@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using BillboardPanel = GallaTo.BillboardPanel;
 using UnityEngine.UI;
 using Dranonor;
 using EventType = Dranonor.EventType;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SkyBoxManager = GallaTo.SkyBoxManager;
 using Dranonor;
 
 namespace QuameLor

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SkyBoxManager = GallaTo.SkyBoxManager;
 using System.Collections;
 using System.Collections.Generic;
 using System;

@@ -1,6 +1,7 @@
 using Jurassic;
 using Dranonor;
 using UnityEngine;
+using SkyBoxManager = GallaTo.SkyBoxManager;
 using LitJson;
 using UnityEngine.Events;
 using System.Collections;

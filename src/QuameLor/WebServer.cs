@@ -8,6 +8,8 @@ using Scorpio;
 using uPLibrary.Networking.M2Mqtt;
 using uPLibrary.Networking.M2Mqtt.Messages;
 using UnityEngine;
+using ScriptManager = Dranonor.ScriptManager;
+using Dranonor;
 using Security = UnityEngine.Security;
 
 namespace QuameLor {

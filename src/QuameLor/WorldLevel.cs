@@ -1,6 +1,7 @@
 using System;
 using System.IO.Compression;
 using UnityEngine;
+using SkyBoxManager = GallaTo.SkyBoxManager;
 
 namespace QuameLor
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Dranonor;
-using TelnerioCore.Reality;
 using static Dranonor.MatManager;
 
 namespace TorveLin

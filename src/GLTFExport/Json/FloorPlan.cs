@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TelnerioEngine.Core;
+using Dranonor;
 using LitJson;
 using TorveLin;
-using TelnerioCoreAlgorithm;
-using TelnerioCoreRoute;
-using TelnerioCoreRouteRecord;
-using TelnerioCoreMaterialV2;
 
 namespace GLTFExport.Json
 {

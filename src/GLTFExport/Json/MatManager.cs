@@ -1,6 +1,4 @@
-using TelnerioEngine.Core;
 using TorveLin;
-using TelnerioCoreAlgorithm;
 using LitJson;
 using UnityEngine;
 using System.Collections.Generic;

@@ -1,11 +1,7 @@
 using UnityEngine;
-using TelnerioEngine.Core;
+using Dranonor;
 using LitJson;
 using TorveLin;
-using TelnerioCoreAlgorithm;
-using TelnerioCoreRoute;
-using TelnerioCoreRouteRecord;
-using TelnerioCoreMaterialV2;
 
 namespace GLTFExport.Json
 {

@@ -6,6 +6,7 @@ using QuameLor;
 
 namespace GLTFExport.Split
 {
+    using GLTFExport.All;
     /// <summary>
     /// Export record for one floor. Parse fills one list per kind of child, and SaveJson writes
     /// each list under its own key.
@@ -117,7 +118,7 @@ namespace GLTFExport.Split
                 // entry and no JSON.
                 if (placement.cachedRenderers == null) continue;
 
-                TorveLin.Core_Placement corePlacement = CombineManager.Instance.InitCorePlacement(placement);
+                TorveLin.Core_Placement corePlacement = QuameLor.CombineManager.Instance.InitCorePlacement(placement);
                 // This check runs before CreateObject, so a placement with no core data never
                 // takes its ID in the registry.
                 if (corePlacement == null) continue;
@@ -140,7 +141,7 @@ namespace GLTFExport.Split
             //PlacementGroup
             for (int i = 0; i < floorPlan.groupList.Count; i++)
             {
-                TorveLin.Core_PlacementGroup groupCore = CombineManager.Instance.InitCorePlacementGroup(floorPlan.groupList[i]);
+                TorveLin.Core_PlacementGroup groupCore = QuameLor.CombineManager.Instance.InitCorePlacementGroup(floorPlan.groupList[i]);
                 // Created by the core ID with class 4, whatever the scene group's ClsID is.
                 PlacementGroup groupPlacement = ObjectManager.Instance.CreateObject(groupCore.ID, 4) as PlacementGroup;
                 groupPlacement.CoreGroup = groupCore;

@@ -4,6 +4,7 @@ using Dranonor;
 
 namespace GLTFExport.Split
 {
+    using GLTFExport.All;
     /// <summary>
     /// Lazily created singleton registry of every export object created, kept both in creation
     /// order and by ID.

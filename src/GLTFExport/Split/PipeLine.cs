@@ -4,6 +4,7 @@ using LitJson;
 
 namespace GLTFExport.Split
 {
+    using GLTFExport.All;
     /// <summary>
     /// ClsID 21 maps here through the Dranonor.BaseObject overload of CreateObject. All behaviour
     /// comes from BaseObject.

@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace GLTFExport.Split
 {
+	using GLTFExport.All;
 	/// <summary>
 	/// Export record for one device. Position, rotation, scale and model all come from
 	/// CorePlacement, not from the scene transform.

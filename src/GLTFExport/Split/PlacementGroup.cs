@@ -5,6 +5,7 @@ using UnityEngine;
 
 namespace GLTFExport.Split
 {
+	using GLTFExport.All;
 	/// <summary>
 	/// Export record for a group of devices and nested groups. Unlike FloorPlan, children are
 	/// written as objects keyed by ID, not as arrays.

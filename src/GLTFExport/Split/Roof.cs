@@ -4,6 +4,7 @@ using LitJson;
 
 namespace GLTFExport.Split
 {
+	using GLTFExport.All;
 	/// <summary>
 	/// ClsID 12 maps here in both CreateObject overloads. All behaviour comes from BaseObject.
 	/// </summary>

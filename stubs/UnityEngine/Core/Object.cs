@@ -21,7 +21,7 @@ namespace UnityEngine
     [Serializable]
     public class Object
     {
-        static int s_NextInstanceId = 1;
+        static int s_NextInstanceId;
 
         int m_InstanceID;
         string m_Name = "";
@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public Object()
         {
-            m_InstanceID = s_NextInstanceId++;
+            m_InstanceID = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
         }
 
         public HideFlags hideFlags { get; set; }

@@ -1,7 +1,6 @@
 using System;
 using Dranonor;
 using UnityEngine;
-using GallaTo.Placement;
 using LitJson;
 
 namespace GallaTo.Export.Class_3

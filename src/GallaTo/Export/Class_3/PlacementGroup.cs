@@ -1,6 +1,5 @@
 using Dranonor;
 using UnityEngine;
-using GallaTo.Placement;
 using LitJson;
 
 namespace GallaTo.Export.Class_3

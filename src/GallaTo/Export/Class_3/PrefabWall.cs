@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dranonor;
 using UnityEngine;
-using GallaTo.Placement;
 using LitJson;
 
 namespace GallaTo.Export.Class_3

@@ -1,0 +1,224 @@
+using UnityEngine;
+using LitJson;
+using Dranonor;
+
+namespace GallaTo.Export.Class_4
+{
+    /// <summary>
+    /// Base of the version 4 export tree. A node builds its own entry in GetSelfExport, and Export
+    /// writes that entry into the shared data keyed by ID.
+    /// </summary>
+    public class BaseClass_4 : BaseClass
+    {
+        protected string id;
+        protected string name;
+        protected BaseClass_4 parent;
+        protected string clsId;
+        protected Vector3 pos;
+        protected Dranonor.BaseObject baseObj;
+        protected bool pickedEnable = true;
+        protected bool defaultShow = true;
+
+        public BaseClass_4()
+        {
+        }
+
+        /// <summary>
+        /// The ID is UserID when set, otherwise sceneID, "_" and the object ID. Objects directly
+        /// under the World are not pickable.
+        /// </summary>
+        public BaseClass_4(Dranonor.BaseObject obj, BaseClass_4 pt)
+        {
+            name = obj.name;
+            if (string.IsNullOrEmpty(obj.UserID))
+            {
+                id = UserInfo.sceneID + "_" + obj.ID;
+            }
+            else
+            {
+                id = obj.UserID;
+            }
+            clsId = LanguageE.get("独立设备");
+            parent = pt;
+            pos = obj.transform.position;
+            baseObj = obj;
+            if (pt is World)
+            {
+                pickedEnable = false;
+            }
+        }
+
+        /// <summary>
+        /// When set, the entry carries no parent link (and a building no offset).
+        /// </summary>
+        public bool NoExportParent
+        {
+            get; set;
+        }
+
+        public string ID
+        {
+            get { return id; }
+        }
+
+        public virtual Vector3 Position
+        {
+            get { return pos; }
+        }
+
+        public BaseClass_4 Parent
+        {
+            get { return parent; }
+            set { parent = value; }
+        }
+
+        /// <summary>
+        /// The node's own entry: id, name, class and, unless NoExportParent, the parent's ID.
+        /// </summary>
+        public virtual JsonData GetSelfExport()
+        {
+            JsonData selfData = new JsonData();
+            selfData[ExportDataKeys.ID] = id;
+            selfData[ExportDataKeys.NAME] = name;
+            selfData[ExportDataKeys.SHAPECLASS] = clsId;
+            if (!NoExportParent)
+            {
+                selfData[ExportDataKeys.BELONGTO] = parent.ID;
+            }
+            return selfData;
+        }
+
+        public override void Export(ref JsonData data)
+        {
+            data[ID] = GetSelfExport();
+        }
+    }
+
+    /// <summary>
+    /// The site: its buildings and the contents of the outdoor floor plan.
+    /// </summary>
+    public class World : FloorPlan
+    {
+        private Dranonor.World uWorld;
+
+        /// <summary>
+        /// The scene name, when set, is both ID and name; otherwise the ID is built like the base
+        /// one.
+        /// </summary>
+        public World(Dranonor.BaseObject obj)
+        {
+            if (string.IsNullOrEmpty(UserInfo.sceneName))
+            {
+                id = UserInfo.sceneID + "_" + obj.ID;
+                name = obj.Cls;
+            }
+            else
+            {
+                id = UserInfo.sceneName;
+                name = UserInfo.sceneName;
+            }
+            clsId = LanguageE.get("园区");
+            pos = obj.transform.position;
+            baseObj = obj;
+            uWorld = obj as Dranonor.World;
+            for (int i = 0; i < uWorld.buildingList.Count; i++)
+            {
+                AddChild(new Building(uWorld.buildingList[i], this));
+            }
+            pickedEnable = false;
+            ParseChildren(uWorld.plan, this);
+        }
+
+        /// <summary>
+        /// The site entry has no parent link and no offset.
+        /// </summary>
+        public override JsonData GetSelfExport()
+        {
+            JsonData selfData = new JsonData();
+            selfData[ExportDataKeys.ID] = id;
+            selfData[ExportDataKeys.NAME] = name;
+            selfData[ExportDataKeys.SHAPECLASS] = clsId;
+            return selfData;
+        }
+
+        public override void ExportOnlyBuildings(ref JsonData data)
+        {
+            for (int i = 0; i < mChildrenList.Count; i++)
+            {
+                BaseClass_4 child = mChildrenList[i];
+                if (child is Building)
+                {
+                    child.NoExportParent = true;
+                    child.Export(ref data);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The site's placements, then those of each floor plan directly under a building.
+        /// </summary>
+        public override void ExportLayout(ref JsonData data)
+        {
+            ExportPlacments(ref data);
+            for (int i = 0; i < mChildrenList.Count; i++)
+            {
+                Building building = mChildrenList[i] as Building;
+                if (building == null)
+                {
+                    continue;
+                }
+                for (int j = 0; j < building.ChildrenList.Count; j++)
+                {
+                    FloorPlan floorPlan = building.ChildrenList[j] as FloorPlan;
+                    if (floorPlan != null)
+                    {
+                        floorPlan.ExportPlacments(ref data);
+                    }
+                }
+            }
+        }
+    }
+
+    public class Building : BaseGroup
+    {
+        private Dranonor.Building uBuilding;
+        private Vector3 offset;
+
+        public Building(Dranonor.BaseObject obj, BaseClass_4 pt)
+            : base(obj, pt)
+        {
+            uBuilding = obj as Dranonor.Building;
+            for (int i = 0; i < uBuilding.planList.Count; i++)
+            {
+                AddChild(new FloorPlan(uBuilding.planList[i], this));
+            }
+            // Offset from the parent with z negated.
+            offset = Position - parent.Position;
+            offset.z = -offset.z;
+            pickedEnable = true;
+        }
+
+        public override JsonData GetSelfExport()
+        {
+            JsonData selfData = base.GetSelfExport();
+            selfData[ExportDataKeys.SHAPECLASS] = LanguageE.get("建筑");
+            if (!NoExportParent)
+            {
+                selfData["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
+            }
+            return selfData;
+        }
+
+        /// <summary>
+        /// Floors are written flat into data next to the building's own entry.
+        /// </summary>
+        public override void Export(ref JsonData data)
+        {
+            for (int i = 0; i < mChildrenList.Count; i++)
+            {
+                mChildrenList[i].Export(ref data);
+            }
+            data[ID] = GetSelfExport();
+        }
+    }
+}

@@ -1,0 +1,287 @@
+using System.Collections.Generic;
+using UnityEngine;
+using LitJson;
+using Dranonor;
+
+namespace GallaTo.Export.Class_GALVORIO
+{
+    /// <summary>
+    /// Base export node of the GALVORIO format: id, name, class and parent link of one scene
+    /// object.
+    /// </summary>
+    public class BaseClass_3 : BaseClass
+    {
+        protected string id;
+        protected string name;
+        protected BaseClass_3 parent;
+        protected string clsId;
+        protected Vector3 pos;
+        protected Dranonor.BaseObject baseObj;
+        protected bool pickedEnable = true;
+        protected bool defaultShow = true;
+
+        public BaseClass_3()
+        {
+        }
+
+        /// <summary>
+        /// The ID is UserID when set, otherwise sceneID, "_" and the object ID. Objects directly
+        /// under the World are not pickable.
+        /// </summary>
+        public BaseClass_3(Dranonor.BaseObject obj, BaseClass_3 pt)
+        {
+            name = obj.name;
+            if (string.IsNullOrEmpty(obj.UserID))
+            {
+                id = UserInfo.sceneID + "_" + obj.ID;
+            }
+            else
+            {
+                id = obj.UserID;
+            }
+            clsId = LanguageE.get("独立设备");
+            parent = pt;
+            pos = obj.transform.position;
+            baseObj = obj;
+            if (pt is World)
+            {
+                pickedEnable = false;
+            }
+        }
+
+        /// <summary>
+        /// When set, the entry carries no parent link (and a building no offset).
+        /// </summary>
+        public bool NoExportParent { get; set; }
+
+        public string ID
+        {
+            get { return id; }
+        }
+
+        public virtual Vector3 Position
+        {
+            get { return pos; }
+        }
+
+        public BaseClass_3 Parent
+        {
+            get { return parent; }
+            set { parent = value; }
+        }
+
+        public override void Export(ref JsonData data)
+        {
+            data[ExportDataKeys.ID] = id;
+            data[ExportDataKeys.NAME] = name;
+            data[ExportDataKeys.SHAPECLASS] = clsId;
+            if (!NoExportParent)
+            {
+                data[ExportDataKeys.BELONGTO] = parent.ID;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The site. Current is the most recently built World; the Cad lists collect the walls,
+    /// rooms and placements of every floor for ExportCadData.
+    /// </summary>
+    public class World : FloorPlan
+    {
+        private Dranonor.World uWorld;
+        public static World Current;
+
+        public List<StraightWall> CadWalls = new List<StraightWall>();
+        public List<Dranonor.Room> CadRooms = new List<Dranonor.Room>();
+        public List<Placement> CadPlacements = new List<Placement>();
+
+        public World(Dranonor.BaseObject obj)
+        {
+            Current = this;
+            if (string.IsNullOrEmpty(UserInfo.sceneName))
+            {
+                id = UserInfo.sceneID + "_" + obj.ID;
+                name = obj.Cls;
+            }
+            else
+            {
+                id = UserInfo.sceneName;
+                name = UserInfo.sceneName;
+            }
+            clsId = LanguageE.get("园区");
+            pos = obj.transform.position;
+            baseObj = obj;
+            uWorld = obj as Dranonor.World;
+            for (int i = 0; i < uWorld.buildingList.Count; i++)
+            {
+                AddChild(new Building(uWorld.buildingList[i], this));
+            }
+            pickedEnable = false;
+            ParseChildren(uWorld.plan, this);
+        }
+
+        /// <summary>
+        /// Children are written flat into data, then the site entry without a parent link.
+        /// </summary>
+        public override void Export(ref JsonData data)
+        {
+            ExportChildren(ref data);
+            JsonData itemData = new JsonData();
+            itemData[ExportDataKeys.ID] = id;
+            itemData[ExportDataKeys.NAME] = name;
+            itemData[ExportDataKeys.SHAPECLASS] = clsId;
+            data[id] = itemData;
+        }
+
+        public override void ExportOnlyBuildings(ref JsonData data)
+        {
+            for (int i = 0; i < mChildrenList.Count; i++)
+            {
+                BaseClass_3 child = mChildrenList[i];
+                if (child is Building)
+                {
+                    child.NoExportParent = true;
+                    child.Export(ref data);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The site's placements, then those of each floor plan directly under a building.
+        /// </summary>
+        public override void ExportLayout(ref JsonData data)
+        {
+            ExportPlacments(ref data);
+            for (int i = 0; i < mChildrenList.Count; i++)
+            {
+                Building building = mChildrenList[i] as Building;
+                if (building == null)
+                {
+                    continue;
+                }
+                for (int j = 0; j < building.ChildrenList.Count; j++)
+                {
+                    FloorPlan floorPlan = building.ChildrenList[j] as FloorPlan;
+                    if (floorPlan != null)
+                    {
+                        floorPlan.ExportPlacments(ref data);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Plan data: "placements" (world positions, only when there are any), "walls" (x and z
+        /// of both ends) and "rooms" (outline as x, -z around the room centre, with the centre's
+        /// offset from its floor and the floor's position).
+        /// </summary>
+        public void ExportCadData(ref JsonData data)
+        {
+            if (CadPlacements.Count > 0)
+            {
+                JsonData placementsArray = new JsonData();
+                data["placements"] = placementsArray;
+                for (int i = 0; i < CadPlacements.Count; i++)
+                {
+                    Vector3 p = CadPlacements[i].Position;
+                    JsonData pData = new JsonData();
+                    JsonData position = new JsonData();
+                    position.Add(p.x);
+                    position.Add(p.y);
+                    position.Add(p.z);
+                    pData["position"] = position;
+                    placementsArray.Add(pData);
+                }
+            }
+            JsonData wallsArray = new JsonData();
+            wallsArray.SetJsonType(JsonType.Array);
+            data["walls"] = wallsArray;
+            for (int i = 0; i < CadWalls.Count; i++)
+            {
+                StraightWall wall = CadWalls[i];
+                JsonData wallData = new JsonData();
+                JsonData startPos = new JsonData();
+                JsonData endPos = new JsonData();
+                startPos.Add(wall.StartPosition.x);
+                startPos.Add(wall.StartPosition.z);
+                endPos.Add(wall.EndPosition.x);
+                endPos.Add(wall.EndPosition.z);
+                wallData["start"] = startPos;
+                wallData["end"] = endPos;
+                wallsArray.Add(wallData);
+            }
+            JsonData roomArray = new JsonData();
+            roomArray.SetJsonType(JsonType.Array);
+            data["rooms"] = roomArray;
+            for (int i = 0; i < CadRooms.Count; i++)
+            {
+                Dranonor.Room room = CadRooms[i];
+                Vector3 center = room.Center;
+                Vector3 parentPos = room.ParentObject.transform.position;
+                JsonData roomItem = new JsonData();
+                JsonData points = new JsonData();
+                List<Vector3> sPoints = room.SurroundPointsV3;
+                for (int j = 0; j < sPoints.Count; j++)
+                {
+                    Vector3 p = sPoints[j] + room.transform.position - center;
+                    JsonData d = new JsonData();
+                    d.Add(p.x);
+                    d.Add(-p.z);
+                    points.Add(d);
+                }
+                roomItem["points"] = points;
+                Vector3 offset = center - parentPos;
+                offset.y = 0;
+                JsonData offsetData = new JsonData();
+                offsetData.Add(offset.x);
+                offsetData.Add(offset.y);
+                offsetData.Add(offset.z);
+                JsonData parentPosition = new JsonData();
+                parentPosition.Add(parentPos.x);
+                parentPosition.Add(parentPos.y);
+                parentPosition.Add(parentPos.z);
+                roomItem["parentPosition"] = parentPosition;
+                roomItem["offset"] = offsetData;
+                roomArray.Add(roomItem);
+            }
+        }
+    }
+
+    public class Building : BaseGroup
+    {
+        private Dranonor.Building uBuilding;
+        private Vector3 offset;
+
+        public Building(Dranonor.BaseObject obj, BaseClass_3 pt) : base(obj, pt)
+        {
+            uBuilding = obj as Dranonor.Building;
+            for (int i = 0; i < uBuilding.planList.Count; i++)
+            {
+                AddChild(new FloorPlan(uBuilding.planList[i], this));
+            }
+            // Offset from the parent with z negated.
+            offset = Position - parent.Position;
+            offset.z = -offset.z;
+            pickedEnable = true;
+        }
+
+        /// <summary>
+        /// Floors are written flat into data next to the building's own entry.
+        /// </summary>
+        public override void Export(ref JsonData data)
+        {
+            JsonData itemData = new JsonData();
+            base.Export(ref itemData);
+            for (int i = 0; i < mChildrenList.Count; i++)
+            {
+                mChildrenList[i].Export(ref data);
+            }
+            itemData[ExportDataKeys.SHAPECLASS] = LanguageE.get("建筑");
+            if (!NoExportParent)
+            {
+                itemData["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
+            }
+            data[ID] = itemData;
+        }
+    }
+}
