@@ -10,6 +10,10 @@ using Dranonor;
 using QuameLor;
 using static Dranonor.LoftSection;
 using UnityEngine.Profiling;
+using FloorPlan = Dranonor.FloorPlan;
+using World = Dranonor.World;
+using Building = Dranonor.Building;
+using ObjectFactory = Dranonor.ObjectFactory;
 
 /// <summary>
 /// Hosts the Jurassic engine for the viewer. It publishes globals, loads the script files, attaches

@@ -570,4 +570,12 @@ public class Language
 		}
 		return tempString;
 	}
+
+	/// <summary>
+	/// Same as get; some callers spell it with a capital letter.
+	/// </summary>
+	public static string Get(string givenString)
+	{
+		return get(givenString);
+	}
 }

@@ -28,15 +28,24 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// Waits while the placemark exists but is not built yet, then runs once.
+        /// Updates to wait at most for the placemark to be built.
+        /// </summary>
+        private const int MaxWaitUpdates = 600;
+        private int waitedUpdates = 0;
+
+        /// <summary>
+        /// Waits while the placemark exists but is not built yet, then runs once. A placemark
+        /// that never finishes building is given up on after MaxWaitUpdates updates.
         /// </summary>
         public override bool Update()
         {
             Placemark pm = FindPlacemark();
-            if (pm != null && !pm.IsBuild)
+            if (pm != null && !pm.IsBuild && waitedUpdates < MaxWaitUpdates)
             {
+                waitedUpdates++;
                 return false;
             }
+            waitedUpdates = 0;
             Execute();
             return true;
         }

@@ -142,5 +142,8 @@ public class EventManager : ConfigManager {
         string eventName, EventParams eventParam) {
         return FireEvent(obj, eventName, eventParam, false);
     }
+    public bool FireEvent(object obj, string eventName) {
+        return FireEvent(obj, eventName, null, false);
+    }
 }
 } // namespace Dranonor

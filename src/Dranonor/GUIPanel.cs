@@ -110,6 +110,15 @@ namespace Dranonor
         }
 
         /// <summary>
+        /// Converts a point in screen coordinates (y up, as Input.mousePosition) into the panel's
+        /// own coordinates.
+        /// </summary>
+        protected Vector2 ScreenToPanelPoint(Vector2 point)
+        {
+            return GuiToPanelPoint(new Vector2(point.x, Screen.height - point.y));
+        }
+
+        /// <summary>
         /// Called by GUIManager from its OnGUI.
         /// </summary>
         public void DrawPanel()

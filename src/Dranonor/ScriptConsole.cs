@@ -180,20 +180,20 @@ public class ScriptConsole : MonoBehaviour
 		// Ctrl+Return runs the input and returns before anything is drawn in this pass.
 		if (e.control)
 		{
-			if (e.keyCode == KeyCode.UpArrow && e.type == EventType.KeyDown && historyStrs.Count > 0)
+			if (e.keyCode == KeyCode.UpArrow && e.type == UnityEngine.EventType.KeyDown && historyStrs.Count > 0)
 			{
 				-- index;
 				// The clamp pins the history position, so Up at the oldest entry stays on it.
 				index = Mathf.Clamp (index, 0, historyStrs.Count - 1);
 				inputStr = historyStrs [index];				
 			}
-			else if (e.keyCode == KeyCode.DownArrow && e.type == EventType.KeyDown && historyStrs.Count > 0)
+			else if (e.keyCode == KeyCode.DownArrow && e.type == UnityEngine.EventType.KeyDown && historyStrs.Count > 0)
 			{
 				++ index;
 				index = Mathf.Clamp (index, 0, historyStrs.Count - 1);
 				inputStr = historyStrs [index];
 			}
-			else if (e.keyCode == KeyCode.Return && e.type == EventType.KeyDown)
+			else if (e.keyCode == KeyCode.Return && e.type == UnityEngine.EventType.KeyDown)
 			{
 				Execute ();
 				return;

@@ -108,7 +108,7 @@ namespace Dranonor
             string inputStr = GUI.TextField(new Rect(rect.x + 23, rect.y + 5, rect.width - 23 - 30, 25), searchText, 30, guiSkin.customStyles[2]);
             // During Repaint the focused box drops the placeholder and an unfocused empty box
             // shows it again.
-            if (Event.current.type == EventType.Repaint)
+            if (Event.current.type == UnityEngine.EventType.Repaint)
             {
                 if (GUI.GetNameOfFocusedControl() == "SearchText")
                 {

@@ -440,6 +440,11 @@ namespace Dranonor
             { "long", typeof(long) },
             { "float", typeof(float) },
             { "double", typeof(double) },
+            { "JsonData", typeof(JsonData) },
+            { "Vector2", typeof(Vector2) },
+            { "Vector3", typeof(Vector3) },
+            { "Color", typeof(Color) },
+            { "BaseObject", typeof(BaseObject) },
         };
 
         private static readonly string[] typeNamespaces = new string[] { "Dranonor", "UnityEngine", "LitJson", "System", "System.Collections.Generic" };

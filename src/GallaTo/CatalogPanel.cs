@@ -653,7 +653,7 @@ public class CatalogPanel : Dranonor.GUIPanel
         string txt = GUI.TextField(new Rect(rect.x + 23, rect.y + 5, rect.width - 23 - MIN_ICONSIZE, 25), searchText, 30, guiSkin.customStyles[2]);
         // The placeholder is swapped only during Repaint, so the focus check sees the control in
         // its final state for this frame.
-        if (Event.current.type == EventType.Repaint)
+        if (Event.current.type == UnityEngine.EventType.Repaint)
         {
             if (GUI.GetNameOfFocusedControl() == "SearchText")
             {

@@ -51,7 +51,7 @@ namespace GallaTo
                         if (plan.ParentObject.ClsID == 1)
                         {
                                 Building building = plan.ParentObject as Building;
-                                List<FloorPlan> upperPlans = building.GetAllUpperPlans(plan);
+                                List<Dranonor.FloorPlan> upperPlans = building.GetAllUpperPlans(plan);
                                 float planh = plan.Height;
                                 
                                 for(int i=0;i<upperPlans.Count;i++)

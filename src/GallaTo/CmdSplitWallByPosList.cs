@@ -34,7 +34,7 @@ namespace GallaTo {
 		}
 		public override void Execute() {
 			// Corners shared by adjacent pieces are kept once, so each is rebuilt a single time.
-			List<WallCorner> updateCorners = new List<WallCorner>();
+			List<Dranonor.WallCorner> updateCorners = new List<Dranonor.WallCorner>();
 			for (int i = 0; i < mCmds.Count; i++) {
 				mCmds[i].Execute();
 				Wall newWall = mCmds[i].GetResult();

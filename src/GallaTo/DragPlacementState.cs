@@ -236,7 +236,7 @@ namespace GallaTo
                 pm.UserID = pm.CloneUserID(pm.BundleObj.title);
                 List<BaseObject> deployObjs = new List<BaseObject>();
                 deployObjs.Add(pm);
-                EventManager.Instance.FireEvent(null, EventType.DeployObjects, new EventParamsDeployObjects(deployObjs));
+                EventManager.Instance.FireEvent(null, Dranonor.EventType.DeployObjects, new EventParamsDeployObjects(deployObjs));
                 //创建X型显示确定按钮
                 FireCreateEvent(pm);
             }

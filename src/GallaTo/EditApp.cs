@@ -403,11 +403,11 @@ namespace GallaTo
             Dranonor.StateManager.Instance.RegisterState<BatchObjectState>();
             Dranonor.StateManager.Instance.RegisterState<Dranonor.SelectState>();
             Dranonor.StateManager.Instance.RegisterState<CreateBuildingState>();
-            Dranonor.StateManager.Instance.RegisterState<Dranonor.PrintScreenState>();
+            Dranonor.StateManager.Instance.RegisterState<global::PrintScreenState>();
             Dranonor.StateManager.Instance.RegisterState<ChangeTextureState>();
             Dranonor.StateManager.Instance.RegisterState<SetMapInfoState>();
             Dranonor.StateManager.Instance.RegisterState<Dranonor.EditWayPointState>();
-            Dranonor.StateManager.Instance.RegisterState<Dranonor.SelectFacadeState>();
+            Dranonor.StateManager.Instance.RegisterState<global::SelectFacadeState>();
             Dranonor.StateManager.Instance.RegisterState<Dranonor.EditPointState>();
             Dranonor.StateManager.Instance.RegisterState<FillWallAndFloorState>();
             Dranonor.StateManager.Instance.RegisterState<SelectMoveWallIconState>();

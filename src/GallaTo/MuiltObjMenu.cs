@@ -326,7 +326,7 @@ namespace GallaTo
                 {
                     DeployManager.Instance.OnCreateObject(newSelection[i]);
                 }
-                EventManager.Instance.FireEvent(null, EventType.DeployObjects, new EventParamsDeployObjects(newSelection));
+                EventManager.Instance.FireEvent(null, Dranonor.EventType.DeployObjects, new EventParamsDeployObjects(newSelection));
             }
 
             CommandManager.Instance.Execute(new CmdChangeSelection(Selector.Instance.SelectedList, newSelection));

@@ -451,7 +451,7 @@ namespace GallaTo
                     // This counts the walls finished before the current one. With 100 walls, the
                     // first yield shows 26% after 27 have been applied.
                     float percent = loadProg;
-                    ProgressBar.Instance.SetProgressBar(percent * 100, Dranonor.Language.get("载入中"));
+                    ProgressBar.Instance.SetProgressBar(percent * 100, Language.get("载入中"));
 
                     yield return null;
                 }

@@ -271,7 +271,7 @@ namespace GallaTo
                 {
                     DeployManager.Instance.OnCreateObject(cloneResult [i]);
                 }
-                EventManager.Instance.FireEvent(null, EventType.DeployObjects, new EventParamsDeployObjects(cloneResult));
+                EventManager.Instance.FireEvent(null, Dranonor.EventType.DeployObjects, new EventParamsDeployObjects(cloneResult));
             }
             CommandManager.Instance.Execute(new CmdChangeSelection(Selector.Instance.SelectedList, cloneResult));
             // The selection is the clones by now, so these are the clones' bounds. A bounds size
@@ -336,7 +336,7 @@ namespace GallaTo
                 else if (bo != this.group)
                 {
                     this.txtUserID.text = string.IsNullOrEmpty(this.group.UserID) ? string.Empty : this.group.UserID;
-                    InfoPushPanel.Instance.ShowInfo(Dranonor.Language.get("存在同名的自定义ID : ") + info, 3f);
+                    InfoPushPanel.Instance.ShowInfo(Language.get("存在同名的自定义ID : ") + info, 3f);
                     ColorFlash colorFlash = bo.gameObject.AddComponent<ColorFlash>();
                     colorFlash.id = bo.ID;
                 }
@@ -360,7 +360,7 @@ namespace GallaTo
 
         public void OnClickAddPorpertyButton()
         {
-            this.AddPropertyButton(Dranonor.Language.get("属性"), Dranonor.Language.get("属性值"), this.group);
+            this.AddPropertyButton(Language.get("属性"), Language.get("属性值"), this.group);
         }
 
         public void OnClickSubPorpertyButton()
@@ -433,7 +433,7 @@ namespace GallaTo
             // Only an empty name is rejected; a name made of spaces passes.
             if (string.IsNullOrEmpty(bundleName))
             {
-                InfoPushPanel.Instance.ShowInfo(Dranonor.Language.get("模型名称不能为空！"), 2f);
+                InfoPushPanel.Instance.ShowInfo(Language.get("模型名称不能为空！"), 2f);
             }
             else
             {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Dranonor;
 
+using EventType = Dranonor.EventType;
 namespace GallaTo
 {
 	[Beebyte.Obfuscator.Skip]

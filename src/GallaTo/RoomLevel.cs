@@ -4,6 +4,7 @@ using Dranonor;
 using UnityEngine;
 using UnityEngine.UI;
 
+using EventType = Dranonor.EventType;
 namespace GallaTo
 {
 	internal class RoomLevel : ObjLevel

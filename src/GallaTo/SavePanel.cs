@@ -322,7 +322,7 @@ namespace GallaTo
             // Frame textures change only on Repaint. The rects above take their size from
             // inputStyle's background, and switching it between Layout and Repaint of one frame
             // would give the two passes different rects.
-            if(Event.current.type == EventType.Repaint)
+            if(Event.current.type == UnityEngine.EventType.Repaint)
             {
                 // A frame is highlighted while its field has focus or holds text. Only an empty,
                 // unfocused field shows slot 0 or 3.

@@ -116,7 +116,7 @@ public class SubDoorWinPrefabWall : SubPrefabWall
     
 	void InitSplitObjSize()
 	{
-		BundleObj bundleObj = BundleLibrary.Instance.FindBundleObj(mBundleID);
+		BundleObj bundleObj = Dranonor.BundleLibrary.Instance.FindBundleObj(mBundleID);
 		
 		// Two prefab layouts are handled. IDs containing "_splitsection" have Frame and Splitbody
 		// at the prefab root. Other IDs nest them under a "splitsection" child, and these are read

@@ -98,7 +98,7 @@ namespace GallaTo
 				BaseMapPanel.Instance.Close();
 			}
 
-			EventManager.Instance.FireEvent(FloorPlan.current, EventType.FromInsideToOutside, new EventParamsFromInsideToOutside(FloorPlan.current));
+			EventManager.Instance.FireEvent(FloorPlan.current, Dranonor.EventType.FromInsideToOutside, new EventParamsFromInsideToOutside(FloorPlan.current));
 
 			if (RealtimeReflection.Instance) {
 				RealtimeReflection.Instance.SetReflectionMap(0);

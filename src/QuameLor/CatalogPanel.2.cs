@@ -561,7 +561,7 @@ namespace QuameLor
             // of the placeholder, and an unfocused empty field shows the placeholder. searchText
             // may therefore hold the placeholder itself, which is why it is compared against
             // searchInput everywhere.
-            if (Event.current.type == EventType.repaint)
+            if (Event.current.type == UnityEngine.EventType.repaint)
             {
                 if (GUI.GetNameOfFocusedControl() == "SearchText")
                 {

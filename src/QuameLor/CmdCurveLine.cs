@@ -158,6 +158,11 @@ namespace QuameLor
         {
         }
 
+        public CmdDestoryCurveLine(Dranonor.BaseObject line)
+        {
+            id = line.ID;
+        }
+
         public override void Execute()
         {
             var obj = FindObject();

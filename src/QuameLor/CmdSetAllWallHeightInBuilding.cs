@@ -105,7 +105,7 @@ namespace QuameLor
             for (int i = 0; i < allCombineobjects.Count; i++)
             {
                 CombineObject combineObject = allCombineobjects[i];
-                FloorPlan plan = combineObject.AttachPlan;
+                Dranonor.FloorPlan plan = combineObject.AttachPlan;
                 if (plan.combineWallList.Count > 0)
                 {
                     var orgPos = plan.combineWallList[0].transform.localPosition;

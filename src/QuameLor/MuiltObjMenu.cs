@@ -296,7 +296,7 @@ namespace QuameLor
 					DeployManager.Instance.OnCreateObject (cloneList [i]);
 				}
 
-				EventManager.Instance.FireEvent (null, EventType.DeployObjects, new EventParamsDeployObjects (cloneList));
+				EventManager.Instance.FireEvent (null, Dranonor.EventType.DeployObjects, new EventParamsDeployObjects (cloneList));
 			}
 
 			CommandManager.Instance.Execute (new CmdChangeSelection (Selector.Instance.SelectedList, cloneList));

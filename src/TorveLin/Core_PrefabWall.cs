@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using Create_WallCorner = TorveLin.Core_WallCorner;
 
 namespace TorveLin
 {

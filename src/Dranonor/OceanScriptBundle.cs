@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dranonor
+{
+    /// <summary>
+    /// Script bundle "DCG Ocean1/2": an object that takes the material gets a WaterEffect, which scrolls
+    /// the material's texture so the surface flows. RemoveScriptFromObj (ScriptBundle) takes it off.
+    /// </summary>
+    public class OceanScriptBundle : ScriptBundle
+    {
+        public OceanScriptBundle()
+        {
+            types = new List<System.Type>() { typeof(WaterEffect) };
+        }
+
+        public override void AddScriptToObj(GameObject obj, BundleObj bundleObj)
+        {
+            for (int i = 0; i < types.Count; i++)
+            {
+                if (obj.GetComponent(types[i]) == null)
+                {
+                    obj.AddComponent(types[i]);
+                }
+            }
+        }
+    }
+}
