@@ -604,7 +604,7 @@ public class BaseApp : MonoBehaviour {
         return null;
     }
 
-    UnityEngine.Object BaseApp_GetBundlePrefab(string bundleID)
+    GameObject BaseApp_GetBundlePrefab(string bundleID)
     {
         BundleObj bundleObj = BundleLibrary.Instance.FindBundleObj(bundleID);
         if (bundleObj != null)

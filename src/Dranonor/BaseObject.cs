@@ -18,7 +18,7 @@ namespace Dranonor
     /// Scorpio (ScriptTable). Move-type tweens and rotation each use one name per ID, so only one
     /// of each runs at a time.
     /// </summary>
-    public abstract class BaseObject : MonoBehaviour
+    public abstract partial class BaseObject : MonoBehaviour
     {
 
         protected bool inited = false;

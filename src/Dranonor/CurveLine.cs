@@ -1344,7 +1344,7 @@ namespace Dranonor
             // The texture is stored as the scene's used-bundle index, not as the id.
             if (this.textureBundleID != null)
             {
-                ushort bundleIndex = SceneLoader.Instance.GetUsedIndexByBundleId(this.textureBundleID);
+                int bundleIndex = SceneLoader.Instance.GetUsedIndexByBundleId(this.textureBundleID);
                 jsonWriter.WritePropertyName("texBIdx");
                 jsonWriter.Write(bundleIndex.ToString());
             }

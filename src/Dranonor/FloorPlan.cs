@@ -1121,6 +1121,76 @@ namespace Dranonor
             return 0;
         }
 
+        /// <summary>
+        /// Finds the room outlines of the given walls (RoomAlgorithm.AutoDetectRoomCorners).
+        /// </summary>
+        public void AutoDetectRoomCorners(List<Wall> walls, List<WallCorner> corners, out List<RoomAlgoritmData> roomDatas)
+        {
+            RoomAlgorithm.AutoDetectRoomCorners(walls, corners, out roomDatas);
+        }
+
+        /// <summary>
+        /// Makes this plan's rooms those of roomDatas and returns them, one per entry in the same
+        /// order. An old room with the very same outline (FindSimilarRoom gives 1) stays as it is;
+        /// any other entry gets a new room, which takes the name and tile settings of a similar old
+        /// room when there is one. Old rooms that no entry kept are destroyed afterwards.
+        /// </summary>
+        public List<Room> GenerateRoom(List<RoomAlgoritmData> roomDatas)
+        {
+            List<Room> oldRooms = new List<Room>(roomList);
+            List<Room> keptRooms = new List<Room>();
+            Room[] similarRooms = new Room[roomDatas.Count];
+            bool[] keep = new bool[roomDatas.Count];
+            for (int i = 0; i < roomDatas.Count; i++)
+            {
+                Room similar;
+                int match = FindSimilarRoom(roomDatas[i], out similar);
+                similarRooms[i] = similar;
+                if (match == 1 && !keptRooms.Contains(similar))
+                {
+                    keep[i] = true;
+                    keptRooms.Add(similar);
+                }
+            }
+
+            List<Room> rooms = new List<Room>();
+            for (int i = 0; i < roomDatas.Count; i++)
+            {
+                if (keep[i])
+                {
+                    rooms.Add(similarRooms[i]);
+                    continue;
+                }
+                Room room = manager.CreateObject<Room>(manager.GenObjectID(), this);
+                Room src = similarRooms[i];
+                if (src == null)
+                {
+                    room.BuildParam(roomDatas[i], Floor.DefaultBlockSize.x, Floor.DefaultBlockSize.y, null);
+                }
+                else
+                {
+                    room.name = src.name;
+                    room.BuildParam(roomDatas[i], src.mBlockWidth, src.mBlockHeight, src.mTexBundleID);
+                    // BuildParam resets the floor to its defaults, so the old tiles are put back
+                    // and the room built again with them.
+                    Floor floor = room.GetFloor();
+                    floor.BlockSize = new Vector2(src.mBlockWidth, src.mBlockHeight);
+                    floor.TextureBundleID = src.mTexBundleID;
+                    room.Build();
+                }
+                rooms.Add(room);
+            }
+
+            for (int i = 0; i < oldRooms.Count; i++)
+            {
+                if (!keptRooms.Contains(oldRooms[i]))
+                {
+                    manager.DestroyObject(oldRooms[i].ID);
+                }
+            }
+            return rooms;
+        }
+
         public void Switch3D_CallBack(bool flag)
         {
             // Hidden floors ignore the 2D/3D switch. Show re-syncs doors and windows with the

@@ -30,6 +30,37 @@ namespace Dranonor
         {
         }
 
+        /// <summary>
+        /// The level manager that switches between the levels.
+        /// </summary>
+        protected LevelManager manager
+        {
+            get { return LevelManager.Instance; }
+        }
+
+        /// <summary>
+        /// The orbit camera on the main camera, which the levels fly to their views.
+        /// </summary>
+        protected OrbitCamera orbit
+        {
+            get
+            {
+                if (OrbitCamera.Instance != null)
+                {
+                    return OrbitCamera.Instance;
+                }
+                return Global.mainCamera != null ? Global.mainCamera.GetComponent<OrbitCamera>() : null;
+            }
+        }
+
+        /// <summary>
+        /// True in the editor's scene, false in the viewer.
+        /// </summary>
+        protected bool isEditing
+        {
+            get { return BaseApp.Instance != null && BaseApp.Instance.IsEditing; }
+        }
+
         public BaseObject EnteredBaseObj
         {
             get { return enteredBaseObj; }
@@ -96,6 +127,29 @@ namespace Dranonor
                 trans = trans.parent;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Makes the objects of plan selectable (see Util.AddFloorPlanCandidate).
+        /// </summary>
+        protected void AddFloorPlanCandidate(FloorPlan plan)
+        {
+            Util.AddFloorPlanCandidate(plan);
+        }
+
+        /// <summary>
+        /// Hides the ground while the entered floor lies below it (a basement, under y = -1, as
+        /// the screenshots name floors), so the ground does not cover it; shows it otherwise.
+        /// </summary>
+        protected void CheckUnderGround()
+        {
+            if (Ground.Instance == null)
+            {
+                return;
+            }
+            bool underGround = manager != null && manager.InPlanOfBuilding && FloorPlan.current != null
+                && FloorPlan.current.transform.position.y < -1f;
+            Ground.Instance.gameObject.SetActive(!underGround);
         }
 
         /// <summary>

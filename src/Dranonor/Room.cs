@@ -182,6 +182,14 @@ namespace Dranonor
         {
             return floor;
         }
+
+        /// <summary>
+        /// Tile settings of the room, as its floor holds them: the size of one texture repeat and
+        /// the texture bundle.
+        /// </summary>
+        public float mBlockWidth { get { return floor.BlockSize.x; } }
+        public float mBlockHeight { get { return floor.BlockSize.y; } }
+        public string mTexBundleID { get { return floor.TextureBundleID; } }
         public Ceiling GetCeiling()
         {
             return ceiling;

@@ -111,6 +111,19 @@ namespace Dranonor
         }
 
         /// <summary>
+        /// Runs the content of a script file already fetched, for example from a URL: UTF-8 text,
+        /// a leading byte order mark skipped.
+        /// </summary>
+        public void LoadFile(byte[] data)
+        {
+            if (data == null || data.Length == 0)
+            {
+                return;
+            }
+            LoadString(new System.Text.UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'));
+        }
+
+        /// <summary>
         /// Runs the predefinitions every script may rely on, the file "Core/default".
         /// </summary>
         public void LoadDefaultFile()

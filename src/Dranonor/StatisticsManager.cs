@@ -72,7 +72,7 @@ namespace Dranonor
 		        World w = bo as World;
 		        for (int i = 0; i < w.plan.roomList.Count; ++i)
 		        {
-		            float tmpArea = w.plan.roomList[i].Area;
+		            float tmpArea = (float)w.plan.roomList[i].Area;
 		            areaSum += tmpArea;
 		        }
 		    }
@@ -84,7 +84,7 @@ namespace Dranonor
                     FloorPlan fp = b.planList[j];
                     for (int i = 0; i < fp.roomList.Count; ++i)
                     {
-                        float tmpArea = fp.roomList[i].Area;
+                        float tmpArea = (float)fp.roomList[i].Area;
                         areaSum += tmpArea;
                     }
                     heightSum += fp.Height;
@@ -95,7 +95,7 @@ namespace Dranonor
                 FloorPlan fp = bo as FloorPlan;
                 for (int i = 0; i < fp.roomList.Count; ++i)
                 {
-                    float tmpArea = fp.roomList[i].Area;
+                    float tmpArea = (float)fp.roomList[i].Area;
                     areaSum += tmpArea;
                 }
                 heightSum = fp.Height;

@@ -75,6 +75,20 @@ namespace Dranonor
             set { Core.RightTextureBundleID = string.IsNullOrEmpty(value) ? DefaultWallBundleID : value; }
         }
 
+        /// <summary>
+        /// The front face is the right one and the back face the left one, in the order
+        /// CmdWallFillMaterial names them (true for right).
+        /// </summary>
+        public override string GetFrontTex()
+        {
+            return RightTextureBundleID;
+        }
+
+        public override string GetBackTex()
+        {
+            return LeftTextureBundleID;
+        }
+
         public virtual string EdgeTextureBundleID
         {
             get { return Core.EdgeTextureBundleID; }

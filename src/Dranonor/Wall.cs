@@ -524,6 +524,20 @@ namespace Dranonor
         }
 
 
+        /// <summary>
+        /// Texture bundles of the wall's front and back faces. Only a straight wall has face
+        /// textures; any other wall gives null.
+        /// </summary>
+        public virtual string GetFrontTex()
+        {
+            return null;
+        }
+
+        public virtual string GetBackTex()
+        {
+            return null;
+        }
+
         public virtual WallDecorateParam GetDecorateParam()
         {
             WallDecorateParam param = new WallDecorateParam();

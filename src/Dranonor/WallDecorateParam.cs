@@ -20,6 +20,12 @@ namespace Dranonor
         public bool ShowStatus = true;
         public float Height = Wall.DefaultHeight;
         public float Thick = Wall.DefaultThick;
+        /// <summary>
+        /// Whether the wall is pinned on top, as WallProp's row shows it. No wall of the program
+        /// keeps such a setting, so a param a wall hands out has it false and setting it changes
+        /// nothing.
+        /// </summary>
+        public bool IsAlwaysOnTop;
 
         /// <summary>
         /// Writes the settings into an object the caller has opened: "tp", "ht", "tk", "show".

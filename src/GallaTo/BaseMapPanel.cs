@@ -299,7 +299,7 @@ namespace GallaTo
             }
             else
             {
-                FloorPlan plan = FloorPlan.current;
+                FloorPlan plan = FloorPlan.current as FloorPlan;
                 if (plan.baseMapScale != "0")
                 {
                     mapScale = float.Parse(plan.baseMapScale);

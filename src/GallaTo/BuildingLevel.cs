@@ -168,7 +168,7 @@ namespace GallaTo
 			// Reset so clicks arriving after leaving are ignored until the next fly-in completes.
 			inited = false;
 			Global.DirectionalLight.flare = flare;
-			Building building = Building.current;
+			Building building = Building.current as Building;
 			Highlighter highlighter = building.GetComponent<Highlighter>();
 			if (highlighter != null)
 			{

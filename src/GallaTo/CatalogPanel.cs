@@ -48,7 +48,7 @@ public class CatalogPanel : Dranonor.GUIPanel
 
     #region Catalog item interface
     //添加记录
-    public bool AddObject(string family, string genus, string species, string id, bool newFamily, string familyIcon)
+    public bool AddObject(string family, string genus, string species, string id, bool newFamily = false, string familyIcon = null)
     {
         return AddObject(new ClassInfo(family, genus, species, id), newFamily, familyIcon);
     }

@@ -37,7 +37,7 @@ namespace GallaTo
             }
 
             Selector.Instance.enabled = false;
-            editPlan = FloorPlan.current;
+            editPlan = FloorPlan.current as FloorPlan;
 
             StateUtil.InitRegisterEvent();
             OrbitCamera.Instance.isControlling = false;

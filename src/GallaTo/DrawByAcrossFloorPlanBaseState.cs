@@ -35,7 +35,7 @@ namespace GallaTo {
         /// </summary>
         protected FloorPlan GetBelongToPlan(Vector3 pos, Building bd) {
             for (int i = 0; i < bd.planList.Count; ++i) {
-                FloorPlan plan = bd.planList[i];
+                FloorPlan plan = bd.planList[i] as FloorPlan;
                 if (plan.IsInSpace(pos)) {
                     return plan;
                 }
@@ -49,7 +49,7 @@ namespace GallaTo {
             // hotkeys use the same check.
             if (FloorPlan.current == null || FloorPlan.current.ParentObject.ClsID == 0)
                 return;
-            var bd = Building.current;
+            var bd = Building.current as Building;
             var plan = GetBelongToPlan(point, bd) as FloorPlan;
             if (plan != null) {
                 if (plan.ID.Equals(FloorPlan.current.ID))
@@ -91,7 +91,7 @@ namespace GallaTo {
                 RecoverPlanTransparent(plan);
                 plan.Show(false);
             }
-            editPlan = FloorPlan.current;
+            editPlan = FloorPlan.current as FloorPlan;
         }
 
         protected void SetOtherPlansTransparent() {
@@ -302,13 +302,13 @@ namespace GallaTo {
                     case SelectNewPlanPhase.ENTERNEWPLAN:
                         pauseCreating = false;
                         RecoverOtherPlansTransparent();
-                        editPlan = FloorPlan.current;
+                        editPlan = FloorPlan.current as FloorPlan;
                         curPhase = SelectNewPlanPhase.EXIT;
                         break;
                     case SelectNewPlanPhase.SELECTINGPLAN:
                         pauseCreating = false;
                         RecoverOtherPlansTransparent();
-                        editPlan = FloorPlan.current;
+                        editPlan = FloorPlan.current as FloorPlan;
                         curPhase = SelectNewPlanPhase.EXIT;
                         break;
                 }

@@ -738,7 +738,7 @@ namespace GallaTo
                                 buttonSetting))
             {
                 // The settings panel always receives the current floor.
-                PlanSettingPanel.Instance.SetFloorPlan(FloorPlan.current);
+                PlanSettingPanel.Instance.SetFloorPlan(FloorPlan.current as FloorPlan);
             }
 
             return x + buttonSetting.normal.background.width;
@@ -808,15 +808,15 @@ namespace GallaTo
                     Building parentObj_ = FloorPlan.current.ParentObject as Building;
 
                     int floorCnt = parentObj_.planList.Count;
-                    FloorPlan topPlan_ = parentObj_.GetTopPlan();
+                    FloorPlan topPlan_ = parentObj_.GetTopPlan() as FloorPlan;
 
                     // 删除的是顶部的楼层，且不止有一楼
                     if (FloorPlan.current.ID == topPlan_.ID && floorCnt > 1)
                     {
                         // 定位上级楼层
-                        FloorPlan prevPlan_ = parentObj_.FindPrevPlan(FloorPlan.current);
+                        FloorPlan prevPlan_ = parentObj_.FindPrevPlan(FloorPlan.current) as FloorPlan;
                         // 记录当前楼层
-                        FloorPlan deletePlan_ = FloorPlan.current;
+                        FloorPlan deletePlan_ = FloorPlan.current as FloorPlan;
 
                         // The level moves to prevPlan_ before the destroy in the same group, and
                         // deletePlan_ keeps the reference to the floor being removed.

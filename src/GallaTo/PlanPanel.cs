@@ -85,7 +85,7 @@ namespace GallaTo
         public override void OnDraw()
         {
             int mNum = 0;
-            List<Building> buildList = null;//ArrayList的buildingslist不要调用
+            List<Dranonor.Building> buildList = null;//ArrayList的buildingslist不要调用
 
             if (planType == "building")
             {

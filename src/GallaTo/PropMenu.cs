@@ -143,7 +143,7 @@ namespace GallaTo
 
         public virtual void DrawContent(object target, ref Rect rect)
         {
-            PropWarper pw = PropWarper.GetPropWarper(target);
+            object pw = PropWarper.GetPropWarper(target);
             if (pw == null)
             {
                 return;

@@ -271,7 +271,7 @@ namespace GallaTo
         /// <summary>
         /// styles and tips need at least texts.Length entries.
         /// </summary>
-        public static int SelectionGrid(Rect position, int selected, string[] texts, GUIStyle[] styles, string[] tips, int xCount, float space)
+        public static int SelectionGrid(Rect position, int selected, string[] texts, GUIStyle[] styles, string[] tips, int xCount, float space = 0)
         {
             int count = texts.Length;
             int x = xCount;

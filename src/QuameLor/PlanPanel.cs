@@ -140,7 +140,7 @@ namespace QuameLor
         {
             int num = 0;
             int hideCount = 0;
-            List<Building> bldList = null;
+            List<Dranonor.Building> bldList = null;
 
             if (planType == "building")
             {
@@ -149,7 +149,7 @@ namespace QuameLor
                 // reorders the world's own list, and index i below picks the same building in both
                 // the label and the click handler.
                 bldList = World.current.buildingList;
-                bldList.Sort((Building a, Building b) => { return a.name.CompareTo(b.name); });
+                bldList.Sort((Dranonor.Building a, Dranonor.Building b) => { return a.name.CompareTo(b.name); });
             }
             else if (planType == "floor" && Building.current)
             {
@@ -323,7 +323,7 @@ namespace QuameLor
                         }
                         else if (planType == "floor")
                         {
-                            FloorPlan plan = Building.current.planList[i];
+                            FloorPlan plan = Building.current.planList[i] as FloorPlan;
                             // 点击楼层列表中的按钮，将现有2d、3d面板置为3d
                             Switch3DPanel.Instance.Toggle3D = true;
                             LevelManager.Instance.ChangeObjLevel(plan);

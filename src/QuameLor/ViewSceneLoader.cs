@@ -737,12 +737,12 @@ namespace QuameLor
                 // takes the room branch.
                 if (obj.ClsID == 1)
                 {
-                    Building building = obj as Dranonor.Building;
+                    Building building = obj as Building;
                     building.BuildSelf();
                 }
                 else if (obj.ClsID == 0)
                 {
-                    World world = obj as Dranonor.World;
+                    World world = obj as World;
                     world.BuildSelf();
                 }
                 else if (obj.ClsID == 2)

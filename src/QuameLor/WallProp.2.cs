@@ -133,6 +133,29 @@ namespace QuameLor{
 		}
 
 		/// <summary>
+		/// A button of the slope row: 0 front, 1 back, 2 left, 3 right. The wall's top leans that
+		/// way by as much as it leant before, or by the wall's thickness when it stood upright;
+		/// front and back are across the wall (z of the top offset), left and right along it (x).
+		/// </summary>
+		void ClickHandler(int index)
+		{
+			if(this.smParam == null) return;
+			Vector3 lean = this.smParam.LocalTopOffSet;
+			float amount = Mathf.Sqrt(lean.x * lean.x + lean.z * lean.z);
+			if(amount < 1e-05f) amount = this.smParam.Thick;
+			switch(index)
+			{
+				case 0: lean.x = 0; lean.z = amount; break;
+				case 1: lean.x = 0; lean.z = -amount; break;
+				case 2: lean.x = -amount; lean.z = 0; break;
+				case 3: lean.x = amount; lean.z = 0; break;
+				default: return;
+			}
+			this.smParam.LocalTopOffSet = lean;
+			SetWallParam(this.smParam);
+		}
+
+		/// <summary>
 		/// Walls joined at both corners are rebuilt too, so the joints follow the new shape.
 		/// </summary>
 		private void SetWallParam(WallDecorateParam param)

@@ -18,11 +18,11 @@ namespace QuameLor
         {
             get
             {
-                return target.Thickness;
+                return target.Thick;
             }
             set
             {
-                target.Thickness = value;
+                target.Thick = value;
             }
         }
 
@@ -55,11 +55,11 @@ namespace QuameLor
         {
             get
             {
-                return target.GetWallDecorParams().IsAlwaysOnTop;
+                return target.GetDecorateParam().IsAlwaysOnTop;
             }
             set
             {
-                 target.GetWallDecorParams().IsAlwaysOnTop = value;
+                 target.GetDecorateParam().IsAlwaysOnTop = value;
             }
         }
 

@@ -1,0 +1,128 @@
+// The start: does the engine's part (builds each scene's objects, runs the frames) and the web page's part
+// (sends the settings and the scene, then passes each input line "Method argument" to WebCall by SendMessage).
+// Debug output goes to standard error, the page calls (Application.ExternalCall) to standard output.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+using Dranonor;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+static class Program
+{
+    const string FirstScene = "StartScene";
+    const string AppObject = "App";
+    // Frames run after a line before the next one is passed, so queued commands have run.
+    const int FramesPerLine = 25;
+    // Frames to wait for the app to finish starting before lines are passed anyway.
+    const int StartFrames = 6000;
+
+    static string dataDir;
+
+    static int Main(string[] args)
+    {
+        string mode = args.Length > 0 ? args[0] : string.Empty;
+        if (mode != "edit" && mode != "view")
+        {
+            Console.Error.WriteLine("usage: player edit|view [scene.json]");
+            return 2;
+        }
+        dataDir = Path.Combine(AppContext.BaseDirectory, "data");
+        Application.dataPath = dataDir;
+        Resources.Folder = Path.Combine(dataDir, "Resources");
+        SceneManager.BuildScenes.AddRange(new string[] { FirstScene, "EditScene", "ViewScene" });
+        SceneManager.SceneBuilder = BuildScene;
+        SceneManager.LoadScene(FirstScene);
+
+        // What the page does once the player is up: the settings, then the editor or the viewer with a scene.
+        Send("SetSceneParam @settings.json");
+        string scene = args.Length > 1 ? "@" + args[1] : (mode == "view" ? "@scene.json" : string.Empty);
+        Send((mode == "edit" ? "EditScene " : "PreviewScene ") + scene);
+
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        Thread reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null) lines.Add(line);
+            lines.CompleteAdding();
+        });
+        reader.IsBackground = true;
+        reader.Start();
+
+        int gap = 0, waited = 0;
+        while (!EngineLoop.QuitRequested)
+        {
+            bool ready = BaseApp.Instance == null || BaseApp.Instance.IsInited || waited > StartFrames;
+            if (!ready && ++waited == StartFrames) Console.Error.WriteLine("player: the app has not finished starting");
+            string next;
+            if (ready && gap <= 0 && lines.TryTake(out next))
+            {
+                if (next.Trim().Length > 0) Send(next);
+                gap = FramesPerLine;
+                waited = 0;
+            }
+            else if (gap <= 0 && ready && lines.IsCompleted) break;
+            EngineLoop.RunFrame();
+            gap--;
+            if (lines.Count == 0 && !lines.IsCompleted) Thread.Sleep(5);
+        }
+        return EngineLoop.ExitCode;
+    }
+
+    // The page's SendMessage: "Method argument"; an argument "@file" is that file's text (the page
+    // fetching it), the file taken from the current folder or the data folder.
+    static void Send(string line)
+    {
+        line = line.Trim();
+        int space = line.IndexOf(' ');
+        string method = space < 0 ? line : line.Substring(0, space);
+        string arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+        if (arg.StartsWith("@"))
+        {
+            string file = arg.Substring(1);
+            if (!File.Exists(file)) file = Path.Combine(dataDir, file);
+            if (!File.Exists(file))
+            {
+                Console.Error.WriteLine("player: no file " + arg.Substring(1));
+                return;
+            }
+            arg = File.ReadAllText(file);
+        }
+        GameObject app = GameObject.Find(AppObject);
+        if (app == null)
+        {
+            Console.Error.WriteLine("player: no " + AppObject + " object in the scene");
+            return;
+        }
+        app.SendMessage(method, arg);
+    }
+
+    // The objects each scene held: the app object (WebCall, and EditApp or ViewApp), the main camera,
+    // the light, the event system and the managers' parent.
+    static void BuildScene(string name)
+    {
+        SceneManager.SetActiveSceneName(name);
+
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        cam.transform.position = new Vector3(0f, 10f, -20f);
+
+        GameObject light = new GameObject("Directional light");
+        light.AddComponent<Light>().type = LightType.Directional;
+        light.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
+
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+
+        GameObject app = new GameObject(AppObject);
+        if (name == "EditScene" || name == "ViewScene")
+        {
+            new GameObject("Singleton");
+            if (name == "EditScene") app.AddComponent<GallaTo.EditApp>();
+            else app.AddComponent<QuameLor.ViewApp>();
+        }
+        app.AddComponent<WebCall>();
+    }
+}

@@ -1,0 +1,1 @@
+// Scripts run when the editor or the viewer has started.

@@ -1,0 +1,1 @@
+// Scripts the viewer runs after the default ones.
