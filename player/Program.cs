@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
-static class Program
+public static class Program
 {
     const string FirstScene = "StartScene";
     const string AppObject = "App";
@@ -29,17 +29,7 @@ static class Program
             Console.Error.WriteLine("usage: player edit|view [scene.json]");
             return 2;
         }
-        dataDir = Path.Combine(AppContext.BaseDirectory, "data");
-        Application.dataPath = dataDir;
-        Resources.Folder = Path.Combine(dataDir, "Resources");
-        SceneManager.BuildScenes.AddRange(new string[] { FirstScene, "EditScene", "ViewScene" });
-        SceneManager.SceneBuilder = BuildScene;
-        SceneManager.LoadScene(FirstScene);
-
-        // What the page does once the player is up: the settings, then the editor or the viewer with a scene.
-        Send("SetSceneParam @settings.json");
-        string scene = args.Length > 1 ? "@" + args[1] : (mode == "view" ? "@scene.json" : string.Empty);
-        Send((mode == "edit" ? "EditScene " : "PreviewScene ") + scene);
+        Boot(mode, args.Length > 1 ? args[1] : null);
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
         Thread reader = new Thread(() =>
@@ -71,9 +61,26 @@ static class Program
         return EngineLoop.ExitCode;
     }
 
+    // Builds the first scene, then does what the page does once the player is up: sends the settings,
+    // then opens the editor or the viewer with a scene (a file; the viewer's default is the shipped one).
+    public static void Boot(string mode, string sceneFile)
+    {
+        dataDir = Path.Combine(AppContext.BaseDirectory, "data");
+        Application.dataPath = dataDir;
+        Resources.Folder = Path.Combine(dataDir, "Resources");
+        SceneManager.BuildScenes.Clear();
+        SceneManager.BuildScenes.AddRange(new string[] { FirstScene, "EditScene", "ViewScene" });
+        SceneManager.SceneBuilder = BuildScene;
+        SceneManager.LoadScene(FirstScene);
+
+        Send("SetSceneParam @settings.json");
+        string scene = sceneFile != null ? "@" + sceneFile : (mode == "view" ? "@scene.json" : string.Empty);
+        Send((mode == "edit" ? "EditScene " : "PreviewScene ") + scene);
+    }
+
     // The page's SendMessage: "Method argument"; an argument "@file" is that file's text (the page
     // fetching it), the file taken from the current folder or the data folder.
-    static void Send(string line)
+    public static void Send(string line)
     {
         line = line.Trim();
         int space = line.IndexOf(' ');
@@ -100,7 +107,7 @@ static class Program
     }
 
     // The objects each scene held: the app object (WebCall, and EditApp or ViewApp), the main camera,
-    // the light, the event system and the managers' parent.
+    // the light, the event system, the managers' parent and the sky.
     static void BuildScene(string name)
     {
         SceneManager.SetActiveSceneName(name);
@@ -108,11 +115,8 @@ static class Program
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
-        cam.transform.position = new Vector3(0f, 10f, -20f);
 
-        GameObject light = new GameObject("Directional light");
-        light.AddComponent<Light>().type = LightType.Directional;
-        light.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
+        new GameObject("Directional light").AddComponent<Light>().type = LightType.Directional;
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -120,6 +124,8 @@ static class Program
         if (name == "EditScene" || name == "ViewScene")
         {
             new GameObject("Singleton");
+            new GameObject("uSkyManager_Fog").AddComponent<uSkyManager>();
+            cam.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>();
             if (name == "EditScene") app.AddComponent<GallaTo.EditApp>();
             else app.AddComponent<QuameLor.ViewApp>();
         }

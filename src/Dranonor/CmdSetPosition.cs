@@ -36,7 +36,7 @@ namespace Dranonor
 				// A null entry ends the whole loop, not just that item.
 				if (bo == null) return;
 
-				bo.transform.position  = bo.transform.position;
+				oldpos = bo.transform.position;
 				// target takes priority over pos. If the target is not found, the object stays
 				// where it is.
 				if (string.IsNullOrEmpty(target))

@@ -32,6 +32,14 @@ namespace Dranonor
 
         private void Init()
         {
+            // A blank prefab (one the project lacks) gets the slider and text the bar looks for.
+            if (transform.childCount == 0)
+            {
+                GameObject panel = new GameObject("Panel");
+                panel.transform.SetParent(transform, false);
+                new GameObject("Slider").AddComponent<Slider>().transform.SetParent(panel.transform, false);
+                new GameObject("Text").AddComponent<Text>().transform.SetParent(panel.transform, false);
+            }
             Transform progBar = transform.GetChild(0).FindChild("Slider");
             Progress = progBar.GetComponent<Slider>();
             Transform tmp = transform.GetChild(0).Find("Text");

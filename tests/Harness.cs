@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Dranonor;
+using UnityEngine;
+using Xunit;
+
+// The engine's state is global: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the editor or the viewer as the start program does (player's Boot), runs frames until the
+/// app has finished starting, and passes page lines to WebCall.
+/// </summary>
+static class Harness
+{
+    public const int FramesPerLine = 25;
+
+    public static void Start(string mode, string sceneFile = null)
+    {
+        EngineLoop.Reset();
+        Program.Boot(mode, sceneFile);
+        bool started = EngineLoop.RunUntil(() => BaseApp.Instance != null && BaseApp.Instance.IsInited, 6000);
+        Assert.True(started, "the app did not finish starting");
+    }
+
+    /// <summary>A page line, "Method argument", then the frames that let queued commands run.</summary>
+    public static void Send(string line)
+    {
+        Program.Send(line);
+        EngineLoop.RunFrames(FramesPerLine);
+    }
+
+    /// <summary>What the page receives (Application.ExternalCall lines) while the line runs.</summary>
+    public static string SendAndCapture(string line)
+    {
+        TextWriter old = Application.ExternalOutput;
+        StringWriter captured = new StringWriter();
+        Application.ExternalOutput = captured;
+        try
+        {
+            Send(line);
+        }
+        finally
+        {
+            Application.ExternalOutput = old;
+        }
+        return captured.ToString();
+    }
+}

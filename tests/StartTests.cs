@@ -1,0 +1,22 @@
+using Dranonor;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void EditorLoadsTheShippedSceneAndItsSavedJsonHoldsWhatCommandsDid()
+    {
+        Harness.Start("edit", "scene.json");
+        Assert.NotNull(ObjectManager.Instance.FindObject<Placement>(UserObjectManager.Instance.FindObject("box0").ID));
+
+        Harness.Send("SetCommand [{\"cmd\":\"CreatePlacement\",\"id\":\"box1\",\"uid\":\"box1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}]");
+        Harness.Send("SetCommand {\"cmd\":\"SetPosition\",\"uid\":\"box1\",\"pos\":[3,0,4]}");
+        Harness.Send("SetCommand {\"cmd\":\"Destroy\",\"uid\":\"box0\"}");
+        string page = Harness.SendAndCapture("GetInfo SceneJson");
+
+        Assert.StartsWith("uModel.GetInfoCallbackFunc(", page);
+        Assert.Contains("box1", page);
+        Assert.Contains("3,0,4", page);
+        Assert.DoesNotContain("box0", page);
+    }
+}
