@@ -107,7 +107,7 @@ public static class Program
     }
 
     // The objects each scene held: the app object (WebCall, and EditApp or ViewApp), the main camera,
-    // the light, the event system, the managers' parent and the sky.
+    // the light, the event system, the managers' parent, the sky and the line tool.
     static void BuildScene(string name)
     {
         SceneManager.SetActiveSceneName(name);
@@ -126,6 +126,16 @@ public static class Program
             new GameObject("Singleton");
             new GameObject("uSkyManager_Fog").AddComponent<uSkyManager>();
             cam.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>();
+            // The line tool and its delete prompt (a panel with a title and a text), which the page's
+            // line commands use.
+            new GameObject("LineTool").AddComponent<LineTool>();
+            DelectRequestPanel deletePrompt = new GameObject("DelectRequestPanel").AddComponent<DelectRequestPanel>();
+            deletePrompt.panel = new GameObject("Panel");
+            deletePrompt.panel.transform.SetParent(deletePrompt.transform, false);
+            deletePrompt.title = new GameObject("Title").AddComponent<UnityEngine.UI.Text>();
+            deletePrompt.title.transform.SetParent(deletePrompt.panel.transform, false);
+            deletePrompt.content = new GameObject("Content").AddComponent<UnityEngine.UI.Text>();
+            deletePrompt.content.transform.SetParent(deletePrompt.panel.transform, false);
             if (name == "EditScene") app.AddComponent<GallaTo.EditApp>();
             else app.AddComponent<QuameLor.ViewApp>();
         }

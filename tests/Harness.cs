@@ -18,6 +18,7 @@ static class Harness
     public static void Start(string mode, string sceneFile = null)
     {
         EngineLoop.Reset();
+        CombineManagerReset.Reset();
         Program.Boot(mode, sceneFile);
         bool started = EngineLoop.RunUntil(() => BaseApp.Instance != null && BaseApp.Instance.IsInited, 6000);
         Assert.True(started, "the app did not finish starting");
@@ -46,4 +47,13 @@ static class Harness
         }
         return captured.ToString();
     }
+}
+
+/// <summary>
+/// The editor's and the viewer's combine managers share one static, made when a scene with buildings
+/// loads: one process runs one mode, the tests run both, so each start begins without it.
+/// </summary>
+class CombineManagerReset : CombineManager
+{
+    public static void Reset() { instance = null; }
 }

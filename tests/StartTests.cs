@@ -1,4 +1,5 @@
 using Dranonor;
+using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -18,5 +19,47 @@ public class StartTests
         Assert.Contains("box1", page);
         Assert.Contains("3,0,4", page);
         Assert.DoesNotContain("box0", page);
+    }
+
+    [Fact]
+    public void ViewerLoadsTheShippedSceneAndItsSavedJsonHoldsWhatCommandsDid()
+    {
+        Harness.Start("view");
+        Assert.NotNull(UserObjectManager.Instance.FindObject("box0"));
+
+        Harness.Send("SetCommand [{\"cmd\":\"CreatePlacement\",\"id\":\"box1\",\"uid\":\"box1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}]");
+        Harness.Send("SetCommand {\"cmd\":\"SetPosition\",\"uid\":\"box1\",\"pos\":[3,0,4]}");
+        Harness.Send("SetCommand {\"cmd\":\"Destroy\",\"uid\":\"box0\"}");
+        string page = Harness.SendAndCapture("GetInfo SceneJson");
+
+        Assert.StartsWith("uModel.GetInfoCallbackFunc(", page);
+        Assert.Contains("box1", page);
+        Assert.Contains("3,0,4", page);
+        Assert.DoesNotContain("box0", page);
+    }
+
+    [Fact]
+    public void AMistypedMethodIsReportedAndTheNextLineStillRuns()
+    {
+        Harness.Start("edit", "scene.json");
+        string errors = string.Empty;
+        Application.LogCallback onLog = (message, stack, type) =>
+        {
+            if (type == LogType.Error) errors += message + "\n";
+        };
+        Application.logMessageReceived += onLog;
+        string page;
+        try
+        {
+            page = Harness.SendAndCapture("GetInfoo SceneJson");
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+        }
+        Assert.Equal(string.Empty, page);
+        Assert.Contains("GetInfoo", errors);
+
+        Assert.Contains("box0", Harness.SendAndCapture("GetInfo SceneJson"));
     }
 }

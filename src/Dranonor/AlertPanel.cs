@@ -31,6 +31,18 @@ namespace Dranonor
 
         private void Init()
         {
+            // A blank prefab (one the project lacks) gets the canvas, root, text and icons the panel looks for.
+            if (transform.childCount == 0)
+            {
+                gameObject.AddComponent<Canvas>();
+                Transform r = new GameObject("Root", typeof(RectTransform)).transform;
+                r.SetParent(transform, false);
+                new GameObject("Info").AddComponent<Text>().transform.SetParent(r, false);
+                Transform icons = new GameObject("Icons", typeof(RectTransform)).transform;
+                icons.SetParent(r, false);
+                foreach (string icon in new string[] { "info", "warning", "error" })
+                    new GameObject(icon).AddComponent<Image>().transform.SetParent(icons, false);
+            }
             AlertPanelCanvas = GetComponent<Canvas>();
             root = transform.GetChild(0).GetComponent<RectTransform>();
             infoText = transform.GetChild(0).FindChild("Info").GetComponent<Text>();

@@ -102,9 +102,9 @@ namespace Dranonor
                         Vector3 posFromBufferValue = (Vector3)GetFromBuffer(posFromBuffer);
                         JsonData json2 = new JsonData();
                         json2.SetJsonType(JsonType.Array);
-                        json2.Add(posFromBufferValue.x);
-                        json2.Add(posFromBufferValue.y);
-                        json2.Add(posFromBufferValue.z);
+                        json2.Add((double)posFromBufferValue.x);
+                        json2.Add((double)posFromBufferValue.y);
+                        json2.Add((double)posFromBufferValue.z);
 
                         json["presetPos"] = json2;
                     }

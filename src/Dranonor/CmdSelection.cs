@@ -95,6 +95,7 @@ namespace Dranonor
 		/// </summary>
 		public CmdSelectList(List<BaseObject> resultObjs)
 		{
+			dirtyScene = false;
 			for(int i = 0; i < resultObjs.Count; i ++)
 			{
 				BaseObject bo = resultObjs[i].GetComponent<BaseObject>();

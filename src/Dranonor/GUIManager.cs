@@ -69,8 +69,25 @@ namespace Dranonor
         }
 
         /// <summary>
+        /// The panels that the prefabs held on their root, by prefab name less its language suffix:
+        /// the code looks these up (Instance) and never adds them. The other prefabs' panels are
+        /// added by their callers.
+        /// </summary>
+        static readonly Dictionary<string, System.Type> prefabPanels = new Dictionary<string, System.Type>
+        {
+            { "PlanSettingPanel", typeof(GallaTo.PlanSettingPanel) },
+            { "BaseMapPanel", typeof(GallaTo.BaseMapPanel) },
+            { "ExportDcvPanel", typeof(GallaTo.ExportDcvPanel) },
+            { "AutoSavePanel", typeof(GallaTo.AutoSavePanel) },
+            { "PropListPanel", typeof(PropListPanel) },
+            { "SearchPanel", typeof(SearchPanel) },
+            { "TooltipsCanvas", typeof(Tooltips) },
+        };
+
+        /// <summary>
         /// Loads a uGUI prefab through Resources and puts a copy under UIRoot, named after the
-        /// prefab. A prefab the project lacks gives an empty object of that name.
+        /// prefab. A prefab the project lacks gives an empty object of that name, with the panel
+        /// the prefab held (prefabPanels), which makes the controls it reads.
         /// </summary>
         public GameObject AddUI(string path)
         {
@@ -82,6 +99,9 @@ namespace Dranonor
             if (ui.GetComponent<RectTransform>() == null)
                 ui.AddComponent<RectTransform>();
             ui.transform.SetParent(UIRoot.transform, false);
+            System.Type panel;
+            if (prefabPanels.TryGetValue(uiName.Replace("_en", string.Empty), out panel) && ui.GetComponent(panel) == null)
+                ui.AddComponent(panel);
             return ui;
         }
 

@@ -19,13 +19,19 @@ namespace Dranonor
         /// </summary>
         public List<string> matShowList = new List<string>();
         /// <summary>
-        /// 0 puts back the slot's original material, 1 a plain Standard material, 2 a copy whose
-        /// colour can be set, 3 a copy whose colour, blend mode and surface can be set.
+        /// 0 puts back the material the slot had when the objects were taken or last applied (the
+        /// panel picks it on every selection, so it must keep earlier changes), 1 a plain Standard
+        /// material, 2 a copy whose colour can be set, 3 a copy whose colour, blend mode and
+        /// surface can be set.
         /// </summary>
         public List<string> presetShowList = new List<string>();
 
         List<BaseObject> objList = new List<BaseObject>();
         List<string> oldHashs = new List<string>();
+        /// <summary>
+        /// Each renderer's materials as they were when oldHashs was taken; preset 0 puts them back.
+        /// </summary>
+        Dictionary<RendererWrapper, MaterialWrapper[]> takenMats = new Dictionary<RendererWrapper, MaterialWrapper[]>();
         /// <summary>
         /// Each item is a slot of the first object, as a renderer index and a position in its mats.
         /// Other selected objects are changed at the same renderer and slot, when they have it.
@@ -92,6 +98,7 @@ namespace Dranonor
                 }
             }
             oldHashs = CollectHashs();
+            TakeMats();
         }
 
         public void ChangeMatItem(int idx)
@@ -111,17 +118,20 @@ namespace Dranonor
             switch (idx)
             {
                 case 0:
-                    // The material each slot had when its renderer was wrapped.
+                    // The material each slot had when the objects were taken or last applied.
                     for (int i = 0; i < objList.Count; i++)
                     {
                         RendererWrapper rw = GetItemRenderer(objList[i]);
-                        if (rw == null)
+                        MaterialWrapper[] taken;
+                        if (rw == null || !takenMats.TryGetValue(rw, out taken))
                         {
                             continue;
                         }
                         int m = itemMatIdx[curItem];
-                        MaterialWrapper raw = MatManager.Instance == null ? null : MatManager.Instance.FindMaterial(rw.rawMatHash[m]);
-                        rw.SetMaterialWrapper(m, raw);
+                        if (m < taken.Length)
+                        {
+                            rw.SetMaterialWrapper(m, taken[m]);
+                        }
                     }
                     break;
                 case 1:
@@ -217,6 +227,23 @@ namespace Dranonor
                 CommandManager.Instance.Push(new CmdMaterialChange(new List<BaseObject>(objList), newHashs, oldHashs));
             }
             oldHashs = newHashs;
+            TakeMats();
+        }
+
+        void TakeMats()
+        {
+            takenMats.Clear();
+            for (int i = 0; i < objList.Count; i++)
+            {
+                RendererWrapper[] rws = objList[i].cachedRenderers;
+                for (int r = 0; r < rws.Length; r++)
+                {
+                    if (rws[r] != null && !takenMats.ContainsKey(rws[r]))
+                    {
+                        takenMats.Add(rws[r], rws[r].mats.ToArray());
+                    }
+                }
+            }
         }
 
         /// <summary>

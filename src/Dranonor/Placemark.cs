@@ -746,14 +746,14 @@ namespace Dranonor {
                         }
                         JsonData va = new JsonData();
                         va.SetJsonType(JsonType.Array);
-                        va.Add(dSize.x);
-                        va.Add(dSize.y);
+                        va.Add((double)dSize.x);
+                        va.Add((double)dSize.y);
                         values["drawSize"] = va;
                     } else {
                         JsonData va = new JsonData();
                         va.SetJsonType(JsonType.Array);
-                        va.Add(placemarkSize.x);
-                        va.Add(placemarkSize.y);
+                        va.Add((double)placemarkSize.x);
+                        va.Add((double)placemarkSize.y);
                         values["drawSize"] = va;
                     }
 

@@ -73,6 +73,35 @@ namespace Dranonor
         }
 
         /// <summary>
+        /// Writes the "bIdList" entry of one bundle of the library.
+        /// </summary>
+        protected void SaveBundleEntry(JsonWriter writer, string bundleId)
+        {
+            BundleObj bundle = BundleLibrary.Instance.FindBundleObj(bundleId);
+
+            // Each bundle entry is an array of id, version, title, size, type name and, for
+            // textures only, ext. Texture entries have an empty size and six elements; all
+            // other entries have five.
+            writer.WriteArrayStart();
+            writer.Write(bundle.id);
+            writer.Write(bundle.version);
+            writer.Write(bundle.title);
+            if (bundle.type == BundleType.Texture)
+            {
+                writer.Write(string.Empty);
+            } else
+            {
+                writer.Write(StringConverter.ToString(bundle.size));
+            }
+            writer.Write(bundle.type.ToString());
+            if (bundle.type == BundleType.Texture)
+            {
+                writer.Write(bundle.ext);
+            }
+            writer.WriteArrayEnd();
+        }
+
+        /// <summary>
         /// Returns the existing setting when one exists, so callers that re-create it keep
         /// previously set flags.
         /// </summary>

@@ -30,6 +30,13 @@ namespace Dranonor
         void Awake()
         {
             Instance = this;
+            // A blank prefab (one the project lacks) gets the hints box and its text.
+            if (transform.childCount == 0)
+            {
+                Transform box = new GameObject("Hints", typeof(RectTransform)).transform;
+                box.SetParent(transform, false);
+                new GameObject("Text").AddComponent<Text>().transform.SetParent(box, false);
+            }
             hints = transform.FindChild("Hints").gameObject;
             tipsText = transform.FindChild("Hints/Text").GetComponent<Text>();
 

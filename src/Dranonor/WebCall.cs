@@ -26,6 +26,7 @@ namespace Dranonor
         public void PreviewScene(string json)
         {
             SceneData.jsonString = json;
+            SceneData.jsonData = null;
             SceneManager.LoadScene("ViewScene");
         }
 
@@ -34,6 +35,7 @@ namespace Dranonor
         /// </summary>
         public void EditScene(string json)
         {
+            SceneData.jsonData = null;
             if (string.IsNullOrEmpty(json))
             {
                 SceneData.jsonString = string.Empty;

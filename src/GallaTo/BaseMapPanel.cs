@@ -41,6 +41,18 @@ namespace GallaTo
             Instance = this;
             BaseMapObject = new GameObject("BaseMapObject");
             isWebPlayer = true;
+            // A blank prefab (one the project lacks) gets the alpha slider (0 to 255), the scale
+            // button, the show toggle and the two objects that Hide swaps.
+            if (AlphaSlider == null)
+            {
+                AlphaSlider = new GameObject("AlphaSlider").AddComponent<Slider>();
+                AlphaSlider.maxValue = 255;
+                ButtonScale = new GameObject("ButtonScale").AddComponent<Button>();
+                buttonToggle = new GameObject("Toggle").AddComponent<Toggle>();
+                OtherGameObjects = new GameObject[] { new GameObject("Other0"), new GameObject("Other1") };
+                foreach (Component c in new Component[] { AlphaSlider, ButtonScale, buttonToggle, OtherGameObjects[0].transform, OtherGameObjects[1].transform })
+                    c.transform.SetParent(transform, false);
+            }
         }
 
 		// Use this for initialization

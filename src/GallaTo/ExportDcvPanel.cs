@@ -17,6 +17,23 @@ namespace GallaTo
         void Awake()
         {
             Instance = this;
+            // A blank prefab (one the project lacks) gets the three type toggles, one choice of a
+            // group, the whole scene first.
+            if (type1 == null)
+            {
+                ToggleGroup types = gameObject.AddComponent<ToggleGroup>();
+                Toggle[] made = new Toggle[3];
+                for (int i = 0; i < made.Length; i++)
+                {
+                    made[i] = new GameObject("type" + (i + 1)).AddComponent<Toggle>();
+                    made[i].transform.SetParent(transform, false);
+                    made[i].isOn = i == 0;
+                    made[i].group = types;
+                }
+                type1 = made[0];
+                type2 = made[1];
+                type3 = made[2];
+            }
         }
 
         public void Export() {

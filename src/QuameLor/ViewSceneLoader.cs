@@ -338,6 +338,170 @@ namespace QuameLor
             return fatherGO;
         }
 
+        /// <summary>
+        /// The viewer holds the walls, corners and rooms, and the placements and groups it merged,
+        /// only as combined meshes, so it writes the scene it loaded ("simplify" format) with what
+        /// its objects hold now: in each loaded floor, the placements, groups, routes, texts, way
+        /// points and lines that are objects are written from their current state (a destroyed one
+        /// is left out, a new one added), and the merged ones keep their loaded records. Their
+        /// bundle and material indices go on from the loaded tables, which new entries extend.
+        /// </summary>
+        public override string SaveJson()
+        {
+            if (SceneData.jsonData == null || !SceneData.jsonData.ContainsKey("simplify"))
+            {
+                return null;
+            }
+            JsonData scene = JsonMapper.ToObject(SceneData.jsonData.ToJson());
+            scene["baseObjIdx"] = ObjectManager.Instance.BaseIdx;
+            MatManager.Instance.SaveClear();
+            MatManager.Instance.willSaveMats.AddRange(MatManager.Instance.loadMats);
+            foreach (JsonData world in scene["objects"].Inst_Object.Values)
+            {
+                List<JsonData> plans = new List<JsonData>();
+                if (world.ContainsKey("plan"))
+                {
+                    plans.Add(world["plan"]);
+                }
+                if (world.ContainsKey("bds"))
+                {
+                    foreach (JsonData bd in world["bds"].Inst_Object.Values)
+                    {
+                        if (bd.ContainsKey("plans"))
+                        {
+                            plans.Add(bd["plans"]);
+                        }
+                    }
+                }
+                foreach (JsonData plansData in plans)
+                {
+                    foreach (KeyValuePair<string, JsonData> planData in plansData.Inst_Object)
+                    {
+                        SavePlanObjects(planData.Key, planData.Value);
+                    }
+                }
+            }
+
+            JsonWriter writer = new JsonWriter();
+            writer.WriteObjectStart();
+            writer.WritePropertyName("bIdList");
+            writer.WriteArrayStart();
+            for (int i = scene["bIdList"].Count; i < bundleIdUsedList.Count; i++)
+            {
+                SaveBundleEntry(writer, bundleIdUsedList[i]);
+            }
+            writer.WriteArrayEnd();
+            MatManager.Instance.Save(writer);
+            writer.WriteObjectEnd();
+            JsonData tables = JsonMapper.ToObject(writer.ToString());
+            for (int i = 0; i < tables["bIdList"].Count; i++)
+            {
+                scene["bIdList"].Add(tables["bIdList"][i]);
+            }
+            if (tables.ContainsKey("matList"))
+            {
+                scene["matList"] = tables["matList"];
+            }
+            return scene.ToJson();
+        }
+
+        /// <summary>
+        /// Brings one loaded floor's records of the viewer's objects up to date. A floor that is
+        /// not an object (a building whose floors wait to be loaded) keeps its records.
+        /// </summary>
+        private void SavePlanObjects(string planId, JsonData planData)
+        {
+            FloorPlan plan = ObjectManager.Instance.FindObject<FloorPlan>(planId);
+            if (plan == null)
+            {
+                return;
+            }
+            JsonData plcs = new JsonData();
+            plcs.SetJsonType(JsonType.Object);
+            if (planData.ContainsKey("plcs"))
+            {
+                foreach (KeyValuePair<string, JsonData> pair in planData["plcs"].Inst_Object)
+                {
+                    if (IsMerged(plan.delegateForPreviewCombine, pair.Key, pair.Value))
+                    {
+                        plcs[pair.Key] = pair.Value;
+                    }
+                }
+            }
+            foreach (Placement plc in plan.placementList)
+            {
+                if (plc.ShouldSaveJson && plc.GetBundleObj() != null)
+                {
+                    plcs[plc.ID] = SaveObject(plc);
+                }
+            }
+            SaveObjects(plan.groupList, plcs);
+            SetSection(planData, "plcs", plcs);
+            SetSection(planData, "routes", SaveObjects(plan.routeList, null));
+            SetSection(planData, "text3Ds", SaveObjects(plan.text3DList, null));
+            SetSection(planData, "wayPoints", SaveObjects(plan.wayPointList, null));
+            SetSection(planData, "pipeLines", SaveObjects(plan.pipeLineList, null));
+            SetSection(planData, "leakWaterLines", SaveObjects(plan.leakWaterLineList, null));
+            SetSection(planData, "curveLines", SaveObjects(plan.curveLineList, null));
+            SetSection(planData, "arrowLines", SaveObjects(plan.arrowLineList, null));
+            SetSection(planData, "arrowDataLines", SaveObjects(plan.arrowDataLineList, null));
+        }
+
+        /// <summary>
+        /// A "plcs" record the loader merged into the floor's meshes, or one of a class it skips.
+        /// </summary>
+        private static bool IsMerged(DelegateForPreviewCombine combined, string id, JsonData record)
+        {
+            string clsId = record["clsId"].ToString();
+            if (clsId == "3")
+            {
+                return combined != null && combined.Core_Placements.Exists(p => p.ID == id);
+            }
+            if (clsId == "4")
+            {
+                return combined != null && combined.Core_Groups.Exists(g => g.ID == id);
+            }
+            return clsId != "25";
+        }
+
+        private static JsonData SaveObject(BaseObject obj)
+        {
+            JsonWriter writer = new JsonWriter();
+            writer.WriteObjectStart();
+            obj.SaveJson(writer);
+            writer.WriteObjectEnd();
+            return JsonMapper.ToObject(writer.ToString());
+        }
+
+        private static JsonData SaveObjects<T>(List<T> objs, JsonData records) where T : BaseObject
+        {
+            if (records == null)
+            {
+                records = new JsonData();
+                records.SetJsonType(JsonType.Object);
+            }
+            foreach (T obj in objs)
+            {
+                records[obj.ID] = SaveObject(obj);
+            }
+            return records;
+        }
+
+        /// <summary>
+        /// An empty section is left out, as the editor leaves it out.
+        /// </summary>
+        private static void SetSection(JsonData planData, string key, JsonData records)
+        {
+            if (records.Count > 0)
+            {
+                planData[key] = records;
+            }
+            else if (planData.ContainsKey(key))
+            {
+                ((System.Collections.IDictionary)planData).Remove(key);
+            }
+        }
+
         public override IEnumerator DelayLoadJson()
         {
             // Only one fixed step is waited. Loading goes on afterwards whatever the string holds.

@@ -186,9 +186,9 @@ namespace GallaTo.Export.Class_GALVORIO
                     Vector3 p = CadPlacements[i].Position;
                     JsonData pData = new JsonData();
                     JsonData position = new JsonData();
-                    position.Add(p.x);
-                    position.Add(p.y);
-                    position.Add(p.z);
+                    position.Add((double)p.x);
+                    position.Add((double)p.y);
+                    position.Add((double)p.z);
                     pData["position"] = position;
                     placementsArray.Add(pData);
                 }
@@ -202,10 +202,10 @@ namespace GallaTo.Export.Class_GALVORIO
                 JsonData wallData = new JsonData();
                 JsonData startPos = new JsonData();
                 JsonData endPos = new JsonData();
-                startPos.Add(wall.StartPosition.x);
-                startPos.Add(wall.StartPosition.z);
-                endPos.Add(wall.EndPosition.x);
-                endPos.Add(wall.EndPosition.z);
+                startPos.Add((double)wall.StartPosition.x);
+                startPos.Add((double)wall.StartPosition.z);
+                endPos.Add((double)wall.EndPosition.x);
+                endPos.Add((double)wall.EndPosition.z);
                 wallData["start"] = startPos;
                 wallData["end"] = endPos;
                 wallsArray.Add(wallData);
@@ -225,21 +225,21 @@ namespace GallaTo.Export.Class_GALVORIO
                 {
                     Vector3 p = sPoints[j] + room.transform.position - center;
                     JsonData d = new JsonData();
-                    d.Add(p.x);
-                    d.Add(-p.z);
+                    d.Add((double)p.x);
+                    d.Add((double)(-p.z));
                     points.Add(d);
                 }
                 roomItem["points"] = points;
                 Vector3 offset = center - parentPos;
                 offset.y = 0;
                 JsonData offsetData = new JsonData();
-                offsetData.Add(offset.x);
-                offsetData.Add(offset.y);
-                offsetData.Add(offset.z);
+                offsetData.Add((double)offset.x);
+                offsetData.Add((double)offset.y);
+                offsetData.Add((double)offset.z);
                 JsonData parentPosition = new JsonData();
-                parentPosition.Add(parentPos.x);
-                parentPosition.Add(parentPos.y);
-                parentPosition.Add(parentPos.z);
+                parentPosition.Add((double)parentPos.x);
+                parentPosition.Add((double)parentPos.y);
+                parentPosition.Add((double)parentPos.z);
                 roomItem["parentPosition"] = parentPosition;
                 roomItem["offset"] = offsetData;
                 roomArray.Add(roomItem);

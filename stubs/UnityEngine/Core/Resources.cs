@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine: Resources. Assets are files under a resources folder that ships with the code
 // (Resources.Folder, by default <AppContext.BaseDirectory>/Resources), found by their path without extension:
 // images load as Texture2D (or Sprite), text and data files as TextAsset. An asset the folder lacks is a blank
-// placeholder: a prefab an empty GameObject named after it, a texture an empty Texture2D, and so on.
+// placeholder: a prefab an empty GameObject named after it, a texture an empty Texture2D, a skin one of blank
+// styles, and so on.
+// A prefab that the code takes apart (its children, their components) ships as a ".prefab" text file, one
+// object a line: its depth by two-space indent, its name, then after ':' the names of its components.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -228,12 +231,46 @@ namespace UnityEngine
                 }
                 return type.IsInstanceOfType(tex) ? tex : null;
             }
+            if (string.Equals(ext, ".prefab", StringComparison.OrdinalIgnoreCase) && (type == typeof(GameObject) || type == typeof(Object)))
+                return ReadPrefab(System.Text.Encoding.UTF8.GetString(bytes), name, file);
             if (type == typeof(TextAsset) || type == typeof(Object))
             {
-                if (string.Equals(ext, ".prefab", StringComparison.OrdinalIgnoreCase) && type == typeof(Object)) return null;
                 return new TextAsset(bytes, name);
             }
             return null;
+        }
+
+        // The hierarchy a ".prefab" file lists: the first line is the root (named after the asset), each
+        // deeper-indented line a child of the nearest line above it with less indent. Lines starting with '#'
+        // are comments.
+        static GameObject ReadPrefab(string text, string name, string file)
+        {
+            GameObject root = null;
+            List<KeyValuePair<int, GameObject>> stack = new List<KeyValuePair<int, GameObject>>();
+            foreach (string raw in text.Split('\n'))
+            {
+                string line = raw.TrimEnd('\r', ' ', '\t');
+                string body = line.TrimStart(' ');
+                if (body.Length == 0 || body[0] == '#') continue;
+                int depth = (line.Length - body.Length) / 2;
+                int colon = body.IndexOf(':');
+                string objName = (colon < 0 ? body : body.Substring(0, colon)).Trim();
+                GameObject go = GameObject.CreateAsset(root == null ? name : objName);
+                if (colon >= 0)
+                {
+                    foreach (string c in body.Substring(colon + 1).Split(new[] { ' ', '\t', ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        Type t = Cloner.FindType("UnityEngine." + c) ?? Cloner.FindType(c);
+                        if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogWarning("Resources: " + file + ": no component " + c);
+                        else go.AddComponent(t);
+                    }
+                }
+                while (stack.Count > 0 && stack[stack.Count - 1].Key >= depth) stack.RemoveAt(stack.Count - 1);
+                if (root == null) root = go;
+                else go.transform.SetParent((stack.Count > 0 ? stack[stack.Count - 1].Value : root).transform, false);
+                stack.Add(new KeyValuePair<int, GameObject>(depth, go));
+            }
+            return root;
         }
 
         static readonly HashSet<Object> s_Placeholders = new HashSet<Object>();
@@ -250,6 +287,19 @@ namespace UnityEngine
             if (p.StartsWith("shaders/") || p.Contains("/shaders/")) return typeof(Shader);
             if (p.StartsWith("fonts/") || p.Contains("/fonts/")) return typeof(Font);
             return typeof(Texture2D);
+        }
+
+        // Skins are read by the index of their custom styles (a panel's own boxes, buttons, ...), so a skin the
+        // folder lacks holds blank custom styles, more than any skin of the project has.
+        const int BlankSkinCustomStyles = 64;
+
+        static GUISkin BlankSkin()
+        {
+            GUISkin skin = new GUISkin();
+            GUIStyle[] styles = new GUIStyle[BlankSkinCustomStyles];
+            for (int i = 0; i < styles.Length; i++) styles[i] = new GUIStyle { name = "custom" + i };
+            skin.customStyles = styles;
+            return skin;
         }
 
         static Object Placeholder(string path, Type type)
@@ -269,6 +319,7 @@ namespace UnityEngine
             else if (type == typeof(Material)) o = new Material(Shader.Find("Standard"));
             else if (type == typeof(Shader)) o = Shader.Find(path);
             else if (type == typeof(Cubemap)) o = new Cubemap(1, TextureFormat.RGBA32, false);
+            else if (type == typeof(GUISkin)) o = BlankSkin();
             else if (typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = GameObject.CreateAsset(name);

@@ -36,10 +36,10 @@ namespace GallaTo.Export.Class_3
                 }
                 Vector3 p = points[i];
                 JsonData d = new JsonData();
-                d.Add(p.x);
-                d.Add(p.y);
-                d.Add(-p.z);
-                d.Add(curLength);
+                d.Add((double)p.x);
+                d.Add((double)p.y);
+                d.Add((double)(-p.z));
+                d.Add((double)curLength);
                 pointList.Add(d);
             }
             extendMap["pointList"] = pointList;

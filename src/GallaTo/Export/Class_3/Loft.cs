@@ -53,9 +53,9 @@ namespace GallaTo.Export.Class_3
             {
                 Vector2 p = sectionPoints[i];
                 JsonData d = new JsonData();
-                d.Add(p.x);
+                d.Add((double)p.x);
                 d.Add(0);
-                d.Add(p.y);
+                d.Add((double)p.y);
                 list.Add(d);
             }
             return list;
@@ -68,9 +68,9 @@ namespace GallaTo.Export.Class_3
             {
                 Vector3 p = points[i];
                 JsonData d = new JsonData();
-                d.Add(p.x);
-                d.Add(p.y);
-                d.Add(-p.z);
+                d.Add((double)p.x);
+                d.Add((double)p.y);
+                d.Add((double)(-p.z));
                 d.Add(0);
                 list.Add(d);
             }

@@ -76,13 +76,13 @@ namespace GallaTo.Export.Class_3
         private JsonData GetManualData()
         {
             JsonData list = new JsonData();
-            list.Add(volume.x);
-            list.Add(volume.y);
-            list.Add(volume.z);
-            list.Add(color.r * 255);
-            list.Add(color.g * 255);
-            list.Add(color.b * 255);
-            list.Add(color.a * 255);
+            list.Add((double)volume.x);
+            list.Add((double)volume.y);
+            list.Add((double)volume.z);
+            list.Add((double)(color.r * 255));
+            list.Add((double)(color.g * 255));
+            list.Add((double)(color.b * 255));
+            list.Add((double)(color.a * 255));
             return list;
         }
 

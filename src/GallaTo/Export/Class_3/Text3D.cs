@@ -30,9 +30,9 @@ namespace GallaTo.Export.Class_3
             JsonData map = new JsonData();
             JsonData colour = new JsonData();
             Color c = uText3D.GetColor();
-            colour.Add(c.r);
-            colour.Add(c.g);
-            colour.Add(c.b);
+            colour.Add((double)c.r);
+            colour.Add((double)c.g);
+            colour.Add((double)c.b);
             map["sceneBlend"] = true;
             map["fontShadow"] = false;
             map["text"] = uText3D.Text;

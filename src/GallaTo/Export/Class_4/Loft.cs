@@ -46,9 +46,9 @@ namespace GallaTo.Export.Class_4
             {
                 Vector2 sectionPoint = sectionPoints[i];
                 JsonData data = new JsonData();
-                data.Add(sectionPoint.x);
+                data.Add((double)sectionPoint.x);
                 data.Add(0);
-                data.Add(sectionPoint.y);
+                data.Add((double)sectionPoint.y);
                 sectionPointList.Add(data);
             }
 
@@ -58,9 +58,9 @@ namespace GallaTo.Export.Class_4
             {
                 Vector3 point = points[i];
                 JsonData data = new JsonData();
-                data.Add(point.x);
-                data.Add(point.y);
-                data.Add(-point.z);
+                data.Add((double)point.x);
+                data.Add((double)point.y);
+                data.Add((double)(-point.z));
                 data.Add(0);
                 pointListData.Add(data);
             }
@@ -129,9 +129,9 @@ namespace GallaTo.Export.Class_4
             {
                 Vector2 sectionPoint = sectionPoints[i];
                 JsonData data = new JsonData();
-                data.Add(sectionPoint.x);
+                data.Add((double)sectionPoint.x);
                 data.Add(0);
-                data.Add(sectionPoint.y);
+                data.Add((double)sectionPoint.y);
                 sectionPointList.Add(data);
             }
 
@@ -139,9 +139,9 @@ namespace GallaTo.Export.Class_4
             {
                 Vector3 point = points[i];
                 JsonData data = new JsonData();
-                data.Add(point.x);
-                data.Add(point.y);
-                data.Add(-point.z);
+                data.Add((double)point.x);
+                data.Add((double)point.y);
+                data.Add((double)(-point.z));
                 data.Add(0);
                 pointListData.Add(data);
             }
@@ -201,10 +201,10 @@ namespace GallaTo.Export.Class_4
                 }
                 Vector3 point = points[i];
                 JsonData data = new JsonData();
-                data.Add(point.x);
-                data.Add(point.y);
-                data.Add(-point.z);
-                data.Add(lastPointLength);
+                data.Add((double)point.x);
+                data.Add((double)point.y);
+                data.Add((double)(-point.z));
+                data.Add((double)lastPointLength);
                 pointListData.Add(data);
             }
             extendData["pointList"] = pointListData;

@@ -98,13 +98,13 @@ namespace GallaTo.Export.Class_4
             {
                 JsonData manualData = new JsonData();
 
-                manualData.Add(volume.x);
-                manualData.Add(volume.y);
-                manualData.Add(volume.z);
-                manualData.Add(color.r * 255f);
-                manualData.Add(color.g * 255f);
-                manualData.Add(color.b * 255f);
-                manualData.Add(color.a * 255f);
+                manualData.Add((double)volume.x);
+                manualData.Add((double)volume.y);
+                manualData.Add((double)volume.z);
+                manualData.Add((double)(color.r * 255f));
+                manualData.Add((double)(color.g * 255f));
+                manualData.Add((double)(color.b * 255f));
+                manualData.Add((double)(color.a * 255f));
 
                 return manualData;
             }

@@ -27,9 +27,9 @@ namespace GallaTo.Export.Class_4
             JsonData data = new JsonData();
             JsonData fontColourData = new JsonData();
             Color color = uText3D.GetColor();
-            fontColourData.Add(color.r);
-            fontColourData.Add(color.g);
-            fontColourData.Add(color.b);
+            fontColourData.Add((double)color.r);
+            fontColourData.Add((double)color.g);
+            fontColourData.Add((double)color.b);
             data["sceneBlend"] = true;
             data["fontShadow"] = false;
             data["text"] = uText3D.Text;

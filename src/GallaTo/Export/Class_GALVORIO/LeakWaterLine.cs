@@ -41,10 +41,10 @@ namespace GallaTo.Export.Class_GALVORIO
                 }
                 Vector3 p = this.points[i];
                 JsonData d = new LitJson.JsonData();
-                d.Add(p.x);
-                d.Add(p.y);
-                d.Add(-p.z);
-                d.Add(curLenght);
+                d.Add((double)p.x);
+                d.Add((double)p.y);
+                d.Add((double)(-p.z));
+                d.Add((double)curLenght);
                 pPointList.Add(d);
             }
 

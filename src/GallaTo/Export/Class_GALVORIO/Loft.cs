@@ -51,9 +51,9 @@ namespace GallaTo.Export.Class_GALVORIO
             {
                 Vector2 p = sectionPoints[i];
                 JsonData d = new LitJson.JsonData();
-                d.Add(p.x);
+                d.Add((double)p.x);
                 d.Add(0);
-                d.Add(p.y);
+                d.Add((double)p.y);
                 sPointList.Add(d);
             }
             // Each point is x, y, -z, plus a fourth slot fixed at 0; LeakWaterLine fills that slot
@@ -62,9 +62,9 @@ namespace GallaTo.Export.Class_GALVORIO
             {
                 Vector3 p = points[i];
                 JsonData d = new LitJson.JsonData();
-                d.Add(p.x);
-                d.Add(p.y);
-                d.Add(-p.z);
+                d.Add((double)p.x);
+                d.Add((double)p.y);
+                d.Add((double)(-p.z));
                 d.Add(0);
                 pPointList.Add(d);
             }

@@ -97,13 +97,13 @@ namespace GallaTo.Export.Class_GALVORIO
             LitJson.JsonData GetManualData()
             {
                 JsonData data = new LitJson.JsonData();
-                data.Add(volume.x);
-                data.Add(volume.y);
-                data.Add(volume.z);
-                data.Add(color.r * 255);
-                data.Add(color.g * 255);
-                data.Add(color.b * 255);
-                data.Add(color.a * 255);
+                data.Add((double)volume.x);
+                data.Add((double)volume.y);
+                data.Add((double)volume.z);
+                data.Add((double)(color.r * 255));
+                data.Add((double)(color.g * 255));
+                data.Add((double)(color.b * 255));
+                data.Add((double)(color.a * 255));
                 return data;
             }
 

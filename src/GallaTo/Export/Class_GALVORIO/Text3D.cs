@@ -30,9 +30,9 @@ namespace GallaTo.Export.Class_GALVORIO
             JsonData color = new JsonData();
             Color c = uText3D.GetColor();
             // Font colour stays in 0–1 with no alpha, unlike the 0–255 strings elsewhere.
-            color.Add(c.r);
-            color.Add(c.g);
-            color.Add(c.b);
+            color.Add((double)c.r);
+            color.Add((double)c.g);
+            color.Add((double)c.b);
             data["sceneBlend"] = true;
             data["fontShadow"] = false;
             data["text"] =uText3D.Text;

@@ -183,15 +183,15 @@ namespace GallaTo.Export.Class_GALVORIOData
         private LitJson.JsonData GetManualData()
         {
             LitJson.JsonData manualData = new LitJson.JsonData();
-            manualData.Add(volume.x);
-            manualData.Add(volume.y);
-            manualData.Add(volume.z);
+            manualData.Add((double)volume.x);
+            manualData.Add((double)volume.y);
+            manualData.Add((double)volume.z);
 
             // Colour channels go from 0–1 to 0–255, so the default red becomes 255, 0, 0, 255.
-            manualData.Add(color.r * 255);
-            manualData.Add(color.g * 255);
-            manualData.Add(color.b * 255);
-            manualData.Add(color.a * 255);
+            manualData.Add((double)(color.r * 255));
+            manualData.Add((double)(color.g * 255));
+            manualData.Add((double)(color.b * 255));
+            manualData.Add((double)(color.a * 255));
             return manualData;
         }
         override public void Export(ref LitJson.JsonData data)

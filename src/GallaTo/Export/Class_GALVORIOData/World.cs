@@ -60,9 +60,9 @@ namespace GallaTo.Export.Class_GALVORIOData
                     JsonData pData = new JsonData();
                     JsonData pos = new JsonData();
                     // Raw 3D world position, with Z not negated.
-                    pos.Add(placement.Position.x);
-                    pos.Add( placement.Position.y);
-                    pos.Add(placement.Position.z);
+                    pos.Add((double)placement.Position.x);
+                    pos.Add((double)( placement.Position.y));
+                    pos.Add((double)placement.Position.z);
                     pData["position"] = pos;
                     placementsArray.Add(pData);
                 }
@@ -77,10 +77,10 @@ namespace GallaTo.Export.Class_GALVORIOData
                 JsonData startPos = new JsonData();
                 JsonData endPos = new JsonData();
                 // Walls use X and raw Z, while rooms below use X and -Z.
-                startPos.Add(wall.StartPosition.x);
-                startPos.Add(wall.StartPosition.z);
-                endPos.Add(wall.EndPosition.x);
-                endPos.Add(wall.EndPosition.z);
+                startPos.Add((double)wall.StartPosition.x);
+                startPos.Add((double)wall.StartPosition.z);
+                endPos.Add((double)wall.EndPosition.x);
+                endPos.Add((double)wall.EndPosition.z);
                 wallData["start"] = startPos;
                 wallData["end"] = endPos;
                 wallsArray.Add(wallData);
@@ -97,24 +97,24 @@ namespace GallaTo.Export.Class_GALVORIOData
                 {
                     Vector3 p = sPoints[j];
                     JsonData d = new JsonData();
-                    d.Add(p.x);
-                    d.Add(-p.z);
+                    d.Add((double)p.x);
+                    d.Add((double)(-p.z));
                     points.Add(d);
                 }
                 roomItem["points"] = points;
                 Vector3 realPos = room.Center;
                 JsonData realPosData = new JsonData();
-                realPosData.Add(realPos.x);
-                realPosData.Add(-realPos.z);
+                realPosData.Add((double)realPos.x);
+                realPosData.Add((double)(-realPos.z));
                 JsonData offset = new JsonData();
                 // Offset and parent position are written as plain 3D values with no axis change.
-                offset.Add(room.Offset.x);
-                offset.Add(room.Offset.y);
-                offset.Add(room.Offset.z);
+                offset.Add((double)room.Offset.x);
+                offset.Add((double)room.Offset.y);
+                offset.Add((double)room.Offset.z);
                 JsonData parentPosition = new JsonData();
-                parentPosition.Add(room.Parent.Position.x);
-                parentPosition.Add(room.Parent.Position.y);
-                parentPosition.Add(room.Parent.Position.z);
+                parentPosition.Add((double)room.Parent.Position.x);
+                parentPosition.Add((double)room.Parent.Position.y);
+                parentPosition.Add((double)room.Parent.Position.z);
                 roomItem["parentPosition"] = parentPosition;
                 roomItem["offset"] = offset;
                 roomArray.Add(roomItem);

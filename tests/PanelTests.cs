@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Dranonor;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+/// <summary>
+/// Panels, menus and widgets: the panels the editor and the viewer make at start, the property
+/// panel's edit of a selected object, a prompt shown and taken down, and the panels' layout when
+/// the screen changes.
+/// </summary>
+public class PanelTests
+{
+    readonly ITestOutputHelper output;
+    readonly List<string> errors = new List<string>();
+
+    public PanelTests(ITestOutputHelper output)
+    {
+        this.output = output;
+    }
+
+    void Collect(string message, string stack, LogType type)
+    {
+        if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
+            errors.Add(type + ": " + message + "\n" + stack);
+    }
+
+    /// <summary>
+    /// Runs the job with the errors and exceptions it logs collected (the stand-in logs those of
+    /// Start, Update, SendMessage and coroutines), then asserts there were none.
+    /// </summary>
+    void NoErrorsWhile(Action job)
+    {
+        Application.logMessageReceived += Collect;
+        try
+        {
+            job();
+        }
+        finally
+        {
+            Application.logMessageReceived -= Collect;
+            GUI.FocusControl(string.Empty);
+        }
+        foreach (string e in errors) output.WriteLine(e);
+        Assert.True(errors.Count == 0, errors.Count + " error(s) logged, first: " + (errors.Count > 0 ? errors[0] : string.Empty));
+    }
+
+    /// <summary>The engine's GUI pass: GUIManager draws the enabled panels by depth.</summary>
+    static void GuiPass()
+    {
+        GUIManager.Instance.SendMessage("OnGUI");
+    }
+
+    static void SelectByPage(BaseObject obj)
+    {
+        Harness.Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"" + obj.ID + "\"]}");
+    }
+
+    /// <summary>
+    /// Edits a row of the property panel as the user does: focus its field, type (the text its
+    /// field gives back), click away. The passes draw the property panel as GUIManager does while
+    /// its tab is open (the tab is a click, which a headless player has not).
+    /// </summary>
+    static void EditPropertyRow(object warper, string member, object typed)
+    {
+        PropertyInfo prop = warper.GetType().GetProperty(member);
+        PropAttribute row = (PropAttribute)prop.GetCustomAttributes(typeof(PropAttribute), false)[0];
+        GallaTo.PropPanel panel = GallaTo.PropPanel.Instance;
+
+        GUI.FocusControl(Language.get(row.Title));
+        panel.DrawPanel();
+        prop.SetValue(warper, typed);
+        panel.DrawPanel();
+        GUI.FocusControl(string.Empty);
+        panel.DrawPanel();
+    }
+
+    [Fact]
+    public void EditorStartsWithItsPanelsMadeAndDrawable()
+    {
+        EngineLoop.Reset();
+        NoErrorsWhile(() =>
+        {
+            Harness.Start("edit", "scene.json");
+            EngineLoop.RunFrames(100);
+            GuiPass();
+
+            Assert.NotNull(GUIManager.Instance);
+            Assert.NotNull(GallaTo.MainPanel.Instance);
+            Assert.NotNull(GallaTo.CatalogPanel.Instance);
+            Assert.NotNull(ToolBoxPanel.Instance);
+            Assert.NotNull(GallaTo.PropPanel.Instance);
+            Assert.NotNull(GallaTo.UndoPanel.Instance);
+            Assert.NotNull(PromptPanel.Instance);
+            Assert.NotNull(TooltipPanel.Instance);
+            Assert.NotNull(InfoPushPanel.Instance);
+            Assert.NotNull(AlertPanel.Instance);
+            Assert.NotNull(GallaTo.AutoSavePanel.Instance);
+        });
+    }
+
+    [Fact]
+    public void ViewerStartsWithItsPanelsMadeAndDrawable()
+    {
+        EngineLoop.Reset();
+        NoErrorsWhile(() =>
+        {
+            Harness.Start("view");
+            EngineLoop.RunFrames(100);
+            GuiPass();
+
+            Assert.NotNull(GUIManager.Instance);
+            Assert.NotNull(QuameLor.LevelPanel.Instance);
+            Assert.NotNull(Switch3DPanel.Instance);
+            Assert.NotNull(PromptPanel.Instance);
+            Assert.NotNull(TooltipPanel.Instance);
+            Assert.NotNull(InfoPushPanel.Instance);
+            Assert.NotNull(AlertPanel.Instance);
+            Assert.NotNull(SearchPage.Instance);
+        });
+    }
+
+    [Fact]
+    public void PropertyPanelSetsTheSelectedPlacementsUserIdWhenItsFieldLosesFocus()
+    {
+        Harness.Start("edit", "scene.json");
+        NoErrorsWhile(() =>
+        {
+            Placement box = (Placement)UserObjectManager.Instance.FindObject("box0");
+            SelectByPage(box);
+            BaseApp.Instance.ShowPropPanel(true);
+
+            object warper = GallaTo.PropWarper.GetPropWarper(box);
+            Assert.Equal("box0", warper.GetType().GetProperty("UserID").GetValue(warper));
+            EditPropertyRow(warper, "UserID", " crate7 ");
+
+            Assert.Equal("crate7", box.UserID);
+            Assert.Same(box, UserObjectManager.Instance.FindObject("crate7"));
+        });
+    }
+
+    [Theory]
+    [InlineData("box0", "box1", true)]   // held by another object: refused, with a notice
+    [InlineData("  ", "", false)]        // blank: the custom ID is cleared
+    public void PropertyPanelUserIdEditRefusesATakenIdAndClearsOnBlank(string typed, string kept, bool notice)
+    {
+        Harness.Start("edit", "scene.json");
+        Harness.Send("SetCommand [{\"cmd\":\"CreatePlacement\",\"id\":\"box1\",\"uid\":\"box1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}]");
+        NoErrorsWhile(() =>
+        {
+            BaseObject other = UserObjectManager.Instance.FindObject("box0");
+            Placement box = (Placement)UserObjectManager.Instance.FindObject("box1");
+            SelectByPage(box);
+            BaseApp.Instance.ShowPropPanel(true);
+
+            object warper = GallaTo.PropWarper.GetPropWarper(box);
+            EditPropertyRow(warper, "UserID", typed);
+
+            Assert.Equal(kept, box.UserID);
+            Assert.Same(other, UserObjectManager.Instance.FindObject("box0"));
+            Assert.Equal(notice, InfoPushPanel.Instance.gameObject.activeSelf);
+            if (notice)
+            {
+                Assert.Equal(kept, warper.GetType().GetProperty("UserID").GetValue(warper));
+                Assert.NotNull(other.GetComponent<ColorFlash>());
+            }
+        });
+    }
+
+    [Fact]
+    public void StartPromptHidesItselfAndTheWallToolsPromptStaysUntilTheToolIsLeft()
+    {
+        Harness.Start("edit", "scene.json");
+        NoErrorsWhile(() =>
+        {
+            // The mouse hint comes up once the progress bar is gone, for 10 seconds.
+            Assert.True(EngineLoop.RunUntil(() => PromptPanel.Instance.isShow, 200));
+            EngineLoop.RunFrames((int)(9.5f / EngineLoop.FrameStep));
+            Assert.True(PromptPanel.Instance.isShow);
+            EngineLoop.RunFrames((int)(1f / EngineLoop.FrameStep));
+            Assert.False(PromptPanel.Instance.isShow);
+
+            Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"DrawNormalWallState\"}");
+            Assert.True(PromptPanel.Instance.isShow);
+            GuiPass();
+            EngineLoop.RunFrames((int)(12f / EngineLoop.FrameStep));
+            Assert.True(PromptPanel.Instance.isShow);
+
+            Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"SelectState\"}");
+            Assert.False(PromptPanel.Instance.isShow);
+        });
+    }
+
+    [Fact]
+    public void ScreenSizeChangeLaysThePanelsAndTheEditorsViewportOutAgain()
+    {
+        Harness.Start("edit", "scene.json");
+        // The panels slide in and the viewport shrinks to the work area in the first 2 seconds.
+        EngineLoop.RunFrames((int)(3f / EngineLoop.FrameStep));
+        int width = Screen.width, height = Screen.height;
+        try
+        {
+            NoErrorsWhile(() =>
+            {
+                Screen.SetResolution(1280, 720, false);
+                EngineLoop.RunFrame();
+
+                Assert.Equal(1280f, GallaTo.PropPanel.Instance.PanelRect.xMax);
+                Rect work = new Rect(0, 0, 1280 - BaseApp.Instance.GetCatalogPanelWidth() + 1, 720 - BaseApp.Instance.GetMainPanelHeight() + 5);
+                Assert.Equal(work, Camera.main.pixelRect);
+            });
+        }
+        finally
+        {
+            Screen.SetResolution(width, height, false);
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Dranonor;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The scene model: walls that close a room get the room with its floor and ceiling, a scene file with
+/// a building, a floor plan, walls and a room loads in the editor and saves back the same objects, and
+/// the text forms the scene files hold.
+/// </summary>
+public class SceneModelTests
+{
+    // The page creates the building and its first floor plan and enters the plan, as the building tool does.
+    const string BuildingAndPlan =
+        "SetCommand [{\"cmd\":\"CreateBuilding\",\"id\":\"bd1\"}," +
+        "{\"cmd\":\"CreateFloorPlan\",\"id\":\"fp1\",\"name\":\"F1\",\"height\":\"0\",\"bID\":\"bd1\"}," +
+        "{\"cmd\":\"ChangeObjectLevel\",\"id\":\"fp1\"}]";
+
+    /// <summary>
+    /// Draws walls on the current floor plan as the wall tools do (one command group: the walls corner
+    /// to corner, sharing the corners that stand at one point, then the rooms generated). Each polyline
+    /// is "x,z x,z ..." in metres; polylines are separated by '|'.
+    /// </summary>
+    static void DrawWalls(string polylines)
+    {
+        List<Wall> walls = new List<Wall>();
+        CommandManager.Instance.Begin("Create Wall");
+        foreach (string line in polylines.Split('|'))
+        {
+            Vector3[] points = line.Split(' ').Select(p => p.Split(',')).Select(xz => new Vector3(
+                float.Parse(xz[0], CultureInfo.InvariantCulture), 0f, float.Parse(xz[1], CultureInfo.InvariantCulture))).ToArray();
+            for (int i = 0; i + 1 < points.Length; i++)
+            {
+                walls.Add(GallaTo.CmdUtil.CreateWallByCmd(points[i], points[i + 1], true));
+            }
+        }
+        GallaTo.CmdUtil.GenerateAllRoomsByCmd(walls);
+        CommandManager.Instance.Commit();
+    }
+
+    static List<Room> BuiltRooms(Dranonor.FloorPlan plan)
+    {
+        return plan.roomList.Where(r => r.ShouldBuild).OrderBy(r => r.Area).ToList();
+    }
+
+    /// <summary>The scene JSON the page receives for "GetInfo SceneJson".</summary>
+    static JsonData SavedScene()
+    {
+        string page = Harness.SendAndCapture("GetInfo SceneJson").Trim();
+        Match m = Regex.Match(page, @"^uModel\.GetInfoCallbackFunc\((.*)\)$", RegexOptions.Singleline);
+        Assert.True(m.Success, page);
+        return JsonMapper.ToObject((string)JsonMapper.ToObject("[" + m.Groups[1].Value + "]")[0]);
+    }
+
+    /// <summary>JSON text with the keys of every object sorted, so two trees compare as text.</summary>
+    static string Canonical(JsonData d)
+    {
+        if (d == null) return "null";
+        if (d.IsObject)
+        {
+            StringBuilder sb = new StringBuilder("{");
+            foreach (string k in d.Keys.OrderBy(k => k, StringComparer.Ordinal))
+            {
+                sb.Append(System.Text.Json.JsonSerializer.Serialize(k)).Append(':').Append(Canonical(d[k])).Append(',');
+            }
+            return sb.Append('}').ToString();
+        }
+        if (d.IsArray)
+        {
+            StringBuilder sb = new StringBuilder("[");
+            for (int i = 0; i < d.Count; i++) sb.Append(Canonical(d[i])).Append(',');
+            return sb.Append(']').ToString();
+        }
+        return d.ToJson();
+    }
+
+    [Fact]
+    public void WallsThatCloseARectangleGetARoomWithItsFloorAndCeiling()
+    {
+        Harness.Start("edit");
+        Harness.Send(BuildingAndPlan);
+        Dranonor.FloorPlan plan = ObjectManager.Instance.FindObject<Dranonor.FloorPlan>("fp1");
+        Assert.Same(plan, Dranonor.FloorPlan.current);
+
+        DrawWalls("0,0 4,0 4,3 0,3 0,0");
+
+        Assert.Equal(4, plan.wallList.Count);
+        Assert.Equal(4, plan.cornerList.Count);
+        Room room = Assert.Single(BuiltRooms(plan));
+        Assert.Equal(12.0, room.Area, 6);
+        Assert.Same(plan, room.ParentObject);
+        Floor floor = room.GetFloor();
+        Ceiling ceiling = room.GetCeiling();
+        Assert.NotNull(floor);
+        Assert.NotNull(ceiling);
+        Assert.Same(room, floor.ParentObject);
+        Assert.Same(room, ceiling.ParentObject);
+        // The rectangle is two triangles over its four corners.
+        Mesh floorMesh = floor.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(4, floorMesh.vertexCount);
+        Assert.Equal(6, floorMesh.triangles.Length);
+
+        JsonData saved = SavedScene()["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"];
+        Assert.Equal(4, saved["walls"].Count);
+        JsonData savedRoom = saved["rooms"][room.ID];
+        Assert.Equal(floor.ID, savedRoom["floor"]["id"].ToString());
+        Assert.Equal(ceiling.ID, savedRoom["ceiling"]["id"].ToString());
+        Assert.Equal(4, savedRoom["points"].Count);
+    }
+
+    [Theory]
+    // Three sides leave the rectangle open: no room.
+    [InlineData("0,0 4,0 4,3 0,3", "")]
+    // A wall from side to side splits the rectangle into two rooms.
+    [InlineData("0,0 1,0 4,0 4,3 1,3 0,3 0,0|1,0 1,3", "3 9")]
+    // A closed set of walls standing free inside another is a room, and a hole in the room around it.
+    [InlineData("0,0 6,0 6,4 0,4 0,0|2,1 4,1 4,3 2,3 2,1", "4 20")]
+    public void RoomsAreTheAreasTheWallsClose(string walls, string areas)
+    {
+        Harness.Start("edit");
+        Harness.Send(BuildingAndPlan);
+        Dranonor.FloorPlan plan = ObjectManager.Instance.FindObject<Dranonor.FloorPlan>("fp1");
+
+        DrawWalls(walls);
+
+        string found = string.Join(" ", BuiltRooms(plan).Select(r => Math.Round(r.Area, 6).ToString(CultureInfo.InvariantCulture)));
+        Assert.Equal(areas, found);
+    }
+
+    [Fact]
+    public void ASceneWithABuildingFloorPlanWallsAndARoomLoadsAndSavesBackTheSameObjects()
+    {
+        string file = Path.Combine(AppContext.BaseDirectory, "data", "scene_rooms.json");
+        JsonData original = JsonMapper.ToObject(File.ReadAllText(file));
+
+        Harness.Start("edit", file);
+
+        Building building = ObjectManager.Instance.FindObject<Building>("bd1");
+        Dranonor.FloorPlan plan = ObjectManager.Instance.FindObject<Dranonor.FloorPlan>("fp1");
+        Room room = ObjectManager.Instance.FindObject<Room>("14");
+        Assert.NotNull(building);
+        Assert.Same(building, plan.ParentObject);
+        Assert.Equal(4, plan.wallList.Count);
+        Assert.Same(plan, room.ParentObject);
+        Assert.Equal("16", room.GetFloor().ID);
+        Assert.Equal("17", room.GetCeiling().ID);
+        Assert.Equal(12.0, room.Area, 6);
+
+        JsonData saved = SavedScene();
+        Assert.Equal(Canonical(original["objects"]), Canonical(saved["objects"]));
+    }
+
+    [Fact]
+    public void SceneTextFormsReadBackAsTheLoadersUseThem()
+    {
+        CultureInfo old = CultureInfo.CurrentCulture;
+        // A culture that writes decimal commas must not change the files' forms.
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Assert.Equal("10.5,0,-3.25", StringConverter.ToString(new Vector3(10.5f, 0f, -3.25f)));
+            Assert.Equal(new Vector3(10.5f, 0f, -3.25f), StringConverter.ParseVector3("10.5,0,-3.25"));
+            Assert.Equal(new Vector2(0.6f, 0.6f), StringConverter.ParseVector2("0.6,0.6"));
+            Assert.Equal("0,0,0,1", StringConverter.ToString(Quaternion.identity));
+            Assert.Equal(Quaternion.identity, StringConverter.ParseQuaternion(""));
+
+            // Values that have no short decimal form come back exactly.
+            Vector3 v = new Vector3(1f / 3f, 0.1f, -123456.79f);
+            Assert.Equal(v, StringConverter.ParseVector3(StringConverter.ToString(v)));
+            Quaternion q = Quaternion.Euler(0f, 37f, 0f);
+            Quaternion qBack = StringConverter.ParseQuaternion(StringConverter.ToString(q));
+            Assert.Equal(new Vector4(q.x, q.y, q.z, q.w), new Vector4(qBack.x, qBack.y, qBack.z, qBack.w));
+
+            // A colour without alpha is opaque; an HTML colour reads its alpha too.
+            Assert.Equal(new Color(1f, 0.5f, 0f, 1f), StringConverter.ParseColor("1,0.5,0"));
+            Assert.Equal(new Color(1f, 0f, 0f, 128f / 255f), StringConverter.ParseColor("#FF000080"));
+            // The engine's own form, as Vector3.ToString writes it.
+            Assert.Equal(new Vector3(1f, 2f, 3f), StringConverter.ParseVector3("(1.0, 2.0, 3.0)"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = old;
+        }
+    }
+}
