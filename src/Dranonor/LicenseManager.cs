@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
-using LitJson;
 using UnityEngine;
 
 namespace Dranonor
@@ -28,7 +27,6 @@ namespace Dranonor
         private int allowedVideoProbes = 0;
         private int allowedReceiveData = 0;
         private bool answered = false;
-        private string answerMessage = string.Empty;
 
         /// <summary>
         /// Seconds between checks while enabled and over the allowance.
@@ -73,104 +71,17 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// Reads the server's answer (JSON, or JSONP wrapping it). The allowances stay at zero: a
-        /// refusal says so, and a grant cannot be verified against key in this build.
+        /// Reads the licence server's answer. A grant can't be verified in this build, so every answer,
+        /// and no answer, leaves no allowance.
         /// </summary>
         public void FromJson(string licenseString, string key)
         {
             answered = true;
             allowedVideoProbes = 0;
             allowedReceiveData = 0;
-            answerMessage = string.Empty;
-
-            string json = StripJsonp(licenseString);
-            if (string.IsNullOrEmpty(json))
-            {
-                answerMessage = "no answer from the licence server";
-                Debug.LogWarning("License: " + answerMessage);
-                return;
-            }
-
-            JsonData data = null;
-            try
-            {
-                data = JsonMapper.ToObject(json);
-            }
-            catch (Exception e)
-            {
-                answerMessage = "unreadable licence answer";
-                Debug.LogWarning("License: " + answerMessage + ": " + e.Message);
-                return;
-            }
-
-            if (data != null && data.IsObject)
-            {
-                foreach (string field in new string[] { "msg", "message", "content" })
-                {
-                    if (data.ContainsKey(field) && data[field] != null && data[field].IsString)
-                    {
-                        answerMessage = data[field].ToString();
-                        break;
-                    }
-                }
-            }
-
-            if (IsRefusal(data))
-            {
-                Debug.LogWarning("License: refused by the licence server " + answerMessage);
-            }
-            else
-            {
-                Debug.LogWarning("License: the licence answer cannot be verified in this build and is treated as a refusal");
-            }
-        }
-
-        private static bool IsRefusal(JsonData data)
-        {
-            if (data == null || !data.IsObject)
-            {
-                return true;
-            }
-            foreach (string field in new string[] { "success", "state", "allow" })
-            {
-                if (data.ContainsKey(field))
-                {
-                    JsonData v = data[field];
-                    bool b;
-                    if (v != null && v.IsBoolean)
-                    {
-                        return !(bool)v;
-                    }
-                    if (v != null && bool.TryParse(v.ToString(), out b))
-                    {
-                        return !b;
-                    }
-                }
-            }
-            return true;
-        }
-
-        /// <summary>
-        /// "cb({...})" gives "{...}"; plain JSON is returned as it is.
-        /// </summary>
-        private static string StripJsonp(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                return text;
-            }
-            text = text.Trim();
-            if (text.StartsWith("{") || text.StartsWith("["))
-            {
-                return text;
-            }
-            int open = text.IndexOf('(');
-            int close = text.LastIndexOf(')');
-            if (open >= 0 && close > open)
-            {
-                return text.Substring(open + 1, close - open - 1).Trim();
-            }
-            return text;
+            Debug.LogWarning(string.IsNullOrEmpty(licenseString)
+                ? "License: no answer from the licence server"
+                : "License: the licence answer cannot be verified in this build and is treated as a refusal");
         }
 
         /// <summary>
