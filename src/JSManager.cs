@@ -380,43 +380,7 @@ public class JSManager : MonoBehaviour
             return;
 
         ObjectManager.Instance.IsObjectDataDirty = true;
-        // Maps ClsID to the FloorPlan container to rebuild; for example, 3 marks placements and 17
-        // marks 3D texts. Other IDs set no container flag. RemoveObjectBornInScript repeats this
-        // table, so change both together.
-        switch (bo.ClsID)
-        {
-            case 32:
-                fp.ArrowDataLinesContainerDirty = true;
-                break;
-            case 31:
-                fp.ArrowLinesContainerDirty = true;
-                break;
-            case 28:
-                fp.CurveLinesContainerDirty = true;
-                break;
-            case 24:
-                fp.LeakWaterLinesContainerDirty = true;
-                break;
-            case 3:
-                fp.PlacementsContainerDirty = true;
-                break;
-            case 4:
-                fp.GroupsContainerDirty = true;
-                break;
-            case 34:
-                fp.PolygonsContainerDirty = true;
-                break;
-            case 15:
-                fp.RoutesContainerDirty = true;
-                break;
-            case 17:
-                fp.Text3DsContainerDirty = true;
-                break;
-            case 21:
-                fp.PipeLinesContainerDirty = true;
-                break;
-            default: break;
-        }
+        SetContainerDirty(fp, bo.ClsID);
     }
 
     public void RemoveObjectBornInScript(BaseObject bo)
@@ -430,7 +394,17 @@ public class JSManager : MonoBehaviour
         ObjectManager.Instance.IsObjectDataDirty = true;
         if (fp == null)
             return;
-        switch (bo.ClsID)
+        SetContainerDirty(fp, bo.ClsID);
+    }
+
+    /// <summary>
+    /// Also used by ScriptManager for the objects its scripts create or remove.
+    /// </summary>
+    public static void SetContainerDirty(FloorPlan fp, int clsID)
+    {
+        // Maps ClsID to the FloorPlan container to rebuild; for example, 3 marks placements and 17
+        // marks 3D texts. Other IDs set no container flag.
+        switch (clsID)
         {
             case 32:
                 fp.ArrowDataLinesContainerDirty = true;

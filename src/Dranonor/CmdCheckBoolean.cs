@@ -15,16 +15,10 @@ namespace Dranonor
     {
         protected JsonData value;
         protected bool not = false;
-        protected bool result;
 
         public CmdCheckBoolean()
         {
             dirtyScene = false;
-        }
-
-        public bool GetResult()
-        {
-            return result;
         }
 
         public override void Execute()
@@ -52,7 +46,7 @@ namespace Dranonor
                 val = FindObjects();
             }
 
-            result = ToBoolean(val);
+            bool result = ToBoolean(val);
             if (not)
             {
                 result = !result;
@@ -126,16 +120,9 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            value = null;
-            if (jsonData.ContainsKey("value"))
-            {
-                value = jsonData["value"];
-            }
+            value = jsonData.ContainsKey("value") ? jsonData["value"] : null;
             not = false;
-            if (jsonData.ContainsKey("not"))
-            {
-                bool.TryParse(jsonData["not"].ToString(), out not);
-            }
+            CommandJson.Read(jsonData, "not", ref not);
         }
     }
 }

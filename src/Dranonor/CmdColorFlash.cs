@@ -77,14 +77,8 @@ namespace Dranonor
                 color = StringConverter.ParseColor(jsonData["color"].ToString());
             }
             enable = true;
-            if (jsonData.ContainsKey("enable"))
-            {
-                bool.TryParse(jsonData["enable"].ToString(), out enable);
-            }
-            if (jsonData.ContainsKey("period"))
-            {
-                float.TryParse(jsonData["period"].ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out period);
-            }
+            CommandJson.Read(jsonData, "enable", ref enable);
+            CommandJson.Read(jsonData, "period", ref period);
         }
     }
 }

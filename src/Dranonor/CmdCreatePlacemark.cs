@@ -39,16 +39,9 @@ namespace Dranonor
         protected bool ignoreHidden = false;
         protected bool turnWhenNegative = false;
 
-        protected Placemark result;
-
         public CmdCreatePlacemark()
         {
             dirtyScene = false;
-        }
-
-        public Placemark GetResult()
-        {
-            return result;
         }
 
         public override void Execute()
@@ -150,8 +143,6 @@ namespace Dranonor
 
             pm.Build();
             pm.SetScale(scale);
-
-            result = pm;
         }
 
         public override void UnExecute()
@@ -160,18 +151,13 @@ namespace Dranonor
             {
                 PlacemarkManager.Instance.DestroyPlacemark(placemarkId);
             }
-            result = null;
         }
 
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
 
-            placemarkId = string.Empty;
-            if (jsonData.ContainsKey("placemarkId"))
-            {
-                placemarkId = jsonData["placemarkId"].ToString();
-            }
+            placemarkId = CommandJson.GetString(jsonData, "placemarkId");
             // An id is made now when none is given, so Execute and UnExecute name the same one.
             if (string.IsNullOrEmpty(placemarkId))
             {
@@ -198,33 +184,16 @@ namespace Dranonor
             if (jsonData.ContainsKey("presetPos"))
             {
                 JsonData p = jsonData["presetPos"];
-                if (p.IsArray)
-                {
-                    hasPresetPos = true;
-                    presetPos2d = p.Count == 2;
-                    presetPos = new Vector3(ParseFloat(p[0]), ParseFloat(p[1]), presetPos2d ? 0 : ParseFloat(p[2]));
-                }
-                else
-                {
-                    hasPresetPos = true;
-                    presetPos2d = false;
-                    presetPos = StringConverter.ParseVector3(p.ToString());
-                }
+                hasPresetPos = true;
+                presetPos2d = p.IsArray && p.Count == 2;
+                presetPos = JsonConverter.ParseVector3(p);
             }
 
             hasLayoutOffset = false;
             if (jsonData.ContainsKey("layoutOffset"))
             {
-                JsonData p = jsonData["layoutOffset"];
                 hasLayoutOffset = true;
-                if (p.IsArray)
-                {
-                    layoutOffset = new Vector3(ParseFloat(p[0]), ParseFloat(p[1]), p.Count > 2 ? ParseFloat(p[2]) : 0);
-                }
-                else
-                {
-                    layoutOffset = StringConverter.ParseVector3(p.ToString());
-                }
+                layoutOffset = JsonConverter.ParseVector3(jsonData["layoutOffset"]);
             }
 
             trackType = TrackType.NONE;
@@ -248,7 +217,7 @@ namespace Dranonor
             }
             if (jsonData.ContainsKey("scale"))
             {
-                scale = ParseFloat(jsonData["scale"]);
+                scale = CommandJson.ParseFloat(jsonData["scale"]);
             }
             if (jsonData.ContainsKey("des"))
             {
@@ -256,21 +225,10 @@ namespace Dranonor
             }
             if (jsonData.ContainsKey("updateTime"))
             {
-                updateTime = ParseFloat(jsonData["updateTime"]);
+                updateTime = CommandJson.ParseFloat(jsonData["updateTime"]);
             }
-            if (jsonData.ContainsKey("ignoreHidden"))
-            {
-                bool.TryParse(jsonData["ignoreHidden"].ToString(), out ignoreHidden);
-            }
-            if (jsonData.ContainsKey("turnWhenNegative"))
-            {
-                bool.TryParse(jsonData["turnWhenNegative"].ToString(), out turnWhenNegative);
-            }
-        }
-
-        protected static float ParseFloat(JsonData jd)
-        {
-            return float.Parse(jd.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+            CommandJson.Read(jsonData, "ignoreHidden", ref ignoreHidden);
+            CommandJson.Read(jsonData, "turnWhenNegative", ref turnWhenNegative);
         }
     }
 }

@@ -52,10 +52,7 @@ namespace Dranonor
         {
             base.FromJson(jsonData);
             time = 0;
-            if (jsonData.ContainsKey("time"))
-            {
-                float.TryParse(jsonData["time"].ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out time);
-            }
+            CommandJson.Read(jsonData, "time", ref time);
         }
     }
 }

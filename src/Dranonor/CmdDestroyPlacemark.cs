@@ -45,13 +45,10 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            placemarkId = jsonData.ContainsKey("placemarkId") ? jsonData["placemarkId"].ToString() : string.Empty;
+            placemarkId = CommandJson.GetString(jsonData, "placemarkId");
             placemarkIds = jsonData.ContainsKey("placemarkIds") ? jsonData["placemarkIds"] : null;
             all = false;
-            if (jsonData.ContainsKey("all"))
-            {
-                bool.TryParse(jsonData["all"].ToString(), out all);
-            }
+            CommandJson.Read(jsonData, "all", ref all);
         }
     }
 }

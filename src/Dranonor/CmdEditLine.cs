@@ -24,16 +24,8 @@ namespace Dranonor
         }
 
         public CmdEditLine(PointPath path, Action<PosPointParam> update, Func<string, string> name)
+            : this(new List<PointPath> { path }, update, name)
         {
-            paths.Add(path);
-            updateFunc = update;
-            nameFunc = name;
-            dirtyScene = false;
-        }
-
-        public List<LineData> GetResult()
-        {
-            return lines;
         }
 
         public override void Execute()

@@ -13,10 +13,8 @@ namespace Dranonor
         private List<LineData> lines = new List<LineData>();
         private string planId = string.Empty;
 
-        public CmdEndEditLine(string id)
+        public CmdEndEditLine(string id) : this(new List<string> { id })
         {
-            ids.Add(id);
-            dirtyScene = false;
         }
 
         public CmdEndEditLine(List<string> idList)

@@ -49,13 +49,11 @@ namespace Dranonor
             newShow = floor.StateShow;
         }
 
-        private void Apply(Vector2 gridSize, Vector2 gridOffset, float height, float rotAngle, bool show)
+        /// <summary>
+        /// Sets the tile settings and shown state of a surface; its room is not rebuilt.
+        /// </summary>
+        internal static void ApplyTiles(Floor floor, Vector2 gridSize, Vector2 gridOffset, float height, float rotAngle, bool show)
         {
-            Floor floor = ObjectManager.Instance.FindObject<Floor>(floorId);
-            if (floor == null)
-            {
-                return;
-            }
             floor.BlockSize = gridSize;
             floor.BlockOffset = gridOffset;
             floor.Height = height;
@@ -64,6 +62,16 @@ namespace Dranonor
             {
                 floor.StateShow = show;
             }
+        }
+
+        private void Apply(Vector2 gridSize, Vector2 gridOffset, float height, float rotAngle, bool show)
+        {
+            Floor floor = ObjectManager.Instance.FindObject<Floor>(floorId);
+            if (floor == null)
+            {
+                return;
+            }
+            ApplyTiles(floor, gridSize, gridOffset, height, rotAngle, show);
             Room room = floor.GetRoom();
             if (room != null)
             {
@@ -116,17 +124,16 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
             floorId = jsonData["id"].ToString();
             oldGridSize = StringConverter.ParseVector2(jsonData["oSize"].ToString());
             oldGridOffset = StringConverter.ParseVector2(jsonData["oOffset"].ToString());
-            oldHeight = float.Parse(jsonData["oHeight"].ToString(), ci);
-            oldRotAngle = float.Parse(jsonData["oAngle"].ToString(), ci);
+            oldHeight = CommandJson.ParseFloat(jsonData["oHeight"]);
+            oldRotAngle = CommandJson.ParseFloat(jsonData["oAngle"]);
             oldShow = bool.Parse(jsonData["oShow"].ToString());
             newGridSize = StringConverter.ParseVector2(jsonData["nSize"].ToString());
             newGridOffset = StringConverter.ParseVector2(jsonData["nOffset"].ToString());
-            newHeight = float.Parse(jsonData["nHeight"].ToString(), ci);
-            newRotAngle = float.Parse(jsonData["nAngle"].ToString(), ci);
+            newHeight = CommandJson.ParseFloat(jsonData["nHeight"]);
+            newRotAngle = CommandJson.ParseFloat(jsonData["nAngle"]);
             newShow = bool.Parse(jsonData["nShow"].ToString());
         }
     }

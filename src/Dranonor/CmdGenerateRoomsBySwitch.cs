@@ -15,8 +15,6 @@ namespace Dranonor
         public static string CmdName = "GenerateRoomsBySwitch";
 
         private List<BaseCommand> mCmds = new List<BaseCommand>();
-        private List<CmdCreateRoom> mCreateCmds = new List<CmdCreateRoom>();
-        private List<Room> newRooms = new List<Room>();
 
         public CmdGenerateRoomsBySwitch()
         {
@@ -67,10 +65,11 @@ namespace Dranonor
                 }
             }
 
+            List<CmdCreateRoom> createCmds = new List<CmdCreateRoom>();
             for (int i = 0; i < newDatas.Count; i++)
             {
                 CmdCreateRoom create = new CmdCreateRoom("Room", newDatas[i], Ceiling.DefaultBlockSize.x, Ceiling.DefaultBlockSize.y, null, floorPlan);
-                mCreateCmds.Add(create);
+                createCmds.Add(create);
                 mCmds.Add(create);
             }
 
@@ -84,7 +83,7 @@ namespace Dranonor
                 {
                     if (Contains(newDatas[i].SurroundPointsV3, center - planPos))
                     {
-                        mCmds.Add(new CmdRoomCopyParam(gone.ID, mCreateCmds[i].GetID()));
+                        mCmds.Add(new CmdRoomCopyParam(gone.ID, createCmds[i].GetID()));
                         break;
                     }
                 }
@@ -135,25 +134,11 @@ namespace Dranonor
             return inside;
         }
 
-        public List<Room> GetResult()
-        {
-            return newRooms;
-        }
-
         public override void Execute()
         {
-            newRooms.Clear();
             for (int i = 0; i < mCmds.Count; i++)
             {
                 mCmds[i].Execute();
-            }
-            for (int i = 0; i < mCreateCmds.Count; i++)
-            {
-                Room room = mCreateCmds[i].GetResult();
-                if (room != null)
-                {
-                    newRooms.Add(room);
-                }
             }
         }
 
@@ -190,7 +175,6 @@ namespace Dranonor
         {
             base.FromJson(jsonData);
             mCmds.Clear();
-            mCreateCmds.Clear();
             LitJson.JsonData jsonCmds = jsonData["cmds"];
             for (int i = 0; i < jsonCmds.Count; ++i)
             {
@@ -201,12 +185,7 @@ namespace Dranonor
                 }
                 string cmdName = item["cmd"].ToString();
                 BaseCommand cmd = null;
-                if (cmdName == CmdCreateRoom.CmdName)
-                {
-                    CmdCreateRoom create = new CmdCreateRoom();
-                    mCreateCmds.Add(create);
-                    cmd = create;
-                }
+                if (cmdName == CmdCreateRoom.CmdName) cmd = new CmdCreateRoom();
                 else if (cmdName == CmdRoomCopyParam.CmdName) cmd = new CmdRoomCopyParam();
                 else if (cmdName == CmdDestroyRooms.CmdName) cmd = new CmdDestroyRooms();
                 if (cmd == null)

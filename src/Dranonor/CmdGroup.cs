@@ -66,11 +66,6 @@ namespace Dranonor
             }
         }
 
-        public PlacementGroup GetResult()
-        {
-            return result;
-        }
-
         public override void Execute()
         {
             result = null;

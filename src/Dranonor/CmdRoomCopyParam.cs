@@ -49,14 +49,7 @@ namespace Dranonor
                     return;
                 }
                 f.TextureBundleID = texId;
-                f.BlockSize = size;
-                f.BlockOffset = offset;
-                f.Height = height;
-                f.BlockAngle = angle;
-                if (f.StateShow != show)
-                {
-                    f.StateShow = show;
-                }
+                CmdFloorParam.ApplyTiles(f, size, offset, height, angle, show);
             }
 
             public void Write(JsonWriter writer)
@@ -87,8 +80,8 @@ namespace Dranonor
                 p.texId = jd["tex"] == null ? null : jd["tex"].ToString();
                 p.size = StringConverter.ParseVector2(jd["size"].ToString());
                 p.offset = StringConverter.ParseVector2(jd["off"].ToString());
-                p.height = float.Parse(jd["h"].ToString(), CultureInfo.InvariantCulture);
-                p.angle = float.Parse(jd["ang"].ToString(), CultureInfo.InvariantCulture);
+                p.height = CommandJson.ParseFloat(jd["h"]);
+                p.angle = CommandJson.ParseFloat(jd["ang"]);
                 p.show = bool.Parse(jd["show"].ToString());
                 return p;
             }
@@ -175,10 +168,6 @@ namespace Dranonor
         {
             srcId = srcRoomId;
             dstId = dstRoomId;
-        }
-
-        public CmdRoomCopyParam(Room src, Room dst) : this(src.ID, dst.ID)
-        {
         }
 
         public override void Execute()

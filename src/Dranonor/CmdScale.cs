@@ -28,16 +28,6 @@ namespace Dranonor
             this.scale = scale;
         }
 
-        public CmdScale(List<BaseObject> objs, Vector3 anchor, Vector3 scale)
-        {
-            for (int i = 0; i < objs.Count; i++)
-            {
-                objIDs.Add(objs[i].ID);
-            }
-            this.anchor = anchor;
-            this.scale = scale;
-        }
-
         private void Apply(Vector3 factor)
         {
             for (int i = 0; i < objIDs.Count; i++)

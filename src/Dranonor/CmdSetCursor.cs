@@ -54,19 +54,14 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            icon = jsonData.ContainsKey("icon") ? jsonData["icon"].ToString() : string.Empty;
+            icon = CommandJson.GetString(jsonData, "icon");
             hotSpot = Vector2.zero;
             if (jsonData.ContainsKey("hotSpot"))
             {
-                JsonData h = jsonData["hotSpot"];
-                hotSpot = new Vector2(float.Parse(h[0].ToString(), System.Globalization.CultureInfo.InvariantCulture),
-                    float.Parse(h[1].ToString(), System.Globalization.CultureInfo.InvariantCulture));
+                hotSpot = JsonConverter.ParseVector2(jsonData["hotSpot"]);
             }
             reset = false;
-            if (jsonData.ContainsKey("reset"))
-            {
-                bool.TryParse(jsonData["reset"].ToString(), out reset);
-            }
+            CommandJson.Read(jsonData, "reset", ref reset);
         }
     }
 }

@@ -115,8 +115,8 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            placemarkId = jsonData.ContainsKey("placemarkId") ? jsonData["placemarkId"].ToString() : string.Empty;
-            widgetName = jsonData.ContainsKey("widgetName") ? jsonData["widgetName"].ToString() : string.Empty;
+            placemarkId = CommandJson.GetString(jsonData, "placemarkId");
+            widgetName = CommandJson.GetString(jsonData, "widgetName");
             if (jsonData.ContainsKey("property"))
             {
                 property = "External" + jsonData["property"].ToString();

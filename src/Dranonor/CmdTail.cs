@@ -53,7 +53,7 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            text = jsonData.ContainsKey("text") ? jsonData["text"].ToString() : string.Empty;
+            text = CommandJson.GetString(jsonData, "text");
             config = jsonData.ContainsKey("config") ? jsonData["config"] : null;
             pos = Vector3.zero;
             if (jsonData.ContainsKey("pos"))
@@ -63,18 +63,10 @@ namespace Dranonor
             offset = Vector2.zero;
             if (jsonData.ContainsKey("offset"))
             {
-                JsonData o = jsonData["offset"];
-                offset = new Vector2(float.Parse(o[0].ToString(), System.Globalization.CultureInfo.InvariantCulture),
-                    float.Parse(o[1].ToString(), System.Globalization.CultureInfo.InvariantCulture));
+                offset = JsonConverter.ParseVector2(jsonData["offset"]);
             }
-            if (jsonData.ContainsKey("time"))
-            {
-                float.TryParse(jsonData["time"].ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out time);
-            }
-            if (jsonData.ContainsKey("speed"))
-            {
-                float.TryParse(jsonData["speed"].ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out speed);
-            }
+            CommandJson.Read(jsonData, "time", ref time);
+            CommandJson.Read(jsonData, "speed", ref speed);
         }
     }
 }

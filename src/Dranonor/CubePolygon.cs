@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
@@ -9,7 +10,7 @@ namespace Dranonor
     /// Height, with a top face and side walls. While it is edited, its corners show as edit
     /// points. It belongs to the floor plan's cubePolygonList.
     /// </summary>
-    public class CubePolygon : BaseObject
+    public class CubePolygon : FloorPlanMember
     {
         public static float DefaultHeight = 1f;
         public static Color DefaultColor = new Color(0.2f, 0.6f, 1f, 0.5f);
@@ -40,37 +41,14 @@ namespace Dranonor
             get { return "CubePolygon"; }
         }
 
-        /// <summary>
-        /// The outline on the floor, in world space.
-        /// </summary>
-        public List<Vector3> Vertices
+        protected override IList ListIn(FloorPlan fp)
         {
-            get { return vertices; }
-            set { vertices = value ?? new List<Vector3>(); }
+            return fp.cubePolygonList;
         }
 
-        public float Height
+        protected override Transform RootIn(FloorPlan fp)
         {
-            get { return height; }
-            set { height = value; }
-        }
-
-        public Color Color
-        {
-            get { return color; }
-            set
-            {
-                color = value;
-                if (meshRender != null)
-                {
-                    meshRender.material.color = value;
-                }
-            }
-        }
-
-        public List<PolygonEditPoint> Points
-        {
-            get { return pointsList; }
+            return fp.cubePolygonRoot;
         }
 
         /// <summary>
@@ -90,22 +68,6 @@ namespace Dranonor
                 {
                     pointsList[i].Show(isEditing);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Takes the outline from the edit points after they were moved.
-        /// </summary>
-        public void RefreshVeticesByPoints()
-        {
-            if (pointsList.Count == 0)
-            {
-                return;
-            }
-            vertices.Clear();
-            for (int i = 0; i < pointsList.Count; i++)
-            {
-                vertices.Add(pointsList[i].GetPosition());
             }
         }
 
@@ -179,20 +141,6 @@ namespace Dranonor
                 tris.Add(k); tris.Add(k + 3); tris.Add(k + 2);
             }
 
-            MeshFilter filter = GetComponent<MeshFilter>();
-            if (filter == null)
-            {
-                filter = gameObject.AddComponent<MeshFilter>();
-            }
-            if (meshRender == null)
-            {
-                meshRender = GetComponent<MeshRenderer>();
-                if (meshRender == null)
-                {
-                    meshRender = gameObject.AddComponent<MeshRenderer>();
-                }
-                meshRender.material = new Material(Shader.Find("Transparent/Diffuse"));
-            }
             Mesh mesh = new Mesh();
             mesh.name = "CubePolygon";
             mesh.vertices = verts.ToArray();
@@ -200,21 +148,8 @@ namespace Dranonor
             mesh.triangles = tris.ToArray();
             mesh.RecalculateNormals();
             mesh.RecalculateBounds();
-            filter.mesh = mesh;
+            meshRender = ShowMesh(mesh, meshRender);
             meshRender.material.color = color;
-
-            MeshCollider collider = GetComponent<MeshCollider>();
-            if (collider == null)
-            {
-                collider = gameObject.AddComponent<MeshCollider>();
-            }
-            collider.sharedMesh = mesh;
-            cachedColliders = new Collider[] { collider };
-
-            cachedRenderers = new RendererWrapper[1];
-            cachedRenderers[0] = new RendererWrapper();
-            cachedRenderers[0].Init(meshRender);
-            meshRender.enabled = isShown;
 
             InitEdit();
             BuildAfterCallback();
@@ -251,29 +186,6 @@ namespace Dranonor
             }
         }
 
-        protected override void BeforeParentChanged()
-        {
-            FloorPlan fp = parentObject as FloorPlan;
-            if (fp != null)
-            {
-                fp.cubePolygonList.Remove(this);
-            }
-        }
-
-        protected override void NotifyParentChanged()
-        {
-            FloorPlan fp = parentObject as FloorPlan;
-            if (fp != null)
-            {
-                fp.cubePolygonList.Add(this);
-                transform.parent = fp.cubePolygonRoot;
-            }
-            else if (parentObject != null)
-            {
-                transform.parent = parentObject.transform;
-            }
-        }
-
         public override void Clear()
         {
             base.Clear();
@@ -282,8 +194,6 @@ namespace Dranonor
                 ObjectManager.Instance.DestroyObject(pointsList[i]);
             }
             pointsList.Clear();
-            BeforeParentChanged();
-            transform.parent = null;
         }
 
         public override BaseObject Clone(string cloneId, BaseObject parentObj)
@@ -297,138 +207,42 @@ namespace Dranonor
             return clone;
         }
 
-        /// <summary>
-        /// "pts" the outline in world space, "ht" the height, "col" the colour.
-        /// </summary>
-        public override void SaveJson(JsonWriter jsonWriter)
-        {
-            base.SaveJson(jsonWriter);
-            jsonWriter.WritePropertyName("pts");
-            jsonWriter.WriteArrayStart();
-            for (int i = 0; i < vertices.Count; i++)
-            {
-                jsonWriter.Write(StringConverter.ToString(vertices[i]));
-            }
-            jsonWriter.WriteArrayEnd();
-            jsonWriter.WritePropertyName("ht");
-            jsonWriter.Write(height.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            jsonWriter.WritePropertyName("col");
-            jsonWriter.Write(StringConverter.ToString(color));
-        }
-
-        public override void LoadJson(JsonData jsonData)
-        {
-            base.LoadJson(jsonData);
-            if (jsonData.ContainsKey("pts") && jsonData["pts"].IsArray)
-            {
-                JsonData pts = jsonData["pts"];
-                vertices = new List<Vector3>();
-                for (int i = 0; i < pts.Count; i++)
-                {
-                    vertices.Add(StringConverter.ParseVector3(pts[i].ToString()));
-                }
-            }
-            if (jsonData.ContainsKey("ht"))
-            {
-                height = float.Parse(jsonData["ht"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
-            }
-            if (jsonData.ContainsKey("col"))
-            {
-                color = StringConverter.ParseColor(jsonData["col"].ToString());
-            }
-        }
-
         public override IMemento CreateMemento()
         {
             return new CubePolygonMemento(this);
         }
 
-        public override void RestoreMemento(IMemento mem)
-        {
-            CubePolygonMemento m = mem as CubePolygonMemento;
-            if (m != null)
-            {
-                m.Restore(this);
-            }
-        }
-
         /// <summary>
-        /// Undo record: ids, name, outline, height and colour.
+        /// Outline ("pts", world space), height ("ht") and colour ("col").
         /// </summary>
-        public class CubePolygonMemento : IMemento
+        public class CubePolygonMemento : MemberMemento
         {
-            private string mID;
-            private string mParentID;
-            private string mName;
-            private List<Vector3> mVertices = new List<Vector3>();
-            private float mHeight = DefaultHeight;
-            private Color mColor = DefaultColor;
+            private List<Vector3> mVertices;
+            private float mHeight;
+            private Color mColor;
 
-            public CubePolygonMemento()
+            public CubePolygonMemento(CubePolygon c) : base(c)
             {
-            }
-
-            public CubePolygonMemento(CubePolygon c)
-            {
-                mID = c.ID;
-                mParentID = c.ParentObject != null ? c.ParentObject.ID : string.Empty;
-                mName = c.name;
                 mVertices = new List<Vector3>(c.vertices);
                 mHeight = c.height;
                 mColor = c.color;
             }
 
-            public string GetID()
+            public override void WriteFields(JsonWriter jsonWriter)
             {
-                return mID;
-            }
-
-            public string GetParentID()
-            {
-                return mParentID;
-            }
-
-            public string MementoType()
-            {
-                return "CubePolygon";
-            }
-
-            public void SerializeToJson(JsonWriter jsonWriter)
-            {
-                jsonWriter.WritePropertyName("type");
-                jsonWriter.Write((int)BaseTypeID.CLASS_CUBEPOLYGON);
-                jsonWriter.WritePropertyName("id");
-                jsonWriter.Write(mID);
-                jsonWriter.WritePropertyName("pID");
-                jsonWriter.Write(mParentID);
-                jsonWriter.WritePropertyName("name");
-                jsonWriter.Write(mName ?? string.Empty);
                 jsonWriter.WritePropertyName("pts");
-                jsonWriter.WriteArrayStart();
-                for (int i = 0; i < mVertices.Count; i++)
-                {
-                    jsonWriter.Write(StringConverter.ToString(mVertices[i]));
-                }
-                jsonWriter.WriteArrayEnd();
+                StringConverter.ToJsonArray(jsonWriter, mVertices);
                 jsonWriter.WritePropertyName("ht");
                 jsonWriter.Write(mHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 jsonWriter.WritePropertyName("col");
                 jsonWriter.Write(StringConverter.ToString(mColor));
             }
 
-            public void DeseriallizeFromJson(JsonData jsonData)
+            public override void ReadFields(JsonData jsonData)
             {
-                mID = jsonData["id"].ToString();
-                mParentID = jsonData.ContainsKey("pID") ? jsonData["pID"].ToString() : string.Empty;
-                mName = jsonData.ContainsKey("name") ? jsonData["name"].ToString() : null;
-                mVertices = new List<Vector3>();
-                if (jsonData.ContainsKey("pts"))
+                if (jsonData.ContainsKey("pts") && jsonData["pts"].IsArray)
                 {
-                    JsonData pts = jsonData["pts"];
-                    for (int i = 0; i < pts.Count; i++)
-                    {
-                        mVertices.Add(StringConverter.ParseVector3(pts[i].ToString()));
-                    }
+                    mVertices = StringConverter.ParseVector3List(jsonData["pts"]);
                 }
                 if (jsonData.ContainsKey("ht"))
                 {
@@ -440,16 +254,9 @@ namespace Dranonor
                 }
             }
 
-            public void Restore(CubePolygon c)
+            public override void SetFields(FloorPlanMember o)
             {
-                if (c.ParentObject == null && !string.IsNullOrEmpty(mParentID))
-                {
-                    c.ParentObject = ObjectManager.Instance.FindObject<BaseObject>(mParentID);
-                }
-                if (!string.IsNullOrEmpty(mName))
-                {
-                    c.name = mName;
-                }
+                CubePolygon c = (CubePolygon)o;
                 c.vertices = new List<Vector3>(mVertices);
                 c.height = mHeight;
                 c.color = mColor;

@@ -1,3 +1,4 @@
+using System.Collections;
 using LitJson;
 using UnityEngine;
 
@@ -5,14 +6,11 @@ namespace Dranonor
 {
     /// <summary>
     /// A heat map laid over a floor plan: a flat rectangle of Size metres, centred on its
-    /// position, that shows a heat texture. It belongs to the floor plan's heatmapObjList.
+    /// position. It belongs to the floor plan's heatmapObjList.
     /// </summary>
-    public class HeatmapObj : BaseObject
+    public class HeatmapObj : FloorPlanMember
     {
-        public static Vector2 DefaultSize = new Vector2(10f, 10f);
-
-        private Vector2 size = DefaultSize;
-        private Texture2D heatTexture;
+        private Vector2 size = new Vector2(10f, 10f);
         private MeshRenderer meshRenderer;
 
         public HeatmapObj() : base()
@@ -34,26 +32,14 @@ namespace Dranonor
             get { return "HeatmapObj"; }
         }
 
-        public Vector2 Size
+        protected override IList ListIn(FloorPlan fp)
         {
-            get { return size; }
-            set { size = value; }
+            return fp.heatmapObjList;
         }
 
-        /// <summary>
-        /// The texture the rectangle shows; takes effect at once when built.
-        /// </summary>
-        public Texture2D HeatTexture
+        protected override Transform RootIn(FloorPlan fp)
         {
-            get { return heatTexture; }
-            set
-            {
-                heatTexture = value;
-                if (meshRenderer != null)
-                {
-                    meshRenderer.material.mainTexture = value;
-                }
-            }
+            return fp.heatmapObjRoot;
         }
 
         /// <summary>
@@ -61,20 +47,6 @@ namespace Dranonor
         /// </summary>
         public override void Build()
         {
-            MeshFilter filter = GetComponent<MeshFilter>();
-            if (filter == null)
-            {
-                filter = gameObject.AddComponent<MeshFilter>();
-            }
-            if (meshRenderer == null)
-            {
-                meshRenderer = GetComponent<MeshRenderer>();
-                if (meshRenderer == null)
-                {
-                    meshRenderer = gameObject.AddComponent<MeshRenderer>();
-                }
-                meshRenderer.material = new Material(Shader.Find("Transparent/Diffuse"));
-            }
             float hx = size.x / 2f;
             float hz = size.y / 2f;
             Mesh mesh = new Mesh();
@@ -87,52 +59,8 @@ namespace Dranonor
             mesh.normals = new Vector3[] { Vector3.up, Vector3.up, Vector3.up, Vector3.up };
             mesh.triangles = new int[] { 0, 1, 2, 0, 2, 3 };
             mesh.RecalculateBounds();
-            filter.mesh = mesh;
-            meshRenderer.material.mainTexture = heatTexture;
-
-            MeshCollider collider = GetComponent<MeshCollider>();
-            if (collider == null)
-            {
-                collider = gameObject.AddComponent<MeshCollider>();
-            }
-            collider.sharedMesh = mesh;
-            cachedColliders = new Collider[] { collider };
-
-            cachedRenderers = new RendererWrapper[1];
-            cachedRenderers[0] = new RendererWrapper();
-            cachedRenderers[0].Init(meshRenderer);
-            meshRenderer.enabled = isShown;
+            meshRenderer = ShowMesh(mesh, meshRenderer);
             BuildAfterCallback();
-        }
-
-        protected override void BeforeParentChanged()
-        {
-            FloorPlan fp = parentObject as FloorPlan;
-            if (fp != null)
-            {
-                fp.heatmapObjList.Remove(this);
-            }
-        }
-
-        protected override void NotifyParentChanged()
-        {
-            FloorPlan fp = parentObject as FloorPlan;
-            if (fp != null)
-            {
-                fp.heatmapObjList.Add(this);
-                transform.parent = fp.heatmapObjRoot;
-            }
-            else if (parentObject != null)
-            {
-                transform.parent = parentObject.transform;
-            }
-        }
-
-        public override void Clear()
-        {
-            base.Clear();
-            BeforeParentChanged();
-            transform.parent = null;
         }
 
         public override BaseObject Clone(string cloneId, BaseObject parentObj)
@@ -142,39 +70,7 @@ namespace Dranonor
             clone.transform.localPosition = transform.localPosition;
             clone.transform.localRotation = transform.localRotation;
             clone.size = size;
-            clone.heatTexture = heatTexture;
             return clone;
-        }
-
-        /// <summary>
-        /// "pos" the local position, "rot" the local rotation, "size" the rectangle.
-        /// </summary>
-        public override void SaveJson(JsonWriter jsonWriter)
-        {
-            base.SaveJson(jsonWriter);
-            jsonWriter.WritePropertyName("pos");
-            jsonWriter.Write(StringConverter.ToString(transform.localPosition));
-            jsonWriter.WritePropertyName("rot");
-            jsonWriter.Write(StringConverter.ToString(transform.localRotation));
-            jsonWriter.WritePropertyName("size");
-            jsonWriter.Write(StringConverter.ToString(size));
-        }
-
-        public override void LoadJson(JsonData jsonData)
-        {
-            base.LoadJson(jsonData);
-            if (jsonData.ContainsKey("pos"))
-            {
-                transform.localPosition = StringConverter.ParseVector3(jsonData["pos"].ToString());
-            }
-            if (jsonData.ContainsKey("rot"))
-            {
-                transform.localRotation = StringConverter.ParseQuaternion(jsonData["rot"].ToString());
-            }
-            if (jsonData.ContainsKey("size"))
-            {
-                size = StringConverter.ParseVector2(jsonData["size"].ToString());
-            }
         }
 
         public override IMemento CreateMemento()
@@ -182,66 +78,24 @@ namespace Dranonor
             return new HeatmapObjMemento(this);
         }
 
-        public override void RestoreMemento(IMemento mem)
-        {
-            HeatmapObjMemento m = mem as HeatmapObjMemento;
-            if (m != null)
-            {
-                m.Restore(this);
-            }
-        }
-
         /// <summary>
-        /// Undo record: ids, name, local placement and size.
+        /// Local position ("pos"), local rotation ("rot") and size ("size").
         /// </summary>
-        public class HeatmapObjMemento : IMemento
+        public class HeatmapObjMemento : MemberMemento
         {
-            private string mID;
-            private string mParentID;
-            private string mName;
             private Vector3 mPos;
-            private Quaternion mRot = Quaternion.identity;
-            private Vector2 mSize = DefaultSize;
+            private Quaternion mRot;
+            private Vector2 mSize;
 
-            public HeatmapObjMemento()
+            public HeatmapObjMemento(HeatmapObj h) : base(h)
             {
-            }
-
-            public HeatmapObjMemento(HeatmapObj h)
-            {
-                mID = h.ID;
-                mParentID = h.ParentObject != null ? h.ParentObject.ID : string.Empty;
-                mName = h.name;
                 mPos = h.transform.localPosition;
                 mRot = h.transform.localRotation;
                 mSize = h.size;
             }
 
-            public string GetID()
+            public override void WriteFields(JsonWriter jsonWriter)
             {
-                return mID;
-            }
-
-            public string GetParentID()
-            {
-                return mParentID;
-            }
-
-            public string MementoType()
-            {
-                return "HeatmapObj";
-            }
-
-            public void SerializeToJson(JsonWriter jsonWriter)
-            {
-                jsonWriter.WritePropertyName("type");
-                jsonWriter.Write((int)BaseTypeID.CLASS_HEATMAPOBJ);
-                jsonWriter.WritePropertyName("id");
-                jsonWriter.Write(mID);
-                jsonWriter.WritePropertyName("pID");
-                jsonWriter.Write(mParentID);
-                jsonWriter.WritePropertyName("name");
-                jsonWriter.Write(mName ?? string.Empty);
                 jsonWriter.WritePropertyName("pos");
                 jsonWriter.Write(StringConverter.ToString(mPos));
                 jsonWriter.WritePropertyName("rot");
@@ -250,11 +104,8 @@ namespace Dranonor
                 jsonWriter.Write(StringConverter.ToString(mSize));
             }
 
-            public void DeseriallizeFromJson(JsonData jsonData)
+            public override void ReadFields(JsonData jsonData)
             {
-                mID = jsonData["id"].ToString();
-                mParentID = jsonData.ContainsKey("pID") ? jsonData["pID"].ToString() : string.Empty;
-                mName = jsonData.ContainsKey("name") ? jsonData["name"].ToString() : null;
                 if (jsonData.ContainsKey("pos"))
                 {
                     mPos = StringConverter.ParseVector3(jsonData["pos"].ToString());
@@ -269,16 +120,9 @@ namespace Dranonor
                 }
             }
 
-            public void Restore(HeatmapObj h)
+            public override void SetFields(FloorPlanMember o)
             {
-                if (h.ParentObject == null && !string.IsNullOrEmpty(mParentID))
-                {
-                    h.ParentObject = ObjectManager.Instance.FindObject<BaseObject>(mParentID);
-                }
-                if (!string.IsNullOrEmpty(mName))
-                {
-                    h.name = mName;
-                }
+                HeatmapObj h = (HeatmapObj)o;
                 h.transform.localPosition = mPos;
                 h.transform.localRotation = mRot;
                 h.size = mSize;

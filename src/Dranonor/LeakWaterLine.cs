@@ -222,13 +222,7 @@ namespace Dranonor
             jsonWriter.Write(col.r.ToString(CultureInfo.InvariantCulture) + " " + col.g.ToString(CultureInfo.InvariantCulture) + " "
                 + col.b.ToString(CultureInfo.InvariantCulture) + " " + col.a.ToString(CultureInfo.InvariantCulture));
 
-            jsonWriter.WritePropertyName("alarm");
-            jsonWriter.WriteArrayStart();
-            for (int i = 0; i + 1 < PipePoints.Count; i++)
-            {
-                jsonWriter.Write(GetAlarmLengthBySegIndex(i).ToString(CultureInfo.InvariantCulture));
-            }
-            jsonWriter.WriteArrayEnd();
+            WriteAlarmLengths(jsonWriter, GetAlarmLengths());
         }
 
         /// <summary>
@@ -238,16 +232,49 @@ namespace Dranonor
         {
             LoadJson(jsonData, false);
             AlarmLengthMap.Clear();
-            mLoadedAlarmLengths = null;
-            if (jsonData.ContainsKey("alarm") && jsonData["alarm"].IsArray)
+            mLoadedAlarmLengths = ParseAlarmLengths(jsonData);
+        }
+
+        /// <summary>
+        /// The alarm length of each segment in order.
+        /// </summary>
+        private List<float> GetAlarmLengths()
+        {
+            List<float> lengths = new List<float>();
+            for (int i = 0; i + 1 < PipePoints.Count; i++)
             {
-                JsonData alarm = jsonData["alarm"];
-                mLoadedAlarmLengths = new List<float>();
-                for (int i = 0; i < alarm.Count; i++)
-                {
-                    mLoadedAlarmLengths.Add(float.Parse(alarm[i].ToString(), CultureInfo.InvariantCulture));
-                }
+                lengths.Add(GetAlarmLengthBySegIndex(i));
             }
+            return lengths;
+        }
+
+        private static void WriteAlarmLengths(JsonWriter jsonWriter, List<float> lengths)
+        {
+            jsonWriter.WritePropertyName("alarm");
+            jsonWriter.WriteArrayStart();
+            for (int i = 0; i < lengths.Count; i++)
+            {
+                jsonWriter.Write(lengths[i].ToString(CultureInfo.InvariantCulture));
+            }
+            jsonWriter.WriteArrayEnd();
+        }
+
+        /// <summary>
+        /// The "alarm" lengths, or null when jsonData has none.
+        /// </summary>
+        private static List<float> ParseAlarmLengths(JsonData jsonData)
+        {
+            if (!jsonData.ContainsKey("alarm") || !jsonData["alarm"].IsArray)
+            {
+                return null;
+            }
+            JsonData alarm = jsonData["alarm"];
+            List<float> lengths = new List<float>();
+            for (int i = 0; i < alarm.Count; i++)
+            {
+                lengths.Add(float.Parse(alarm[i].ToString(), CultureInfo.InvariantCulture));
+            }
+            return lengths;
         }
 
         public override BaseObject Clone(string cloneId, BaseObject parentObj)
@@ -263,11 +290,7 @@ namespace Dranonor
             clone.SectionType = SectionType;
             clone.mBodyMatScale = mBodyMatScale;
             clone.SectionRadius = SectionRadius;
-            clone.mLoadedAlarmLengths = new List<float>();
-            for (int i = 0; i + 1 < PipePoints.Count; i++)
-            {
-                clone.mLoadedAlarmLengths.Add(GetAlarmLengthBySegIndex(i));
-            }
+            clone.mLoadedAlarmLengths = GetAlarmLengths();
             return clone;
         }
 
@@ -303,10 +326,7 @@ namespace Dranonor
             public LeakWaterLineMemento(LeakWaterLine m)
             {
                 loftMem = new Loft.LoftMemento(m);
-                for (int i = 0; i + 1 < m.PipePoints.Count; i++)
-                {
-                    alarmLengths.Add(m.GetAlarmLengthBySegIndex(i));
-                }
+                alarmLengths = m.GetAlarmLengths();
             }
 
             public string GetID()
@@ -327,27 +347,13 @@ namespace Dranonor
             public void SerializeToJson(JsonWriter jsonWriter)
             {
                 loftMem.SerializeToJson(jsonWriter);
-                jsonWriter.WritePropertyName("alarm");
-                jsonWriter.WriteArrayStart();
-                for (int i = 0; i < alarmLengths.Count; i++)
-                {
-                    jsonWriter.Write(alarmLengths[i].ToString(CultureInfo.InvariantCulture));
-                }
-                jsonWriter.WriteArrayEnd();
+                WriteAlarmLengths(jsonWriter, alarmLengths);
             }
 
             public void DeseriallizeFromJson(JsonData jsonData)
             {
                 loftMem.DeseriallizeFromJson(jsonData);
-                alarmLengths.Clear();
-                if (jsonData.ContainsKey("alarm"))
-                {
-                    JsonData alarm = jsonData["alarm"];
-                    for (int i = 0; i < alarm.Count; i++)
-                    {
-                        alarmLengths.Add(float.Parse(alarm[i].ToString(), CultureInfo.InvariantCulture));
-                    }
-                }
+                alarmLengths = ParseAlarmLengths(jsonData) ?? new List<float>();
             }
 
             public void Restore(LeakWaterLine m)

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Collections;
 using LitJson;
 using UnityEngine;
 
@@ -8,13 +8,11 @@ namespace Dranonor
     /// A plain line through world points: the connecting lines of edited curves and polygons, or a
     /// line of its own on a floor plan. Set Path and the colour, then Build.
     /// </summary>
-    public class Line : BaseObject
+    public class Line : FloorPlanMember
     {
-        public static Color DefaultColor = Color.green;
-
         private Perfab_Line body;
         private Vector3[] path = new Vector3[0];
-        private Color color = DefaultColor;
+        private Color color = Color.green;
 
         public Line() : base()
         {
@@ -35,6 +33,16 @@ namespace Dranonor
             get { return "Line"; }
         }
 
+        protected override IList ListIn(FloorPlan fp)
+        {
+            return fp.lineList;
+        }
+
+        protected override Transform RootIn(FloorPlan fp)
+        {
+            return fp.lineRoot;
+        }
+
         /// <summary>
         /// The points in world space. Takes effect on the next Build.
         /// </summary>
@@ -42,11 +50,6 @@ namespace Dranonor
         {
             get { return path; }
             set { path = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
-        }
-
-        public Color GetColor()
-        {
-            return color;
         }
 
         public void SetColor(Color c)
@@ -73,42 +76,9 @@ namespace Dranonor
             body.Build();
             if (body.BodyRenderer != null)
             {
-                cachedRenderers = new RendererWrapper[1];
-                cachedRenderers[0] = new RendererWrapper();
-                cachedRenderers[0].Init(body.BodyRenderer);
-                body.BodyRenderer.enabled = isShown;
+                CacheRenderer(body.BodyRenderer);
             }
             BuildAfterCallback();
-        }
-
-        protected override void BeforeParentChanged()
-        {
-            FloorPlan fp = parentObject as FloorPlan;
-            if (fp != null)
-            {
-                fp.lineList.Remove(this);
-            }
-        }
-
-        protected override void NotifyParentChanged()
-        {
-            FloorPlan fp = parentObject as FloorPlan;
-            if (fp != null)
-            {
-                fp.lineList.Add(this);
-                transform.parent = fp.lineRoot;
-            }
-            else if (parentObject != null)
-            {
-                transform.parent = parentObject.transform;
-            }
-        }
-
-        public override void Clear()
-        {
-            base.Clear();
-            BeforeParentChanged();
-            transform.parent = null;
         }
 
         public override BaseObject Clone(string cloneId, BaseObject parentObj)
@@ -122,42 +92,6 @@ namespace Dranonor
             return clone;
         }
 
-        /// <summary>
-        /// "path" holds the points in world space, "col" the colour.
-        /// </summary>
-        public override void SaveJson(JsonWriter jsonWriter)
-        {
-            base.SaveJson(jsonWriter);
-            jsonWriter.WritePropertyName("path");
-            jsonWriter.WriteArrayStart();
-            for (int i = 0; i < path.Length; i++)
-            {
-                jsonWriter.Write(StringConverter.ToString(path[i]));
-            }
-            jsonWriter.WriteArrayEnd();
-            jsonWriter.WritePropertyName("col");
-            jsonWriter.Write(StringConverter.ToString(color));
-        }
-
-        public override void LoadJson(JsonData jsonData)
-        {
-            base.LoadJson(jsonData);
-            if (jsonData.ContainsKey("path") && jsonData["path"].IsArray)
-            {
-                JsonData p = jsonData["path"];
-                Vector3[] pts = new Vector3[p.Count];
-                for (int i = 0; i < pts.Length; i++)
-                {
-                    pts[i] = StringConverter.ParseVector3(p[i].ToString());
-                }
-                path = pts;
-            }
-            if (jsonData.ContainsKey("col"))
-            {
-                color = StringConverter.ParseColor(jsonData["col"].ToString());
-            }
-        }
-
         public override IMemento CreateMemento()
         {
             return new LineMemento(this);
@@ -165,107 +99,49 @@ namespace Dranonor
 
         public override void RestoreMemento(IMemento mem)
         {
-            LineMemento m = mem as LineMemento;
-            if (m != null)
-            {
-                m.Restore(this);
-            }
+            base.RestoreMemento(mem);
+            Build();
         }
 
         /// <summary>
-        /// Undo record of a line: ids, name, points and colour.
+        /// Points ("path", world space) and colour ("col").
         /// </summary>
-        public class LineMemento : IMemento
+        public class LineMemento : MemberMemento
         {
-            private string mID;
-            private string mParentID;
-            private string mName;
-            private Vector3[] mPath = new Vector3[0];
-            private Color mColor = DefaultColor;
+            private Vector3[] mPath;
+            private Color mColor;
 
-            public LineMemento()
+            public LineMemento(Line l) : base(l)
             {
-            }
-
-            public LineMemento(Line l)
-            {
-                mID = l.ID;
-                mParentID = l.ParentObject != null ? l.ParentObject.ID : string.Empty;
-                mName = l.name;
                 mPath = (Vector3[])l.path.Clone();
                 mColor = l.color;
             }
 
-            public string GetID()
+            public override void WriteFields(JsonWriter jsonWriter)
             {
-                return mID;
-            }
-
-            public string GetParentID()
-            {
-                return mParentID;
-            }
-
-            public string MementoType()
-            {
-                return "Line";
-            }
-
-            public void SerializeToJson(JsonWriter jsonWriter)
-            {
-                jsonWriter.WritePropertyName("type");
-                jsonWriter.Write((int)BaseTypeID.CLASS_LINE);
-                jsonWriter.WritePropertyName("id");
-                jsonWriter.Write(mID);
-                jsonWriter.WritePropertyName("pID");
-                jsonWriter.Write(mParentID);
-                jsonWriter.WritePropertyName("name");
-                jsonWriter.Write(mName ?? string.Empty);
                 jsonWriter.WritePropertyName("path");
-                jsonWriter.WriteArrayStart();
-                for (int i = 0; i < mPath.Length; i++)
-                {
-                    jsonWriter.Write(StringConverter.ToString(mPath[i]));
-                }
-                jsonWriter.WriteArrayEnd();
+                StringConverter.ToJsonArray(jsonWriter, mPath);
                 jsonWriter.WritePropertyName("col");
                 jsonWriter.Write(StringConverter.ToString(mColor));
             }
 
-            public void DeseriallizeFromJson(JsonData jsonData)
+            public override void ReadFields(JsonData jsonData)
             {
-                mID = jsonData["id"].ToString();
-                mParentID = jsonData.ContainsKey("pID") ? jsonData["pID"].ToString() : string.Empty;
-                mName = jsonData.ContainsKey("name") ? jsonData["name"].ToString() : null;
-                List<Vector3> pts = new List<Vector3>();
-                if (jsonData.ContainsKey("path"))
+                if (jsonData.ContainsKey("path") && jsonData["path"].IsArray)
                 {
-                    JsonData p = jsonData["path"];
-                    for (int i = 0; i < p.Count; i++)
-                    {
-                        pts.Add(StringConverter.ParseVector3(p[i].ToString()));
-                    }
+                    mPath = StringConverter.ParseVector3List(jsonData["path"]).ToArray();
                 }
-                mPath = pts.ToArray();
                 if (jsonData.ContainsKey("col"))
                 {
                     mColor = StringConverter.ParseColor(jsonData["col"].ToString());
                 }
             }
 
-            public void Restore(Line l)
+            public override void SetFields(FloorPlanMember o)
             {
-                if (l.ParentObject == null && !string.IsNullOrEmpty(mParentID))
-                {
-                    l.ParentObject = ObjectManager.Instance.FindObject<BaseObject>(mParentID);
-                }
-                if (!string.IsNullOrEmpty(mName))
-                {
-                    l.name = mName;
-                }
+                Line l = (Line)o;
                 l.path = (Vector3[])mPath.Clone();
                 l.color = mColor;
-                l.Build();
             }
         }
     }

@@ -296,42 +296,7 @@ namespace Dranonor
             {
                 return;
             }
-            // The same class-to-container table as JSManager.
-            switch (bo.ClsID)
-            {
-                case 32:
-                    fp.ArrowDataLinesContainerDirty = true;
-                    break;
-                case 31:
-                    fp.ArrowLinesContainerDirty = true;
-                    break;
-                case 28:
-                    fp.CurveLinesContainerDirty = true;
-                    break;
-                case 24:
-                    fp.LeakWaterLinesContainerDirty = true;
-                    break;
-                case 3:
-                    fp.PlacementsContainerDirty = true;
-                    break;
-                case 4:
-                    fp.GroupsContainerDirty = true;
-                    break;
-                case 34:
-                    fp.PolygonsContainerDirty = true;
-                    break;
-                case 15:
-                    fp.RoutesContainerDirty = true;
-                    break;
-                case 17:
-                    fp.Text3DsContainerDirty = true;
-                    break;
-                case 21:
-                    fp.PipeLinesContainerDirty = true;
-                    break;
-                default:
-                    break;
-            }
+            JSManager.SetContainerDirty(fp, bo.ClsID);
         }
         #endregion
     }

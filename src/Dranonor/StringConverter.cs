@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using LitJson;
 using UnityEngine;
@@ -207,6 +208,32 @@ namespace Dranonor
             jsonWriter.Write(ToDouble(q.z));
             jsonWriter.Write(ToDouble(q.w));
             jsonWriter.WriteArrayEnd();
+        }
+
+        /// <summary>
+        /// Writes the points as a JSON array of strings in ToString's form.
+        /// </summary>
+        public static void ToJsonArray(JsonWriter jsonWriter, IList<Vector3> points)
+        {
+            jsonWriter.WriteArrayStart();
+            for (int i = 0; i < points.Count; i++)
+            {
+                jsonWriter.Write(ToString(points[i]));
+            }
+            jsonWriter.WriteArrayEnd();
+        }
+
+        /// <summary>
+        /// Reads an array of points written by ToJsonArray.
+        /// </summary>
+        public static List<Vector3> ParseVector3List(JsonData array)
+        {
+            List<Vector3> points = new List<Vector3>();
+            for (int i = 0; i < array.Count; i++)
+            {
+                points.Add(ParseVector3(array[i].ToString()));
+            }
+            return points;
         }
 
         /// <summary>

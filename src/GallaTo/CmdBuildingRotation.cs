@@ -61,8 +61,8 @@ namespace GallaTo
 		{
 			base.FromJson(jsonData);
 			mID = jsonData["id"].ToString();
-			mOldAngle = float.Parse(jsonData["oAng"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
-			mNewAngle = float.Parse(jsonData["nAng"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
+			mOldAngle = CommandJson.ParseFloat(jsonData["oAng"]);
+			mNewAngle = CommandJson.ParseFloat(jsonData["nAng"]);
 		}
 	}
 }

@@ -95,11 +95,6 @@ namespace GallaTo
 			return mWall;
 		}
 
-		public string GetID()
-		{
-			return mID;
-		}
-
 		/// <summary>
 		/// Finds or makes the corner of one end. created reports whether a new corner was made.
 		/// </summary>

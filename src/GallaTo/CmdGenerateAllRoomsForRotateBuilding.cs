@@ -28,19 +28,6 @@ namespace GallaTo
 			}
 		}
 
-		public List<Room> GetResult()
-		{
-			List<Room> rooms = new List<Room>();
-			for (int i = 0; i < mCmds.Count; i++)
-			{
-				if (mCmds[i].GetResult() != null)
-				{
-					rooms.Add(mCmds[i].GetResult());
-				}
-			}
-			return rooms;
-		}
-
 		public override void Execute()
 		{
 			for (int i = 0; i < mCmds.Count; i++)

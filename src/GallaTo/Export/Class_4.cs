@@ -8,68 +8,21 @@ namespace GallaTo.Export.Class_4
     /// Base of the version 4 export tree. A node builds its own entry in GetSelfExport, and Export
     /// writes that entry into the shared data keyed by ID.
     /// </summary>
-    public class BaseClass_4 : BaseClass
+    public class BaseClass_4 : ExportNode<BaseClass_4>
     {
-        protected string id;
-        protected string name;
-        protected BaseClass_4 parent;
-        protected string clsId;
-        protected Vector3 pos;
-        protected Dranonor.BaseObject baseObj;
-        protected bool pickedEnable = true;
-        protected bool defaultShow = true;
-
         public BaseClass_4()
         {
         }
 
         /// <summary>
-        /// The ID is UserID when set, otherwise sceneID, "_" and the object ID. Objects directly
-        /// under the World are not pickable.
+        /// Objects directly under the World are not pickable.
         /// </summary>
-        public BaseClass_4(Dranonor.BaseObject obj, BaseClass_4 pt)
+        public BaseClass_4(Dranonor.BaseObject obj, BaseClass_4 pt) : base(obj, pt)
         {
-            name = obj.name;
-            if (string.IsNullOrEmpty(obj.UserID))
-            {
-                id = UserInfo.sceneID + "_" + obj.ID;
-            }
-            else
-            {
-                id = obj.UserID;
-            }
-            clsId = LanguageE.get("独立设备");
-            parent = pt;
-            pos = obj.transform.position;
-            baseObj = obj;
             if (pt is World)
             {
                 pickedEnable = false;
             }
-        }
-
-        /// <summary>
-        /// When set, the entry carries no parent link (and a building no offset).
-        /// </summary>
-        public bool NoExportParent
-        {
-            get; set;
-        }
-
-        public string ID
-        {
-            get { return id; }
-        }
-
-        public virtual Vector3 Position
-        {
-            get { return pos; }
-        }
-
-        public BaseClass_4 Parent
-        {
-            get { return parent; }
-            set { parent = value; }
         }
 
         /// <summary>
@@ -78,13 +31,7 @@ namespace GallaTo.Export.Class_4
         public virtual JsonData GetSelfExport()
         {
             JsonData selfData = new JsonData();
-            selfData[ExportDataKeys.ID] = id;
-            selfData[ExportDataKeys.NAME] = name;
-            selfData[ExportDataKeys.SHAPECLASS] = clsId;
-            if (!NoExportParent)
-            {
-                selfData[ExportDataKeys.BELONGTO] = parent.ID;
-            }
+            WriteEntry(selfData, !NoExportParent);
             return selfData;
         }
 
@@ -101,25 +48,9 @@ namespace GallaTo.Export.Class_4
     {
         private Dranonor.World uWorld;
 
-        /// <summary>
-        /// The scene name, when set, is both ID and name; otherwise the ID is built like the base
-        /// one.
-        /// </summary>
         public World(Dranonor.BaseObject obj)
         {
-            if (string.IsNullOrEmpty(UserInfo.sceneName))
-            {
-                id = UserInfo.sceneID + "_" + obj.ID;
-                name = obj.Cls;
-            }
-            else
-            {
-                id = UserInfo.sceneName;
-                name = UserInfo.sceneName;
-            }
-            clsId = LanguageE.get("园区");
-            pos = obj.transform.position;
-            baseObj = obj;
+            InitSite(obj);
             uWorld = obj as Dranonor.World;
             for (int i = 0; i < uWorld.buildingList.Count; i++)
             {
@@ -135,9 +66,7 @@ namespace GallaTo.Export.Class_4
         public override JsonData GetSelfExport()
         {
             JsonData selfData = new JsonData();
-            selfData[ExportDataKeys.ID] = id;
-            selfData[ExportDataKeys.NAME] = name;
-            selfData[ExportDataKeys.SHAPECLASS] = clsId;
+            WriteEntry(selfData, false);
             return selfData;
         }
 
@@ -192,9 +121,7 @@ namespace GallaTo.Export.Class_4
             {
                 AddChild(new FloorPlan(uBuilding.planList[i], this));
             }
-            // Offset from the parent with z negated.
-            offset = Position - parent.Position;
-            offset.z = -offset.z;
+            offset = OffsetFromParent();
             pickedEnable = true;
         }
 

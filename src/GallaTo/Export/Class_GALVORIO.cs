@@ -9,76 +9,26 @@ namespace GallaTo.Export.Class_GALVORIO
     /// Base export node of the GALVORIO format: id, name, class and parent link of one scene
     /// object.
     /// </summary>
-    public class BaseClass_3 : BaseClass
+    public class BaseClass_3 : ExportNode<BaseClass_3>
     {
-        protected string id;
-        protected string name;
-        protected BaseClass_3 parent;
-        protected string clsId;
-        protected Vector3 pos;
-        protected Dranonor.BaseObject baseObj;
-        protected bool pickedEnable = true;
-        protected bool defaultShow = true;
-
         public BaseClass_3()
         {
         }
 
         /// <summary>
-        /// The ID is UserID when set, otherwise sceneID, "_" and the object ID. Objects directly
-        /// under the World are not pickable.
+        /// Objects directly under the World are not pickable.
         /// </summary>
-        public BaseClass_3(Dranonor.BaseObject obj, BaseClass_3 pt)
+        public BaseClass_3(Dranonor.BaseObject obj, BaseClass_3 pt) : base(obj, pt)
         {
-            name = obj.name;
-            if (string.IsNullOrEmpty(obj.UserID))
-            {
-                id = UserInfo.sceneID + "_" + obj.ID;
-            }
-            else
-            {
-                id = obj.UserID;
-            }
-            clsId = LanguageE.get("独立设备");
-            parent = pt;
-            pos = obj.transform.position;
-            baseObj = obj;
             if (pt is World)
             {
                 pickedEnable = false;
             }
         }
 
-        /// <summary>
-        /// When set, the entry carries no parent link (and a building no offset).
-        /// </summary>
-        public bool NoExportParent { get; set; }
-
-        public string ID
-        {
-            get { return id; }
-        }
-
-        public virtual Vector3 Position
-        {
-            get { return pos; }
-        }
-
-        public BaseClass_3 Parent
-        {
-            get { return parent; }
-            set { parent = value; }
-        }
-
         public override void Export(ref JsonData data)
         {
-            data[ExportDataKeys.ID] = id;
-            data[ExportDataKeys.NAME] = name;
-            data[ExportDataKeys.SHAPECLASS] = clsId;
-            if (!NoExportParent)
-            {
-                data[ExportDataKeys.BELONGTO] = parent.ID;
-            }
+            WriteEntry(data, !NoExportParent);
         }
     }
 
@@ -98,19 +48,7 @@ namespace GallaTo.Export.Class_GALVORIO
         public World(Dranonor.BaseObject obj)
         {
             Current = this;
-            if (string.IsNullOrEmpty(UserInfo.sceneName))
-            {
-                id = UserInfo.sceneID + "_" + obj.ID;
-                name = obj.Cls;
-            }
-            else
-            {
-                id = UserInfo.sceneName;
-                name = UserInfo.sceneName;
-            }
-            clsId = LanguageE.get("园区");
-            pos = obj.transform.position;
-            baseObj = obj;
+            InitSite(obj);
             uWorld = obj as Dranonor.World;
             for (int i = 0; i < uWorld.buildingList.Count; i++)
             {
@@ -127,9 +65,7 @@ namespace GallaTo.Export.Class_GALVORIO
         {
             ExportChildren(ref data);
             JsonData itemData = new JsonData();
-            itemData[ExportDataKeys.ID] = id;
-            itemData[ExportDataKeys.NAME] = name;
-            itemData[ExportDataKeys.SHAPECLASS] = clsId;
+            WriteEntry(itemData, false);
             data[id] = itemData;
         }
 
@@ -259,9 +195,7 @@ namespace GallaTo.Export.Class_GALVORIO
             {
                 AddChild(new FloorPlan(uBuilding.planList[i], this));
             }
-            // Offset from the parent with z negated.
-            offset = Position - parent.Position;
-            offset.z = -offset.z;
+            offset = OffsetFromParent();
             pickedEnable = true;
         }
 

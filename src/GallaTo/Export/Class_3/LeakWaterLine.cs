@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Dranonor;
-using UnityEngine;
 using LitJson;
 
 namespace GallaTo.Export.Class_3
@@ -20,9 +19,8 @@ namespace GallaTo.Export.Class_3
             name = Language.get("漏水线");
         }
 
-        public override void Export(ref JsonData data)
+        protected override JsonData GetExtendData()
         {
-            JsonData map = new JsonData();
             JsonData extendMap = new JsonData();
             JsonData pointList = new JsonData();
             // 0 at the first point, then each later point adds its AlarmLengthMap entry.
@@ -34,21 +32,10 @@ namespace GallaTo.Export.Class_3
                 {
                     curLength += uLeakWaterLine.AlarmLengthMap[pipePoints[i]];
                 }
-                Vector3 p = points[i];
-                JsonData d = new JsonData();
-                d.Add((double)p.x);
-                d.Add((double)p.y);
-                d.Add((double)(-p.z));
-                d.Add((double)curLength);
-                pointList.Add(d);
+                pointList.Add(PathPoint(points[i], (double)curLength));
             }
             extendMap["pointList"] = pointList;
-            map[ExportDataKeys.ID] = id;
-            map[ExportDataKeys.NAME] = name;
-            map[ExportDataKeys.SHAPECLASS] = clsId;
-            map[ExportDataKeys.BELONGTO] = parent.ID;
-            map["_EXTEND_"] = extendMap;
-            data[ID] = map;
+            return extendMap;
         }
     }
 }

@@ -66,20 +66,29 @@ namespace GallaTo.Export.Class_3
             JsonData list = new JsonData();
             for (int i = 0; i < points.Count; i++)
             {
-                Vector3 p = points[i];
-                JsonData d = new JsonData();
-                d.Add((double)p.x);
-                d.Add((double)p.y);
-                d.Add((double)(-p.z));
-                d.Add(0);
-                list.Add(d);
+                list.Add(PathPoint(points[i], 0));
             }
             return list;
         }
 
-        public override void Export(ref JsonData data)
+        /// <summary>
+        /// A path point as x, y, -z and the fourth slot w.
+        /// </summary>
+        protected static JsonData PathPoint(Vector3 p, JsonData w)
         {
-            JsonData map = new JsonData();
+            JsonData d = new JsonData();
+            d.Add((double)p.x);
+            d.Add((double)p.y);
+            d.Add((double)(-p.z));
+            d.Add(w);
+            return d;
+        }
+
+        /// <summary>
+        /// The "_EXTEND_" entry: path, material and closed section.
+        /// </summary>
+        protected virtual JsonData GetExtendData()
+        {
             JsonData extendMap = new JsonData();
             JsonData sectionMap = new JsonData();
             sectionMap["name"] = ID + "_section";
@@ -88,11 +97,14 @@ namespace GallaTo.Export.Class_3
             extendMap["pointList"] = GetPathPointList();
             extendMap["MATERIAL_JSON"] = GetMaterialData();
             extendMap["section"] = sectionMap;
-            map[ExportDataKeys.ID] = id;
-            map[ExportDataKeys.NAME] = name;
-            map[ExportDataKeys.SHAPECLASS] = clsId;
-            map[ExportDataKeys.BELONGTO] = parent.ID;
-            map["_EXTEND_"] = extendMap;
+            return extendMap;
+        }
+
+        public override void Export(ref JsonData data)
+        {
+            JsonData map = new JsonData();
+            base.Export(ref map);
+            map["_EXTEND_"] = GetExtendData();
             data[ID] = map;
         }
     }

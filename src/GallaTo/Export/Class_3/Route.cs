@@ -1,5 +1,4 @@
 using Dranonor;
-using UnityEngine;
 using LitJson;
 
 namespace GallaTo.Export.Class_3
@@ -9,19 +8,14 @@ namespace GallaTo.Export.Class_3
     /// </summary>
     public class Route : Loft
     {
-        private Dranonor.Route uRoute;
-
         public Route(BaseObject obj, BaseClass_3 parent) : base (obj, parent)
         {
-            uRoute = obj as Dranonor.Route;
             name = Language.get("线路");
         }
 
         protected override JsonData GetMaterialData()
         {
-            JsonData map = new JsonData();
-            Color c = uRoute.GetColor();
-            map["diffuse"] = c.r * 255 + " " + c.g * 255 + " " + c.b * 255 + " " + c.a * 255;
+            JsonData map = base.GetMaterialData();
             map["image"] = "Arrow.png";
             map["sceneBlend"] = true;
             JsonData scriptLines = new JsonData();
@@ -33,24 +27,11 @@ namespace GallaTo.Export.Class_3
             return map;
         }
 
-        public override void Export(ref JsonData data)
+        protected override JsonData GetExtendData()
         {
-            JsonData map = new JsonData();
-            JsonData extendMap = new JsonData();
-            JsonData sectionMap = new JsonData();
-            sectionMap["name"] = ID + "_section";
-            sectionMap["close"] = true;
-            sectionMap["pointList"] = GetSectionPointList();
-            extendMap["pointList"] = GetPathPointList();
-            extendMap["MATERIAL_JSON"] = GetMaterialData();
-            extendMap["section"] = sectionMap;
+            JsonData extendMap = base.GetExtendData();
             extendMap["defaultShow"] = true;
-            map[ExportDataKeys.ID] = id;
-            map[ExportDataKeys.NAME] = name;
-            map[ExportDataKeys.SHAPECLASS] = clsId;
-            map[ExportDataKeys.BELONGTO] = parent.ID;
-            map["_EXTEND_"] = extendMap;
-            data[ID] = map;
+            return extendMap;
         }
     }
 }
