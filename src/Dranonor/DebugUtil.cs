@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Dranonor
 {
     /// <summary>
-    /// How much a log line matters. Lines below DebugUtil.MinLogLevel are dropped.
+    /// How much a log line matters; written in front of the line.
     /// </summary>
     public enum LogLevel
     {
@@ -13,7 +13,7 @@ namespace Dranonor
     }
 
     /// <summary>
-    /// How serious an error is. Errors below DebugUtil.MinErrorLevel are written as warnings.
+    /// How serious an error is; written in front of the line.
     /// </summary>
     public enum LogErrorLevel
     {
@@ -23,29 +23,17 @@ namespace Dranonor
     }
 
     /// <summary>
-    /// Level-filtered logging on top of the engine log.
+    /// Logging with a level, on top of the engine log.
     /// </summary>
     public static class DebugUtil
     {
-        public static LogLevel MinLogLevel = LogLevel.Low;
-        public static LogErrorLevel MinErrorLevel = LogErrorLevel.Low;
-
         public static void Log(string msg, LogLevel level)
         {
-            if (level < MinLogLevel)
-            {
-                return;
-            }
             Debug.Log("[" + level + "] " + msg);
         }
 
         public static void LogError(string msg, LogErrorLevel level)
         {
-            if (level < MinErrorLevel)
-            {
-                Debug.LogWarning("[" + level + "] " + msg);
-                return;
-            }
             Debug.LogError("[" + level + "] " + msg);
         }
     }

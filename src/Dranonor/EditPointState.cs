@@ -7,40 +7,22 @@ namespace Dranonor
     /// the polygon as it goes. Releasing or Escape (which puts the point back) returns to
     /// SelectState.
     /// </summary>
-    public class EditPointState : MonoBehaviour
+    public class EditPointState : FloorDragState
     {
-        private PickedInfo mPickedInfo;
-        private PolygonEditPoint mPoint;
-        private Vector3 mStartPickPos;
-        private Vector3 mOldPos;
-
-        void OnEnable()
+        protected override BaseObject Accept(BaseObject selected)
         {
-            mPoint = Selector.Instance.SelectedList.Count > 0 ? Selector.Instance.SelectedList[0] as PolygonEditPoint : null;
-            if (mPoint == null)
-            {
-                StateManager.Instance.ChangeState(typeof(SelectState).Name);
-                return;
-            }
-            StateUtil.UpdatePickPos(FloorPlan.current, out mPickedInfo);
-            mStartPickPos = mPickedInfo.PickedPos;
-            mOldPos = mPoint.GetPosition();
-            Selector.Instance.enabled = false;
-            OrbitCamera.Instance.enableLBInput = false;
+            return selected as PolygonEditPoint;
         }
 
-        void OnDisable()
+        protected override Vector3 GetPosition(BaseObject obj)
         {
-            PuttingCursor.Instance.Show(false);
-            Selector.Instance.enabled = true;
-            OrbitCamera.Instance.enableLBInput = true;
-            mPoint = null;
+            return ((PolygonEditPoint)obj).GetPosition();
         }
 
-        private void MoveTo(Vector3 pos)
+        protected override void MoveTo(BaseObject obj, Vector3 pos)
         {
-            mPoint.SetPosition(pos);
-            Polygon polygon = mPoint.ParentObject as Polygon;
+            ((PolygonEditPoint)obj).SetPosition(pos);
+            Polygon polygon = obj.ParentObject as Polygon;
             if (polygon != null)
             {
                 polygon.RefreshVeticesByPoints();
@@ -48,30 +30,9 @@ namespace Dranonor
             }
         }
 
-        void Update()
+        protected override void Release(BaseObject obj, Vector3 offset)
         {
-            if (mPoint == null)
-            {
-                return;
-            }
-            if (Input.GetKeyUp(KeyCode.Escape))
-            {
-                MoveTo(mOldPos);
-                StateManager.Instance.ChangeState(typeof(SelectState).Name);
-                return;
-            }
-
-            StateUtil.UpdatePickPos(FloorPlan.current, out mPickedInfo);
-            Vector3 offset = mPickedInfo.PickedPos - mStartPickPos;
-            offset.y = 0f;
-            MoveTo(mOldPos + offset);
-            PuttingCursor.Instance.Show(true, CursorType.HAND, mPickedInfo.PickedPos);
-
-            if (Input.GetMouseButtonUp(0) || !Input.GetMouseButton(0))
-            {
-                Selector.Instance.HasDirty = true;
-                StateManager.Instance.ChangeState(typeof(SelectState).Name);
-            }
+            Selector.Instance.HasDirty = true;
         }
     }
 }

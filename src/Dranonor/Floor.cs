@@ -40,10 +40,6 @@ namespace Dranonor
         protected Mesh mesh;
         protected GameObject bottomObj;
 
-        public Floor() : base()
-        {
-        }
-
         public override string Cls
         {
             get { return "Floor"; }
@@ -202,7 +198,15 @@ namespace Dranonor
 
         public virtual Texture2D GetDefaultTexture()
         {
-            return DefaultTexture != null ? DefaultTexture : DefaultResources.FloorTexture;
+            return DefaultTexture != null ? DefaultTexture : ResourceTexture;
+        }
+
+        /// <summary>
+        /// The surface's default texture among the loaded resources.
+        /// </summary>
+        protected virtual Texture2D ResourceTexture
+        {
+            get { return DefaultResources.FloorTexture; }
         }
 
         protected virtual float GetDefaultHeight()
@@ -213,6 +217,16 @@ namespace Dranonor
         protected virtual Vector2 GetDefaultBlockSize()
         {
             return DefaultBlockSize;
+        }
+
+        /// <summary>
+        /// Height of the floor plan the room stands on; FloorPlan.DefaultHeight when there is none.
+        /// </summary>
+        protected float GetPlanHeight()
+        {
+            Room room = GetRoom();
+            FloorPlan fp = room != null ? room.ParentObject as FloorPlan : null;
+            return fp != null ? fp.Height : FloorPlan.DefaultHeight;
         }
 
         /// <summary>
@@ -230,19 +244,30 @@ namespace Dranonor
         public virtual void BuildParam()
         {
             TextureBundleID = GetDefaultTextureID();
+            ResetBlock();
+            showState = true;
+        }
+
+        /// <summary>
+        /// Resets block size, height, angle and offset to the surface's defaults.
+        /// </summary>
+        protected void ResetBlock()
+        {
             blockSize = GetDefaultBlockSize();
             height = GetDefaultHeight();
             blockAngle = 0f;
             blockOffset = Vector2.zero;
-            showState = true;
         }
 
+        /// <summary>
+        /// Runs before the surface has a room, so the heights are those of no floor plan.
+        /// </summary>
         private void Awake()
         {
             bundleID = GetDefaultTextureID();
             blockSize = GetDefaultBlockSize();
-            height = DefaultHeight;
-            DefaultTexture = DefaultResources.FloorTexture;
+            height = GetDefaultHeight();
+            DefaultTexture = ResourceTexture;
         }
 
         protected override void NotifyParentChanged()
@@ -263,16 +288,11 @@ namespace Dranonor
         /// </summary>
         public virtual void CreateMesh(Vector3[] vertices, Vector3[] normals, Vector2[] uvs, int[] tris)
         {
-            Vector2[] tuvs = DivideByBlock(uvs);
-            CreateMesh(vertices, normals, tuvs, tris, gameObject, texture);
+            CreateSurface(vertices, normals, uvs, tris);
 
-            Vector3[] down = new Vector3[normals.Length];
-            for (int i = 0; i < down.Length; i++)
-            {
-                down[i] = Vector3.down;
-            }
-            int[] rtris = tris.Clone() as int[];
-            Array.Reverse(rtris);
+            Vector3[] down;
+            int[] rtris;
+            FaceDown(normals, tris, out down, out rtris);
             if (bottomObj == null)
             {
                 bottomObj = new GameObject("bottom");
@@ -281,27 +301,32 @@ namespace Dranonor
                 bottomObj.transform.localRotation = Quaternion.identity;
                 bottomObj.transform.localScale = Vector3.one;
             }
-            MeshFilter bf = bottomObj.GetComponent<MeshFilter>();
-            if (bf == null)
-            {
-                bf = bottomObj.AddComponent<MeshFilter>();
-            }
-            MeshRenderer br = bottomObj.GetComponent<MeshRenderer>();
-            if (br == null)
-            {
-                br = bottomObj.AddComponent<MeshRenderer>();
-            }
-            Mesh bm = new Mesh();
-            bm.name = "bottom";
-            bm.vertices = RaiseVertices(vertices);
-            bm.normals = down;
-            bm.uv = TransformUVs(tuvs);
-            bm.triangles = rtris;
-            bm.RecalculateBounds();
-            bf.mesh = bm;
-            br.material = MakeMaterial(false);
+            GetOrAdd<MeshFilter>(bottomObj).mesh = MakeMesh("bottom", vertices, down, rtris);
+            GetOrAdd<MeshRenderer>(bottomObj).material = MakeMaterial(false);
+        }
 
+        /// <summary>
+        /// The surface itself on this object, with the texture repeated per block.
+        /// </summary>
+        protected void CreateSurface(Vector3[] vertices, Vector3[] normals, Vector2[] uvs, int[] tris)
+        {
+            CreateMesh(vertices, normals, DivideByBlock(uvs), tris, gameObject, texture);
             CacheRenderers();
+        }
+
+        /// <summary>
+        /// For a surface seen from below: every normal points down and every triangle's winding
+        /// is flipped.
+        /// </summary>
+        protected static void FaceDown(Vector3[] normals, int[] tris, out Vector3[] down, out int[] rtris)
+        {
+            down = new Vector3[normals.Length];
+            for (int i = 0; i < down.Length; i++)
+            {
+                down[i] = Vector3.down;
+            }
+            rtris = tris.Clone() as int[];
+            Array.Reverse(rtris);
         }
 
         /// <summary>
@@ -320,40 +345,40 @@ namespace Dranonor
                 TextureBundleID = bundleID;
             }
 
-            MeshFilter filter = obj.GetComponent<MeshFilter>();
-            if (filter == null)
-            {
-                filter = obj.AddComponent<MeshFilter>();
-            }
-            MeshRenderer render = obj.GetComponent<MeshRenderer>();
-            if (render == null)
-            {
-                render = obj.AddComponent<MeshRenderer>();
-            }
-
-            Mesh m = new Mesh();
-            m.name = Cls;
-            m.vertices = RaiseVertices(vertices);
-            m.normals = normals.Clone() as Vector3[];
-            m.uv = TransformUVs(rawUVs);
-            m.triangles = tris.Clone() as int[];
-            m.RecalculateBounds();
-            filter.mesh = m;
+            Mesh m = MakeMesh(Cls, vertices, normals.Clone() as Vector3[], tris.Clone() as int[]);
+            GetOrAdd<MeshFilter>(obj).mesh = m;
             mesh = m;
 
-            render.material = MakeMaterial(false);
+            GetOrAdd<MeshRenderer>(obj).material = MakeMaterial(false);
 
-            MeshCollider collider = obj.GetComponent<MeshCollider>();
-            if (collider == null)
-            {
-                collider = obj.AddComponent<MeshCollider>();
-            }
+            MeshCollider collider = GetOrAdd<MeshCollider>(obj);
             collider.sharedMesh = m;
             collider.enabled = isColliderEnabled;
             cachedColliders = new Collider[] { collider };
 
             // The material was made anew, so the next ShowBody must set it up again.
             prevShowState = !StateShow;
+        }
+
+        /// <summary>
+        /// A mesh of the outline raised by Height, with the UVs of the last build.
+        /// </summary>
+        private Mesh MakeMesh(string meshName, Vector3[] vertices, Vector3[] normals, int[] tris)
+        {
+            Mesh m = new Mesh();
+            m.name = meshName;
+            m.vertices = RaiseVertices(vertices);
+            m.normals = normals;
+            m.uv = TransformUVs(rawUVs);
+            m.triangles = tris;
+            m.RecalculateBounds();
+            return m;
+        }
+
+        private static T GetOrAdd<T>(GameObject obj) where T : Component
+        {
+            T c = obj.GetComponent<T>();
+            return c != null ? c : obj.AddComponent<T>();
         }
 
         protected Vector2[] DivideByBlock(Vector2[] uvs)
@@ -465,14 +490,16 @@ namespace Dranonor
             }
             prevShowState = !StateShow;
             ShowBody();
-            if (bottomObj != null)
+            MeshRenderer br = BottomRenderer();
+            if (br != null)
             {
-                MeshRenderer br = bottomObj.GetComponent<MeshRenderer>();
-                if (br != null)
-                {
-                    br.material = MakeMaterial(false);
-                }
+                br.material = MakeMaterial(false);
             }
+        }
+
+        private MeshRenderer BottomRenderer()
+        {
+            return bottomObj != null ? bottomObj.GetComponent<MeshRenderer>() : null;
         }
 
         protected void CacheRenderers()
@@ -562,11 +589,7 @@ namespace Dranonor
         /// </summary>
         public void ShowButtom()
         {
-            if (bottomObj == null)
-            {
-                return;
-            }
-            MeshRenderer br = bottomObj.GetComponent<MeshRenderer>();
+            MeshRenderer br = BottomRenderer();
             if (br != null)
             {
                 br.enabled = isShown && StateShow;
@@ -590,13 +613,10 @@ namespace Dranonor
             {
                 MatChanger.SetEnable(cachedRenderers[0], show);
             }
-            if (bottomObj != null)
+            MeshRenderer br = BottomRenderer();
+            if (br != null)
             {
-                MeshRenderer br = bottomObj.GetComponent<MeshRenderer>();
-                if (br != null)
-                {
-                    br.enabled = show && StateShow;
-                }
+                br.enabled = show && StateShow;
             }
             PickEnabled = show;
         }
@@ -721,20 +741,7 @@ namespace Dranonor
                 jsonWriter.Write(SceneLoader.Instance.GetUsedIndexByBundleId(bundleID));
             }
 
-            jsonWriter.WritePropertyName("sz");
-            jsonWriter.Write(StringConverter.ToString(blockSize));
-
-            jsonWriter.WritePropertyName("os");
-            jsonWriter.Write(StringConverter.ToString(blockOffset));
-
-            jsonWriter.WritePropertyName("al");
-            jsonWriter.Write(blockAngle.ToString(System.Globalization.CultureInfo.InvariantCulture));
-
-            jsonWriter.WritePropertyName("ht");
-            jsonWriter.Write(height.ToString(System.Globalization.CultureInfo.InvariantCulture));
-
-            jsonWriter.WritePropertyName("s");
-            jsonWriter.Write(showState.ToString());
+            WriteBlock(jsonWriter, blockSize, blockOffset, blockAngle, height, showState);
         }
 
         /// <summary>
@@ -743,7 +750,6 @@ namespace Dranonor
         public override void LoadJson(JsonData jsonData)
         {
             base.LoadJson(jsonData);
-            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
 
             if (jsonData.ContainsKey("bIdx"))
             {
@@ -762,25 +768,52 @@ namespace Dranonor
                 }
                 TextureBundleID = textureID;
             }
+            ReadBlock(jsonData, ref blockSize, ref blockOffset, ref blockAngle, ref height, ref showState);
+        }
+
+        /// <summary>
+        /// The keys "sz", "os", "al", "ht" and "s" that a surface and its undo record share.
+        /// </summary>
+        private static void WriteBlock(JsonWriter jsonWriter, Vector2 size, Vector2 offset, float angle, float ht, bool show)
+        {
+            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
+            jsonWriter.WritePropertyName("sz");
+            jsonWriter.Write(StringConverter.ToString(size));
+            jsonWriter.WritePropertyName("os");
+            jsonWriter.Write(StringConverter.ToString(offset));
+            jsonWriter.WritePropertyName("al");
+            jsonWriter.Write(angle.ToString(ci));
+            jsonWriter.WritePropertyName("ht");
+            jsonWriter.Write(ht.ToString(ci));
+            jsonWriter.WritePropertyName("s");
+            jsonWriter.Write(show.ToString());
+        }
+
+        /// <summary>
+        /// Keys that are absent keep the values passed in.
+        /// </summary>
+        private static void ReadBlock(JsonData jsonData, ref Vector2 size, ref Vector2 offset, ref float angle, ref float ht, ref bool show)
+        {
+            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
             if (jsonData.ContainsKey("sz"))
             {
-                blockSize = StringConverter.ParseVector2(jsonData["sz"].ToString());
+                size = StringConverter.ParseVector2(jsonData["sz"].ToString());
             }
             if (jsonData.ContainsKey("os"))
             {
-                blockOffset = StringConverter.ParseVector2(jsonData["os"].ToString());
+                offset = StringConverter.ParseVector2(jsonData["os"].ToString());
             }
             if (jsonData.ContainsKey("al"))
             {
-                blockAngle = float.Parse(jsonData["al"].ToString(), ci);
+                angle = float.Parse(jsonData["al"].ToString(), ci);
             }
             if (jsonData.ContainsKey("ht"))
             {
-                height = float.Parse(jsonData["ht"].ToString(), ci);
+                ht = float.Parse(jsonData["ht"].ToString(), ci);
             }
             if (jsonData.ContainsKey("s"))
             {
-                showState = bool.Parse(jsonData["s"].ToString());
+                show = bool.Parse(jsonData["s"].ToString());
             }
         }
 
@@ -859,7 +892,6 @@ namespace Dranonor
 
             public void SerializeToJson(JsonWriter jsonWriter)
             {
-                System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
                 jsonWriter.WritePropertyName("type");
                 jsonWriter.Write(mClsID);
                 jsonWriter.WritePropertyName("id");
@@ -881,21 +913,11 @@ namespace Dranonor
                     jsonWriter.WritePropertyName("texID");
                     jsonWriter.Write(mTexBundleID);
                 }
-                jsonWriter.WritePropertyName("sz");
-                jsonWriter.Write(StringConverter.ToString(mBlockSize));
-                jsonWriter.WritePropertyName("os");
-                jsonWriter.Write(StringConverter.ToString(mBlockOffset));
-                jsonWriter.WritePropertyName("al");
-                jsonWriter.Write(mBlockAngle.ToString(ci));
-                jsonWriter.WritePropertyName("ht");
-                jsonWriter.Write(mHeight.ToString(ci));
-                jsonWriter.WritePropertyName("s");
-                jsonWriter.Write(mShow.ToString());
+                WriteBlock(jsonWriter, mBlockSize, mBlockOffset, mBlockAngle, mHeight, mShow);
             }
 
             public void DeseriallizeFromJson(JsonData jsonData)
             {
-                System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
                 if (jsonData.ContainsKey("type"))
                 {
                     mClsID = int.Parse(jsonData["type"].ToString());
@@ -906,26 +928,7 @@ namespace Dranonor
                 mName = jsonData.ContainsKey("name") ? jsonData["name"].ToString() : null;
                 mUserID = jsonData.ContainsKey("uid") ? jsonData["uid"].ToString() : string.Empty;
                 mTexBundleID = jsonData.ContainsKey("texID") ? jsonData["texID"].ToString() : string.Empty;
-                if (jsonData.ContainsKey("sz"))
-                {
-                    mBlockSize = StringConverter.ParseVector2(jsonData["sz"].ToString());
-                }
-                if (jsonData.ContainsKey("os"))
-                {
-                    mBlockOffset = StringConverter.ParseVector2(jsonData["os"].ToString());
-                }
-                if (jsonData.ContainsKey("al"))
-                {
-                    mBlockAngle = float.Parse(jsonData["al"].ToString(), ci);
-                }
-                if (jsonData.ContainsKey("ht"))
-                {
-                    mHeight = float.Parse(jsonData["ht"].ToString(), ci);
-                }
-                if (jsonData.ContainsKey("s"))
-                {
-                    mShow = bool.Parse(jsonData["s"].ToString());
-                }
+                ReadBlock(jsonData, ref mBlockSize, ref mBlockOffset, ref mBlockAngle, ref mHeight, ref mShow);
             }
 
             /// <summary>

@@ -119,6 +119,41 @@ namespace Dranonor
         }
 
         /// <summary>
+        /// The child of root at path ("a/b"), each missing object on the way made as a
+        /// RectTransform child. The uGUI panels use it for the controls their prefab may lack.
+        /// </summary>
+        public static Transform FindOrMake(Transform root, string path)
+        {
+            Transform tf = root;
+            string[] names = path.Split('/');
+            for (int i = 0; i < names.Length; i++)
+            {
+                Transform child = tf.Find(names[i]);
+                if (child == null)
+                {
+                    GameObject go = new GameObject(names[i]);
+                    go.AddComponent<RectTransform>();
+                    go.transform.SetParent(tf, false);
+                    child = go.transform;
+                }
+                tf = child;
+            }
+            return tf;
+        }
+
+        /// <summary>
+        /// The component T on the child of root at path, made with the path when missing.
+        /// </summary>
+        public static T FindOrMake<T>(Transform root, string path) where T : Component
+        {
+            Transform tf = FindOrMake(root, path);
+            T comp = tf.GetComponent<T>();
+            if (comp == null)
+                comp = tf.gameObject.AddComponent<T>();
+            return comp;
+        }
+
+        /// <summary>
         /// Called by GUIManager from its OnGUI.
         /// </summary>
         public void DrawPanel()

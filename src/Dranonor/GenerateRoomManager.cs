@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace Dranonor
 {
     /// <summary>
-    /// Keeps the walls that room generation works from: the walls drawn while a drawing state has
-    /// RecordWhenDrawing on, and the walls a multi-select state has picked (SelectedWalls, which
-    /// that state fills in place). Created on first use; Init hooks it to ObjectManager.
+    /// Keeps the walls that a multi-select state has picked for room generation (SelectedWalls,
+    /// which that state fills in place); a destroyed wall leaves the list. Created on first use;
+    /// Init hooks it to ObjectManager.
     /// </summary>
     public class GenerateRoomManager
     {
@@ -24,13 +24,11 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// While true, every wall created is recorded in DrawnWalls.
+        /// Set by the wall drawing states while they are active.
         /// </summary>
         public bool RecordWhenDrawing = false;
 
         public List<Wall> SelectedWalls = new List<Wall>();
-
-        public List<Wall> DrawnWalls = new List<Wall>();
 
         private ObjectManager hookedManager;
 
@@ -47,10 +45,8 @@ namespace Dranonor
             }
             if (hookedManager != null)
             {
-                hookedManager.OnCreateObject -= OnCreateObject;
                 hookedManager.OnDestroyObject -= OnDestroyObject;
             }
-            om.OnCreateObject += OnCreateObject;
             om.OnDestroyObject += OnDestroyObject;
             hookedManager = om;
             Clear();
@@ -59,16 +55,6 @@ namespace Dranonor
         public void Clear()
         {
             SelectedWalls.Clear();
-            DrawnWalls.Clear();
-        }
-
-        private void OnCreateObject(BaseObject obj)
-        {
-            Wall wall = obj as Wall;
-            if (RecordWhenDrawing && wall != null && !DrawnWalls.Contains(wall))
-            {
-                DrawnWalls.Add(wall);
-            }
         }
 
         private void OnDestroyObject(BaseObject obj)
@@ -76,7 +62,6 @@ namespace Dranonor
             Wall wall = obj as Wall;
             if (wall != null)
             {
-                DrawnWalls.Remove(wall);
                 SelectedWalls.Remove(wall);
             }
         }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace Dranonor
@@ -9,16 +8,10 @@ namespace Dranonor
     /// </summary>
     public class HungCeiling : Floor
     {
-        public static new Vector2 DefaultBlockSize = new Vector2(0.6f, 0.6f);
-
         /// <summary>
         /// How far below the floor plan's height it hangs by default.
         /// </summary>
         public static float DefaultDrop = 0.4f;
-
-        public HungCeiling() : base()
-        {
-        }
 
         public override string Cls
         {
@@ -40,22 +33,14 @@ namespace Dranonor
             return DefaultResources.DefaultHungCeilingID;
         }
 
-        public override Texture2D GetDefaultTexture()
+        protected override Texture2D ResourceTexture
         {
-            return DefaultTexture != null ? DefaultTexture : DefaultResources.HungCeilingTexture;
+            get { return DefaultResources.HungCeilingTexture; }
         }
 
         protected override float GetDefaultHeight()
         {
-            Room room = GetRoom();
-            FloorPlan fp = room != null ? room.ParentObject as FloorPlan : null;
-            float planHeight = fp != null ? fp.Height : FloorPlan.DefaultHeight;
-            return planHeight - DefaultDrop;
-        }
-
-        protected override Vector2 GetDefaultBlockSize()
-        {
-            return DefaultBlockSize;
+            return GetPlanHeight() - DefaultDrop;
         }
 
         /// <summary>
@@ -64,35 +49,15 @@ namespace Dranonor
         public override void BuildParam()
         {
             TextureBundleID = GetDefaultTextureID();
-            blockSize = DefaultBlockSize;
-            height = GetDefaultHeight();
-            blockAngle = 0f;
-            blockOffset = Vector2.zero;
-            showState = GetTempShow() != 0;
+            ResetBlock();
         }
 
-        /// <summary>
-        /// Seen from below: normals point down and every triangle's winding is flipped.
-        /// </summary>
         public override void CreateMesh(Vector3[] vertices, Vector3[] normals, Vector2[] uvs, int[] tris)
         {
-            Vector3[] down = new Vector3[normals.Length];
-            for (int i = 0; i < down.Length; i++)
-            {
-                down[i] = Vector3.down;
-            }
-            int[] rtris = tris.Clone() as int[];
-            Array.Reverse(rtris);
-            CreateMesh(vertices, down, DivideByBlock(uvs), rtris, gameObject, texture);
-            CacheRenderers();
-        }
-
-        private void Awake()
-        {
-            bundleID = GetDefaultTextureID();
-            blockSize = GetDefaultBlockSize();
-            height = FloorPlan.DefaultHeight - DefaultDrop;
-            DefaultTexture = DefaultResources.HungCeilingTexture;
+            Vector3[] down;
+            int[] rtris;
+            FaceDown(normals, tris, out down, out rtris);
+            CreateSurface(vertices, down, uvs, rtris);
         }
     }
 }

@@ -23,29 +23,13 @@ namespace Dranonor
         void Awake()
         {
             Instance = this;
-            infoText = FindText("Info");
+            infoText = GUIPanel.FindOrMake<Text>(transform, "Info");
         }
 
         void OnDestroy()
         {
             if (Instance == this)
                 Instance = null;
-        }
-
-        Text FindText(string childName)
-        {
-            Transform tf = transform.Find(childName);
-            if (tf == null)
-            {
-                GameObject go = new GameObject(childName);
-                go.AddComponent<RectTransform>();
-                go.transform.SetParent(transform, false);
-                tf = go.transform;
-            }
-            Text text = tf.GetComponent<Text>();
-            if (text == null)
-                text = tf.gameObject.AddComponent<Text>();
-            return text;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Rendering;
 
 namespace Dranonor
 {
@@ -146,11 +147,16 @@ namespace Dranonor
 
         public void SetFloat(string name, float value)
         {
+            SetFloat(name, (int)MpType.FLOAT, value);
+        }
+
+        private void SetFloat(string name, int type, float value)
+        {
             if (material != null)
             {
                 material.SetFloat(name, value);
             }
-            SetPropValue(name, (int)MpType.FLOAT, value);
+            SetPropValue(name, type, value);
         }
 
         /// <summary>
@@ -182,12 +188,7 @@ namespace Dranonor
                     break;
                 case (int)MpType.FLOAT:
                 case (int)MpType.RANGE:
-                    float f = Convert.ToSingle(value);
-                    if (material != null)
-                    {
-                        material.SetFloat(name, f);
-                    }
-                    SetPropValue(name, type, f);
+                    SetFloat(name, type, Convert.ToSingle(value));
                     break;
                 case (int)MpType.TEX:
                     TextureWrapper uTex = value as TextureWrapper;
@@ -206,49 +207,48 @@ namespace Dranonor
         /// </summary>
         public void SetMaterialRenderingMode(RenderingMode mode)
         {
-            if (material != null)
+            switch (mode)
             {
-                switch (mode)
-                {
-                    case RenderingMode.Opaque:
-                        material.SetInt("_SrcBlend", (int)UnityEngine.Rendering.BlendMode.One);
-                        material.SetInt("_DstBlend", (int)UnityEngine.Rendering.BlendMode.Zero);
-                        material.SetInt("_ZWrite", 1);
-                        material.DisableKeyword("_ALPHATEST_ON");
-                        material.DisableKeyword("_ALPHABLEND_ON");
-                        material.DisableKeyword("_ALPHAPREMULTIPLY_ON");
-                        material.renderQueue = -1;
-                        break;
-                    case RenderingMode.Cutout:
-                        material.SetInt("_SrcBlend", (int)UnityEngine.Rendering.BlendMode.One);
-                        material.SetInt("_DstBlend", (int)UnityEngine.Rendering.BlendMode.Zero);
-                        material.SetInt("_ZWrite", 1);
-                        material.EnableKeyword("_ALPHATEST_ON");
-                        material.DisableKeyword("_ALPHABLEND_ON");
-                        material.DisableKeyword("_ALPHAPREMULTIPLY_ON");
-                        material.renderQueue = 2450;
-                        break;
-                    case RenderingMode.Fade:
-                        material.SetInt("_SrcBlend", (int)UnityEngine.Rendering.BlendMode.SrcAlpha);
-                        material.SetInt("_DstBlend", (int)UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha);
-                        material.SetInt("_ZWrite", 0);
-                        material.DisableKeyword("_ALPHATEST_ON");
-                        material.EnableKeyword("_ALPHABLEND_ON");
-                        material.DisableKeyword("_ALPHAPREMULTIPLY_ON");
-                        material.renderQueue = 3000;
-                        break;
-                    case RenderingMode.Transparent:
-                        material.SetInt("_SrcBlend", (int)UnityEngine.Rendering.BlendMode.One);
-                        material.SetInt("_DstBlend", (int)UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha);
-                        material.SetInt("_ZWrite", 0);
-                        material.DisableKeyword("_ALPHATEST_ON");
-                        material.DisableKeyword("_ALPHABLEND_ON");
-                        material.EnableKeyword("_ALPHAPREMULTIPLY_ON");
-                        material.renderQueue = 3000;
-                        break;
-                }
+                case RenderingMode.Opaque:
+                    SetBlend(BlendMode.One, BlendMode.Zero, 1, null, -1);
+                    break;
+                case RenderingMode.Cutout:
+                    SetBlend(BlendMode.One, BlendMode.Zero, 1, "_ALPHATEST_ON", 2450);
+                    break;
+                case RenderingMode.Fade:
+                    SetBlend(BlendMode.SrcAlpha, BlendMode.OneMinusSrcAlpha, 0, "_ALPHABLEND_ON", 3000);
+                    break;
+                case RenderingMode.Transparent:
+                    SetBlend(BlendMode.One, BlendMode.OneMinusSrcAlpha, 0, "_ALPHAPREMULTIPLY_ON", 3000);
+                    break;
             }
             SetFloat("_Mode", (float)(int)mode);
+        }
+
+        /// <summary>
+        /// Of the three alpha keywords only keyword (if any) stays on.
+        /// </summary>
+        private void SetBlend(BlendMode src, BlendMode dst, int zWrite, string keyword, int renderQueue)
+        {
+            if (material == null)
+            {
+                return;
+            }
+            material.SetInt("_SrcBlend", (int)src);
+            material.SetInt("_DstBlend", (int)dst);
+            material.SetInt("_ZWrite", zWrite);
+            foreach (string k in new string[] { "_ALPHATEST_ON", "_ALPHABLEND_ON", "_ALPHAPREMULTIPLY_ON" })
+            {
+                if (k == keyword)
+                {
+                    material.EnableKeyword(k);
+                }
+                else
+                {
+                    material.DisableKeyword(k);
+                }
+            }
+            material.renderQueue = renderQueue;
         }
 
         /// <summary>

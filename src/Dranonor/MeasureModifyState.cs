@@ -45,18 +45,18 @@ namespace Dranonor
         {
             if (measurement == null || MeasureTool.Instance == null)
             {
-                Leave();
+                MeasureState.Leave();
                 return;
             }
             if (Input.GetKeyUp(KeyCode.Delete) && !GUIManager.Instance.IsInputingText())
             {
                 MeasureTool.Instance.Remove(measurement);
-                Leave();
+                MeasureState.Leave();
                 return;
             }
             if (StateUtil.ShouldCancel())
             {
-                Leave();
+                MeasureState.Leave();
                 return;
             }
 
@@ -69,7 +69,7 @@ namespace Dranonor
                     // A press on this measurement's label keeps editing; anywhere else ends it.
                     if (MeasureTool.Instance.PickLabel() != measurement)
                     {
-                        Leave();
+                        MeasureState.Leave();
                     }
                     return;
                 }
@@ -113,20 +113,6 @@ namespace Dranonor
                 }
             }
             return best;
-        }
-
-        private void Leave()
-        {
-            StateManager sm = StateManager.Instance;
-            string prev = sm.LastStateName;
-            if (!string.IsNullOrEmpty(prev) && prev != "MeasureState" && prev != "MeasureModifyState" && sm.GetState(prev) != null)
-            {
-                sm.ChangePrevState();
-            }
-            else
-            {
-                sm.ChangeState(sm.GetState(typeof(SelectState).Name) != null ? typeof(SelectState).Name : "PreviewState");
-            }
         }
     }
 }

@@ -141,7 +141,7 @@ namespace Dranonor
         /// <summary>
         /// Back to the state before, or to the idle state of the app when there was none.
         /// </summary>
-        private void Leave()
+        internal static void Leave()
         {
             StateManager sm = StateManager.Instance;
             string prev = sm.LastStateName;

@@ -100,16 +100,7 @@ namespace Dranonor
         /// </summary>
         public virtual BaseObject QueryPickObj(Transform trans)
         {
-            while (trans != null)
-            {
-                BaseObject obj = trans.GetComponent<BaseObject>();
-                if (obj != null && obj.PickEnabled)
-                {
-                    return obj;
-                }
-                trans = trans.parent;
-            }
-            return null;
+            return FindUp(trans, false);
         }
 
         /// <summary>
@@ -117,10 +108,15 @@ namespace Dranonor
         /// </summary>
         public virtual BaseObject QuerySelectObj(Transform trans)
         {
+            return FindUp(trans, true);
+        }
+
+        private static BaseObject FindUp(Transform trans, bool candidateOnly)
+        {
             while (trans != null)
             {
                 BaseObject obj = trans.GetComponent<BaseObject>();
-                if (obj != null && obj.IsCandidated && obj.PickEnabled)
+                if (obj != null && (!candidateOnly || obj.IsCandidated) && obj.PickEnabled)
                 {
                     return obj;
                 }

@@ -516,8 +516,8 @@ namespace Dranonor
         {
             EnsureTarget();
             JsonData data = new JsonData();
-            data["pos"] = Vector3ToJson(transform.position);
-            data["target"] = Vector3ToJson(target.position);
+            data["pos"] = Util.CreateJsonDataFromVector3(transform.position);
+            data["target"] = Util.CreateJsonDataFromVector3(target.position);
             data["ortho"] = cam != null && cam.orthographic;
             data["size"] = (double)(cam != null ? cam.orthographicSize : 0f);
             return data;
@@ -537,7 +537,7 @@ namespace Dranonor
                     Change3D(!ortho);
                 }
             }
-            FlyTo(JsonToVector3(data["pos"]), JsonToVector3(data["target"]), DefaultFlyTime, null);
+            FlyTo(Util.JsonToVector3(data["pos"]), Util.JsonToVector3(data["target"]), DefaultFlyTime, null);
             if (data.ContainsKey("size") && cam != null && cam.orthographic)
             {
                 flyToSize = float.Parse(data["size"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
@@ -549,22 +549,6 @@ namespace Dranonor
             return !flying;
         }
 
-        private static JsonData Vector3ToJson(Vector3 v)
-        {
-            JsonData arr = new JsonData();
-            arr.SetJsonType(JsonType.Array);
-            arr.Add((double)v.x);
-            arr.Add((double)v.y);
-            arr.Add((double)v.z);
-            return arr;
-        }
-
-        private static Vector3 JsonToVector3(JsonData arr)
-        {
-            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
-            return new Vector3(float.Parse(arr[0].ToString(), ci), float.Parse(arr[1].ToString(), ci),
-                float.Parse(arr[2].ToString(), ci));
-        }
         #endregion
     }
 }

@@ -22,10 +22,6 @@ namespace Dranonor
         protected Transform mPrefabWalls;
         protected float mModelHeight = -1f;
 
-        public PrefabWall() : base()
-        {
-        }
-
         public override string Cls
         {
             get { return "PrefabWall"; }

@@ -46,31 +46,29 @@ namespace Dranonor
             if (spriteClick == null)
                 spriteClick = Resources.Load<Sprite>("uGUI/PropListPanel/按下");
 
-            title = FindOrMake(transform, "Title").GetComponent<Text>();
-            if (title == null)
-                title = FindOrMake(transform, "Title").gameObject.AddComponent<Text>();
+            title = GUIPanel.FindOrMake<Text>(transform, "Title");
 
-            Transform items = FindOrMake(transform, "Items");
+            Transform items = GUIPanel.FindOrMake(transform, "Items");
             rowTexts.AddRange(items.GetComponentsInChildren<Text>(true));
             if (rowTexts.Count == 0)
             {
                 for (int i = 0; i < defaultRowCount * 2; i++)
                 {
-                    Transform t = FindOrMake(items, (i % 2 == 0 ? "Key" : "Value") + (i / 2));
+                    Transform t = GUIPanel.FindOrMake(items, (i % 2 == 0 ? "Key" : "Value") + (i / 2));
                     rowTexts.Add(t.gameObject.AddComponent<Text>());
                 }
             }
 
-            Transform btns = FindOrMake(transform, "Buttons");
+            Transform btns = GUIPanel.FindOrMake(transform, "Buttons");
             buttons.AddRange(btns.GetComponentsInChildren<WidgetButton>(true));
             if (buttons.Count == 0)
             {
                 for (int i = 0; i < defaultButtonCount; i++)
                 {
-                    Transform b = FindOrMake(btns, "Button" + (i + 1));
+                    Transform b = GUIPanel.FindOrMake(btns, "Button" + (i + 1));
                     Image img = b.gameObject.AddComponent<Image>();
                     img.sprite = spriteDefault;
-                    Transform label = FindOrMake(b, "Text");
+                    Transform label = GUIPanel.FindOrMake(b, "Text");
                     label.gameObject.AddComponent<Text>();
                     WidgetButton wb = b.gameObject.AddComponent<WidgetButton>();
                     wb.ExternalImage = img;
@@ -80,19 +78,6 @@ namespace Dranonor
             }
 
             DefaultValues();
-        }
-
-        static Transform FindOrMake(Transform parent, string childName)
-        {
-            Transform tf = parent.Find(childName);
-            if (tf == null)
-            {
-                GameObject go = new GameObject(childName);
-                go.AddComponent<RectTransform>();
-                go.transform.SetParent(parent, false);
-                tf = go.transform;
-            }
-            return tf;
         }
 
         public void Show(bool show)

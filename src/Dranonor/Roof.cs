@@ -10,10 +10,6 @@ namespace Dranonor
     {
         public static new Vector2 DefaultBlockSize = new Vector2(2f, 2f);
 
-        public Roof() : base()
-        {
-        }
-
         public override string Cls
         {
             get { return "Roof"; }
@@ -34,24 +30,17 @@ namespace Dranonor
             return DefaultResources.DefaultRoofID;
         }
 
-        public override Texture2D GetDefaultTexture()
+        protected override Texture2D ResourceTexture
         {
-            return DefaultTexture != null ? DefaultTexture : DefaultResources.RoofTexture;
+            get { return DefaultResources.RoofTexture; }
         }
 
         /// <summary>
-        /// 0.1 below the floor plan's height, like the ceiling; 2.9 when the room is not on a
-        /// floor plan.
+        /// 0.1 below the floor plan's height, like the ceiling.
         /// </summary>
         protected override float GetDefaultHeight()
         {
-            Room room = GetRoom();
-            FloorPlan fp = room != null ? room.ParentObject as FloorPlan : null;
-            if (fp == null)
-            {
-                return FloorPlan.DefaultHeight - 0.1f;
-            }
-            return fp.Height - 0.1f;
+            return GetPlanHeight() - 0.1f;
         }
 
         protected override Vector2 GetDefaultBlockSize()
@@ -64,10 +53,7 @@ namespace Dranonor
         /// </summary>
         public override void BuildParam()
         {
-            blockSize = DefaultBlockSize;
-            height = GetDefaultHeight();
-            blockAngle = 0f;
-            blockOffset = Vector2.zero;
+            ResetBlock();
         }
 
         /// <summary>
@@ -75,16 +61,7 @@ namespace Dranonor
         /// </summary>
         public override void CreateMesh(Vector3[] vertices, Vector3[] normals, Vector2[] uvs, int[] tris)
         {
-            CreateMesh(vertices, normals, DivideByBlock(uvs), tris, gameObject, texture);
-            CacheRenderers();
-        }
-
-        private void Awake()
-        {
-            bundleID = GetDefaultTextureID();
-            blockSize = GetDefaultBlockSize();
-            height = FloorPlan.DefaultHeight - 0.1f;
-            DefaultTexture = DefaultResources.RoofTexture;
+            CreateSurface(vertices, normals, uvs, tris);
         }
     }
 }

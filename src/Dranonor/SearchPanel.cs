@@ -19,17 +19,7 @@ namespace Dranonor
         void Awake()
         {
             Instance = this;
-            Transform tf = transform.Find("input");
-            if (tf == null)
-            {
-                GameObject go = new GameObject("input");
-                go.AddComponent<RectTransform>();
-                go.transform.SetParent(transform, false);
-                tf = go.transform;
-            }
-            input = tf.GetComponent<InputField>();
-            if (input == null)
-                input = tf.gameObject.AddComponent<InputField>();
+            input = GUIPanel.FindOrMake<InputField>(transform, "input");
             input.onValueChanged.AddListener(OnSearch);
         }
 

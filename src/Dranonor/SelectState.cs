@@ -17,12 +17,7 @@ namespace Dranonor
 
         public bool showHandle;
 
-        private bool pause;
-        public bool Pause
-        {
-            get { return pause; }
-            set { pause = value; }
-        }
+        public bool Pause { get; set; }
 
         private Selector selector;
         private GameObject pickedObj;
@@ -60,7 +55,7 @@ namespace Dranonor
 
         void Update()
         {
-            if (pause || selector == null)
+            if (Pause)
             {
                 return;
             }

@@ -21,10 +21,6 @@ namespace Dranonor
 
         private Core_StraightManualWall mCoreWall;
 
-        public StraightManualWall() : base()
-        {
-        }
-
         public override string Cls
         {
             get { return "StraightManualWall"; }

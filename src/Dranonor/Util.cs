@@ -486,14 +486,6 @@ namespace Dranonor
             int open = name.IndexOf('<');
             if (open < 0)
             {
-                Type known;
-                lock (typeBuffer)
-                {
-                    if (typeBuffer.TryGetValue(name, out known))
-                    {
-                        return known;
-                    }
-                }
                 return FindType(name, 0);
             }
             if (!name.EndsWith(">"))
@@ -639,7 +631,7 @@ namespace Dranonor
             IDictionary dict = owner as IDictionary;
             if (dict != null)
             {
-                object key = ConvertValue(step, DictionaryKeyType(dict));
+                object key = ConvertValue(step, DictionaryTypes(dict)[0]);
                 return dict.Contains(key) ? dict[key] : null;
             }
             IList list = owner as IList;
@@ -743,11 +735,6 @@ namespace Dranonor
             return null;
         }
 
-        private static Type DictionaryKeyType(IDictionary dict)
-        {
-            return DictionaryTypes(dict)[0];
-        }
-
         private static Type[] DictionaryTypes(IDictionary dict)
         {
             for (Type t = dict.GetType(); t != null; t = t.BaseType)
@@ -847,15 +834,7 @@ namespace Dranonor
                 }
                 if (type == typeof(Vector2))
                 {
-                    if (json.IsArray)
-                    {
-                        return new Vector2(ToFloat(json[0]), ToFloat(json[1]));
-                    }
-                    if (json.IsObject)
-                    {
-                        return new Vector2(Member(json, "x", 0), Member(json, "y", 0));
-                    }
-                    return StringConverter.ParseVector2(json.ToString());
+                    return JsonConverter.ParseVector2(json);
                 }
                 if (type == typeof(Quaternion))
                 {

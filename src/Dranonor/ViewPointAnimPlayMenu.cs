@@ -33,30 +33,14 @@ namespace Dranonor
         void Awake()
         {
             Instance = this;
-            Button pause = Find("btn_pause");
-            Button cont = Find("btn_continue");
-            Button stop = Find("btn_stop");
+            Button pause = GUIPanel.FindOrMake<Button>(transform, "btn_pause");
+            Button cont = GUIPanel.FindOrMake<Button>(transform, "btn_continue");
+            Button stop = GUIPanel.FindOrMake<Button>(transform, "btn_stop");
             pauseObj = pause.gameObject;
             continueObj = cont.gameObject;
             pause.onClick.AddListener(OnClickPause);
             cont.onClick.AddListener(OnClickContinue);
             stop.onClick.AddListener(OnClickStop);
-        }
-
-        Button Find(string childName)
-        {
-            Transform tf = transform.Find(childName);
-            if (tf == null)
-            {
-                GameObject go = new GameObject(childName);
-                go.AddComponent<RectTransform>();
-                go.transform.SetParent(transform, false);
-                tf = go.transform;
-            }
-            Button button = tf.GetComponent<Button>();
-            if (button == null)
-                button = tf.gameObject.AddComponent<Button>();
-            return button;
         }
 
         /// <summary>

@@ -33,13 +33,13 @@ namespace Dranonor
         /// </summary>
         protected virtual void Setup()
         {
-            viewIdx = Find<Text>("idx/lbl_index");
-            screenShot = Find<RawImage>("img_screenshot");
-            reset = Find<Button>("btn_reset");
-            apply = Find<Button>("btn_apply");
-            delete = Find<Button>("btn_del");
-            showIn3D = Find<Toggle>("tgl_showIn3D");
-            selectImage = Find<Image>("img_forcus");
+            viewIdx = GUIPanel.FindOrMake<Text>(transform, "idx/lbl_index");
+            screenShot = GUIPanel.FindOrMake<RawImage>(transform, "img_screenshot");
+            reset = GUIPanel.FindOrMake<Button>(transform, "btn_reset");
+            apply = GUIPanel.FindOrMake<Button>(transform, "btn_apply");
+            delete = GUIPanel.FindOrMake<Button>(transform, "btn_del");
+            showIn3D = GUIPanel.FindOrMake<Toggle>(transform, "tgl_showIn3D");
+            selectImage = GUIPanel.FindOrMake<Image>(transform, "img_forcus");
             bgImage = GetComponent<Image>();
 
             selectImage.gameObject.SetActive(false);
@@ -48,32 +48,6 @@ namespace Dranonor
             apply.onClick.AddListener(OnApplyClick);
             delete.onClick.AddListener(OnDeleteClick);
             showIn3D.onValueChanged.AddListener(OnChangeShow);
-        }
-
-        /// <summary>
-        /// The component T on the child at path, with the path's objects and the component made
-        /// when missing.
-        /// </summary>
-        protected T Find<T>(string path) where T : Component
-        {
-            Transform tf = transform;
-            string[] names = path.Split('/');
-            for (int i = 0; i < names.Length; i++)
-            {
-                Transform child = tf.Find(names[i]);
-                if (child == null)
-                {
-                    GameObject go = new GameObject(names[i]);
-                    go.AddComponent<RectTransform>();
-                    go.transform.SetParent(tf, false);
-                    child = go.transform;
-                }
-                tf = child;
-            }
-            T comp = tf.GetComponent<T>();
-            if (comp == null)
-                comp = tf.gameObject.AddComponent<T>();
-            return comp;
         }
 
         public void SetViewPoint(ViewPoint vp)

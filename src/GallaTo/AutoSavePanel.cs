@@ -18,17 +18,7 @@ namespace GallaTo
         void Awake()
         {
             Instance = this;
-            Transform tf = transform.Find("List");
-            if (tf == null)
-            {
-                GameObject go = new GameObject("List");
-                go.AddComponent<RectTransform>();
-                go.transform.SetParent(transform, false);
-                tf = go.transform;
-            }
-            listText = tf.GetComponent<Text>();
-            if (listText == null)
-                listText = tf.gameObject.AddComponent<Text>();
+            listText = Dranonor.GUIPanel.FindOrMake<Text>(transform, "List");
         }
 
         void Start()

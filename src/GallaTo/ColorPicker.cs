@@ -53,11 +53,6 @@ namespace GallaTo
         private Texture2D markerTex;
         private float fieldTexHue = -1;
 
-        public Rect PickerRect
-        {
-            get { return rect; }
-        }
-
         public void Setup(Rect rect)
         {
             hueTex = new Texture2D(1, HueSize);

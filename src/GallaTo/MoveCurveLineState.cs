@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Dranonor;
 
@@ -9,79 +8,39 @@ namespace GallaTo
     /// keeping its height. Releasing records the move as an undoable command and returns to
     /// SelectState; Escape puts the line back.
     /// </summary>
-    public class MoveCurveLineState : MonoBehaviour
+    public class MoveCurveLineState : FloorDragState
     {
-        private PickedInfo mPickedInfo;
-        private BaseObject mMovingLine;
-        private Vector3 mStartPickPos;
-        private Vector3 mOldPos;
-        private Vector3 mOffset;
-
-        void OnEnable()
+        protected override BaseObject Accept(BaseObject selected)
         {
-            mMovingLine = Selector.Instance.SelectedList.Count > 0 ? Selector.Instance.SelectedList[0] : null;
-            if (mMovingLine == null)
-            {
-                StateManager.Instance.ChangeState(typeof(SelectState).Name);
-                return;
-            }
-            StateUtil.UpdatePickPos(FloorPlan.current, out mPickedInfo);
-            mStartPickPos = mPickedInfo.PickedPos;
-            mOldPos = mMovingLine.transform.position;
-            mOffset = Vector3.zero;
-            Selector.Instance.enabled = false;
-            OrbitCamera.Instance.enableLBInput = false;
+            return selected;
         }
 
-        void OnDisable()
+        protected override Vector3 GetPosition(BaseObject obj)
         {
-            PuttingCursor.Instance.Show(false);
-            Selector.Instance.enabled = true;
-            OrbitCamera.Instance.enableLBInput = true;
-            mMovingLine = null;
+            return obj.transform.position;
         }
 
-        void Update()
+        protected override void MoveTo(BaseObject obj, Vector3 pos)
         {
-            if (mMovingLine == null)
+            obj.transform.position = pos;
+        }
+
+        protected override void Release(BaseObject obj, Vector3 offset)
+        {
+            if (offset == Vector3.zero)
             {
                 return;
             }
-            if (Input.GetKeyUp(KeyCode.Escape))
+            CurveLine curve = obj as CurveLine;
+            if (curve != null)
             {
-                mMovingLine.transform.position = mOldPos;
-                StateManager.Instance.ChangeState(typeof(SelectState).Name);
-                return;
+                CommandManager.Instance.Push(new CmdMoveCurveLine(curve, offset));
             }
-
-            StateUtil.UpdatePickPos(FloorPlan.current, out mPickedInfo);
-            mOffset = mPickedInfo.PickedPos - mStartPickPos;
-            mOffset.y = 0f;
-            mMovingLine.transform.position = mOldPos + mOffset;
-            PuttingCursor.Instance.Show(true, CursorType.HAND, mPickedInfo.PickedPos);
-
-            if (Input.GetMouseButtonUp(0) || !Input.GetMouseButton(0))
+            else
             {
-                if (mOffset != Vector3.zero)
-                {
-                    CurveLine curve = mMovingLine as CurveLine;
-                    if (curve != null)
-                    {
-                        CommandManager.Instance.Push(new CmdMoveCurveLine(curve, mOffset));
-                    }
-                    else
-                    {
-                        CommandManager.Instance.Push(new CmdMovePositon(mMovingLine, mOffset));
-                    }
-                    Selector.Instance.HasDirty = true;
-                    if (DeployManager.Instance && DeployManager.Instance.IsDeploying)
-                    {
-                        EventManager.Instance.FireEvent(null, Dranonor.EventType.DeployObjects,
-                            new EventParamsDeployObjects(new List<BaseObject> { mMovingLine }));
-                    }
-                }
-                StateManager.Instance.ChangeState(typeof(SelectState).Name);
+                CommandManager.Instance.Push(new CmdMovePositon(obj, offset));
             }
+            NotifyMoved(obj);
         }
     }
 }

@@ -21,9 +21,9 @@ namespace GallaTo
         void Awake()
         {
             Instance = this;
-            txtName = Find<InputField>("txt_name/input");
-            txtHeight = Find<InputField>("txt_height/input");
-            Find<Button>("btn_close").onClick.AddListener(Close);
+            txtName = GUIPanel.FindOrMake<InputField>(transform, "txt_name/input");
+            txtHeight = GUIPanel.FindOrMake<InputField>(transform, "txt_height/input");
+            GUIPanel.FindOrMake<Button>(transform, "btn_close").onClick.AddListener(Close);
 
             txtName.onEndEdit.AddListener(OnChangeName);
             txtHeight.onEndEdit.AddListener(OnChangeHeight);
@@ -33,28 +33,6 @@ namespace GallaTo
         {
             if (plan == null)
                 gameObject.SetActive(false);
-        }
-
-        T Find<T>(string path) where T : Component
-        {
-            Transform tf = transform;
-            string[] names = path.Split('/');
-            for (int i = 0; i < names.Length; i++)
-            {
-                Transform child = tf.Find(names[i]);
-                if (child == null)
-                {
-                    GameObject go = new GameObject(names[i]);
-                    go.AddComponent<RectTransform>();
-                    go.transform.SetParent(tf, false);
-                    child = go.transform;
-                }
-                tf = child;
-            }
-            T comp = tf.GetComponent<T>();
-            if (comp == null)
-                comp = tf.gameObject.AddComponent<T>();
-            return comp;
         }
 
         /// <summary>

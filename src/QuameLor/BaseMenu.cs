@@ -57,17 +57,7 @@ namespace QuameLor
             if (rectTrans == null)
                 rectTrans = gameObject.AddComponent<RectTransform>();
 
-            Transform menu = transform.Find("menu");
-            if (menu == null)
-            {
-                GameObject go = new GameObject("menu");
-                go.AddComponent<RectTransform>();
-                go.transform.SetParent(transform, false);
-                menu = go.transform;
-            }
-            popupMenu = menu.GetComponent<PopupMenu>();
-            if (popupMenu == null)
-                popupMenu = menu.gameObject.AddComponent<PopupMenu>();
+            popupMenu = GUIPanel.FindOrMake<PopupMenu>(transform, "menu");
         }
 
         /// <summary>

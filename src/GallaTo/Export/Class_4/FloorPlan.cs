@@ -54,19 +54,10 @@ namespace GallaTo.Export.Class_4
                     {
                         leftSideWallMatMap.Add(leftTextureBundleID, new List<StraightWall>());
                     }
-                    // A wall with sub-walls exports the pieces, which share the wall's textures.
-                    List<Dranonor.Wall> pieces = new List<Dranonor.Wall>();
-                    if (wall.subWallList.Count > 0)
+                    // The pieces share the wall's textures.
+                    foreach (Dranonor.Wall piece in Pieces(wall))
                     {
-                        pieces.AddRange(wall.subWallList);
-                    }
-                    else
-                    {
-                        pieces.Add(wall);
-                    }
-                    for (int j = 0; j < pieces.Count; j++)
-                    {
-                        StraightWall child = new StraightWall(pieces[j], pt);
+                        StraightWall child = new StraightWall(piece, pt);
                         straightWallList.Add(child);
                         rightSideWallMatMap[rightTextureBundleID].Add(child);
                         leftSideWallMatMap[leftTextureBundleID].Add(child);
@@ -74,16 +65,9 @@ namespace GallaTo.Export.Class_4
                 }
                 else if (wall.ClsID == 7)
                 {
-                    if (wall.subWallList.Count > 0)
+                    foreach (Dranonor.Wall piece in Pieces(wall))
                     {
-                        for (int j = 0; j < wall.subWallList.Count; j++)
-                        {
-                            AddChild(new PrefabWall(wall.subWallList[j], pt));
-                        }
-                    }
-                    else
-                    {
-                        AddChild(new PrefabWall(wall, pt));
+                        AddChild(new PrefabWall(piece, pt));
                     }
                 }
                 for (int j = 0; j < wall.doorOrWinList.Count; j++)
@@ -131,6 +115,14 @@ namespace GallaTo.Export.Class_4
             {
                 AddChild(new Loft(uFloorPlan.pipeLineList[i], pt));
             }
+        }
+
+        /// <summary>
+        /// A wall with sub-walls exports the pieces instead of itself.
+        /// </summary>
+        private static List<Dranonor.Wall> Pieces(Dranonor.Wall wall)
+        {
+            return wall.subWallList.Count > 0 ? wall.subWallList : new List<Dranonor.Wall> { wall };
         }
 
         /// <summary>

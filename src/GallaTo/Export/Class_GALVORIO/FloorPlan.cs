@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using Dranonor;
@@ -33,32 +34,16 @@ namespace GallaTo.Export.Class_GALVORIO
                 Dranonor.Wall wall = uFloorPlan.wallList[i];
                 if (wall.ClsID == 6)
                 {
-                    // A wall with sub-walls exports the pieces instead of itself. Each wall's slot
-                    // in World.Current.CadWalls is its WALLINDEX.
-                    if (wall.subWallList.Count > 0)
+                    foreach (Dranonor.Wall piece in Pieces(wall))
                     {
-                        for (int j = 0; j < wall.subWallList.Count; j++)
-                        {
-                            AddStraightWall(wall.subWallList[j], pt);
-                        }
-                    }
-                    else
-                    {
-                        AddStraightWall(wall, pt);
+                        AddStraightWall(piece, pt);
                     }
                 }
                 else if (wall.ClsID == 7)
                 {
-                    if (wall.subWallList.Count > 0)
+                    foreach (Dranonor.Wall piece in Pieces(wall))
                     {
-                        for (int j = 0; j < wall.subWallList.Count; j++)
-                        {
-                            AddChild(new PrefabWall(wall.subWallList[j], pt));
-                        }
-                    }
-                    else
-                    {
-                        AddChild(new PrefabWall(wall, pt));
+                        AddChild(new PrefabWall(piece, pt));
                     }
                 }
                 for (int j = 0; j < wall.doorOrWinList.Count; j++)
@@ -94,6 +79,17 @@ namespace GallaTo.Export.Class_GALVORIO
             }
         }
 
+        /// <summary>
+        /// A wall with sub-walls exports the pieces instead of itself.
+        /// </summary>
+        private static List<Dranonor.Wall> Pieces(Dranonor.Wall wall)
+        {
+            return wall.subWallList.Count > 0 ? wall.subWallList : new List<Dranonor.Wall> { wall };
+        }
+
+        /// <summary>
+        /// Each wall's slot in World.Current.CadWalls is its WALLINDEX.
+        /// </summary>
         private void AddStraightWall(Dranonor.Wall wall, BaseClass_3 pt)
         {
             StraightWall straightWall = new StraightWall(wall, pt);
