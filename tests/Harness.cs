@@ -15,11 +15,13 @@ static class Harness
 {
     public const int FramesPerLine = 25;
 
-    public static void Start(string mode, string sceneFile = null)
+    /// <summary>settings, when given, goes to SetSceneParam right after the start's own settings, before any frame.</summary>
+    public static void Start(string mode, string sceneFile = null, string settings = null)
     {
         EngineLoop.Reset();
         CombineManagerReset.Reset();
         Program.Boot(mode, sceneFile);
+        if (settings != null) Program.Send("SetSceneParam " + settings);
         bool started = EngineLoop.RunUntil(() => BaseApp.Instance != null && BaseApp.Instance.IsInited, 6000);
         Assert.True(started, "the app did not finish starting");
     }
