@@ -1,46 +1,21 @@
 // Stand-in for the HighlightingSystem asset's Highlighter component, with the members the project
-// calls. It keeps the highlight state (on or off, colour, fade time) and the renderers it would
-// outline; nothing is drawn.
-using System.Collections.Generic;
+// calls. Nothing is drawn, so turning the highlight on or off changes nothing that can be seen.
 using UnityEngine;
 
 namespace HighlightingSystem
 {
     public class Highlighter : MonoBehaviour
     {
-        private readonly List<Renderer> renderers = new List<Renderer>();
-        private bool constantly;
-        private Color constantColor = Color.yellow;
-        private float transitionTime;
-        private float constantIntensity;
-
         /// <summary>Reads again the renderers (and their materials) under this object.</summary>
-        public void ReinitMaterials()
-        {
-            renderers.Clear();
-            renderers.AddRange(GetComponentsInChildren<Renderer>());
-        }
+        public void ReinitMaterials() { }
 
         /// <summary>Turns the constant highlight on in the given colour, fading in over time seconds.</summary>
-        public void ConstantOn(Color color, float time)
-        {
-            constantColor = color;
-            transitionTime = time;
-            constantly = true;
-        }
+        public void ConstantOn(Color color, float time) { }
 
         /// <summary>Shows the constant highlight at full strength at once.</summary>
-        public void ConstantOnImmediate()
-        {
-            constantly = true;
-            constantIntensity = 1f;
-        }
+        public void ConstantOnImmediate() { }
 
         /// <summary>Hides the constant highlight at once.</summary>
-        public void ConstantOffImmediate()
-        {
-            constantly = false;
-            constantIntensity = 0f;
-        }
+        public void ConstantOffImmediate() { }
     }
 }

@@ -23,15 +23,6 @@ namespace UnityEngine
         WebGLPlayer = 17
     }
 
-    public enum SystemLanguage
-    {
-        Chinese = 6,
-        English = 10,
-        Unknown = 43,
-        ChineseSimplified = 40,
-        ChineseTraditional = 41
-    }
-
     public enum NetworkReachability
     {
         NotReachable = 0,
@@ -45,7 +36,6 @@ namespace UnityEngine
         static string s_DataPath;
         static string s_StreamingAssetsPath;
         static string s_PersistentDataPath;
-        static string s_TemporaryCachePath;
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -53,7 +43,6 @@ namespace UnityEngine
         public static event LogCallback logMessageReceivedThreaded;
         public static event Action quitting;
         public static event Func<bool> wantsToQuit;
-        public static event Action<bool> focusChanged;
 
         // Where ExternalCall lines go; standard output unless the start sets another writer.
         public static TextWriter ExternalOutput { get; set; }
@@ -87,42 +76,19 @@ namespace UnityEngine
             set { s_PersistentDataPath = value == null ? null : value.TrimEnd('/'); }
         }
 
-        public static string temporaryCachePath
-        {
-            get { return s_TemporaryCachePath ?? Path.Combine(Path.GetTempPath(), "unity-standin-cache").Replace('\\', '/'); }
-            set { s_TemporaryCachePath = value; }
-        }
-
         // The page's address; empty, as for a player not in a page, unless the start sets it.
         public static string absoluteURL { get; set; } = string.Empty;
         [Obsolete("Application.srcValue is obsolete.")]
         public static string srcValue { get { return ""; } }
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static bool isFocused { get { return true; } }
-        public static bool isBatchMode { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool isConsolePlatform { get { return false; } }
-        [Obsolete("This property is deprecated, please use LoadLevelAsync to detect if a specific scene is currently loading.")]
-        public static bool isLoadingLevel { get { return false; } }
         public static bool isWebPlayer { get { return platform == RuntimePlatform.WebGLPlayer; } }
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WebGLPlayer;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         public static string version { get; set; } = "1.0";
-        public static string unityVersion { get { return "2019.4.0f1"; } }
-        public static string productName { get; set; } = "Player";
-        public static string companyName { get; set; } = "DefaultCompany";
         public static string identifier { get; set; } = "com.DefaultCompany.Player";
-        public static string buildGUID { get { return ""; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; } = true;
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-
-        public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
 
         public static void Quit() { Quit(0); }
 
@@ -159,11 +125,6 @@ namespace UnityEngine
             }
             sb.Append(')');
             WriteExternal(sb.ToString());
-        }
-
-        public static void ExternalEval(string script)
-        {
-            WriteExternal("eval(" + Quote(script) + ")");
         }
 
         static void WriteExternal(string line)
@@ -213,47 +174,10 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        [Obsolete("Use SceneManager.LoadScene")]
-        public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
-
-        [Obsolete("Use SceneManager.LoadScene")]
-        public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
-
         [Obsolete("Application.RegisterLogCallback is deprecated. Use Application.logMessageReceived instead.")]
         public static void RegisterLogCallback(LogCallback handler)
         {
             logMessageReceived += handler;
         }
-
-        public static bool CanStreamedLevelBeLoaded(string levelName) { return true; }
-
-        public static bool HasUserAuthorization(UserAuthorization mode) { return false; }
-
-        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.SetDone();
-            return op;
-        }
-
-        internal static void RaiseFocus(bool focus)
-        {
-            Action<bool> f = focusChanged;
-            if (f != null) f(focus);
-        }
-    }
-
-    public enum ThreadPriority
-    {
-        Low = 0,
-        BelowNormal = 1,
-        Normal = 2,
-        High = 4
-    }
-
-    public enum UserAuthorization
-    {
-        WebCam = 1,
-        Microphone = 2
     }
 }

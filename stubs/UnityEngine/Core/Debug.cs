@@ -15,9 +15,6 @@ namespace UnityEngine
 
     public class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-        public static bool developerConsoleVisible { get; set; }
-
         static void Write(LogType type, string message, string stackTrace)
         {
             string prefix = type == LogType.Log ? "" : type.ToString() + ": ";
@@ -34,13 +31,9 @@ namespace UnityEngine
 
         public static void LogWarning(object message) { Write(LogType.Warning, Str(message), null); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, Str(message), null); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
 
         public static void LogError(object message) { Write(LogType.Error, Str(message), null); }
         public static void LogError(object message, Object context) { Write(LogType.Error, Str(message), null); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
-        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
 
         public static void LogException(Exception exception) { LogException(exception, null); }
 
@@ -61,7 +54,6 @@ namespace UnityEngine
         public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message, null); }
         public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, Str(message), null); }
         public static void Assert(bool condition, Object context) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args), null); }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -71,8 +63,5 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
-
-        public static void Break() { }
-        public static void ClearDeveloperConsole() { }
     }
 }

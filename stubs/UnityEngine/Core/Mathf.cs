@@ -93,41 +93,11 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 
-        public static float LerpAngle(float a, float b, float t)
-        {
-            float delta = Repeat(b - a, 360f);
-            if (delta > 180f) delta -= 360f;
-            return a + delta * Clamp01(t);
-        }
-
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Math.Abs(target - current) <= maxDelta) return target;
-            return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta) return target;
-            target = current + delta;
-            return MoveTowards(current, target, maxDelta);
-        }
-
         public static float SmoothStep(float from, float to, float t)
         {
             t = Clamp01(t);
             t = -2f * t * t * t + 3f * t * t;
             return to * t + from * (1f - t);
-        }
-
-        public static float Gamma(float value, float absmax, float gamma)
-        {
-            bool negative = value < 0f;
-            float abs = Math.Abs(value);
-            if (abs > absmax) return negative ? -abs : abs;
-            float r = Pow(abs / absmax, gamma) * absmax;
-            return negative ? -r : r;
         }
 
         public static bool Approximately(float a, float b)
@@ -189,50 +159,11 @@ namespace UnityEngine
             return length - Math.Abs(t - length);
         }
 
-        public static float InverseLerp(float a, float b, float value)
-        {
-            if (a != b) return Clamp01((value - a) / (b - a));
-            return 0f;
-        }
-
         public static float DeltaAngle(float current, float target)
         {
             float delta = Repeat(target - current, 360f);
             if (delta > 180f) delta -= 360f;
             return delta;
-        }
-
-        public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-
-        public static int NextPowerOfTwo(int value)
-        {
-            value -= 1;
-            value |= value >> 16;
-            value |= value >> 8;
-            value |= value >> 4;
-            value |= value >> 2;
-            value |= value >> 1;
-            return value + 1;
-        }
-
-        public static int ClosestPowerOfTwo(int value)
-        {
-            int next = NextPowerOfTwo(value);
-            int prev = next >> 1;
-            return value - prev < next - value ? prev : next;
-        }
-
-        public static float PerlinNoise(float x, float y)
-        {
-            int xi = (int)Math.Floor(x) & 255, yi = (int)Math.Floor(y) & 255;
-            float xf = x - (float)Math.Floor(x), yf = y - (float)Math.Floor(y);
-            float u = Fade(xf), v = Fade(yf);
-            float n00 = Grad(Hash(xi, yi), xf, yf);
-            float n10 = Grad(Hash(xi + 1, yi), xf - 1f, yf);
-            float n01 = Grad(Hash(xi, yi + 1), xf, yf - 1f);
-            float n11 = Grad(Hash(xi + 1, yi + 1), xf - 1f, yf - 1f);
-            float nx0 = n00 + u * (n10 - n00), nx1 = n01 + u * (n11 - n01);
-            return Clamp01((nx0 + v * (nx1 - nx0) + 1f) * 0.5f);
         }
 
         static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
@@ -244,17 +175,6 @@ namespace UnityEngine
                 int h = x * 374761393 + y * 668265263;
                 h = (h ^ (h >> 13)) * 1274126177;
                 return h ^ (h >> 16);
-            }
-        }
-
-        static float Grad(int hash, float x, float y)
-        {
-            switch (hash & 3)
-            {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                default: return -x - y;
             }
         }
     }

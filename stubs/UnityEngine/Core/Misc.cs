@@ -8,26 +8,8 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum DeviceType
-    {
-        Unknown = 0,
-        Handheld = 1,
-        Console = 2,
-        Desktop = 3
-    }
-
-    public enum OperatingSystemFamily
-    {
-        Other = 0,
-        MacOSX = 1,
-        Windows = 2,
-        Linux = 3
-    }
-
     public sealed class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
-
         // A stable identifier of this machine (a hash of its name).
         public static string deviceUniqueIdentifier
         {
@@ -42,36 +24,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string deviceModel { get { return "PC"; } }
-        public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static OperatingSystemFamily operatingSystemFamily
-        {
-            get
-            {
-                if (OperatingSystem.IsWindows()) return OperatingSystemFamily.Windows;
-                if (OperatingSystem.IsMacOS()) return OperatingSystemFamily.MacOSX;
-                if (OperatingSystem.IsLinux()) return OperatingSystemFamily.Linux;
-                return OperatingSystemFamily.Other;
-            }
-        }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static string processorType { get { return "CPU"; } }
-        public static int processorFrequency { get { return 0; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int graphicsMemorySize { get { return 0; } }
-        public static string graphicsDeviceName { get { return "Null Device"; } }
-        public static string graphicsDeviceVendor { get { return ""; } }
-        public static string graphicsDeviceVersion { get { return "NULL"; } }
-        public static int graphicsShaderLevel { get { return 0; } }
-        public static bool supportsShadows { get { return false; } }
-        public static bool supportsInstancing { get { return false; } }
-        public static bool supportsComputeShaders { get { return false; } }
-        public static bool supportsImageEffects { get { return false; } }
-        public static bool supportsRenderTextures { get { return true; } }
-        public static int maxTextureSize { get { return 16384; } }
     }
 
     // Nothing is drawn: the gizmo calls only keep the color and matrix.
@@ -83,13 +35,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawRay(Ray r) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawIcon(Vector3 center, string name) { }
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
-        public static void DrawFrustum(Vector3 center, float fov, float maxRange, float minRange, float aspect) { }
     }
 
     public sealed class Security
@@ -99,11 +44,6 @@ namespace UnityEngine
         public static bool PrefetchSocketPolicy(string ip, int atPort, int timeout) { return true; }
     }
 
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     // Keeps the values for the run.
     public class PlayerPrefs
     {
@@ -111,7 +51,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { s_Values[key] = value; }
         public static void SetFloat(string key, float value) { s_Values[key] = value; }
-        public static void SetString(string key, string value) { s_Values[key] = value ?? ""; }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
 
@@ -139,7 +78,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
         public static void DeleteKey(string key) { s_Values.Remove(key); }
-        public static void DeleteAll() { s_Values.Clear(); }
         public static void Save() { }
     }
 
@@ -213,27 +151,14 @@ namespace UnityEngine.Profiling
     {
         public static bool enabled { get; set; }
         public static bool supported { get { return false; } }
-        public static void BeginSample(string name) { }
-        public static void BeginSample(string name, Object targetObject) { }
-        public static void EndSample() { }
-        public static long GetTotalAllocatedMemoryLong() { return GC.GetTotalMemory(false); }
-        public static long GetTotalReservedMemoryLong() { return GC.GetTotalMemory(false); }
-        public static long GetMonoUsedSizeLong() { return GC.GetTotalMemory(false); }
-        public static long GetMonoHeapSizeLong() { return GC.GetTotalMemory(false); }
-        public static long GetRuntimeMemorySizeLong(Object o) { return 0; }
     }
 }
 
 namespace UnityEngine.PlayerLoop
 {
     // The engine's player loop steps; the stand-in runs its own loop (UnityEngine.EngineLoop).
-    public struct Initialization { }
-    public struct EarlyUpdate { }
     public struct FixedUpdate { }
-    public struct PreUpdate { }
     public struct Update { }
-    public struct PreLateUpdate { }
-    public struct PostLateUpdate { }
 }
 
 namespace UnityEngine.Assertions
@@ -289,17 +214,8 @@ namespace UnityEngine.Assertions
 
 namespace UnityEngine.Assertions.Must
 {
+    // The project imports this namespace; none of its assertions are called.
     public static class MustExtensions
     {
-        public static void MustBeTrue(this bool value) { Assert.IsTrue(value); }
-        public static void MustBeTrue(this bool value, string message) { Assert.IsTrue(value, message); }
-        public static void MustBeFalse(this bool value) { Assert.IsFalse(value); }
-        public static void MustBeFalse(this bool value, string message) { Assert.IsFalse(value, message); }
-        public static void MustBeEqual<T>(this T actual, T expected) { Assert.AreEqual(expected, actual); }
-        public static void MustBeEqual<T>(this T actual, T expected, string message) { Assert.AreEqual(expected, actual, message); }
-        public static void MustNotBeEqual<T>(this T actual, T expected) { Assert.AreNotEqual(expected, actual); }
-        public static void MustNotBeEqual<T>(this T actual, T expected, string message) { Assert.AreNotEqual(expected, actual, message); }
-        public static void MustBeNull<T>(this T expected) where T : class { Assert.IsNull(expected); }
-        public static void MustNotBeNull<T>(this T expected) where T : class { Assert.IsNotNull(expected); }
     }
 }

@@ -10,9 +10,6 @@ namespace UnityEngine
         internal bool m_OnEnableCalled;
         internal bool m_Started;
 
-        public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
-
         public static void print(object message) { Debug.Log(message); }
 
         // ---- Coroutines ----
@@ -49,15 +46,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { InvokeRunner.Add(this, methodName, time, -1f); }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            if (repeatRate <= 1E-05f && repeatRate != 0f)
-                throw new UnityException("Invoke repeat rate has to be larger than 0.00001F");
-            InvokeRunner.Add(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke() { InvokeRunner.Cancel(this, null); }
-        public void CancelInvoke(string methodName) { InvokeRunner.Cancel(this, methodName); }
         public bool IsInvoking() { return InvokeRunner.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return InvokeRunner.IsInvoking(this, methodName); }
     }

@@ -46,7 +46,6 @@ namespace UnityEngine
         public int GetInstanceID() { return m_InstanceID; }
 
         // True while the object has not been destroyed.
-        internal bool IsAlive { get { return !m_Destroyed; } }
 
         static bool IsNullOrDestroyed(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 

@@ -145,14 +145,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            if (ReferenceEquals(assetToUnload, null)) return;
-            foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(s_Cache))
-                if (ReferenceEquals(kv.Value, assetToUnload)) s_Cache.Remove(kv.Key);
-            AssetRegistry.Remove(assetToUnload);
-        }
-
         // Nothing is held that a run could miss: the operation is done at once.
         public static AsyncOperation UnloadUnusedAssets()
         {

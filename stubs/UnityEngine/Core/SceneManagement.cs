@@ -12,12 +12,6 @@ namespace UnityEngine.SceneManagement
         Additive = 1
     }
 
-    public enum UnloadSceneOptions
-    {
-        None = 0,
-        UnloadAllEmbeddedSceneObjects = 1
-    }
-
     public struct Scene : IEquatable<Scene>
     {
         internal string m_Name;
@@ -27,13 +21,8 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_Name ?? ""; } set { m_Name = value; } }
         public string path { get { return string.IsNullOrEmpty(m_Name) ? "" : "Assets/" + m_Name + ".unity"; } }
-        public int buildIndex { get { return SceneManager.BuildIndexOf(m_Name); } }
         public bool isLoaded { get { return m_Handle != 0; } }
-        public bool isDirty { get { return false; } }
         public int handle { get { return m_Handle; } }
-        public int rootCount { get { return m_Handle != 0 && m_Handle == SceneManager.ActiveHandle ? UnityEngine.SceneRegistry.RootObjects().Count : 0; } }
-
-        public bool IsValid() { return m_Handle != 0; }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -69,33 +58,14 @@ namespace UnityEngine.SceneManagement
 
         internal static int ActiveHandle { get { return s_Active.m_Handle; } }
 
-        internal static int BuildIndexOf(string name)
-        {
-            return name == null ? -1 : BuildScenes.IndexOf(name);
-        }
-
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount { get { return 1; } }
-        public static int sceneCountInBuildSettings { get { return BuildScenes.Count; } }
 
         public static Scene GetActiveScene() { return s_Active; }
 
         // For the start program: names the scene that is running.
         public static void SetActiveSceneName(string name) { s_Active.m_Name = name; }
-
-        public static bool SetActiveScene(Scene scene) { return scene == s_Active; }
-
-        public static Scene GetSceneAt(int index) { return s_Active; }
-
-        public static Scene GetSceneByName(string name) { return s_Active.name == name ? s_Active : new Scene(); }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            return buildIndex >= 0 && buildIndex < BuildScenes.Count && BuildScenes[buildIndex] == s_Active.name ? s_Active : new Scene();
-        }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 

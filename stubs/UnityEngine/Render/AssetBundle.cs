@@ -49,14 +49,6 @@ namespace UnityEngine
             }
         }
 
-        public static AssetBundle LoadFromFile(string path)
-        {
-            if (!File.Exists(path)) return null;
-            AssetBundle b = LoadFromMemory(File.ReadAllBytes(path));
-            if (b != null) b.name = Path.GetFileName(path);
-            return b;
-        }
-
         static string Stem(string entry) { return Path.GetFileNameWithoutExtension(entry); }
         static string Ext(string entry) { return Path.GetExtension(entry).ToLowerInvariant(); }
 
@@ -71,10 +63,6 @@ namespace UnityEngine
         }
 
         public bool Contains(string name) { return Find(name) != null; }
-
-        public string[] GetAllAssetNames() { return m_Order.ToArray(); }
-
-        public Object mainAsset { get { return m_Order.Count > 0 ? Load(m_Order[0]) : null; } }
 
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 

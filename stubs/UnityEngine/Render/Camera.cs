@@ -4,15 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public sealed class Camera : Behaviour
     {
         float m_Aspect = -1f;
@@ -32,34 +23,14 @@ namespace UnityEngine
         // The camera being rendered: none, as nothing is drawn.
         public static Camera current { get { return null; } }
 
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Camera c in FindObjectsOfType<Camera>())
-                    if (c.isActiveAndEnabled) list.Add(c);
-                return list.ToArray();
-            }
-        }
-
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public RenderTexture targetTexture { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; } = true;
-        public float[] layerCullDistances { get; set; } = new float[32];
 
         public float aspect
         {
@@ -71,8 +42,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; }
         }
-
-        public void ResetAspect() { m_Aspect = -1f; }
 
         // Normalized viewport rectangle.
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
@@ -93,15 +62,10 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
-
         public Matrix4x4 worldToCameraMatrix
         {
             get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
         }
-
-        public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
         public Matrix4x4 projectionMatrix
         {
@@ -186,29 +150,5 @@ namespace UnityEngine
 
         // Nothing is drawn.
         public void Render() { }
-        public void RenderWithShader(Shader shader, string replacementTag) { }
-        public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
-        public void ResetProjectionMatrix() { }
-        public bool RenderToCubemap(Cubemap cubemap) { return false; }
-
-        public void CopyFrom(Camera other)
-        {
-            if (other == null) return;
-            fieldOfView = other.fieldOfView;
-            nearClipPlane = other.nearClipPlane;
-            farClipPlane = other.farClipPlane;
-            orthographic = other.orthographic;
-            orthographicSize = other.orthographicSize;
-            depth = other.depth;
-            cullingMask = other.cullingMask;
-            clearFlags = other.clearFlags;
-            backgroundColor = other.backgroundColor;
-            targetTexture = other.targetTexture;
-            m_Rect = other.m_Rect;
-            m_Aspect = other.m_Aspect;
-            transform.position = other.transform.position;
-            transform.rotation = other.transform.rotation;
-        }
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine: the image file work behind Texture2D (reading a PNG or JPEG size,
-// writing PNG and baseline JPEG files). Files list their rows top first; textures keep row 0 at the bottom.
+// writing baseline JPEG files). Files list their rows top first; textures keep row 0 at the bottom.
 using System;
 using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -47,72 +46,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        // ---- PNG ----
-
-        static uint[] s_Crc;
-
-        static uint Crc(byte[] buf, int start, int count)
-        {
-            if (s_Crc == null)
-            {
-                uint[] t = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    t[n] = c;
-                }
-                s_Crc = t;
-            }
-            uint crc = 0xFFFFFFFFu;
-            for (int i = start; i < start + count; i++) crc = s_Crc[(crc ^ buf[i]) & 0xFF] ^ (crc >> 8);
-            return crc ^ 0xFFFFFFFFu;
-        }
-
-        static void WriteBE(Stream s, uint v)
-        {
-            s.WriteByte((byte)(v >> 24)); s.WriteByte((byte)(v >> 16)); s.WriteByte((byte)(v >> 8)); s.WriteByte((byte)v);
-        }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            byte[] buf = new byte[4 + data.Length];
-            for (int i = 0; i < 4; i++) buf[i] = (byte)type[i];
-            Buffer.BlockCopy(data, 0, buf, 4, data.Length);
-            WriteBE(s, (uint)data.Length);
-            s.Write(buf, 0, buf.Length);
-            WriteBE(s, Crc(buf, 0, buf.Length));
-        }
-
-        public static byte[] EncodePng(int w, int h, Color32[] px)
-        {
-            MemoryStream o = new MemoryStream();
-            o.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-            MemoryStream ihdr = new MemoryStream();
-            WriteBE(ihdr, (uint)w); WriteBE(ihdr, (uint)h);
-            ihdr.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
-            Chunk(o, "IHDR", ihdr.ToArray());
-            MemoryStream z = new MemoryStream();
-            using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Optimal, true))
-            {
-                byte[] row = new byte[1 + w * 4];
-                for (int r = 0; r < h; r++)
-                {
-                    int y = h - 1 - r;
-                    row[0] = 0;
-                    for (int x = 0; x < w; x++)
-                    {
-                        Color32 c = px[y * w + x];
-                        row[1 + x * 4] = c.r; row[2 + x * 4] = c.g; row[3 + x * 4] = c.b; row[4 + x * 4] = c.a;
-                    }
-                    zs.Write(row, 0, row.Length);
-                }
-            }
-            Chunk(o, "IDAT", z.ToArray());
-            Chunk(o, "IEND", new byte[0]);
-            return o.ToArray();
         }
 
         // ---- baseline JPEG (4:4:4, the standard tables of ITU T.81 annex K) ----

@@ -144,8 +144,6 @@ namespace UnityEngine
     {
         // The mouse of the headless player never moves from the screen's lower-left corner.
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-        public static bool mousePresent { get { return false; } }
 
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
@@ -159,21 +157,11 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return false; }
 
         public static bool GetButton(string buttonName) { return false; }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetButtonUp(string buttonName) { return false; }
 
         public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
 
         public static bool anyKey { get { return false; } }
         public static bool anyKeyDown { get { return false; } }
-        public static string inputString { get { return ""; } }
-
-        public static int touchCount { get { return 0; } }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return false; } }
-
-        public static void ResetInputAxes() { }
     }
 
     public static class Screen
@@ -183,7 +171,6 @@ namespace UnityEngine
 
         public static int width { get { return s_Width; } }
         public static int height { get { return s_Height; } }
-        public static float dpi { get { return 96f; } }
         public static bool fullScreen { get; set; }
 
         public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
@@ -201,17 +188,9 @@ namespace UnityEngine
         ForceSoftware = 1
     }
 
-    public enum CursorLockMode
-    {
-        None = 0,
-        Locked = 1,
-        Confined = 2
-    }
-
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
 
         // The image is kept; no cursor is drawn.
         internal static Texture2D current;

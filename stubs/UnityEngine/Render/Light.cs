@@ -28,15 +28,10 @@ namespace UnityEngine
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float bounceIntensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
         public float shadowStrength { get; set; } = 1f;
-        public float shadowBias { get; set; } = 0.05f;
-        public int cullingMask { get; set; } = -1;
         public Flare flare { get; set; }
-        public Texture cookie { get; set; }
     }
 
     public sealed class ReflectionProbe : Behaviour
@@ -44,21 +39,17 @@ namespace UnityEngine
         public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
         public Vector3 center { get; set; }
         public float intensity { get; set; } = 1f;
-        public bool boxProjection { get; set; }
-        public int importance { get; set; } = 1;
         public int resolution { get; set; } = 128;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public int cullingMask { get; set; } = -1;
         public Texture customBakedTexture { get; set; }
         public Texture bakedTexture { get; set; }
         public Texture texture { get { return customBakedTexture != null ? customBakedTexture : bakedTexture; } }
         public Bounds bounds { get { return new Bounds(transform.position + center, size); } }
 
-        // Nothing is rendered: the render id is returned and the render counts as finished at once.
+        // Nothing is rendered: the render id is returned at once.
         public int RenderProbe() { return RenderProbe(null); }
         public int RenderProbe(RenderTexture targetTexture) { return 1; }
-        public bool IsFinishedRendering(int renderId) { return true; }
     }
 
     public struct LOD
@@ -82,9 +73,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public Vector3 localReferencePoint { get; set; }
         public float size { get; set; } = 1f;
-        public int lodCount { get { return m_LODs.Length; } }
-
-        public LOD[] GetLODs() { return (LOD[])m_LODs.Clone(); }
 
         public void SetLODs(LOD[] lods)
         {
@@ -111,8 +99,6 @@ namespace UnityEngine
             localReferencePoint = transform.InverseTransformPoint(b.center);
             size = Mathf.Max(b.size.x, Mathf.Max(b.size.y, b.size.z));
         }
-
-        public void ForceLOD(int index) { }
     }
 
     public static class RenderSettings

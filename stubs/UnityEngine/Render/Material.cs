@@ -10,11 +10,6 @@ namespace UnityEngine
         static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
 
-        internal static readonly Dictionary<int, float> globalFloats = new Dictionary<int, float>();
-        internal static readonly Dictionary<int, Color> globalColors = new Dictionary<int, Color>();
-        internal static readonly Dictionary<int, Vector4> globalVectors = new Dictionary<int, Vector4>();
-        internal static readonly Dictionary<int, Texture> globalTextures = new Dictionary<int, Texture>();
-
         Shader(string name) { this.name = name; }
 
         // No shader sources ship with the headless player: every name finds a shader of that name.
@@ -44,21 +39,7 @@ namespace UnityEngine
             }
         }
 
-        internal static string IDToName(int id)
-        {
-            lock (s_Ids) { string n; return s_Names.TryGetValue(id, out n) ? n : null; }
-        }
-
-        public bool isSupported { get { return true; } }
-        public int maximumLOD { get; set; }
-        public static int globalMaximumLOD { get; set; }
         public int renderQueue { get { return name != null && name.IndexOf("Transparent", StringComparison.OrdinalIgnoreCase) >= 0 ? 3000 : 2000; } }
-
-        public static void SetGlobalFloat(string name, float value) { globalFloats[PropertyToID(name)] = value; }
-        public static void SetGlobalFloat(int nameID, float value) { globalFloats[nameID] = value; }
-        public static void SetGlobalColor(string name, Color value) { globalColors[PropertyToID(name)] = value; }
-        public static void SetGlobalVector(string name, Vector4 value) { globalVectors[PropertyToID(name)] = value; }
-        public static void SetGlobalTexture(string name, Texture value) { globalTextures[PropertyToID(name)] = value; }
     }
 
     public class Material : Object
@@ -105,13 +86,8 @@ namespace UnityEngine
             set { m_RenderQueue = value; }
         }
 
-        public string[] shaderKeywords { get { return m_Keywords.ToArray(); } set { m_Keywords = new List<string>(value ?? new string[0]); } }
         public void EnableKeyword(string keyword) { if (!m_Keywords.Contains(keyword)) m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-
-        public int passCount { get { return 1; } }
-        public bool SetPass(int pass) { return true; }
 
         public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
         public bool HasProperty(int nameID)
@@ -168,10 +144,6 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) { return GetTextureOffset(Shader.PropertyToID(name)); }
         public Vector2 GetTextureOffset(int nameID) { Vector2 v; return m_Offsets.TryGetValue(nameID, out v) ? v : Vector2.zero; }
 
-        public void SetMatrix(string name, Matrix4x4 value) { m_Matrices[Shader.PropertyToID(name)] = value; }
-        public Matrix4x4 GetMatrix(string name) { Matrix4x4 m; return m_Matrices.TryGetValue(Shader.PropertyToID(name), out m) ? m : Matrix4x4.identity; }
-
-        public void SetOverrideTag(string tag, string val) { m_Tags[tag] = val; }
         public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
         public string GetTag(string tag, bool searchFallbacks, string defaultValue) { string v; return m_Tags.TryGetValue(tag, out v) ? v : defaultValue; }
 

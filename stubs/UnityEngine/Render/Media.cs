@@ -14,7 +14,6 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
-        public Rect textureRect { get { return rect; } }
         public Bounds bounds
         {
             get
@@ -85,8 +84,6 @@ namespace UnityEngine
             return f;
         }
 
-        public static string[] GetOSInstalledFontNames() { return new string[0]; }
-
         // The advance of one character at a size, in pixels: wide (CJK) characters take a full em, others about half.
         internal static float Advance(char c, int size)
         {
@@ -127,7 +124,6 @@ namespace UnityEngine
         public float offsetZ { get; set; }
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
-        public float tabSize { get; set; } = 4f;
         public bool richText { get; set; } = true;
         public Color color { get; set; } = Color.white;
     }
@@ -188,8 +184,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public float time { get { return m_Start < 0f ? 0f : Time.time - m_Start; } }
 
         public bool isPlaying
@@ -205,8 +199,6 @@ namespace UnityEngine
         public void Play(ulong delay) { m_Start = Time.time; }
         public void Stop() { m_Start = -1f; }
         public void Pause() { m_Start = -1f; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public enum WrapMode
@@ -222,7 +214,6 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
     }
@@ -234,14 +225,10 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int m_Hash;
         internal float m_Length;
         internal float m_NormalizedTime;
         internal bool m_Loop;
 
-        public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
-        public int fullPathHash { get { return m_Hash; } }
-        public int shortNameHash { get { return m_Hash; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public bool loop { get { return m_Loop; } }
@@ -254,12 +241,9 @@ namespace UnityEngine
         float m_StateTime;
         float m_LastTime = -1f;
         readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
-        readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-        readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
 
         public static int StringToHash(string name) { return (name ?? "").GetHashCode(); }
 
@@ -301,7 +285,6 @@ namespace UnityEngine
             float len = c != null ? c.length : 1f;
             return new AnimatorStateInfo
             {
-                m_Hash = StringToHash(m_State),
                 m_Length = len,
                 m_NormalizedTime = len > 0f ? m_StateTime / len : 0f,
                 m_Loop = c != null && c.isLooping
@@ -310,11 +293,5 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
         public float GetFloat(string name) { float v; return m_Floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
-        public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
-        public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(StringToHash(name), out v) && v; }
-        public void SetInteger(string name, int value) { m_Ints[StringToHash(name)] = value; }
-        public int GetInteger(string name) { int v; return m_Ints.TryGetValue(StringToHash(name), out v) ? v : 0; }
-        public void SetTrigger(string name) { m_Bools[StringToHash(name)] = true; }
-        public void ResetTrigger(string name) { m_Bools[StringToHash(name)] = false; }
     }
 }

@@ -48,7 +48,6 @@ namespace UnityEngine
         }
 
         public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
-        public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
         public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
         public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
@@ -131,11 +130,6 @@ namespace UnityEngine
             return Copy(Sub(submesh).indices);
         }
 
-        public MeshTopology GetTopology(int submesh)
-        {
-            return Sub(submesh).topology;
-        }
-
         public void Clear()
         {
             Clear(true);
@@ -186,18 +180,9 @@ namespace UnityEngine
             m_Normals = n;
         }
 
-        public void RecalculateTangents()
-        {
-            m_Tangents = new Vector4[m_Vertices.Length];
-        }
-
         public void MarkDynamic() { }
 
         public void Optimize() { }
-
-        public void UploadMeshData(bool markNoLongerReadable) { }
-
-        public bool isReadable { get { return true; } }
 
         public void CombineMeshes(CombineInstance[] combine)
         {

@@ -123,13 +123,9 @@ namespace UnityEngine
         public bool receiveShadows { get; set; } = true;
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
         public bool useLightProbes { get; set; } = true;
-        public Transform probeAnchor { get; set; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int lightmapIndex { get; set; } = -1;
 
         // Nothing is drawn, so no renderer is seen by a camera.
-        public bool isVisible { get { return false; } }
 
         public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
         public Matrix4x4 worldToLocalMatrix { get { return transform.worldToLocalMatrix; } }
@@ -182,22 +178,12 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
 
         Bounds? m_LocalBounds;
         public Bounds localBounds
         {
             get { return m_LocalBounds ?? (sharedMesh != null ? sharedMesh.bounds : new Bounds()); }
             set { m_LocalBounds = value; }
-        }
-
-        public void BakeMesh(Mesh mesh)
-        {
-            if (mesh == null || sharedMesh == null) return;
-            mesh.Clear();
-            mesh.CombineMeshes(new[] { new CombineInstance { mesh = sharedMesh, transform = Matrix4x4.identity } }, sharedMesh.subMeshCount <= 1, false);
         }
 
         internal override bool TryLocalBounds(out Bounds local)
@@ -261,8 +247,6 @@ namespace UnityEngine
             }
         }
 
-        public int numPositions { get { return positionCount; } set { positionCount = value; } }
-
         public void SetVertexCount(int count) { positionCount = count; }
 
         public void SetPosition(int index, Vector3 position)
@@ -281,26 +265,14 @@ namespace UnityEngine
             for (int i = 0; i < positions.Length && i < m_Positions.Count; i++) m_Positions[i] = positions[i];
         }
 
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Count);
-            for (int i = 0; i < n; i++) positions[i] = m_Positions[i];
-            return n;
-        }
-
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
-        public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
 
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 
         internal override void OnCloned(Object original)
         {
@@ -324,12 +296,8 @@ namespace UnityEngine
         public float time { get; set; } = 5f;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public float minVertexDistance { get; set; } = 0.1f;
-        public bool autodestruct { get; set; }
-        public bool emitting { get; set; } = true;
         public int positionCount { get { return 0; } }
         public void Clear() { }
     }

@@ -67,9 +67,6 @@ namespace UnityEngine
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize { get { return new Vector2(m_Width == 0 ? 0f : 1f / m_Width, m_Height == 0 ? 0f : 1f / m_Height); } }
     }
 
     public sealed class Texture2D : Texture
@@ -77,7 +74,6 @@ namespace UnityEngine
         Color[] m_Pixels;          // null until a pixel is set: a blank (clear) texture
         byte[] m_Loaded;           // the image bytes given to LoadImage, while the pixels are untouched
         TextureFormat m_Format;
-        bool m_MipChain;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
@@ -87,16 +83,12 @@ namespace UnityEngine
             m_Width = width;
             m_Height = height;
             m_Format = textureFormat;
-            m_MipChain = mipChain;
         }
 
         public TextureFormat format { get { return m_Format; } }
-        public int mipmapCount { get { return m_MipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(m_Width, m_Height)), 2)) : 1; } }
-        public bool isReadable { get { return true; } }
 
-        static Texture2D s_White, s_Black;
+        static Texture2D s_White;
         public static Texture2D whiteTexture { get { if (s_White == null) { s_White = new Texture2D(4, 4); s_White.Fill(Color.white); } return s_White; } }
-        public static Texture2D blackTexture { get { if (s_Black == null) { s_Black = new Texture2D(4, 4); s_Black.Fill(new Color(0f, 0f, 0f, 0f)); } return s_Black; } }
 
         void Fill(Color c)
         {
@@ -164,13 +156,6 @@ namespace UnityEngine
             return r;
         }
 
-        public void SetPixels32(Color32[] colors)
-        {
-            Color[] c = new Color[colors.Length];
-            for (int i = 0; i < c.Length; i++) c[i] = colors[i];
-            SetPixels(c);
-        }
-
         public Color32[] GetPixels32()
         {
             Color[] c = GetPixels();
@@ -192,7 +177,7 @@ namespace UnityEngine
 
         public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
         {
-            m_Format = format; m_MipChain = hasMipMap;
+            m_Format = format;
             return Resize(width, height);
         }
 
@@ -211,27 +196,6 @@ namespace UnityEngine
             m_Loaded = (byte[])data.Clone();
             m_Format = ImageCodec.IsPng(data) ? TextureFormat.ARGB32 : TextureFormat.RGB24;
             return true;
-        }
-
-        public byte[] GetRawTextureData()
-        {
-            Color32[] c = GetPixels32();
-            byte[] r = new byte[c.Length * 4];
-            for (int i = 0; i < c.Length; i++) { r[i * 4] = c[i].r; r[i * 4 + 1] = c[i].g; r[i * 4 + 2] = c[i].b; r[i * 4 + 3] = c[i].a; }
-            return r;
-        }
-
-        public void LoadRawTextureData(byte[] data)
-        {
-            Color32[] c = new Color32[m_Width * m_Height];
-            for (int i = 0; i < c.Length && i * 4 + 3 < data.Length; i++) c[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
-            SetPixels32(c);
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            if (m_Loaded != null && ImageCodec.IsPng(m_Loaded)) return (byte[])m_Loaded.Clone();
-            return ImageCodec.EncodePng(m_Width, m_Height, GetPixels32());
         }
 
         public byte[] EncodeToJPG() { return EncodeToJPG(75); }
@@ -278,16 +242,8 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        bool m_Created;
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
-        public bool IsCreated() { return m_Created; }
-        public void DiscardContents() { }
-
-        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
-        public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
+        public bool Create() { return true; }
+        public void Release() { }
     }
 
     public sealed class Cubemap : Texture

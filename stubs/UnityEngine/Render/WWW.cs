@@ -80,7 +80,6 @@ namespace UnityEngine
         Task m_Task;
         byte[] m_Bytes = new byte[0];
         string m_Error;
-        Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
         AssetBundle m_Bundle;
 
         public WWW(string url) : this(url, null, null, false) { }
@@ -170,11 +169,6 @@ namespace UnityEngine
                 using (HttpResponseMessage resp = await s_Http.SendAsync(req).ConfigureAwait(false))
                 {
                     byte[] body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    Dictionary<string, string> rh = new Dictionary<string, string>();
-                    rh["STATUS"] = "HTTP/" + resp.Version + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Content.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    m_ResponseHeaders = rh;
                     m_Bytes = body;
                     if ((int)resp.StatusCode >= 400) m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
@@ -194,13 +188,9 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Task == null || m_Task.IsCompleted; } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public float uploadProgress { get { return isDone ? 1f : 0f; } }
-        public int bytesDownloaded { get { return isDone ? m_Bytes.Length : 0; } }
         public string url { get { return m_Url; } }
 
         public string error { get { Wait(); return m_Error; } }
-
-        public Dictionary<string, string> responseHeaders { get { Wait(); return m_ResponseHeaders; } }
 
         public byte[] bytes { get { Wait(); return m_Bytes; } }
 
@@ -224,8 +214,6 @@ namespace UnityEngine
                 return t;
             }
         }
-
-        public Texture2D textureNonReadable { get { return texture; } }
 
         public void LoadImageIntoTexture(Texture2D texture)
         {
@@ -267,11 +255,6 @@ namespace UnityEngine
                 else sb.Append('%').Append(((int)b).ToString("X2"));
             }
             return sb.ToString();
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' '));
         }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get; set; } = true;
         public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
         public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; SetMaterialDirty(); } }
-        public virtual Material materialForRendering { get { return material; } }
         public virtual Texture mainTexture { get { return Texture2D.whiteTexture; } }
         public int depth { get { return 0; } }
 
@@ -59,13 +58,8 @@ namespace UnityEngine.UI
         public virtual void SetLayoutDirty() { }
         public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { }
-        public virtual void SetNativeSize() { }
-        public virtual void LayoutComplete() { }
-        public virtual void GraphicUpdateComplete() { }
 
         public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
-
-        public Rect GetPixelAdjustedRect() { return rectTransform != null ? rectTransform.rect : new Rect(); }
 
         // Tweens are not run: the renderer's color takes the end value at once.
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
@@ -91,11 +85,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [Serializable]
-        public class CullStateChangedEvent : UnityEvent<bool> { }
-
-        public CullStateChangedEvent onCullStateChanged { get; set; } = new CullStateChangedEvent();
-        public bool maskable { get; set; } = true;
     }
 
     public enum HorizontalWrapMode
@@ -131,11 +120,7 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool alignByGeometry { get; set; }
         public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
         public float lineSpacing { get; set; } = 1f;
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
@@ -182,11 +167,6 @@ namespace UnityEngine.UI
                 return Mathf.Ceil(lines * fontSize * 1.15f * lineSpacing);
             }
         }
-
-        public virtual float minWidth { get { return 0f; } }
-        public virtual float minHeight { get { return 0f; } }
-        public virtual float flexibleWidth { get { return -1f; } }
-        public virtual float flexibleHeight { get { return -1f; } }
     }
 
     public class Image : MaskableGraphic
@@ -208,7 +188,6 @@ namespace UnityEngine.UI
             Radial360 = 4
         }
 
-
         Sprite m_Sprite;
         Sprite m_OverrideSprite;
         float m_FillAmount = 1f;
@@ -220,9 +199,6 @@ namespace UnityEngine.UI
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
         public bool fillClockwise { get; set; } = true;
         public int fillOrigin { get; set; }
-        public bool fillCenter { get; set; } = true;
-        public bool preserveAspect { get; set; }
-        public float alphaHitTestMinimumThreshold { get; set; }
 
         public override Texture mainTexture
         {
@@ -234,17 +210,8 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool hasBorder { get { return false; } }
         public float preferredWidth { get { Sprite s = overrideSprite; return s == null ? 0f : s.rect.width; } }
         public float preferredHeight { get { Sprite s = overrideSprite; return s == null ? 0f : s.rect.height; } }
-
-        public override void SetNativeSize()
-        {
-            Sprite s = overrideSprite;
-            if (s == null || rectTransform == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height);
-        }
     }
 
     public class RawImage : MaskableGraphic
@@ -252,7 +219,6 @@ namespace UnityEngine.UI
         Texture m_Texture;
 
         public Texture texture { get { return m_Texture; } set { if (m_Texture == value) return; m_Texture = value; SetMaterialDirty(); } }
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         public override Texture mainTexture
         {
@@ -261,14 +227,6 @@ namespace UnityEngine.UI
                 if (m_Texture != null) return m_Texture;
                 return material != null && material.mainTexture != null ? material.mainTexture : Texture2D.whiteTexture;
             }
-        }
-
-        public override void SetNativeSize()
-        {
-            Texture t = mainTexture;
-            if (t == null || rectTransform == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(t.width * uvRect.width, t.height * uvRect.height);
         }
     }
 
@@ -332,10 +290,6 @@ namespace UnityEngine.UI
         }
 
         public Mode mode { get; set; }
-        public Selectable selectOnUp { get; set; }
-        public Selectable selectOnDown { get; set; }
-        public Selectable selectOnLeft { get; set; }
-        public Selectable selectOnRight { get; set; }
 
         public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
     }
@@ -360,7 +314,6 @@ namespace UnityEngine.UI
         }
 
         static readonly List<Selectable> s_List = new List<Selectable>();
-        public static List<Selectable> allSelectables { get { return s_List; } }
 
         bool m_Interactable = true;
         bool m_GroupsAllowInteraction = true;
@@ -458,9 +411,6 @@ namespace UnityEngine.UI
             targetGraphic.CrossFadeColor(c * cb.colorMultiplier, 0f, true, true);
         }
 
-        protected bool IsHighlighted(BaseEventData eventData) { return currentSelectionState == SelectionState.Highlighted; }
-        protected bool IsPressed() { return IsActive() && m_PointerDown && m_PointerInside; }
-
         public virtual void Select()
         {
             if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
@@ -487,11 +437,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerExit(PointerEventData eventData) { m_PointerInside = false; OnSetProperty(); }
         public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; OnSetProperty(); }
         public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; OnSetProperty(); }
-
-        public Selectable FindSelectableOnLeft() { return navigation.selectOnLeft; }
-        public Selectable FindSelectableOnRight() { return navigation.selectOnRight; }
-        public Selectable FindSelectableOnUp() { return navigation.selectOnUp; }
-        public Selectable FindSelectableOnDown() { return navigation.selectOnDown; }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -544,7 +489,6 @@ namespace UnityEngine.UI
         public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
 
         public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(t => t.isOn); }
 
         public void SetAllTogglesOff() { SetAllTogglesOff(true); }
         public void SetAllTogglesOff(bool sendCallback)
@@ -562,19 +506,12 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition
-        {
-            None = 0,
-            Fade = 1
-        }
-
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         bool m_IsOn;
         ToggleGroup m_Group;
 
-        public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
         public Graphic graphic { get; set; }
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
@@ -667,24 +604,12 @@ namespace UnityEngine.UI
             Password = 2
         }
 
-        public enum CharacterValidation
-        {
-            None = 0,
-            Integer = 1,
-            Decimal = 2,
-            Alphanumeric = 3,
-            Name = 4,
-            EmailAddress = 5
-        }
-
         public enum LineType
         {
             SingleLine = 0,
             MultiLineSubmit = 1,
             MultiLineNewline = 2
         }
-
-        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
@@ -696,30 +621,17 @@ namespace UnityEngine.UI
         Text m_TextComponent;
         bool m_TextComponentSet;
         bool m_AllowInput;
-        int m_CharacterLimit;
-        int m_Caret, m_Anchor;
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         [Obsolete("onValueChange has been renamed to onValueChanged")]
         public OnChangeEvent onValueChange { get { return onValueChanged; } set { onValueChanged = value; } }
-        public OnValidateInput onValidateInput { get; set; }
 
         public ContentType contentType { get; set; }
         public InputType inputType { get; set; }
-        public CharacterValidation characterValidation { get; set; }
         public LineType lineType { get; set; }
         public Graphic placeholder { get; set; }
-        public bool readOnly { get; set; }
-        public bool shouldHideMobileInput { get; set; }
-        public float caretBlinkRate { get; set; } = 0.85f;
-        public int caretWidth { get; set; } = 1;
-        public Color caretColor { get; set; } = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
-        public bool customCaretColor { get; set; }
-        public Color selectionColor { get; set; } = new Color(168f / 255f, 206f / 255f, 255f / 255f, 192f / 255f);
         public char asteriskChar { get; set; } = '*';
-        public bool wasCanceled { get { return false; } }
-        public bool multiLine { get { return lineType != LineType.SingleLine; } }
 
         // Unset, the text component is a Text on a child of the field, as the editor sets it when the field is made.
         public Text textComponent
@@ -737,36 +649,19 @@ namespace UnityEngine.UI
             set { m_TextComponent = value; m_TextComponentSet = true; UpdateLabel(); }
         }
 
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit) text = m_Text.Substring(0, m_CharacterLimit);
-            }
-        }
-
         public string text
         {
             get { return m_Text; }
             set
             {
                 string v = value ?? "";
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (m_Text == v) return;
                 m_Text = v;
-                m_Caret = Math.Min(m_Caret, m_Text.Length);
-                m_Anchor = Math.Min(m_Anchor, m_Text.Length);
                 SendOnValueChangedAndUpdateLabel();
             }
         }
 
         public bool isFocused { get { return m_AllowInput; } }
-
-        public int caretPosition { get { return m_Caret; } set { m_Caret = m_Anchor = Mathf.Clamp(value, 0, m_Text.Length); } }
-        public int selectionAnchorPosition { get { return m_Anchor; } set { m_Anchor = Mathf.Clamp(value, 0, m_Text.Length); } }
-        public int selectionFocusPosition { get { return m_Caret; } set { m_Caret = Mathf.Clamp(value, 0, m_Text.Length); } }
 
         void SendOnValueChangedAndUpdateLabel()
         {
@@ -781,8 +676,6 @@ namespace UnityEngine.UI
                 label.text = contentType == ContentType.Password || inputType == InputType.Password ? new string(asteriskChar, m_Text.Length) : m_Text;
             if (placeholder != null) placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
-
-        public void ForceLabelUpdate() { UpdateLabel(); }
 
         protected override void OnEnable()
         {
@@ -812,9 +705,6 @@ namespace UnityEngine.UI
             m_AllowInput = false;
             if (textComponent != null && IsInteractable()) onEndEdit.Invoke(m_Text);
         }
-
-        public void MoveTextEnd(bool shift) { m_Caret = m_Text.Length; if (!shift) m_Anchor = m_Caret; }
-        public void MoveTextStart(bool shift) { m_Caret = 0; if (!shift) m_Anchor = 0; }
 
         public override void OnSelect(BaseEventData eventData)
         {
@@ -860,35 +750,19 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
 
         float m_Value;
-        float m_Min;
         float m_Max = 1f;
-        bool m_Whole;
 
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
-        public float minValue { get { return m_Min; } set { if (m_Min == value) return; m_Min = value; Set(m_Value); } }
         public float maxValue { get { return m_Max; } set { if (m_Max == value) return; m_Max = value; Set(m_Value); } }
-        public bool wholeNumbers { get { return m_Whole; } set { if (m_Whole == value) return; m_Whole = value; Set(m_Value); } }
 
         float Clamp(float input)
         {
-            float v = Mathf.Clamp(input, m_Min, m_Max);
-            if (m_Whole) v = Mathf.Round(v);
-            return v;
+            return Mathf.Clamp(input, 0f, m_Max);
         }
 
-        public virtual float value { get { return m_Whole ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_Min, m_Max) ? 0f : Mathf.InverseLerp(m_Min, m_Max, value); }
-            set { this.value = Mathf.Lerp(m_Min, m_Max, value); }
-        }
-
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
+        public virtual float value { get { return m_Value; } set { Set(value); } }
 
         protected virtual void Set(float input) { Set(input, true); }
 
@@ -919,27 +793,13 @@ namespace UnityEngine.UI
 
         float m_Value;
         float m_Size = 0.2f;
-        int m_Steps;
 
-        public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
 
-        public float value
-        {
-            get
-            {
-                float v = m_Value;
-                if (m_Steps > 1) v = Mathf.Round(v * (m_Steps - 1)) / (m_Steps - 1);
-                return v;
-            }
-            set { Set(value, true); }
-        }
+        public float value { get { return m_Value; } set { Set(value, true); } }
 
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public int numberOfSteps { get { return m_Steps; } set { m_Steps = value; Set(m_Value, true); } }
-
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         void Set(float input, bool sendCallback)
         {
@@ -956,13 +816,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
-        public enum MovementType
-        {
-            Unrestricted = 0,
-            Elastic = 1,
-            Clamped = 2
-        }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
@@ -972,11 +825,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
@@ -1058,8 +906,6 @@ namespace UnityEngine.UI
         void SetHorizontalNormalizedPosition(float value) { Set(0, value); }
         void SetVerticalNormalizedPosition(float value) { Set(1, value); }
 
-        public void StopMovement() { velocity = Vector2.zero; }
-
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { velocity = Vector2.zero; }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
@@ -1090,8 +936,6 @@ namespace UnityEngine.UI
         public RectTransform template { get; set; }
         public Text captionText { get; set; }
         public Image captionImage { get; set; }
-        public Text itemText { get; set; }
-        public Image itemImage { get; set; }
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
         public List<OptionData> options
@@ -1105,8 +949,6 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set { Set(value, true); }
         }
-
-        public void SetValueWithoutNotify(int input) { Set(input, false); }
 
         void Set(int input, bool sendCallback)
         {
@@ -1160,12 +1002,8 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
 
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public abstract void SetLayoutHorizontal();
-        public abstract void SetLayoutVertical();
     }
 
     // Cells are placed when the layout is asked for (SetLayoutHorizontal/Vertical), in rows or columns from the start corner.
@@ -1194,7 +1032,6 @@ namespace UnityEngine.UI
         }
 
         public override void SetLayoutHorizontal() { Arrange(); }
-        public override void SetLayoutVertical() { Arrange(); }
 
         void Arrange()
         {
@@ -1231,24 +1068,13 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
 
-        public ScaleMode uiScaleMode { get; set; }
         public float scaleFactor { get; set; } = 1f;
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-        public ScreenMatchMode screenMatchMode { get; set; }
-        public float matchWidthOrHeight { get; set; }
-        public float referencePixelsPerUnit { get; set; } = 100f;
     }
 
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-
-        public bool ignoreReversedGraphics { get; set; } = true;
-        public BlockingObjects blockingObjects { get; set; }
-
         public override Camera eventCamera
         {
             get

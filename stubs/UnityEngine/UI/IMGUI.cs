@@ -50,7 +50,6 @@ namespace UnityEngine
         }
 
         public EventType type { get; set; }
-        public EventType rawType { get { return type; } }
         public Vector2 mousePosition { get; set; }
         public Vector2 delta { get; set; }
         public int button { get; set; }
@@ -62,11 +61,9 @@ namespace UnityEngine
         public bool control { get; set; }
         public bool alt { get; set; }
         public bool command { get; set; }
-        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
         public bool isMouse { get { return type >= EventType.MouseDown && type <= EventType.MouseDrag; } }
 
         public void Use() { type = EventType.Used; }
-        public EventType GetTypeForControl(int controlID) { return type; }
     }
 
     public enum TextClipping
@@ -224,22 +221,13 @@ namespace UnityEngine
             return lines * (one.y - padding.vertical) + padding.vertical;
         }
 
-        public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth)
-        {
-            minWidth = maxWidth = CalcSize(content).x;
-        }
-
         public override string ToString() { return "GUIStyle '" + name + "'"; }
     }
 
     [Serializable]
     public sealed class GUISettings
     {
-        public bool doubleClickSelectsWord { get; set; } = true;
-        public bool tripleClickSelectsLine { get; set; } = true;
         public Color cursorColor { get; set; } = Color.white;
-        public float cursorFlashSpeed { get; set; } = -1f;
-        public Color selectionColor { get; set; } = new Color(0.5f, 0.5f, 1f, 1f);
     }
 
     [Serializable]
@@ -315,9 +303,6 @@ namespace UnityEngine
     {
         public static int hotControl { get; set; }
         public static int keyboardControl { get; set; }
-        public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return guiPoint + GUI.Offset; }
-        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return screenPoint - GUI.Offset; }
-        public static void ExitGUI() { }
     }
 
     // Nothing is drawn and no control is used: buttons stay unpressed, fields and sliders return the value given.
@@ -325,7 +310,6 @@ namespace UnityEngine
     {
         static GUISkin s_Skin;
         static GUISkin s_Default;
-        static string s_NextName;
         static string s_Focused = "";
         static readonly Stack<Vector2> s_Groups = new Stack<Vector2>();
 
@@ -348,74 +332,69 @@ namespace UnityEngine
         public static bool enabled { get; set; } = true;
         public static Color color { get; set; } = Color.white;
         public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
-        static void Used() { s_NextName = null; }
+        public static void Label(Rect position, string text) { }
+        public static void Label(Rect position, Texture image) { }
+        public static void Label(Rect position, GUIContent content) { }
+        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static void Label(Rect position, Texture image, GUIStyle style) { }
+        public static void Label(Rect position, GUIContent content, GUIStyle style) { }
 
-        public static void Label(Rect position, string text) { Used(); }
-        public static void Label(Rect position, Texture image) { Used(); }
-        public static void Label(Rect position, GUIContent content) { Used(); }
-        public static void Label(Rect position, string text, GUIStyle style) { Used(); }
-        public static void Label(Rect position, Texture image, GUIStyle style) { Used(); }
-        public static void Label(Rect position, GUIContent content, GUIStyle style) { Used(); }
+        public static void Box(Rect position, string text) { }
+        public static void Box(Rect position, Texture image) { }
+        public static void Box(Rect position, GUIContent content) { }
+        public static void Box(Rect position, string text, GUIStyle style) { }
+        public static void Box(Rect position, Texture image, GUIStyle style) { }
+        public static void Box(Rect position, GUIContent content, GUIStyle style) { }
 
-        public static void Box(Rect position, string text) { Used(); }
-        public static void Box(Rect position, Texture image) { Used(); }
-        public static void Box(Rect position, GUIContent content) { Used(); }
-        public static void Box(Rect position, string text, GUIStyle style) { Used(); }
-        public static void Box(Rect position, Texture image, GUIStyle style) { Used(); }
-        public static void Box(Rect position, GUIContent content, GUIStyle style) { Used(); }
+        public static bool Button(Rect position, string text) { return false; }
+        public static bool Button(Rect position, Texture image) { return false; }
+        public static bool Button(Rect position, GUIContent content) { return false; }
+        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        public static bool Button(Rect position, Texture image, GUIStyle style) { return false; }
+        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return false; }
 
-        public static bool Button(Rect position, string text) { Used(); return false; }
-        public static bool Button(Rect position, Texture image) { Used(); return false; }
-        public static bool Button(Rect position, GUIContent content) { Used(); return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { Used(); return false; }
-        public static bool Button(Rect position, Texture image, GUIStyle style) { Used(); return false; }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { Used(); return false; }
-
-        public static bool RepeatButton(Rect position, string text) { Used(); return false; }
-        public static bool RepeatButton(Rect position, Texture image) { Used(); return false; }
-        public static bool RepeatButton(Rect position, GUIContent content) { Used(); return false; }
-        public static bool RepeatButton(Rect position, string text, GUIStyle style) { Used(); return false; }
-        public static bool RepeatButton(Rect position, Texture image, GUIStyle style) { Used(); return false; }
-        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { Used(); return false; }
+        public static bool RepeatButton(Rect position, string text) { return false; }
+        public static bool RepeatButton(Rect position, Texture image) { return false; }
+        public static bool RepeatButton(Rect position, GUIContent content) { return false; }
+        public static bool RepeatButton(Rect position, string text, GUIStyle style) { return false; }
+        public static bool RepeatButton(Rect position, Texture image, GUIStyle style) { return false; }
+        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { return false; }
 
         static string Clip(string text, int maxLength) { return text != null && maxLength >= 0 && text.Length > maxLength ? text.Substring(0, maxLength) : text; }
 
-        public static string TextField(Rect position, string text) { Used(); return text; }
-        public static string TextField(Rect position, string text, int maxLength) { Used(); return Clip(text, maxLength); }
-        public static string TextField(Rect position, string text, GUIStyle style) { Used(); return text; }
-        public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { Used(); return Clip(text, maxLength); }
+        public static string TextField(Rect position, string text) { return text; }
+        public static string TextField(Rect position, string text, int maxLength) { return Clip(text, maxLength); }
+        public static string TextField(Rect position, string text, GUIStyle style) { return text; }
+        public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { return Clip(text, maxLength); }
 
-        public static string TextArea(Rect position, string text) { Used(); return text; }
-        public static string TextArea(Rect position, string text, int maxLength) { Used(); return Clip(text, maxLength); }
-        public static string TextArea(Rect position, string text, GUIStyle style) { Used(); return text; }
-        public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) { Used(); return Clip(text, maxLength); }
+        public static string TextArea(Rect position, string text) { return text; }
+        public static string TextArea(Rect position, string text, int maxLength) { return Clip(text, maxLength); }
+        public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
+        public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) { return Clip(text, maxLength); }
 
-        public static bool Toggle(Rect position, bool value, string text) { Used(); return value; }
-        public static bool Toggle(Rect position, bool value, Texture image) { Used(); return value; }
-        public static bool Toggle(Rect position, bool value, GUIContent content) { Used(); return value; }
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { Used(); return value; }
-        public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) { Used(); return value; }
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) { Used(); return value; }
+        public static bool Toggle(Rect position, bool value, string text) { return value; }
+        public static bool Toggle(Rect position, bool value, Texture image) { return value; }
+        public static bool Toggle(Rect position, bool value, GUIContent content) { return value; }
+        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
+        public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) { return value; }
+        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) { return value; }
 
-        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { Used(); return selected; }
-        public static int SelectionGrid(Rect position, int selected, Texture[] images, int xCount) { Used(); return selected; }
-        public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount) { Used(); return selected; }
-        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style) { Used(); return selected; }
-        public static int SelectionGrid(Rect position, int selected, Texture[] images, int xCount, GUIStyle style) { Used(); return selected; }
-        public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount, GUIStyle style) { Used(); return selected; }
+        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return selected; }
+        public static int SelectionGrid(Rect position, int selected, Texture[] images, int xCount) { return selected; }
+        public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount) { return selected; }
+        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style) { return selected; }
+        public static int SelectionGrid(Rect position, int selected, Texture[] images, int xCount, GUIStyle style) { return selected; }
+        public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount, GUIStyle style) { return selected; }
 
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { Used(); return value; }
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) { Used(); return value; }
-        public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { Used(); return value; }
-        public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb) { Used(); return value; }
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) { return value; }
 
-        public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) { Used(); return value; }
-        public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue, GUIStyle style) { Used(); return value; }
-        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) { Used(); return value; }
-        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue, GUIStyle style) { Used(); return value; }
+        public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) { return value; }
+        public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue, GUIStyle style) { return value; }
+        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) { return value; }
+        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue, GUIStyle style) { return value; }
 
         public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
@@ -454,11 +433,10 @@ namespace UnityEngine
         public static void EndScrollView() { EndGroup(); }
         public static void EndScrollView(bool handleScrollWheel) { EndGroup(); }
 
-        public static void SetNextControlName(string name) { s_NextName = name; }
+        public static void SetNextControlName(string name) { }
         public static string GetNameOfFocusedControl() { return s_Focused; }
         public static void FocusControl(string name) { s_Focused = name ?? ""; }
         public static void FocusWindow(int windowID) { }
-        public static void UnfocusWindow() { }
     }
 
     // The legacy on-screen text element, kept as data.

@@ -89,12 +89,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); Vector3 lp = localPosition; localPosition = new Vector3(lp.x, lp.y, value.z); }
-        }
-
         // Changing anchors or pivot keeps the anchored position and size delta, as the engine does.
         public Vector2 anchorMin
         {
@@ -168,34 +162,6 @@ namespace UnityEngine
             GetLocalCorners(fourCornersArray);
             for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
         }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            Vector2 ps = ParentRect().size;
-            Vector2 sd = m_SizeDelta;
-            sd[i] = size - ps[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = sd;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            Vector2 ap = anchoredPosition;
-            Vector2 amin = m_AnchorMin, amax = m_AnchorMax;
-            amin[axis] = end ? 1f : 0f;
-            amax[axis] = end ? 1f : 0f;
-            m_AnchorMin = amin;
-            m_AnchorMax = amax;
-            Vector2 sd = m_SizeDelta;
-            sd[axis] = size;
-            m_SizeDelta = sd;
-            ap[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-            anchoredPosition = ap;
-        }
-
-        public void ForceUpdateRectTransforms() { }
     }
 
     public enum RenderMode
@@ -210,13 +176,8 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
         public bool pixelPerfect { get; set; }
-        public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public float referencePixelsPerUnit { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
 
         public bool isRootCanvas
@@ -229,23 +190,7 @@ namespace UnityEngine
             }
         }
 
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                for (Transform t = transform.parent; t != null; t = t.parent)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null) root = c;
-                }
-                return root;
-            }
-        }
-
         public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
-
-        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -262,12 +207,9 @@ namespace UnityEngine
         Color m_Color = Color.white;
 
         public bool cull { get; set; }
-        public int materialCount { get; set; }
-        public int absoluteDepth { get { return 0; } }
 
         public void SetColor(Color color) { m_Color = color; }
         public Color GetColor() { return m_Color; }
-        public float GetAlpha() { return m_Color.a; }
         public void SetAlpha(float alpha) { m_Color.a = alpha; }
         public void Clear() { }
         public void SetMaterial(Material material, int index) { }
