@@ -396,25 +396,7 @@ namespace GallaTo
             writer.WriteArrayStart();
             for (int i = 0; i < bundleIdUsedList.Count; i++)
             {
-                BundleObj bundle = BundleLibrary.Instance.FindBundleObj(bundleIdUsedList[i]);
-            
-                writer.WriteArrayStart();
-                writer.Write(bundle.id);
-                writer.Write(bundle.version);
-                writer.Write(bundle.title);
-                if (bundle.type == BundleType.Texture)
-                {
-                    writer.Write(string.Empty);
-                } else
-                {
-                    writer.Write(StringConverter.ToString(bundle.size));
-                }
-                writer.Write(bundle.type.ToString());
-                if (bundle.type == BundleType.Texture)
-                {
-                    writer.Write(bundle.ext);
-                }
-                writer.WriteArrayEnd();
+                SaveBundleEntry(writer, bundleIdUsedList[i]);
             }
             writer.WriteArrayEnd();
         
