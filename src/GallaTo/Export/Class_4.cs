@@ -128,11 +128,7 @@ namespace GallaTo.Export.Class_4
         public override JsonData GetSelfExport()
         {
             JsonData selfData = base.GetSelfExport();
-            selfData[ExportDataKeys.SHAPECLASS] = LanguageE.get("建筑");
-            if (!NoExportParent)
-            {
-                selfData["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
-            }
+            WriteGroupEntry(selfData, LanguageE.get("建筑"), offset, !NoExportParent);
             return selfData;
         }
 

@@ -210,11 +210,7 @@ namespace GallaTo.Export.Class_GALVORIO
             {
                 mChildrenList[i].Export(ref data);
             }
-            itemData[ExportDataKeys.SHAPECLASS] = LanguageE.get("建筑");
-            if (!NoExportParent)
-            {
-                itemData["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
-            }
+            WriteGroupEntry(itemData, LanguageE.get("建筑"), offset, !NoExportParent);
             data[ID] = itemData;
         }
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using Dranonor;
@@ -100,13 +101,34 @@ namespace GallaTo.Export
         }
 
         /// <summary>
-        /// The offset from the parent with z negated, as a building entry carries it.
+        /// The offset from the parent with z negated, as a building or floor entry carries it.
         /// </summary>
         protected Vector3 OffsetFromParent()
         {
             Vector3 offset = Position - parent.Position;
             offset.z = -offset.z;
             return offset;
+        }
+
+        /// <summary>
+        /// Completes the entry of a building or floor: its class is cls and, when withOffset, it
+        /// carries offset.
+        /// </summary>
+        protected static void WriteGroupEntry(JsonData data, string cls, Vector3 offset, bool withOffset)
+        {
+            data[ExportDataKeys.SHAPECLASS] = cls;
+            if (withOffset)
+            {
+                data["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
+            }
+        }
+
+        /// <summary>
+        /// A wall with sub-walls exports the pieces instead of itself.
+        /// </summary>
+        protected static List<Dranonor.Wall> Pieces(Dranonor.Wall wall)
+        {
+            return wall.subWallList.Count > 0 ? wall.subWallList : new List<Dranonor.Wall> { wall };
         }
     }
 }

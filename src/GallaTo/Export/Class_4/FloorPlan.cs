@@ -27,8 +27,7 @@ namespace GallaTo.Export.Class_4
             : base(obj, pt)
         {
             ParseChildren(obj, this);
-            offset = Position - parent.Position;
-            offset.z = -offset.z;
+            offset = OffsetFromParent();
         }
 
         /// <summary>
@@ -115,14 +114,6 @@ namespace GallaTo.Export.Class_4
             {
                 AddChild(new Loft(uFloorPlan.pipeLineList[i], pt));
             }
-        }
-
-        /// <summary>
-        /// A wall with sub-walls exports the pieces instead of itself.
-        /// </summary>
-        private static List<Dranonor.Wall> Pieces(Dranonor.Wall wall)
-        {
-            return wall.subWallList.Count > 0 ? wall.subWallList : new List<Dranonor.Wall> { wall };
         }
 
         /// <summary>
@@ -273,8 +264,7 @@ namespace GallaTo.Export.Class_4
         public override JsonData GetSelfExport()
         {
             JsonData selfData = base.GetSelfExport();
-            selfData["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
-            selfData[ExportDataKeys.SHAPECLASS] = LanguageE.get("楼层");
+            WriteGroupEntry(selfData, LanguageE.get("楼层"), offset, true);
             return selfData;
         }
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using Dranonor;
@@ -21,8 +20,7 @@ namespace GallaTo.Export.Class_GALVORIO
         public FloorPlan(Dranonor.BaseObject obj, BaseClass_3 pt) : base(obj, pt)
         {
             ParseChildren(obj, this);
-            offset = Position - parent.Position;
-            offset.z = -offset.z;
+            offset = OffsetFromParent();
         }
 
         protected void ParseChildren(Dranonor.BaseObject obj, BaseClass_3 pt)
@@ -77,14 +75,6 @@ namespace GallaTo.Export.Class_GALVORIO
             {
                 AddChild(new Loft(uFloorPlan.pipeLineList[i], pt));
             }
-        }
-
-        /// <summary>
-        /// A wall with sub-walls exports the pieces instead of itself.
-        /// </summary>
-        private static List<Dranonor.Wall> Pieces(Dranonor.Wall wall)
-        {
-            return wall.subWallList.Count > 0 ? wall.subWallList : new List<Dranonor.Wall> { wall };
         }
 
         /// <summary>
@@ -143,8 +133,7 @@ namespace GallaTo.Export.Class_GALVORIO
             JsonData itemData = new JsonData();
             base.Export(ref itemData);
             ExportChildren(ref data);
-            itemData["_OFFSET_"] = Util.ChangeVector3ToListF(offset);
-            itemData[ExportDataKeys.SHAPECLASS] = LanguageE.get("楼层");
+            WriteGroupEntry(itemData, LanguageE.get("楼层"), offset, true);
             data[ID] = itemData;
         }
     }
