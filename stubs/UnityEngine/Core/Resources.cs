@@ -4,7 +4,8 @@
 // placeholder: a prefab an empty GameObject named after it, a texture an empty Texture2D, a skin one of blank
 // styles, and so on.
 // A prefab that the code takes apart (its children, their components) ships as a ".prefab" text file, one
-// object a line: its depth by two-space indent, its name, then after ':' the names of its components.
+// object a line: its depth by two-space indent, its name, then after ':' the names of its components. A renderer's
+// name may end in "[n]": it then has n material slots, each a blank material.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -250,11 +251,17 @@ namespace UnityEngine
                 GameObject go = GameObject.CreateAsset(root == null ? name : objName);
                 if (colon >= 0)
                 {
-                    foreach (string c in body.Substring(colon + 1).Split(new[] { ' ', '\t', ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    foreach (string token in body.Substring(colon + 1).Split(new[] { ' ', '\t', ',' }, StringSplitOptions.RemoveEmptyEntries))
                     {
+                        int bracket = token.IndexOf('[');
+                        string c = bracket > 0 && token.EndsWith("]") ? token.Substring(0, bracket) : token;
                         Type t = Cloner.FindType("UnityEngine." + c) ?? Cloner.FindType(c);
                         if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogWarning("Resources: " + file + ": no component " + c);
-                        else go.AddComponent(t);
+                        else
+                        {
+                            Renderer r = go.AddComponent(t) as Renderer;
+                            if (r != null && c != token) r.sharedMaterials = BlankMaterials(int.Parse(token.Substring(bracket + 1, token.Length - bracket - 2)));
+                        }
                     }
                 }
                 while (stack.Count > 0 && stack[stack.Count - 1].Key >= depth) stack.RemoveAt(stack.Count - 1);
@@ -263,6 +270,13 @@ namespace UnityEngine
                 stack.Add(new KeyValuePair<int, GameObject>(depth, go));
             }
             return root;
+        }
+
+        static Material[] BlankMaterials(int count)
+        {
+            Material[] materials = new Material[count];
+            for (int i = 0; i < count; i++) materials[i] = new Material(Shader.Find("Standard"));
+            return materials;
         }
 
         static readonly HashSet<Object> s_Placeholders = new HashSet<Object>();
