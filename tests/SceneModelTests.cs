@@ -51,7 +51,7 @@ public class SceneModelTests
     }
 
     /// <summary>The scene JSON the page receives for "GetInfo SceneJson".</summary>
-    static JsonData SavedScene()
+    internal static JsonData SavedScene()
     {
         string page = Harness.SendAndCapture("GetInfo SceneJson").Trim();
         Match m = Regex.Match(page, @"^uModel\.GetInfoCallbackFunc\((.*)\)$", RegexOptions.Singleline);
