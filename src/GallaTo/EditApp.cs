@@ -1026,6 +1026,13 @@ namespace GallaTo
             StartCoroutine("IEReceiveServer");
         }
 
+        // The page has changed the custom textures on the server: the catalog fetches them again.
+        IEnumerator IEReceiveServer()
+        {
+            yield return null;
+            CatalogPanel.Instance.RefreshCustomTexture();
+        }
+
         void CatalgoFimalyChange(int familyIdx, string familyName)
         {
             DragIcon.Instance.ShowIcon(false);
