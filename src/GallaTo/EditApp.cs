@@ -1192,6 +1192,9 @@ namespace GallaTo
 
         override public void ExportToMaxData(string fileName)
         {
+            // Written where the DCV exports go (ExportToDCV.ExportToFile).
+            System.IO.Directory.CreateDirectory(Application.dataPath + "/../Export/");
+            System.IO.File.WriteAllText(Application.dataPath + "/../Export/" + fileName, ExportToMax());
         }
 
         override public bool OnMeasureUI()
