@@ -18,7 +18,7 @@ namespace GallaTo
         {
             Instance = this;
             // A blank prefab (one the project lacks) gets the three type toggles, one choice of a
-            // group, the whole scene first.
+            // group, the whole scene first, and the export button.
             if (type1 == null)
             {
                 ToggleGroup types = gameObject.AddComponent<ToggleGroup>();
@@ -33,6 +33,9 @@ namespace GallaTo
                 type1 = made[0];
                 type2 = made[1];
                 type3 = made[2];
+                Button export = new GameObject("export").AddComponent<Button>();
+                export.transform.SetParent(transform, false);
+                export.onClick.AddListener(Export);
             }
         }
 

@@ -6,7 +6,8 @@ namespace GallaTo
     /// <summary>
     /// The editor's top bar across the screen. Its height is what the other panels and the
     /// camera viewport leave free at the top (EditApp.GetMainPanelHeight). It holds the buttons
-    /// that open the save, setting, screenshot and export panels.
+    /// that open the save, setting, screenshot and export panels, and the DCV export panel when the
+    /// page allows it (UserInfo.exportToDCV).
     /// </summary>
     public class MainPanel : Dranonor.GUIPanel
     {
@@ -35,7 +36,7 @@ namespace GallaTo
             GUI.Box(new Rect(0, 0, rcPanel.width, rcPanel.height), string.Empty);
 
             float y = (barHeight - buttonHeight) / 2;
-            float x = rcPanel.width - 4 * (buttonWidth + 10);
+            float x = rcPanel.width - (UserInfo.exportToDCV ? 5 : 4) * (buttonWidth + 10);
             if (GUI.Button(new Rect(x, y, buttonWidth, buttonHeight), Language.get("保存")))
             {
                 BaseApp.Instance.SetSavePanelEnable(true);
@@ -55,6 +56,12 @@ namespace GallaTo
             {
                 if (ExportPanel.Instance != null)
                     ExportPanel.Instance.enabled = true;
+            }
+            x += buttonWidth + 10;
+            if (UserInfo.exportToDCV && GUI.Button(new Rect(x, y, buttonWidth, buttonHeight), Language.get("导出uDCV")))
+            {
+                BaseApp.Instance.ExportPanelShow(true);
+                BaseApp.Instance.ExportPanelType(UserInfo.exportToType);
             }
         }
     }
