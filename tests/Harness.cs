@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Dranonor;
 using UnityEngine;
 using Xunit;
@@ -58,4 +61,38 @@ static class Harness
 class CombineManagerReset : CombineManager
 {
     public static void Reset() { instance = null; }
+}
+
+/// <summary>
+/// A server on this machine (127.0.0.1) on a free port, for the tests whose job talks to one: each
+/// request is answered by the given handler on a background thread until the server is closed.
+/// </summary>
+static class LocalServer
+{
+    public static HttpListener Start(Action<HttpListenerContext> answer, out string host)
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+
+        HttpListener server = new HttpListener();
+        host = "http://127.0.0.1:" + port;
+        server.Prefixes.Add(host + "/");
+        server.Start();
+        Thread thread = new Thread(() =>
+        {
+            while (server.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = server.GetContext(); }
+                catch (Exception) { return; }
+                answer(ctx);
+                ctx.Response.Close();
+            }
+        });
+        thread.IsBackground = true;
+        thread.Start();
+        return server;
+    }
 }
