@@ -1026,6 +1026,13 @@ namespace GallaTo
             StartCoroutine("IEReceiveServer");
         }
 
+        // The page has changed the custom textures on the server: the catalog fetches them again.
+        IEnumerator IEReceiveServer()
+        {
+            yield return null;
+            CatalogPanel.Instance.RefreshCustomTexture();
+        }
+
         void CatalgoFimalyChange(int familyIdx, string familyName)
         {
             DragIcon.Instance.ShowIcon(false);
@@ -1185,6 +1192,9 @@ namespace GallaTo
 
         override public void ExportToMaxData(string fileName)
         {
+            // Written where the DCV exports go (ExportToDCV.ExportToFile).
+            System.IO.Directory.CreateDirectory(Application.dataPath + "/../Export/");
+            System.IO.File.WriteAllText(Application.dataPath + "/../Export/" + fileName, ExportToMax());
         }
 
         override public bool OnMeasureUI()
