@@ -198,11 +198,13 @@ namespace UnityEngine
                 if (!kv.Key.m_Destroyed) kv.Key.DestroyNow();
         }
 
-        // Destroys every object of the scene except those kept by DontDestroyOnLoad.
+        // Destroys every object of the scene except those kept by DontDestroyOnLoad: as the engine
+        // unloads a scene, all of them are disabled (OnDisable) before any is destroyed (OnDestroy).
         internal static void Clear()
         {
-            foreach (GameObject go in RootObjects())
-                if (!go.m_DontDestroyOnLoad) go.DestroyNow();
+            List<GameObject> roots = RootObjects().FindAll(go => !go.m_DontDestroyOnLoad);
+            foreach (GameObject go in roots) HierarchyActiveChanged(go, false);
+            foreach (GameObject go in roots) go.DestroyNow();
             s_PendingDestroy.RemoveAll(kv => kv.Key.m_Destroyed);
         }
     }
