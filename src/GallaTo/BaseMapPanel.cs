@@ -36,10 +36,13 @@ namespace GallaTo
 
         void Awake()
         {
-            // The quad object is created in Awake so Instance and BaseMapObject are usable before
-            // any Start runs.
+            // The quad object and its renderer are created in Awake so Instance, BaseMapObject and
+            // SetupImage are usable before any Start runs.
             Instance = this;
             BaseMapObject = new GameObject("BaseMapObject");
+            BaseMapObject.AddComponent<MeshFilter>();
+            var ren = BaseMapObject.AddComponent<MeshRenderer>();
+            ren.material = Resources.Load<Material>("Materials/TexAlpha");
             isWebPlayer = true;
             // A blank prefab (one the project lacks) gets the alpha slider (0 to 255), the scale
             // button, the show toggle and the two objects that Hide swaps.
@@ -54,15 +57,6 @@ namespace GallaTo
                     c.transform.SetParent(transform, false);
             }
         }
-
-		// Use this for initialization
-		void Start () {
-            // SetupImage fetches these components, so an image can only be applied after this
-            // Start has run.
-            BaseMapObject.AddComponent<MeshFilter>();
-            var ren = BaseMapObject.AddComponent<MeshRenderer>();
-            ren.material = Resources.Load<Material>("Materials/TexAlpha");
-		}
 
         /// <summary>
         /// Setting isOn also fires the toggle's onValueChanged listeners, which may show or hide
@@ -234,6 +228,9 @@ namespace GallaTo
             }
             else
             {
+                // Opened as Show opens it, so the download can run.
+                this.enabled = true;
+                gameObject.SetActive(true);
                 ResetPos();
                 FloorPlan.current.baseMapUrl = url;
                 LoadMap(url);
