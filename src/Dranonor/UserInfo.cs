@@ -173,7 +173,7 @@ namespace Dranonor
                 bundleUrl = jsonData["bundleLibUrl"].ToString();
             }
 
-            if (!bundleUrl.StartsWith("http"))
+            if (!bundleUrl.StartsWith("http") && !bundleUrl.StartsWith("file:"))
             {
                 bool isPath = System.IO.Path.IsPathRooted(bundleUrl);
                 if (!isPath)
