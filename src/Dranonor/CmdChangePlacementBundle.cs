@@ -20,10 +20,11 @@ namespace Dranonor
         {
             List<BaseObject> objList = FindObjects();
             BundleObj bundle = BundleLibrary.Instance.FindBundleObj(bundleId);
-            // An unknown id is only logged, and execution continues.
+            // An unknown id is logged, and the placements keep their bundle.
             if(bundle == null)
             {
                 UnityEngine.Debug.LogError("Bundle Id " + bundleId + " not found");
+                return;
             }
             for(int i = 0; i < objList.Count; i++)
             {
@@ -32,6 +33,7 @@ namespace Dranonor
                     continue;
                 }
                 pm.BundleObj = bundle;
+                pm.BundleId = bundleId;
                 pm.SetupPrefabObject();
             }
         }
