@@ -66,7 +66,7 @@ namespace Dranonor
         public override void Execute()
         {
             // A null memento means this is the first run. Otherwise this is a redo after UnExecute
-            // destroyed the clone.
+            // destroyed the clone, or a command read from JSON.
             if(this.cloneMem == null)
             {
                 Placement pm = ObjectManager.Instance.FindObject<Placement>(this.sourceID);
@@ -98,7 +98,8 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// cloneMem exists only after Execute has run. The memento is written nested under "mem".
+        /// cloneMem exists only after Execute or FromJson has run. The memento is written nested
+        /// under "mem".
         /// </summary>
         public override string ToJson()
         {
@@ -165,6 +166,7 @@ namespace Dranonor
             this.parentId = jsonData["pID"].ToString();
             this.bundleId = jsonData["bID"].ToString();
             this.name = jsonData["name"].ToString();
+            this.cloneMem = new Placement.PlacementMemento();
             this.cloneMem.DeseriallizeFromJson(jsonData["mem"]);
 
             // Missing keys mean zero pos, identity rot and unit scale. The values are read as
