@@ -30,6 +30,7 @@ namespace Dranonor
         public CmdCreateRoom()
             : base()
         {
+            roomData = new RoomAlgoritmData();
         }
 
         public CmdCreateRoom(string name, RoomAlgoritmData roomData, 
