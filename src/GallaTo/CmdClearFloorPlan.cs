@@ -78,8 +78,8 @@ namespace GallaTo
         string planId;
         bool savedCube;
         /// <summary>
-        /// Only planId is written by ToJson, so a command loaded through FromJson has an empty list
-        /// and clears nothing.
+        /// Only planId is written by ToJson, so FromJson builds the list from the plan's contents
+        /// when the command is read.
         /// </summary>
         List<BaseCommand> cmdList = new List<BaseCommand>();
 
@@ -127,6 +127,7 @@ namespace GallaTo
         {
             base.FromJson(jsonData);
             planId = jsonData["id"].ToString();
+            cmdList = new CmdClearFloorPlan(ObjectManager.Instance.FindObject<FloorPlan>(planId)).cmdList;
         }
     }
 }
