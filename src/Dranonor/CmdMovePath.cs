@@ -90,6 +90,12 @@ namespace Dranonor
                 {
                     startPosition = pointPath[0];
                 }
+                waypoints = new Transform[pointPath.Length];
+                for (int i = 0; i < pointPath.Length; i++)
+                {
+                    waypoints[i] = new GameObject("MovePathPoint").transform;
+                    waypoints[i].position = pointPath[i];
+                }
             }
             else if (objUIDPath != null)
             {
