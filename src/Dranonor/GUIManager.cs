@@ -45,7 +45,8 @@ namespace Dranonor
 
         /// <summary>
         /// Finds the named child or makes it. A canvas root gets a screen-space canvas, a scaler
-        /// and a raycaster, as the uGUI prefabs expect of their parent.
+        /// and a raycaster, as the uGUI prefabs expect of their parent, and the "UI" layer, where
+        /// Placemark.getUIRoot stops.
         /// </summary>
         GameObject CreateRoot(string rootName, bool canvas)
         {
@@ -54,6 +55,7 @@ namespace Dranonor
             go.transform.SetParent(transform, false);
             if (canvas)
             {
+                go.layer = LayerMask.NameToLayer("UI");
                 if (go.GetComponent<RectTransform>() == null)
                     go.AddComponent<RectTransform>();
                 Canvas cv = go.GetComponent<Canvas>();
