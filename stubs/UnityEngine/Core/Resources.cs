@@ -4,7 +4,8 @@
 // placeholder: a prefab an empty GameObject named after it, a texture an empty Texture2D, a skin one of blank
 // styles, and so on.
 // A prefab that the code takes apart (its children, their components) ships as a ".prefab" text file, one
-// object a line: its depth by two-space indent, its name, then after ':' the names of its components.
+// object a line: its depth by two-space indent, its name (and after '@' its layer, if not "Default"), then after
+// ':' the names of its components.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -247,7 +248,9 @@ namespace UnityEngine
                 int depth = (line.Length - body.Length) / 2;
                 int colon = body.IndexOf(':');
                 string objName = (colon < 0 ? body : body.Substring(0, colon)).Trim();
-                GameObject go = GameObject.CreateAsset(root == null ? name : objName);
+                string[] nameAndLayer = objName.Split('@');
+                GameObject go = GameObject.CreateAsset(root == null ? name : nameAndLayer[0].Trim());
+                if (nameAndLayer.Length > 1) go.layer = LayerMask.NameToLayer(nameAndLayer[1].Trim());
                 if (colon >= 0)
                 {
                     foreach (string c in body.Substring(colon + 1).Split(new[] { ' ', '\t', ',' }, StringSplitOptions.RemoveEmptyEntries))
