@@ -169,6 +169,20 @@ public class PanelTests
         });
     }
 
+    /// <summary>
+    /// The page's SaveScene takes the scene's picture and opens the save panel.
+    /// </summary>
+    [Fact]
+    public void SaveSceneOpensTheSavePanel()
+    {
+        Harness.Start("edit", "scene.json");
+        Assert.False(GallaTo.SavePanel.Instance.enabled);
+
+        Harness.Send("SaveScene {}");
+
+        Assert.True(GallaTo.SavePanel.Instance.enabled);
+    }
+
     [Fact]
     public void StartPromptHidesItselfAndTheWallToolsPromptStaysUntilTheToolIsLeft()
     {

@@ -157,6 +157,109 @@ public class SceneModelTests
         Assert.Equal(Canonical(original["objects"]), Canonical(saved["objects"]));
     }
 
+    static T Find<T>(string id) where T : BaseObject
+    {
+        return ObjectManager.Instance.FindObject<T>(id);
+    }
+
+    static void AssertNear(Vector3 expected, Vector3 actual)
+    {
+        Assert.True((expected - actual).magnitude < 1e-4f, actual + " is not " + expected);
+    }
+
+    /// <summary>A page CreateWall between two points, each taking a corner already standing there.</summary>
+    static string PageWall(string id, string startId, string start, string endId, string end)
+    {
+        return "{\"cmd\":\"CreateWall\",\"id\":\"" + id + "\",\"pID\":\"fp1\",\"sID\":\"" + startId + "\",\"eID\":\"" + endId
+            + "\",\"sPos\":\"" + start + "\",\"ePos\":\"" + end + "\",\"sFP\":true,\"eFP\":true,\"exist\":true,\"param\":{\"tp\":\"StraightManualWall\"}}";
+    }
+
+    /// <summary>
+    /// The page's wall commands: a wall drawn from another's end shares its corner, a split puts a
+    /// new corner between two pieces, a moved corner is where the offset takes it, and merging that
+    /// corner into the start corner drops the piece between them and joins the other to the start.
+    /// </summary>
+    [Fact]
+    public void PageWallCommandsShareSplitMoveAndMergeCorners()
+    {
+        Harness.Start("edit");
+        Harness.Send(BuildingAndPlan);
+        Dranonor.FloorPlan plan = Find<Dranonor.FloorPlan>("fp1");
+
+        Harness.Send("SetCommand [" + PageWall("w1", "a", "0,0,0", "b", "4,0,0") + "," + PageWall("w2", "c", "4,0,0", "d", "4,0,3") + "]");
+        Assert.Same(Find<Wall>("w1").EndCorner, Find<Wall>("w2").StartCorner);
+        Assert.Equal(3, plan.cornerList.Count);
+
+        Harness.Send("""SetCommand {"cmd":"SplitWall","id":"w1","pos":"1,0,0","nCID":"m","nWID1":"w1a","nWID2":"w1b"}""");
+        WallCorner m = Find<WallCorner>("m");
+        Assert.Null(Find<Wall>("w1"));
+        Assert.Same(m, Find<Wall>("w1a").EndCorner);
+        Assert.Same(m, Find<Wall>("w1b").StartCorner);
+
+        Harness.Send("""SetCommand {"cmd":"MoveWallCorner","id":"m","offset":"0,0,1"}""");
+        AssertNear(new Vector3(1, 0, 1), m.Position);
+
+        Harness.Send("""SetCommand {"cmd":"MergeWallCorner","fID":"m","tID":"a"}""");
+        Assert.Null(Find<WallCorner>("m"));
+        Assert.Null(Find<Wall>("w1a"));
+        Assert.Same(Find<WallCorner>("a"), Find<Wall>("w1b").StartCorner);
+        Assert.Equal(2, plan.wallList.Count);
+        Assert.Equal(3, plan.cornerList.Count);
+    }
+
+    /// <summary>
+    /// A group of two placements stands at the bottom centre of their bounds with the placements
+    /// where they were; its clone stands where the page puts it, with copies of the children in
+    /// the same places relative to it; ungrouping hands the children back to the floor plan where
+    /// they stand.
+    /// </summary>
+    [Fact]
+    public void GroupCloneGroupAndUngroupKeepTheChildrenInTheirWorldPlaces()
+    {
+        Harness.Start("edit", "scene.json");
+        Harness.Send("""SetCommand [{"cmd":"CreatePlacement","id":"box1","uid":"box1","bundleId":"P1","pos":[1,0,2]},{"cmd":"Group","id":"g1","pID":"1","childs":["box0","box1"]}]""");
+        PlacementGroup group = Find<PlacementGroup>("g1");
+        Placement box0 = Find<Placement>("box0"), box1 = Find<Placement>("box1");
+        AssertNear(new Vector3(1.5f, 0, 2.5f), group.transform.position);
+        Assert.Same(group, box0.ParentObject);
+        Assert.Same(group, box1.ParentObject);
+        AssertNear(new Vector3(2, 0, 3), box0.transform.position);
+        AssertNear(new Vector3(1, 0, 2), box1.transform.position);
+
+        Harness.Send("""SetCommand {"cmd":"CloneGroup","sID":"g1","dID":"g2","pos":"5,0,5","rot":"0,0,0,1","scl":"1,1,1"}""");
+        PlacementGroup clone = Find<PlacementGroup>("g2");
+        AssertNear(new Vector3(5, 0, 5), clone.transform.position);
+        Assert.Equal(2, clone.childIDs.Count);
+        AssertNear(new Vector3(5.5f, 0, 5.5f), Find<Placement>(clone.childIDs[0]).transform.position);
+        AssertNear(new Vector3(4.5f, 0, 4.5f), Find<Placement>(clone.childIDs[1]).transform.position);
+
+        Harness.Send("""SetCommand {"cmd":"Ungroup","id":"g1"}""");
+        Assert.Null(Find<PlacementGroup>("g1"));
+        Assert.Same(Find<Dranonor.FloorPlan>("1"), box0.ParentObject);
+        AssertNear(new Vector3(2, 0, 3), box0.transform.position);
+        AssertNear(new Vector3(1, 0, 2), box1.transform.position);
+    }
+
+    /// <summary>
+    /// The viewer loads a scene with a building with its floor plan combined: the walls are one
+    /// mesh over the four walls (corners 0..4 by 0..3, up to the tallest wall, 3 m), and the room's
+    /// floor is one mesh under the building (at 10.5,0,-3.25) over the room.
+    /// </summary>
+    [Fact]
+    public void TheViewerLoadsABuildingWithItsFloorPlanCombined()
+    {
+        Harness.Start("view", Path.Combine(AppContext.BaseDirectory, "data", "scene_rooms.json"));
+        Dranonor.FloorPlan plan = Find<Dranonor.FloorPlan>("fp1");
+
+        Assert.True(plan.IsCombined);
+        Bounds walls = Assert.Single(plan.combineWallList).GetComponent<MeshFilter>().sharedMesh.bounds;
+        AssertNear(new Vector3(2, 1.5f, 1.5f), walls.center);
+        Assert.Equal(3f, walls.size.y, 4);
+        Bounds floor = Assert.Single(plan.combineFloorList).GetComponent<MeshFilter>().sharedMesh.bounds;
+        AssertNear(new Vector3(12.5f, 0.01f, -1.75f), floor.center);
+        AssertNear(new Vector3(4, 0, 3), floor.size);
+    }
+
     [Fact]
     public void SceneTextFormsReadBackAsTheLoadersUseThem()
     {

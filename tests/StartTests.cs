@@ -38,6 +38,29 @@ public class StartTests
         Assert.DoesNotContain("box0", page);
     }
 
+    /// <summary>
+    /// The editor started without a scene (and without the auto-created person) makes a building
+    /// with one floor, named in the interface language: English for "en", Chinese by default.
+    /// </summary>
+    [Theory]
+    [InlineData(",\"language\":\"en\"", "Main Building", "Floor One")]
+    [InlineData("", "主建筑", "一层")]
+    public void TheEditorsFirstBuildingAndFloorAreNamedInTheInterfaceLanguage(string language, string building, string floor)
+    {
+        try
+        {
+            Harness.Start("edit", null, "{\"enableAutoCreatePeople\":false" + language + "}");
+
+            Building only = Assert.Single(World.current.buildingList);
+            Assert.Equal(building, only.name);
+            Assert.Equal(floor, Assert.Single(only.planList).name);
+        }
+        finally
+        {
+            UserInfo.enableAutoCreatePeople = true;
+        }
+    }
+
     [Fact]
     public void AMistypedMethodIsReportedAndTheNextLineStillRuns()
     {
