@@ -123,4 +123,30 @@ public class PlacemarkPanelTests
             Assert.False(wallMenu.IsShow() || wallMenu.gameObject.activeSelf);
         });
     }
+
+    /// <summary>
+    /// The editor's billboard panel shows a placement's 3D billboard (a world label under the
+    /// placement's id, at the billboard's scale) and hides it again by that id.
+    /// </summary>
+    [Fact]
+    public void APlacementsBillboardIsShownAndHiddenUnderItsId()
+    {
+        Harness.Start("edit", "scene.json");
+        Placement box = (Placement)UserObjectManager.Instance.FindObject("box0");
+        box.BillboardIdx = 2;
+        box.Billboard3D = true;
+        OnlyTheseErrorsWhile(() =>
+        {
+            BillboardConfiger.Instance.ShowBillboard(true, box);
+            EngineLoop.RunFrames(Harness.FramesPerLine);
+            Placemark billboard = FindPlacemark(box.ID);
+            Assert.True(billboard.IsBuild);
+            Assert.Same(box, billboard.GetParent());
+            Assert.Equal(new Vector3(0.05f, 0.05f, 0.05f), billboard.GetMarkObject().transform.localScale);
+
+            BillboardConfiger.Instance.ShowBillboard(false, box);
+            EngineLoop.RunFrames(Harness.FramesPerLine);
+            Assert.Null(FindPlacemark(box.ID));
+        });
+    }
 }

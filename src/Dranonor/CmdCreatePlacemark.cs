@@ -10,7 +10,8 @@ namespace Dranonor
     /// PlacemarkManager. The targeted object ("id"/"uid") becomes the placemark's parent and host:
     /// the label follows it, hides with it and is removed with it. Without a target the label
     /// stays at "presetPos": two numbers are a screen position (fractions or pixels), three a
-    /// world point. "type" is "Screen" (default) or "World". Undo destroys the placemark.
+    /// world point. "type" is "Screen" (default) or "World" ("Plane"). Without "placemarkId" the
+    /// placemark takes the target's "id". Undo destroys the placemark.
     /// </summary>
     public class CmdCreatePlacemark : ObjectCommand
     {
@@ -33,7 +34,7 @@ namespace Dranonor
         protected Vector3 axis = Vector3.up;
         protected string trackUid = string.Empty;
         protected int sortOrder = 0;
-        protected float scale = 1;
+        protected Vector3 scale = Vector3.one;
         protected string des = string.Empty;
         protected float updateTime = -1;
         protected bool ignoreHidden = false;
@@ -158,6 +159,10 @@ namespace Dranonor
             base.FromJson(jsonData);
 
             placemarkId = CommandJson.GetString(jsonData, "placemarkId");
+            if (string.IsNullOrEmpty(placemarkId))
+            {
+                placemarkId = CommandJson.GetString(jsonData, "id");
+            }
             // An id is made now when none is given, so Execute and UnExecute name the same one.
             if (string.IsNullOrEmpty(placemarkId))
             {
@@ -217,7 +222,8 @@ namespace Dranonor
             }
             if (jsonData.ContainsKey("scale"))
             {
-                scale = CommandJson.ParseFloat(jsonData["scale"]);
+                JsonData s = jsonData["scale"];
+                scale = s.IsArray ? JsonConverter.ParseVector3(s) : Vector3.one * CommandJson.ParseFloat(s);
             }
             if (jsonData.ContainsKey("des"))
             {

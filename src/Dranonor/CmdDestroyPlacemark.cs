@@ -4,7 +4,7 @@ namespace Dranonor
 {
     /// <summary>
     /// 命令类：删除图标
-    /// Destroys the placemark named by "placemarkId", or each one in "placemarkIds", or every
+    /// Destroys the placemark named by "placemarkId" (or "id"), or each one in "placemarkIds", or every
     /// placemark when "all" is true. An unknown id is only logged.
     /// </summary>
     public class CmdDestroyPlacemark : BaseCommand
@@ -46,6 +46,10 @@ namespace Dranonor
         {
             base.FromJson(jsonData);
             placemarkId = CommandJson.GetString(jsonData, "placemarkId");
+            if (string.IsNullOrEmpty(placemarkId))
+            {
+                placemarkId = CommandJson.GetString(jsonData, "id");
+            }
             placemarkIds = jsonData.ContainsKey("placemarkIds") ? jsonData["placemarkIds"] : null;
             all = false;
             CommandJson.Read(jsonData, "all", ref all);

@@ -8,6 +8,7 @@ namespace Dranonor
     public enum TrackType
     {
         NONE = 0,
+        ORIENTED_NOT = NONE,
         POINT = 1,
         POINT_PARALLEL = 2,
         AXIS = 3,
