@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LitJson;
 using UnityEngine;
 
 namespace Dranonor
@@ -146,6 +147,49 @@ namespace Dranonor
                 lastClickTime[i] = -1f;
             }
         }
+
+        #region Snapshot
+        /// <summary>
+        /// The current level's object, for the snapshot module "LevelManager"; null while no
+        /// level is current.
+        /// </summary>
+        public JsonData Snapshot()
+        {
+            if (CurBaseObj == null)
+            {
+                return null;
+            }
+            JsonData data = new JsonData();
+            data["id"] = CurBaseObj.ID;
+            return data;
+        }
+
+        /// <summary>
+        /// Enters the level of the snapshot's object again.
+        /// </summary>
+        public void Recover(JsonData data)
+        {
+            BaseObject obj = ObjectManager.Instance.FindObject(data["id"].ToString());
+            if (obj == null)
+            {
+                Debug.LogWarning("LevelManager: snapshot object [" + data["id"] + "] not found");
+                return;
+            }
+            ChangeObjLevel(obj);
+        }
+
+        /// <summary>
+        /// The level is entered once the camera has ended the flight that entering started.
+        /// </summary>
+        public bool IsRecoverOk()
+        {
+            return OrbitCamera.Instance == null || !OrbitCamera.Instance.Flying;
+        }
+
+        public void RecoverClear(JsonData data)
+        {
+        }
+        #endregion
 
         void Update()
         {
