@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
 using Dranonor;
 using LitJson;
 using UnityEngine;
@@ -65,5 +68,71 @@ public class SnapshotMonitorTests
         byJson["json"] = SnapshotManager.Instance.snapshotLib["outside"]["data"].ToJson();
         Harness.Send("SetCommand " + byJson.ToJson());
         AssertRecovered(world, outside);
+    }
+
+    /// <summary>
+    /// The viewer's settings with a bundle library of two models with art (P1 and P2, a mesh with
+    /// one material each, the stand-in's zip form), written to a new folder.
+    /// </summary>
+    static string SettingsWithTwoModels()
+    {
+        string dir = Path.Combine(AppContext.BaseDirectory, "snapmon", Guid.NewGuid().ToString("N"));
+        foreach (string id in new[] { "P1", "P2" })
+        {
+            string file = Path.Combine(dir, "model", id, "1", "unity_pc.bundle");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                AddEntry(zip, "box.obj", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl paint\nf 1 2 3\n");
+                AddEntry(zip, "paint.mat", "shader=Standard\n_Color=0.2,0.4,0.6,1\n");
+            }
+        }
+        string lib = Path.Combine(dir, "lib.json");
+        File.WriteAllText(lib, "{\"success\":true,\"data\":{\"industry\":[{\"title\":\"Test\",\"children\":[{\"title\":\"Models\",\"children\":["
+            + "{\"id\":\"P1\",\"type\":\"Placement\",\"title\":\"Box\",\"version\":\"1\"},"
+            + "{\"id\":\"P2\",\"type\":\"Placement\",\"title\":\"Tank\",\"version\":\"1\"}]}]}]}}");
+        JsonData settings = JsonMapper.ToObject(File.ReadAllText(DataFile("settings.json")));
+        settings["bundle"] = lib;
+        return settings.ToJson();
+    }
+
+    static void AddEntry(ZipArchive zip, string name, string text)
+    {
+        using (Stream s = zip.CreateEntry(name).Open())
+        {
+            byte[] b = Encoding.UTF8.GetBytes(text);
+            s.Write(b, 0, b.Length);
+        }
+    }
+
+    static Placement PlacementOf(string uid)
+    {
+        return (Placement)UserObjectManager.Instance.FindObject(uid);
+    }
+
+    static Color ModelColor(string uid)
+    {
+        return PlacementOf(uid).transform.Find("RealObject").GetComponentInChildren<Renderer>(true).sharedMaterials[0].color;
+    }
+
+    /// <summary>
+    /// Recolouring bundle P1 gives both its placements the colour and leaves P2's placement as
+    /// it was. A bundle that no placement has changes nothing.
+    /// </summary>
+    [Fact]
+    public void ChangeBundleColorRecoloursEveryPlacementOfTheBundleOnly()
+    {
+        Harness.Start("edit", DataFile("snapmon_scene.json"), SettingsWithTwoModels());
+        Assert.True(EngineLoop.RunUntil(() => new[] { "a1", "a2", "b1" }.All(uid => PlacementOf(uid).transform.Find("RealObject") != null), 400),
+            "the models did not load");
+        Color paint = new Color(0.2f, 0.4f, 0.6f, 1f);
+
+        Harness.Send("SetCommand {\"cmd\":\"ChangeBundleColor\",\"bid\":\"P9\",\"color\":\"1,0,0,1\"}");
+        Assert.Equal(paint, ModelColor("a1"));
+
+        Harness.Send("SetCommand {\"cmd\":\"ChangeBundleColor\",\"bid\":\"P1\",\"color\":\"1,0,0,1\"}");
+        Assert.Equal(Color.red, ModelColor("a1"));
+        Assert.Equal(Color.red, ModelColor("a2"));
+        Assert.Equal(paint, ModelColor("b1"));
     }
 }

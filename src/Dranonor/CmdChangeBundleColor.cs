@@ -28,6 +28,19 @@ namespace Dranonor
                 if (bo is Placement)
                 {
                     Placement plc = bo as Placement;
+                    if (plc.BundleId == bid)
+                    {
+                        MatManager.MatSetting setting = new MatManager.MatSetting();
+                        if (changeMat)
+                        {
+                            setting.name = mat;
+                        }
+                        if (changeClr)
+                        {
+                            setting.color = color;
+                        }
+                        MatManager.Instance.ReadyMatSetting(plc, setting);
+                    }
                 }
             }
         }

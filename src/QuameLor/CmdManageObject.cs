@@ -308,6 +308,16 @@ namespace QuameLor {
 				var bo = ObjectManager.Instance.objectList[i];
 				if(bo is Placement) {
 					var pm = bo as Placement;
+					if(pm.BundleId == bid) {
+						var setting = new MatManager.MatSetting();
+						if(changeMat) {
+							setting.name = mat;
+						}
+						if(changeClr) {
+							setting.color = color;
+						}
+						MatManager.Instance.ReadyMatSetting(pm, setting);
+					}
 				}
 			}
 		}
