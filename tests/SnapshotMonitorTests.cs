@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Dranonor;
 using LitJson;
 using UnityEngine;
@@ -74,7 +75,7 @@ public class SnapshotMonitorTests
     /// The viewer's settings with a bundle library of two models with art (P1 and P2, a mesh with
     /// one material each, the stand-in's zip form), written to a new folder.
     /// </summary>
-    static string SettingsWithTwoModels()
+    static JsonData SettingsWithTwoModels()
     {
         string dir = Path.Combine(AppContext.BaseDirectory, "snapmon", Guid.NewGuid().ToString("N"));
         foreach (string id in new[] { "P1", "P2" })
@@ -93,7 +94,7 @@ public class SnapshotMonitorTests
             + "{\"id\":\"P2\",\"type\":\"Placement\",\"title\":\"Tank\",\"version\":\"1\"}]}]}]}}");
         JsonData settings = JsonMapper.ToObject(File.ReadAllText(DataFile("settings.json")));
         settings["bundle"] = lib;
-        return settings.ToJson();
+        return settings;
     }
 
     static void AddEntry(ZipArchive zip, string name, string text)
@@ -122,7 +123,7 @@ public class SnapshotMonitorTests
     [Fact]
     public void ChangeBundleColorRecoloursEveryPlacementOfTheBundleOnly()
     {
-        Harness.Start("edit", DataFile("snapmon_scene.json"), SettingsWithTwoModels());
+        Harness.Start("edit", DataFile("snapmon_scene.json"), SettingsWithTwoModels().ToJson());
         Assert.True(EngineLoop.RunUntil(() => new[] { "a1", "a2", "b1" }.All(uid => PlacementOf(uid).transform.Find("RealObject") != null), 400),
             "the models did not load");
         Color paint = new Color(0.2f, 0.4f, 0.6f, 1f);
@@ -134,5 +135,58 @@ public class SnapshotMonitorTests
         Assert.Equal(Color.red, ModelColor("a1"));
         Assert.Equal(Color.red, ModelColor("a2"));
         Assert.Equal(paint, ModelColor("b1"));
+    }
+
+    /// <summary>
+    /// Two placements, one found by user id and one by id, take their monitoring items (saved
+    /// with the scene), and values published to the viewer's broker land in their monitor data.
+    /// An unknown user id changes nothing.
+    /// </summary>
+    [Fact]
+    public void AddMonitoringObjectGivesTwoPlacementsItemsThatTheBrokersDataFills()
+    {
+        WebServerTests.RequireBroker();
+        string topic = "snapmon-" + Guid.NewGuid().ToString("N");
+        JsonData settings = SettingsWithTwoModels();
+        settings["sceneId"] = topic;
+        settings["mqEnable"] = true;
+        settings["mqtt"] = "127.0.0.1";
+        settings["mqPort"] = 18830;
+        try
+        {
+            Harness.Start("view", DataFile("snapmon_scene.json"), settings.ToJson());
+            Harness.Send("SetCommand [{\"cmd\":\"AddMonitoringObject\",\"uid\":\"a1\",\"monitoringItems\":\"temp,humidity\"},"
+                + "{\"cmd\":\"AddMonitoringObject\",\"id\":\"b1\",\"monitoringItems\":\"level\"},"
+                + "{\"cmd\":\"AddMonitoringObject\",\"uid\":\"nosuch\",\"monitoringItems\":\"temp\"}]");
+
+            MonitorData a1 = PlacementOf("a1").GetMonitorData();
+            MonitorData b1 = PlacementOf("b1").GetMonitorData();
+            Assert.Equal(new[] { "humidity", "temp" }, a1.Items.OrderBy(i => i));
+            Assert.Equal(new[] { "level" }, b1.Items);
+            Assert.Null(PlacementOf("a2").GetMonitorData());
+            JsonData plcs = SavedScene()["objects"]["0"]["plan"]["1"]["plcs"];
+            Assert.Equal("[\"level\"]", plcs["b1"]["monitor"]["items"].ToJson());
+
+            WebServerTests.Publish(topic, "{\"type\":\"temp\",\"objectid\":\"a1\",\"data\":21.5}");
+            WebServerTests.Publish(topic, "{\"type\":\"level\",\"objectid\":\"b1\",\"data\":3}");
+            Assert.True(WebServerTests.RunFramesUntil(() => a1.RealTimeData.ContainsKey("temp") && b1.RealTimeData.ContainsKey("level")),
+                "the broker's values did not reach the monitors");
+            Assert.Equal("21.5", a1.RealTimeData["temp"]);
+            Assert.Equal("3", b1.RealTimeData["level"]);
+        }
+        finally
+        {
+            if (QuameLor.WebServer.Instance != null) QuameLor.WebServer.Instance.Disconnect();
+            UserInfo.mqEnable = false;
+            UserInfo.mqtt = string.Empty;
+            UserInfo.mqPort = 1883;
+        }
+    }
+
+    static JsonData SavedScene()
+    {
+        Match m = Regex.Match(Harness.SendAndCapture("GetInfo SceneJson").Trim(), @"^uModel\.GetInfoCallbackFunc\((.*)\)$", RegexOptions.Singleline);
+        Assert.True(m.Success, m.Value);
+        return JsonMapper.ToObject((string)JsonMapper.ToObject("[" + m.Groups[1].Value + "]")[0]);
     }
 }

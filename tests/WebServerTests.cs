@@ -35,12 +35,12 @@ public class WebServerTests
             Harness.Start("view", null, settings.ToJson());
             Placement box0 = (Placement)UserObjectManager.Instance.FindObject("box0");
 
-            Publish("{\"type\":\"temp\",\"objectid\":\"box0\",\"data\":21.5}");
+            Publish(SceneTopic, "{\"type\":\"temp\",\"objectid\":\"box0\",\"data\":21.5}");
             Assert.True(RunFramesUntil(() => box0.GetOrCreateMonitorData().RealTimeData.ContainsKey("temp")),
                 "the broker's message did not reach the placement's monitor data");
             Assert.Equal("21.5", box0.GetOrCreateMonitorData().RealTimeData["temp"]);
 
-            Publish("{\"type\":\"动作\",\"data\":{\"cmd\":\"CreatePlacement\",\"id\":\"box1\",\"uid\":\"box1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}}");
+            Publish(SceneTopic, "{\"type\":\"动作\",\"data\":{\"cmd\":\"CreatePlacement\",\"id\":\"box1\",\"uid\":\"box1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}}");
             Assert.True(RunFramesUntil(() => UserObjectManager.Instance.FindObject("box1") != null),
                 "the broker's action message did not run its command");
         }
@@ -53,7 +53,7 @@ public class WebServerTests
         }
     }
 
-    static void RequireBroker()
+    internal static void RequireBroker()
     {
         using (TcpClient probe = new TcpClient())
         {
@@ -71,7 +71,7 @@ public class WebServerTests
         }
     }
 
-    static void Publish(string payload)
+    internal static void Publish(string topic, string payload)
     {
         using (IMqttClient client = new MqttClientFactory().CreateMqttClient())
         using (CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
@@ -83,7 +83,7 @@ public class WebServerTests
                 .Build();
             client.ConnectAsync(options, cts.Token).GetAwaiter().GetResult();
             MqttApplicationMessage message = new MqttApplicationMessageBuilder()
-                .WithTopic(SceneTopic)
+                .WithTopic(topic)
                 .WithPayload(payload)
                 .WithQualityOfServiceLevel(MqttQualityOfServiceLevel.AtLeastOnce)
                 .Build();
@@ -93,7 +93,7 @@ public class WebServerTests
     }
 
     /// <summary>Runs frames until the condition holds, for at most five seconds.</summary>
-    static bool RunFramesUntil(Func<bool> condition)
+    internal static bool RunFramesUntil(Func<bool> condition)
     {
         Stopwatch clock = Stopwatch.StartNew();
         while (!condition())

@@ -1,10 +1,12 @@
+using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 
 namespace Dranonor
 {
     /// <summary>
-    /// Execute does nothing; the parsed fields are stored but never used.
+    /// The placement found by id, or by user id when id is empty, takes the comma-separated
+    /// monitoringItems as its monitor's items.
     /// </summary>
     class CmdAddMonitoringObject : BaseCommand
     {
@@ -15,7 +17,14 @@ namespace Dranonor
         public CmdAddMonitoringObject() { }
         public override void Execute()
         {
-
+            BaseObject bo = !string.IsNullOrEmpty(id) ? ObjectManager.Instance.FindObject(id) : UserObjectManager.Instance.FindObject(userId);
+            Placement placement = bo as Placement;
+            if (placement == null)
+            {
+                Debug.LogWarning("AddMonitoringObject: placement [" + (string.IsNullOrEmpty(id) ? userId : id) + "] not found");
+                return;
+            }
+            placement.GetOrCreateMonitorData().Items = new HashSet<string>(monitoringItems.Split(','));
         }
 
         public override void UnExecute()
