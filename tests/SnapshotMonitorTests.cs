@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using Dranonor;
 using LitJson;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -188,5 +189,41 @@ public class SnapshotMonitorTests
         Match m = Regex.Match(Harness.SendAndCapture("GetInfo SceneJson").Trim(), @"^uModel\.GetInfoCallbackFunc\((.*)\)$", RegexOptions.Singleline);
         Assert.True(m.Success, m.Value);
         return JsonMapper.ToObject((string)JsonMapper.ToObject("[" + m.Groups[1].Value + "]")[0]);
+    }
+
+    /// <summary>The panel's title and its shown rows as "key=value".</summary>
+    static string KeyValueShown()
+    {
+        Transform panel = KeyValuePanel.Instance.transform;
+        Text[] rows = panel.Find("Items").GetComponentsInChildren<Text>(false);
+        string shown = panel.Find("Title").GetComponent<Text>().text;
+        for (int i = 0; i + 1 < rows.Length; i += 2)
+        {
+            shown += " " + rows[i].text + "=" + rows[i + 1].text;
+        }
+        return shown;
+    }
+
+    /// <summary>
+    /// The viewer's key-value panel starts hidden; ShowKeyValuePanel shows the object's property
+    /// under its user id, a second object's in place of the first, and an unknown object changes
+    /// nothing; HideKeyValuePanel hides it.
+    /// </summary>
+    [Fact]
+    public void ShowKeyValuePanelShowsAnObjectsPropertiesAndHideKeyValuePanelHidesThem()
+    {
+        Harness.Start("view", DataFile("snapmon_scene.json"), SettingsWithTwoModels().ToJson());
+        Assert.False(KeyValuePanel.Instance.gameObject.activeSelf);
+
+        Harness.Send("SetCommand {\"cmd\":\"ShowKeyValuePanel\",\"uid\":\"a1\",\"path\":\"PropertyDict\"}");
+        Assert.True(KeyValuePanel.Instance.gameObject.activeSelf);
+        Assert.Equal("a1 model=KSB-50 floor=2", KeyValueShown());
+
+        Harness.Send("SetCommand {\"cmd\":\"ShowKeyValuePanel\",\"uid\":\"b1\",\"path\":\"PropertyDict\"}");
+        Harness.Send("SetCommand {\"cmd\":\"ShowKeyValuePanel\",\"uid\":\"nosuch\",\"path\":\"PropertyDict\"}");
+        Assert.Equal("b1 volume=3000", KeyValueShown());
+
+        Harness.Send("SetCommand {\"cmd\":\"HideKeyValuePanel\"}");
+        Assert.False(KeyValuePanel.Instance.gameObject.activeSelf);
     }
 }

@@ -12,6 +12,7 @@ namespace Dranonor {
         /// Execute this command.
         /// </summary>
         public override void Execute() {
+            KeyValuePanel.Instance.Show(false);
         }
 
         public override void UnExecute() { }

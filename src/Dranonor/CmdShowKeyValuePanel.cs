@@ -64,6 +64,9 @@ namespace Dranonor
                     // throws.
                     throw new Exception("Command " + GetType().Name + " cann't support type " + obj.GetType().Name);
                 }
+                KeyValuePanel.Instance.SetTitle(title);
+                KeyValuePanel.Instance.SetValues(keyValueArray);
+                KeyValuePanel.Instance.Show(true);
             }
         }
 

@@ -80,6 +80,7 @@ namespace Dranonor
             { "ExportDcvPanel", typeof(GallaTo.ExportDcvPanel) },
             { "AutoSavePanel", typeof(GallaTo.AutoSavePanel) },
             { "PropListPanel", typeof(PropListPanel) },
+            { "KeyValuePanel", typeof(KeyValuePanel) },
             { "SearchPanel", typeof(SearchPanel) },
             { "TooltipsCanvas", typeof(Tooltips) },
         };

@@ -6,12 +6,11 @@ namespace Dranonor
 {
     /// <summary>
     /// The viewer's property list of the prefab "PropListPanel": a title, rows of key and value
-    /// and a column of buttons that the commands fill (CmdShowPropListPanel,
-    /// CmdSetPropListPanelKeyValue, CmdChangePropListPanelItems). The controls are the Text
-    /// "Title", the Text pairs under "Items" (key, value, key, value ...) and the WidgetButtons
-    /// under "Buttons"; those the prefab lacks are made.
+    /// (TitledRowsPanel) and a column of buttons that the commands fill (CmdShowPropListPanel,
+    /// CmdSetPropListPanelKeyValue, CmdChangePropListPanelItems). The buttons are the
+    /// WidgetButtons under "Buttons"; those the prefab lacks are made.
     /// </summary>
-    public class PropListPanel : MonoBehaviour
+    public class PropListPanel : TitledRowsPanel
     {
         public static PropListPanel Instance { get; private set; }
 
@@ -28,13 +27,10 @@ namespace Dranonor
         public Sprite spriteClick;
 
         /// <summary>
-        /// How many rows and buttons are made when the prefab has none.
+        /// How many buttons are made when the prefab has none.
         /// </summary>
-        public int defaultRowCount = 10;
         public int defaultButtonCount = 8;
 
-        Text title;
-        List<Text> rowTexts = new List<Text>();
         List<WidgetButton> buttons = new List<WidgetButton>();
 
         void Awake()
@@ -46,18 +42,7 @@ namespace Dranonor
             if (spriteClick == null)
                 spriteClick = Resources.Load<Sprite>("uGUI/PropListPanel/按下");
 
-            title = GUIPanel.FindOrMake<Text>(transform, "Title");
-
-            Transform items = GUIPanel.FindOrMake(transform, "Items");
-            rowTexts.AddRange(items.GetComponentsInChildren<Text>(true));
-            if (rowTexts.Count == 0)
-            {
-                for (int i = 0; i < defaultRowCount * 2; i++)
-                {
-                    Transform t = GUIPanel.FindOrMake(items, (i % 2 == 0 ? "Key" : "Value") + (i / 2));
-                    rowTexts.Add(t.gameObject.AddComponent<Text>());
-                }
-            }
+            MakeRows();
 
             Transform btns = GUIPanel.FindOrMake(transform, "Buttons");
             buttons.AddRange(btns.GetComponentsInChildren<WidgetButton>(true));
@@ -80,16 +65,6 @@ namespace Dranonor
             DefaultValues();
         }
 
-        public void Show(bool show)
-        {
-            gameObject.SetActive(show);
-        }
-
-        public void SetTitle(string text)
-        {
-            title.text = text == null ? string.Empty : text;
-        }
-
         /// <summary>
         /// Puts the panel at the given screen position (x and y).
         /// </summary>
@@ -100,44 +75,6 @@ namespace Dranonor
                 rt.anchoredPosition = new Vector2(pos.x, pos.y);
             else
                 transform.position = pos;
-        }
-
-        /// <summary>
-        /// Empties every row and hides it.
-        /// </summary>
-        public void DefaultValues()
-        {
-            for (int i = 0; i < rowTexts.Count; i++)
-            {
-                rowTexts[i].text = string.Empty;
-                rowTexts[i].gameObject.SetActive(false);
-            }
-        }
-
-        public void SetValues(Dictionary<string, string> values)
-        {
-            List<string> keyValues = new List<string>();
-            foreach (KeyValuePair<string, string> item in values)
-            {
-                keyValues.Add(item.Key);
-                keyValues.Add(item.Value);
-            }
-            SetValues(keyValues);
-        }
-
-        /// <summary>
-        /// keyValues alternates key and value; pairs beyond the rows are left out.
-        /// </summary>
-        public void SetValues(List<string> keyValues)
-        {
-            DefaultValues();
-            for (int i = 0; i + 1 < keyValues.Count && i + 1 < rowTexts.Count; i += 2)
-            {
-                rowTexts[i].text = keyValues[i];
-                rowTexts[i + 1].text = keyValues[i + 1];
-                rowTexts[i].gameObject.SetActive(true);
-                rowTexts[i + 1].gameObject.SetActive(true);
-            }
         }
 
         public List<WidgetButton> GetButtons()

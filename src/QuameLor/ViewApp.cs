@@ -94,6 +94,7 @@ namespace QuameLor
             consoleGo.AddComponent<ScriptConsole>();
 
             GameObject propListObj = guiManager.AddUI("uGUI/Prefabs/PropListPanel");
+            guiManager.AddUI("uGUI/Prefabs/KeyValuePanel");
             // The ViewPoint canvas is skipped for stype "udcb_en". Language "cn" takes the base
             // resource and every other language takes the _en one.
             if (UserInfo.stype != "udcb_en")
