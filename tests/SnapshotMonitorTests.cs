@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using Dranonor;
 using LitJson;
 using UnityEngine;
@@ -119,7 +118,8 @@ public class SnapshotMonitorTests
 
     /// <summary>
     /// Recolouring bundle P1 gives both its placements the colour and leaves P2's placement as
-    /// it was. A bundle that no placement has changes nothing.
+    /// it was, and the scene saves the new material of P1's placements only. A bundle that no
+    /// placement has changes nothing.
     /// </summary>
     [Fact]
     public void ChangeBundleColorRecoloursEveryPlacementOfTheBundleOnly()
@@ -136,6 +136,10 @@ public class SnapshotMonitorTests
         Assert.Equal(Color.red, ModelColor("a1"));
         Assert.Equal(Color.red, ModelColor("a2"));
         Assert.Equal(paint, ModelColor("b1"));
+
+        JsonData plcs = SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["plcs"];
+        Assert.True(plcs["a1"].ContainsKey("mats") && plcs["a2"].ContainsKey("mats"));
+        Assert.False(plcs["b1"].ContainsKey("mats"));
     }
 
     /// <summary>
@@ -165,7 +169,7 @@ public class SnapshotMonitorTests
             Assert.Equal(new[] { "humidity", "temp" }, a1.Items.OrderBy(i => i));
             Assert.Equal(new[] { "level" }, b1.Items);
             Assert.Null(PlacementOf("a2").GetMonitorData());
-            JsonData plcs = SavedScene()["objects"]["0"]["plan"]["1"]["plcs"];
+            JsonData plcs = SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["plcs"];
             Assert.Equal("[\"level\"]", plcs["b1"]["monitor"]["items"].ToJson());
 
             WebServerTests.Publish(topic, "{\"type\":\"temp\",\"objectid\":\"a1\",\"data\":21.5}");
@@ -182,13 +186,6 @@ public class SnapshotMonitorTests
             UserInfo.mqtt = string.Empty;
             UserInfo.mqPort = 1883;
         }
-    }
-
-    static JsonData SavedScene()
-    {
-        Match m = Regex.Match(Harness.SendAndCapture("GetInfo SceneJson").Trim(), @"^uModel\.GetInfoCallbackFunc\((.*)\)$", RegexOptions.Singleline);
-        Assert.True(m.Success, m.Value);
-        return JsonMapper.ToObject((string)JsonMapper.ToObject("[" + m.Groups[1].Value + "]")[0]);
     }
 
     /// <summary>The panel's title and its shown rows as "key=value".</summary>
