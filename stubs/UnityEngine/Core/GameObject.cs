@@ -153,8 +153,7 @@ namespace UnityEngine
 
         internal Component AddComponentInternal(Type componentType, bool awake)
         {
-            Component c = (Component)Activator.CreateInstance(componentType, true);
-            c.m_GameObject = this;
+            Component c = Cloner.NewComponent(componentType, this);
             m_Components.Add(c);
             if (awake && activeInHierarchy) SceneRegistry.AwakeAndEnable(c);
             return c;
