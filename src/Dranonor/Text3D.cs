@@ -256,7 +256,7 @@ namespace Dranonor
                 }
                 else if (infoKey.Equals(COLOR))
                 {
-                    mTextMesh.color = (Color)info[infoKey];
+                    SetColor((Color)info[infoKey]);
                 }
                 else if (infoKey.Equals(TEXT))
                 {
