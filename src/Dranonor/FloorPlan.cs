@@ -565,6 +565,11 @@ namespace Dranonor
                 text.Build();
             }
 
+            for (int i = 0; i < this.wayPointList.Count; i++)
+            {
+                this.wayPointList[i].Build();
+            }
+
             
 			for (int i = 0; i < this.heatmapObjList.Count; i++)
 			{
