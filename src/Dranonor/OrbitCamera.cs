@@ -1,4 +1,5 @@
 using LitJson;
+using System.Globalization;
 using UnityEngine;
 
 namespace Dranonor
@@ -510,37 +511,40 @@ namespace Dranonor
 
         #region Snapshot
         /// <summary>
-        /// Camera position, target and projection, for the snapshot module "OrbitCamera".
+        /// Camera position, target, projection (1 orthographic, 0 perspective) and orthographic
+        /// size, for the snapshot module "OrbitCamera", as one text "px,py,pz,tx,ty,tz,ortho,size";
+        /// a viewpoint animation adds its flight time to it (SnapshotAnim: ",2" flies for 2 s).
         /// </summary>
         public JsonData Snapshot()
         {
             EnsureTarget();
-            JsonData data = new JsonData();
-            data["pos"] = Util.CreateJsonDataFromVector3(transform.position);
-            data["target"] = Util.CreateJsonDataFromVector3(target.position);
-            data["ortho"] = cam != null && cam.orthographic;
-            data["size"] = (double)(cam != null ? cam.orthographicSize : 0f);
-            return data;
+            bool ortho = cam != null && cam.orthographic;
+            float size = cam != null ? cam.orthographicSize : 0f;
+            return StringConverter.ToString(transform.position) + "," + StringConverter.ToString(target.position)
+                + (ortho ? ",1," : ",0,") + size.ToString(CultureInfo.InvariantCulture);
         }
 
         public void Recover(JsonData data)
         {
-            if (data == null || !data.IsObject || !data.ContainsKey("pos") || !data.ContainsKey("target"))
+            string[] parts = data != null && data.IsString ? ((string)data).Split(',') : new string[0];
+            if (parts.Length < 8)
             {
                 return;
             }
-            if (data.ContainsKey("ortho") && cam != null)
+            float[] v = new float[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
             {
-                bool ortho = bool.Parse(data["ortho"].ToString());
-                if (ortho != cam.orthographic)
-                {
-                    Change3D(!ortho);
-                }
+                v[i] = float.Parse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture);
             }
-            FlyTo(Util.JsonToVector3(data["pos"]), Util.JsonToVector3(data["target"]), DefaultFlyTime, null);
-            if (data.ContainsKey("size") && cam != null && cam.orthographic)
+            bool ortho = v[6] != 0f;
+            if (cam != null && ortho != cam.orthographic)
             {
-                flyToSize = float.Parse(data["size"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                Change3D(!ortho);
+            }
+            FlyTo(new Vector3(v[0], v[1], v[2]), new Vector3(v[3], v[4], v[5]), parts.Length > 8 ? v[8] : DefaultFlyTime, null);
+            if (cam != null && cam.orthographic)
+            {
+                flyToSize = v[7];
             }
         }
 

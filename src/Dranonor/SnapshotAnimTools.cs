@@ -232,10 +232,8 @@ namespace Dranonor
                     placemarkCaptionBackgroundVarJson["presetPos"] = temp;
                     placemarkCaptionBackgroundVarJson["type"] = "Screen";
 
-                    CommandManager.Instance.RunJson(placemarkCaptionBackgroundVarJson);
+                    CommandManager.Instance.RunJson(placemarkCaptionBackgroundVarJson, true);
                 }
-                // The indexer throws unless the CreatePlacemark command above has registered the
-                // id by the time RunJson returns.
                 Placemark captionBackgroundPalcemarkVar = PlacemarkManager.Instance.PlacemarkDict[placemarkCaptionBackground];
 
                 if (player.ContainsKey("caption") && player["caption"].ToString() != String.Empty)
