@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: the frame loop. The start program calls EngineLoop.RunFrame() once a frame;
 // nothing is drawn.
 using System;
-using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -78,10 +77,7 @@ namespace UnityEngine
         // Forgets everything: all objects, coroutines, invokes, the clock; for a fresh start.
         public static void Reset()
         {
-            // As a scene's teardown: every object is disabled before any is destroyed.
-            List<GameObject> roots = SceneRegistry.RootObjects();
-            foreach (GameObject go in roots) SceneRegistry.HierarchyActiveChanged(go, false);
-            foreach (GameObject go in roots) go.DestroyNow();
+            SceneRegistry.TearDown(SceneRegistry.RootObjects());
             CoroutineRunner.StopEverything();
             InvokeRunner.CancelEverything();
             Time.ResetClock();

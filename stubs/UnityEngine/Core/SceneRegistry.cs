@@ -198,13 +198,18 @@ namespace UnityEngine
                 if (!kv.Key.m_Destroyed) kv.Key.DestroyNow();
         }
 
-        // Destroys every object of the scene except those kept by DontDestroyOnLoad: as the engine
-        // unloads a scene, all of them are disabled (OnDisable) before any is destroyed (OnDestroy).
-        internal static void Clear()
+        // As the engine unloads a scene: all of the objects are disabled (OnDisable) before any is
+        // destroyed (OnDestroy).
+        internal static void TearDown(List<GameObject> roots)
         {
-            List<GameObject> roots = RootObjects().FindAll(go => !go.m_DontDestroyOnLoad);
             foreach (GameObject go in roots) HierarchyActiveChanged(go, false);
             foreach (GameObject go in roots) go.DestroyNow();
+        }
+
+        // Destroys every object of the scene except those kept by DontDestroyOnLoad.
+        internal static void Clear()
+        {
+            TearDown(RootObjects().FindAll(go => !go.m_DontDestroyOnLoad));
             s_PendingDestroy.RemoveAll(kv => kv.Key.m_Destroyed);
         }
     }
