@@ -30,19 +30,28 @@ namespace Dranonor
                     Placement plc = bo as Placement;
                     if (plc.BundleId == bid)
                     {
-                        MatManager.MatSetting setting = new MatManager.MatSetting();
-                        if (changeMat)
-                        {
-                            setting.name = mat;
-                        }
-                        if (changeClr)
-                        {
-                            setting.color = color;
-                        }
-                        MatManager.Instance.ReadyMatSetting(plc, setting);
+                        Recolour(plc, changeMat, mat, changeClr, color);
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The placement takes the material mat (when changeMat) and the colour (when changeClr) as
+        /// its own material setting, which the scene saves; the viewer's copy of this command uses it too.
+        /// </summary>
+        public static void Recolour(Placement plc, bool changeMat, string mat, bool changeClr, Color color)
+        {
+            MatManager.MatSetting setting = new MatManager.MatSetting();
+            if (changeMat)
+            {
+                setting.name = mat;
+            }
+            if (changeClr)
+            {
+                setting.color = color;
+            }
+            MatManager.Instance.ReadyMatSetting(plc, setting);
         }
 
         public override void UnExecute()

@@ -309,14 +309,7 @@ namespace QuameLor {
 				if(bo is Placement) {
 					var pm = bo as Placement;
 					if(pm.BundleId == bid) {
-						var setting = new MatManager.MatSetting();
-						if(changeMat) {
-							setting.name = mat;
-						}
-						if(changeClr) {
-							setting.color = color;
-						}
-						MatManager.Instance.ReadyMatSetting(pm, setting);
+						Dranonor.CmdChangeBundleColor.Recolour(pm, changeMat, mat, changeClr, color);
 					}
 				}
 			}
