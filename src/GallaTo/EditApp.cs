@@ -1193,8 +1193,9 @@ namespace GallaTo
         override public void ExportToMaxData(string fileName)
         {
             // Written where the DCV exports go (ExportToDCV.ExportToFile).
-            System.IO.Directory.CreateDirectory(Application.dataPath + "/../Export/");
-            System.IO.File.WriteAllText(Application.dataPath + "/../Export/" + fileName, ExportToMax());
+            string folder = Application.dataPath + "/../Export/";
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(folder + fileName, ExportToMax());
         }
 
         override public bool OnMeasureUI()
