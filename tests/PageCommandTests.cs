@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Dranonor;
 using LitJson;
 using UnityEngine;
@@ -39,15 +38,6 @@ public class PageCommandTests
         return errors;
     }
 
-    /// <summary>The page's answer to "GetInfo what", read as JSON.</summary>
-    static JsonData PageInfo(string what)
-    {
-        string page = Harness.SendAndCapture("GetInfo " + what).Trim();
-        Match m = Regex.Match(page, @"^uModel\.GetInfoCallbackFunc\((.*)\)$", RegexOptions.Singleline);
-        Assert.True(m.Success, page);
-        return JsonMapper.ToObject((string)JsonMapper.ToObject("[" + m.Groups[1].Value + "]")[0]);
-    }
-
     static Placement ByUid(string uid)
     {
         return UserObjectManager.Instance.FindObject(uid) as Placement;
@@ -76,14 +66,14 @@ public class PageCommandTests
                 + "{\"cmd\":\"ChangePlacementBundle\",\"uid\":\"box1\",\"bundleId\":\"P2\"}]");
             Assert.Equal("P2", ByUid("box0").BundleId);
             Assert.Equal("P2", ByUid("box1").BundleId);
-            Assert.Equal("{\"P2\":2}", PageInfo("CoutObjectByBundle").ToJson());
+            Assert.Equal("{\"P2\":2}", SceneModelTests.PageInfo("CoutObjectByBundle").ToJson());
 
             Harness.Send("SetCommand {\"cmd\":\"ChangePlacementBundle\",\"uid\":\"box0\",\"bundleId\":\"NoSuchBundle\"}");
-            JsonData scene = PageInfo("SceneJson");
+            JsonData scene = SceneModelTests.SavedScene();
             Assert.Equal(1, scene["bIdList"].Count);
             Assert.Equal("P2", scene["bIdList"][0][0].ToString());
             Assert.Equal(2, scene["objects"]["0"]["plan"]["1"]["plcs"].Count);
-            Assert.Equal("{\"P2\":2}", PageInfo("CoutObjectByBundle").ToJson());
+            Assert.Equal("{\"P2\":2}", SceneModelTests.PageInfo("CoutObjectByBundle").ToJson());
 
             Harness.Send("SetCommand {\"cmd\":\"Destroy\",\"uid\":\"box0\"}");
             Assert.Null(ByUid("box0"));
@@ -103,7 +93,7 @@ public class PageCommandTests
             + "{\"cmd\":\"ClonePlacement\",\"sID\":\"box0\",\"dID\":\"c2\",\"pID\":\"1\",\"bID\":\"P1\",\"name\":\"Copy2\",\"mem\":"
             + "{\"type\":3,\"id\":\"c2\",\"pID\":\"1\",\"bID\":\"P1\",\"name\":\"Copy2\",\"pos\":\"6,0,2\",\"rot\":\"0,0,0,1\",\"scl\":\"1,1,1\",\"receiveData\":\"False\"}}]"));
 
-        JsonData plcs = PageInfo("SceneJson")["objects"]["0"]["plan"]["1"]["plcs"];
+        JsonData plcs = SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["plcs"];
         Assert.Equal(3, plcs.Count);
         Assert.Equal("5,0,1", plcs["c1"]["pos"].ToString());
         Assert.Equal("6,0,2", plcs["c2"]["pos"].ToString());
@@ -129,7 +119,7 @@ public class PageCommandTests
 
         Dranonor.FloorPlan plan = ObjectManager.Instance.FindObject<Dranonor.FloorPlan>("1");
         Assert.Equal(new[] { "r1", "r2", "r3", "r4" }, plan.roomList.Select(r => r.ID).OrderBy(i => i).ToArray());
-        JsonData rooms = PageInfo("SceneJson")["objects"]["0"]["plan"]["1"]["rooms"];
+        JsonData rooms = SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["rooms"];
         Assert.Equal("RoomD", rooms["r4"]["name"].ToString());
         Assert.Equal("8,0,3", rooms["r4"]["points"][2].ToString());
     }
@@ -150,7 +140,7 @@ public class PageCommandTests
         Assert.Empty(plan.wallList);
         Assert.Empty(plan.roomList);
         Assert.Empty(plan.placementList);
-        JsonData fp1 = PageInfo("SceneJson")["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"];
+        JsonData fp1 = SceneModelTests.SavedScene()["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"];
         Assert.False(fp1.ContainsKey("walls"));
     }
 

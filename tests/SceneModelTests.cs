@@ -53,7 +53,13 @@ public class SceneModelTests
     /// <summary>The scene JSON the page receives for "GetInfo SceneJson".</summary>
     internal static JsonData SavedScene()
     {
-        string page = Harness.SendAndCapture("GetInfo SceneJson").Trim();
+        return PageInfo("SceneJson");
+    }
+
+    /// <summary>The page's answer to "GetInfo what", read as JSON.</summary>
+    internal static JsonData PageInfo(string what)
+    {
+        string page = Harness.SendAndCapture("GetInfo " + what).Trim();
         Match m = Regex.Match(page, @"^uModel\.GetInfoCallbackFunc\((.*)\)$", RegexOptions.Singleline);
         Assert.True(m.Success, page);
         return JsonMapper.ToObject((string)JsonMapper.ToObject("[" + m.Groups[1].Value + "]")[0]);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using Dranonor;
 using LitJson;
 using UnityEngine;
@@ -84,8 +83,8 @@ public class SnapshotMonitorTests
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
             {
-                AddEntry(zip, "box.obj", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl paint\nf 1 2 3\n");
-                AddEntry(zip, "paint.mat", "shader=Standard\n_Color=0.2,0.4,0.6,1\n");
+                BundleTests.AddEntry(zip, "box.obj", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl paint\nf 1 2 3\n");
+                BundleTests.AddEntry(zip, "paint.mat", "shader=Standard\n_Color=0.2,0.4,0.6,1\n");
             }
         }
         string lib = Path.Combine(dir, "lib.json");
@@ -95,15 +94,6 @@ public class SnapshotMonitorTests
         JsonData settings = JsonMapper.ToObject(File.ReadAllText(DataFile("settings.json")));
         settings["bundle"] = lib;
         return settings;
-    }
-
-    static void AddEntry(ZipArchive zip, string name, string text)
-    {
-        using (Stream s = zip.CreateEntry(name).Open())
-        {
-            byte[] b = Encoding.UTF8.GetBytes(text);
-            s.Write(b, 0, b.Length);
-        }
     }
 
     static Placement PlacementOf(string uid)

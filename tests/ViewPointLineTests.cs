@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Dranonor;
 using LitJson;
 using UnityEngine;
@@ -23,11 +21,7 @@ public class ViewPointLineTests
     /// <summary>The scene the page receives for "GetInfo SceneJson": its only floor plan.</summary>
     static JsonData SavedPlan()
     {
-        string page = Harness.SendAndCapture("GetInfo SceneJson").Trim();
-        string call = "uModel.GetInfoCallbackFunc(";
-        Assert.StartsWith(call, page);
-        string json = (string)JsonMapper.ToObject("[" + page.Substring(call.Length, page.Length - call.Length - 1) + "]")[0];
-        return JsonMapper.ToObject(json)["objects"]["0"]["plan"]["1"];
+        return SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"];
     }
 
     /// <summary>
@@ -36,36 +30,19 @@ public class ViewPointLineTests
     /// </summary>
     static HttpListener ServeViewpoints(string sceneId, Dictionary<string, string> files, out string host)
     {
-        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        host = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
-        HttpListener server = new HttpListener();
-        server.Prefixes.Add(host + "/");
-        server.Start();
         string prefix = "/rest/web/application/string/get/" + sceneId + "/";
-        Thread thread = new Thread(() =>
+        return LocalServer.Start(ctx =>
         {
-            HttpListenerContext ctx;
-            while (server.IsListening)
-            {
-                try { ctx = server.GetContext(); }
-                catch (Exception) { return; }
-                string path = ctx.Request.Url.AbsolutePath;
-                string content = null;
-                bool found = path.StartsWith(prefix) && files.TryGetValue(path.Substring(prefix.Length), out content);
-                JsonData answer = new JsonData();
-                answer["state"] = true;
-                answer["content"] = content;
-                byte[] body = Encoding.UTF8.GetBytes(found ? answer.ToJson() : string.Empty);
-                ctx.Response.StatusCode = found ? 200 : 404;
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            }
-        });
-        thread.IsBackground = true;
-        thread.Start();
-        return server;
+            string path = ctx.Request.Url.AbsolutePath;
+            string content = null;
+            bool found = path.StartsWith(prefix) && files.TryGetValue(path.Substring(prefix.Length), out content);
+            JsonData answer = new JsonData();
+            answer["state"] = true;
+            answer["content"] = content;
+            byte[] body = Encoding.UTF8.GetBytes(found ? answer.ToJson() : string.Empty);
+            ctx.Response.StatusCode = found ? 200 : 404;
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
+        }, out host);
     }
 
     /// <summary>
