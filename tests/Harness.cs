@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Dranonor;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // The engine's state is global: the tests run one at a time.
@@ -51,6 +52,45 @@ static class Harness
             Application.ExternalOutput = old;
         }
         return captured.ToString();
+    }
+
+    /// <summary>The user's click on a control (a Button, a Toggle), as the event system sends it, then frames.</summary>
+    public static void Click(GameObject control)
+    {
+        Assert.True(control.activeInHierarchy, control.name + " is not shown");
+        ExecuteEvents.Execute<IPointerClickHandler>(control, new PointerEventData(EventSystem.current), (h, d) => h.OnPointerClick((PointerEventData)d));
+        EngineLoop.RunFrames(FramesPerLine);
+    }
+
+    /// <summary>The user's typing in a field: a click into it, the text, a click away (which ends the edit).</summary>
+    public static void Type(UnityEngine.UI.InputField field, string text)
+    {
+        Assert.True(field.gameObject.activeInHierarchy, field.name + " is not shown");
+        EventSystem.current.SetSelectedGameObject(field.gameObject);
+        field.text = text;
+        EventSystem.current.SetSelectedGameObject(null);
+        EngineLoop.RunFrames(FramesPerLine);
+    }
+
+    /// <summary>The errors and exceptions logged while the job runs (the stand-in logs those of Start, Update,
+    /// SendMessage, coroutines and event handlers).</summary>
+    public static System.Collections.Generic.List<string> ErrorsWhile(Action job)
+    {
+        System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback onLog = (message, stack, type) =>
+        {
+            if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert) errors.Add(type + ": " + message + "\n" + stack);
+        };
+        Application.logMessageReceived += onLog;
+        try
+        {
+            job();
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+        }
+        return errors;
     }
 }
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -11,10 +12,37 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
+    // A listener the inspector wired (a prefab line): kept with the event, copied by Instantiate with its
+    // target and argument pointing into the copy, and called before the listeners code adds.
+    internal sealed class PersistentCall
+    {
+        internal Object target;
+        internal MethodInfo method;
+        internal object argument;
+        internal bool dynamic;
+    }
+
     [Serializable]
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> m_Listeners = new List<Delegate>();
+        internal readonly List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal void AddPersistentListener(Object target, MethodInfo method, object argument, bool dynamic)
+        {
+            m_PersistentCalls.Add(new PersistentCall { target = target, method = method, argument = argument, dynamic = dynamic });
+        }
+
+        protected void InvokePersistent(object[] args)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.target == null) continue;
+                object[] callArgs = call.method.GetParameters().Length == 0 ? null : call.dynamic ? args : new object[] { call.argument };
+                try { call.method.Invoke(call.target, callArgs); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
+        }
 
         public void RemoveAllListeners() { m_Listeners.Clear(); }
 
@@ -39,6 +67,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent(null);
             foreach (Delegate d in Snapshot()) ((UnityAction)d)();
         }
     }
@@ -51,6 +80,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(new object[] { arg0 });
             foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
         }
     }
@@ -63,6 +93,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent(new object[] { arg0, arg1 });
             foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1);
         }
     }
@@ -75,6 +106,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
+            InvokePersistent(new object[] { arg0, arg1, arg2 });
             foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
         }
     }
@@ -87,6 +119,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
         {
+            InvokePersistent(new object[] { arg0, arg1, arg2, arg3 });
             foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
         }
     }

@@ -7,9 +7,21 @@
 // object a line: its depth by two-space indent, its name (and after '@' its layer, if not "Default"), then after
 // ':' the names of its components. A renderer's name may end in "[n]": it then has n material slots, each a
 // blank material.
+// A line starting with '.' (at any indent) sets what the engine's inspector set on the object of the line above:
+//   .Type.member = value          a component's field or property: a reference to an object (below) when its
+//                                 type is GameObject or a component (that component of the object), else a
+//                                 number, a bool, an enum's name or the rest of the line as a string;
+//   .Type.member += value         adds the value to a list or array member;
+//   .Type.event += path Method    wires a Button's onClick, a Toggle's onValueChanged, ... to a public method of
+//                                 the object at path or of its components: with no argument, or the event's own
+//   .Type.event += path Method(a) argument (a method of one parameter), or the argument a, a reference or a
+//                                 number, bool or string as the method's parameter type takes it.
+// Type is a component's class name, with or without its namespace. A reference is a path from the prefab's root
+// as Transform.Find takes it ("." the root itself), or '/' and the resources path of another shipped prefab.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -241,11 +253,18 @@ namespace UnityEngine
         {
             GameObject root = null;
             List<KeyValuePair<int, GameObject>> stack = new List<KeyValuePair<int, GameObject>>();
+            List<KeyValuePair<GameObject, string>> settings = new List<KeyValuePair<GameObject, string>>();
+            GameObject last = null;
             foreach (string raw in text.Split('\n'))
             {
                 string line = raw.TrimEnd('\r', ' ', '\t');
                 string body = line.TrimStart(' ');
                 if (body.Length == 0 || body[0] == '#') continue;
+                if (body[0] == '.')
+                {
+                    if (last != null) settings.Add(new KeyValuePair<GameObject, string>(last, body.Substring(1)));
+                    continue;
+                }
                 int depth = (line.Length - body.Length) / 2;
                 int colon = body.IndexOf(':');
                 string objName = (colon < 0 ? body : body.Substring(0, colon)).Trim();
@@ -271,8 +290,103 @@ namespace UnityEngine
                 if (root == null) root = go;
                 else go.transform.SetParent((stack.Count > 0 ? stack[stack.Count - 1].Value : root).transform, false);
                 stack.Add(new KeyValuePair<int, GameObject>(depth, go));
+                last = go;
+            }
+            foreach (KeyValuePair<GameObject, string> setting in settings)
+            {
+                try { ApplySetting(root, setting.Key, setting.Value); }
+                catch (Exception e) { Debug.LogWarning("Resources: " + file + ": ." + setting.Value + ": " + e.Message); }
             }
             return root;
+        }
+
+        // One inspector line of a prefab (ReadPrefab): "Type.member = value", "Type.member += value" or
+        // "Type.event += path Method(argument)".
+        static void ApplySetting(GameObject root, GameObject go, string setting)
+        {
+            bool add = setting.Contains("+=");
+            string[] sides = setting.Split(new[] { add ? "+=" : "=" }, 2, StringSplitOptions.None);
+            if (sides.Length < 2) throw new FormatException("no '='");
+            string left = sides[0].Trim(), value = sides[1].Trim();
+            int dot = left.LastIndexOf('.');
+            string typeName = left.Substring(0, dot), memberName = left.Substring(dot + 1);
+            Component c = go.m_Components.Find(x => x.GetType().FullName == typeName || x.GetType().Name == typeName);
+            if (c == null) throw new ArgumentException("no component " + typeName);
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            FieldInfo field = null;
+            PropertyInfo prop = null;
+            for (Type t = c.GetType(); t != null && field == null && prop == null; t = t.BaseType)
+            {
+                field = t.GetField(memberName, flags | BindingFlags.DeclaredOnly);
+                if (field == null) prop = t.GetProperty(memberName, flags | BindingFlags.DeclaredOnly);
+            }
+            if (field == null && prop == null) throw new ArgumentException("no member " + memberName);
+            Type memberType = field != null ? field.FieldType : prop.PropertyType;
+            object current = field != null ? field.GetValue(c) : prop.GetValue(c);
+            Events.UnityEventBase unityEvent = current as Events.UnityEventBase;
+            if (add && unityEvent != null)
+            {
+                int space = value.IndexOf(' ');
+                string call = value.Substring(space + 1).Trim();
+                int paren = call.IndexOf('(');
+                string methodName = paren < 0 ? call : call.Substring(0, paren).Trim();
+                GameObject target = (GameObject)Reference(root, value.Substring(0, space), typeof(GameObject));
+                List<Object> candidates = new List<Object> { target };
+                candidates.AddRange(target.m_Components);
+                foreach (Object tc in candidates)
+                {
+                    foreach (MethodInfo m in tc.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+                    {
+                        ParameterInfo[] ps = m.GetParameters();
+                        if (m.Name != methodName || ps.Length > 1 || (paren >= 0 && ps.Length == 0)) continue;
+                        object argument = paren < 0 || ps.Length == 0 ? null : Value(root, call.Substring(paren + 1, call.LastIndexOf(')') - paren - 1).Trim(), ps[0].ParameterType);
+                        unityEvent.AddPersistentListener(tc, m, argument, paren < 0 && ps.Length == 1);
+                        return;
+                    }
+                }
+                throw new ArgumentException("no method " + methodName + " at " + value.Substring(0, space));
+            }
+            if (add && memberType.IsArray)
+            {
+                Array old = (Array)current ?? Array.CreateInstance(memberType.GetElementType(), 0);
+                Array grown = Array.CreateInstance(memberType.GetElementType(), old.Length + 1);
+                Array.Copy(old, grown, old.Length);
+                grown.SetValue(Value(root, value, memberType.GetElementType()), old.Length);
+                current = grown;
+            }
+            else if (add)
+            {
+                if (current == null) current = Activator.CreateInstance(memberType);
+                ((System.Collections.IList)current).Add(Value(root, value, memberType.GetGenericArguments()[0]));
+            }
+            else current = Value(root, value, memberType);
+            if (field != null) field.SetValue(c, current);
+            else prop.SetValue(c, current);
+        }
+
+        // A prefab line's value as the type takes it: an object or component by its path, else a plain value.
+        static object Value(GameObject root, string value, Type type)
+        {
+            if (typeof(Object).IsAssignableFrom(type)) return Reference(root, value, type);
+            if (type == typeof(string)) return value;
+            if (type.IsEnum) return Enum.Parse(type, value, true);
+            return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        static Object Reference(GameObject root, string path, Type type)
+        {
+            GameObject go;
+            if (path.StartsWith("/")) go = Load<GameObject>(path.Substring(1));
+            else
+            {
+                Transform t = path == "." ? root.transform : root.transform.Find(path);
+                if (t == null) throw new ArgumentException("no object " + path);
+                go = t.gameObject;
+            }
+            if (type == typeof(GameObject) || type == typeof(Object)) return go;
+            Component c = go.GetComponent(type);
+            if (c == null) throw new ArgumentException("no " + type.Name + " on " + path);
+            return c;
         }
 
         static Material[] BlankMaterials(int count)

@@ -654,7 +654,7 @@ namespace UnityEngine.UI
             get { return m_Text; }
             set
             {
-                string v = value ?? "";
+                string v = Validate(value ?? "");
                 if (m_Text == v) return;
                 m_Text = v;
                 SendOnValueChangedAndUpdateLabel();
@@ -662,6 +662,21 @@ namespace UnityEngine.UI
         }
 
         public bool isFocused { get { return m_AllowInput; } }
+
+        // A number field keeps only what a number may hold, as the engine's validation does each character:
+        // digits, a leading '-', and for a decimal one '.'; "1a.5." becomes "1.5", "abc" nothing.
+        string Validate(string v)
+        {
+            if (contentType != ContentType.IntegerNumber && contentType != ContentType.DecimalNumber) return v;
+            System.Text.StringBuilder kept = new System.Text.StringBuilder();
+            foreach (char ch in v)
+            {
+                if ((ch >= '0' && ch <= '9') || (ch == '-' && kept.Length == 0)
+                    || (ch == '.' && contentType == ContentType.DecimalNumber && kept.ToString().IndexOf('.') < 0))
+                    kept.Append(ch);
+            }
+            return kept.ToString();
+        }
 
         void SendOnValueChangedAndUpdateLabel()
         {
