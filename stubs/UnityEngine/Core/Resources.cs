@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Resources. Assets are files under a resources folder that ships with the code
-// (Resources.Folder, by default <AppContext.BaseDirectory>/Resources), found by their path without extension:
+// (Resources.Folder, by default <AppContext.BaseDirectory>/Resources), found by their path without extension and
+// with no regard to case:
 // images load as Texture2D (or Sprite), text and data files as TextAsset. An asset the folder lacks is a blank
 // placeholder: a prefab an empty GameObject named after it, a texture an empty Texture2D, a skin one of blank
 // styles, and so on.
@@ -111,8 +112,8 @@ namespace UnityEngine
             if (systemTypeInstance == null) systemTypeInstance = typeof(Object);
             path = Normalize(path);
             List<Object> result = new List<Object>();
-            string dir = path.Length == 0 ? Folder : Path.Combine(Folder, path);
-            if (Directory.Exists(dir))
+            string dir = FindFolder(path);
+            if (dir != null)
             {
                 SortedSet<string> assets = new SortedSet<string>(StringComparer.OrdinalIgnoreCase);
                 foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
@@ -189,9 +190,9 @@ namespace UnityEngine
         {
             if (path.Length == 0) return null;
             string full = Path.Combine(Folder, path);
-            string dir = Path.GetDirectoryName(full);
+            string dir = FindFolder(Path.GetDirectoryName(path));
             string name = Path.GetFileName(full);
-            if (!Directory.Exists(dir)) return null;
+            if (dir == null) return null;
             string any = null;
             foreach (string f in Directory.GetFiles(dir))
             {
@@ -208,6 +209,23 @@ namespace UnityEngine
             if (any != null && (type == typeof(Object) || (IsImageType(type) && Has(ImageExtensions, Path.GetExtension(any)))))
                 return any;
             return type == typeof(Object) || type == typeof(TextAsset) ? any : null;
+        }
+
+        // The folder under Folder that the path names, its names matched with no regard to case, as the
+        // engine's asset paths are.
+        static string FindFolder(string path)
+        {
+            string dir = Folder;
+            foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (!Directory.Exists(dir)) return null;
+                string next = Path.Combine(dir, part);
+                if (!Directory.Exists(next))
+                    next = Array.Find(Directory.GetDirectories(dir), d => string.Equals(Path.GetFileName(d), part, StringComparison.OrdinalIgnoreCase));
+                if (next == null) return null;
+                dir = next;
+            }
+            return Directory.Exists(dir) ? dir : null;
         }
 
         static string AssetName(string path)
