@@ -17,7 +17,8 @@
 //                                 the object at path or of its components: with no argument, or the event's own
 //   .Type.event += path Method(a) argument (a method of one parameter), or the argument a, a reference or a
 //                                 number, bool or string as the method's parameter type takes it.
-// Type is a component's class name, with or without its namespace. A reference is a path from the prefab's root
+// Type is a component's class name, with or without its namespace, or GameObject for the object itself
+// (".GameObject.active = false": the object is saved inactive). A reference is a path from the prefab's root
 // as Transform.Find takes it ("." the root itself), or '/' and the resources path of another shipped prefab.
 using System;
 using System.Collections.Generic;
@@ -295,7 +296,7 @@ namespace UnityEngine
                     {
                         int bracket = token.IndexOf('[');
                         string c = bracket > 0 && token.EndsWith("]") ? token.Substring(0, bracket) : token;
-                        Type t = Cloner.FindType("UnityEngine." + c) ?? Cloner.FindType(c);
+                        Type t = Cloner.FindType("UnityEngine." + c) ?? Cloner.FindType("UnityEngine.UI." + c) ?? Cloner.FindType(c);
                         if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogWarning("Resources: " + file + ": no component " + c);
                         else
                         {
@@ -328,7 +329,7 @@ namespace UnityEngine
             string left = sides[0].Trim(), value = sides[1].Trim();
             int dot = left.LastIndexOf('.');
             string typeName = left.Substring(0, dot), memberName = left.Substring(dot + 1);
-            Component c = go.m_Components.Find(x => x.GetType().FullName == typeName || x.GetType().Name == typeName);
+            Object c = typeName == "GameObject" ? go : (Object)go.m_Components.Find(x => x.GetType().FullName == typeName || x.GetType().Name == typeName);
             if (c == null) throw new ArgumentException("no component " + typeName);
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             FieldInfo field = null;
