@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using GallaTo;
+using LitJson;
+using Xunit;
+
+/// <summary>
+/// The editor's door, multi-door and multi-wall menus of the shipped PopupMenuPanel prefab, on a floor plan
+/// with four walls and a door on each of walls 2 and 8 (tests/data/doorwall_scene.json; the door's bundle is
+/// 1 x 2 x 0.2).
+/// </summary>
+public class DoorWallMenuTests
+{
+    static void Select(params string[] ids)
+    {
+        Harness.Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"" + string.Join("\",\"", ids) + "\"]}");
+    }
+
+    static string SavedDoor(string wall, string door)
+    {
+        JsonData dws = SceneModelTests.SavedScene()["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"]["walls"][wall]["dws"];
+        return dws[door].ToJson();
+    }
+
+    /// <summary>The door menu of the selected door, its parameter panel opened by its own toggle.</summary>
+    static DoorMenu OpenDoorParam()
+    {
+        Harness.Start("edit", "doorwall_scene.json");
+        Select("d1");
+        DoorMenu menu = MiniMenu.Instance.GetComponentInChildren<DoorMenu>(true);
+        Assert.True(menu.IsShow() && menu.gameObject.activeInHierarchy, "the door menu is not shown");
+        Harness.Click(menu.toggleParam.gameObject);
+        return menu;
+    }
+
+    /// <summary>
+    /// Two walls, or two doors, selected together bring up their multi-object menu, whose parameter toggle
+    /// opens its panel, with no error.
+    /// </summary>
+    [Theory]
+    [InlineData("2", "5", typeof(MuiltWallMenu))]
+    [InlineData("d1", "d2", typeof(DoorMuiltMenu))]
+    public void TwoSelectedTogetherBringUpTheirMultiMenu(string first, string second, Type menuType)
+    {
+        Harness.Start("edit", "doorwall_scene.json");
+        List<string> errors = Harness.ErrorsWhile(() =>
+        {
+            Select(first, second);
+            BaseMenu menu = (BaseMenu)MiniMenu.Instance.GetComponentInChildren(menuType, true);
+            Assert.True(menu.IsShow() && menu.gameObject.activeInHierarchy, menuType.Name + " is not shown");
+            Harness.Click(menu.transform.Find("menu/tgl_param").gameObject);
+            Assert.True(menu.transform.Find("panelParam").gameObject.activeInHierarchy);
+        });
+        Assert.Empty(errors);
+    }
+
+    /// <summary>A single door brings up the door menu; a width typed in its panel is the door's saved scale.</summary>
+    [Fact]
+    public void DoorWidthTypedInTheDoorMenuIsSaved()
+    {
+        List<string> errors = Harness.ErrorsWhile(() =>
+        {
+            DoorMenu menu = OpenDoorParam();
+            Assert.Equal("1.00", menu.txtWidth.text);
+            Harness.Type(menu.txtWidth, "1.5");
+        });
+        Assert.Empty(errors);
+        Assert.Contains("\"scl\":\"1.5,1,1\"", SavedDoor("2", "d1"));
+    }
+
+    /// <summary>A size field is a number field: a word or nothing typed in it leaves the door as it was.</summary>
+    [Fact]
+    public void NonNumericOrEmptyWidthChangesNothing()
+    {
+        List<string> errors = Harness.ErrorsWhile(() =>
+        {
+            DoorMenu menu = OpenDoorParam();
+            string before = SavedDoor("2", "d1");
+            Harness.Type(menu.txtWidth, "NaN");
+            Harness.Type(menu.txtHeight, "");
+            Assert.Equal(before, SavedDoor("2", "d1"));
+        });
+        Assert.Empty(errors);
+    }
+}
