@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using Dranonor;
+using GallaTo;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The editor's menus for lines and their points (issue 20): a curve line, a curve-line point, a
+/// route, a pipe, a leak-water line and a line point, each selected by the page, bring up their
+/// menu from the shipped PopupMenuPanel prefab, and the route's menu sets its user id.
+/// </summary>
+public class LineMenuTests
+{
+    /// <summary>The page's selection of one object, with whatever was selected before it.</summary>
+    static void Select(string id)
+    {
+        string old = string.Join(",", Selector.Instance.SelectedList.Select(o => "\"" + o.ID + "\""));
+        Harness.Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[" + old + "],\"newObjList\":[\"" + id + "\"]}");
+    }
+
+    /// <summary>The names of MiniMenu's menus that are up.</summary>
+    static string[] MenusUp()
+    {
+        return MiniMenu.Instance.GetComponentsInChildren<BaseMenu>(true).Where(m => m.gameObject.activeSelf)
+            .Select(m => m.name).ToArray();
+    }
+
+    static Transform Menu(string name)
+    {
+        return MiniMenu.Instance.transform.Find(name);
+    }
+
+    /// <summary>
+    /// Selected one at a time, a curve line, one of its points, a route, a pipe, a leak-water line
+    /// (its route menu hands it over to its own once a segment is picked) and a line point each
+    /// bring up their menu, with its buttons, and the move handle, and nothing is logged as an error.
+    /// </summary>
+    [Fact]
+    public void EachLineAndPointBringsUpItsMenuAndTheMoveHandle()
+    {
+        Harness.Start("edit", "data/linemenu_scene.json");
+        Harness.Send("SetCommand {\"cmd\":\"EditLines\",\"lineDatas\":[{\"id\":\"L1\",\"pts\":[{\"id\":\"p1\",\"name\":\"A\",\"pos\":[0,0,0]},{\"id\":\"p2\",\"name\":\"B\",\"pos\":[4,0,0]}]}]}");
+        string clPoint = ObjectManager.Instance.FindObject<CurveLine>("cl1").Points[1].ID;
+        var expected = new[] {
+            new[] { "cl1", "CurvelineMenu" }, new[] { clPoint, "CurvelinePointMenu" }, new[] { "r1", "RouteMenu" },
+            new[] { "pl1", "PiplineMenu" }, new[] { "lw1", "LeakWaterLineMenu" }, new[] { "p1", "PosPointMenu" } };
+
+        List<string> errors = Harness.ErrorsWhile(() =>
+        {
+            foreach (string[] e in expected)
+            {
+                Select(e[0]);
+                Assert.Equal(new[] { e[1] }, MenusUp());
+                Assert.True(Menu(e[1] + "/menu").gameObject.activeSelf, e[1] + "'s buttons are not up");
+                Assert.True(SimpleHandle.Instance.enabled, "no move handle for " + e[0]);
+            }
+        });
+        Assert.Empty(errors);
+    }
+
+    /// <summary>
+    /// A route's user id typed into its menu's parameter panel (opened by the menu's own toggle)
+    /// is the route's uid in the saved scene.
+    /// </summary>
+    [Fact]
+    public void RouteMenuSetsTheRoutesUserId()
+    {
+        Harness.Start("edit", "data/linemenu_scene.json");
+        List<string> errors = Harness.ErrorsWhile(() =>
+        {
+            Select("r1");
+            Harness.Click(Menu("RouteMenu/menu/tgl_param").gameObject);
+            Harness.Type(Menu("RouteMenu/panelParam/txt_userID/input").GetComponent<InputField>(), " route-A ");
+        });
+        Assert.Empty(errors);
+        Assert.Equal("route-A", SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["routes"]["r1"]["uid"].ToString());
+    }
+}
