@@ -6,7 +6,7 @@ namespace Dranonor
     /// A suspended ceiling hanging below the room's ceiling: seen from below like the ceiling, with
     /// its own texture and height.
     /// </summary>
-    public class HungCeiling : Floor
+    public class HungCeiling : Ceiling
     {
         /// <summary>
         /// How far below the floor plan's height it hangs by default.
@@ -36,6 +36,14 @@ namespace Dranonor
         protected override Texture2D ResourceTexture
         {
             get { return DefaultResources.HungCeilingTexture; }
+        }
+
+        /// <summary>
+        /// Its own texture, not the one the ceiling's Awake keeps.
+        /// </summary>
+        public override Texture2D GetDefaultTexture()
+        {
+            return ResourceTexture;
         }
 
         protected override float GetDefaultHeight()
