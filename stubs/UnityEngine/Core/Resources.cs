@@ -295,7 +295,7 @@ namespace UnityEngine
                     {
                         int bracket = token.IndexOf('[');
                         string c = bracket > 0 && token.EndsWith("]") ? token.Substring(0, bracket) : token;
-                        Type t = Cloner.FindType("UnityEngine." + c) ?? Cloner.FindType(c);
+                        Type t = Cloner.FindType("UnityEngine." + c) ?? Cloner.FindType("UnityEngine.UI." + c) ?? Cloner.FindType(c);
                         if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogWarning("Resources: " + file + ": no component " + c);
                         else
                         {
