@@ -26,7 +26,8 @@ namespace UnityEngine
         public static int ExitCode { get; internal set; }
 
         // Runs one frame: the clock advances, then pending Start, FixedUpdate, Update, coroutines, Invoke,
-        // LateUpdate, end-of-frame coroutines, deferred Destroy and a pending scene load.
+        // LateUpdate, deferred Destroy (done before the frame is drawn), end-of-frame coroutines and a pending
+        // scene load.
         public static void RunFrame()
         {
             if (InFrame) throw new InvalidOperationException("EngineLoop.RunFrame called from inside a frame");
@@ -41,8 +42,8 @@ namespace UnityEngine
                 CoroutineRunner.Resume(Coroutine.Wait.NextFrame);
                 InvokeRunner.Run();
                 SceneRegistry.CallOnActive("LateUpdate");
-                CoroutineRunner.Resume(Coroutine.Wait.EndOfFrame);
                 SceneRegistry.ProcessPendingDestroys(Time.time);
+                CoroutineRunner.Resume(Coroutine.Wait.EndOfFrame);
             }
             finally
             {
