@@ -138,34 +138,17 @@ public static class Program
             deletePrompt.content = new GameObject("Content").AddComponent<UnityEngine.UI.Text>();
             deletePrompt.content.transform.SetParent(deletePrompt.panel.transform, false);
             // The viewpoint and way-point managers, the viewpoint web service, and the viewpoint panels'
-            // switch with its panels (blank) and the animation's play bar. The viewer's animation manager
-            // comes with its viewpoint canvas (ViewApp.SetupGUI), once the app knows the host address that
-            // its Start loads the animation list from.
+            // switch with its panels and the animation's play bar (a shipped prefab). The viewer's animation
+            // manager comes with its viewpoint canvas (ViewApp.SetupGUI), once the app knows the host address
+            // that its Start loads the animation list from.
             new GameObject("ViewPointWebServer").AddComponent<ViewPointWebServer>();
             new GameObject("ViewPointManager").AddComponent<ViewPointManager>();
             if (name == "EditScene") new GameObject("ViewPointAnimManager").AddComponent<ViewPointAnimManager>();
             new GameObject("WayPointManager").AddComponent<WayPointManager>();
-            GameObject viewPointUI = new GameObject("ViewPointUI");
-            viewPointUI.SetActive(false);
-            ViewPointUI panels = viewPointUI.AddComponent<ViewPointUI>();
-            panels.viewUI = Child(viewPointUI, "viewUI");
-            panels.viewPoint = Child(viewPointUI, "viewPoint");
-            panels.viewAnim = Child(viewPointUI, "viewAnim");
-            panels.viewKey = Child(viewPointUI, "viewKey");
-            panels.preview = Child(viewPointUI, "preview");
-            panels.playMenu = Child(viewPointUI, "playMenu");
-            panels.playMenu.AddComponent<ViewPointAnimPlayMenu>();
-            viewPointUI.SetActive(true);
+            GameObject.Instantiate(Resources.Load<GameObject>("uGUI/ViewPoint/ViewPointUI")).name = "ViewPointUI";
             if (name == "EditScene") app.AddComponent<GallaTo.EditApp>();
             else app.AddComponent<QuameLor.ViewApp>();
         }
         app.AddComponent<WebCall>();
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
     }
 }
