@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -39,8 +38,7 @@ namespace UnityEngine.Events
             {
                 if (call.target == null) continue;
                 object[] callArgs = call.method.GetParameters().Length == 0 ? null : call.dynamic ? args : new object[] { call.argument };
-                try { call.method.Invoke(call.target, callArgs); }
-                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+                call.method.Invoke(call.target, BindingFlags.DoNotWrapExceptions, null, callArgs, null);
             }
         }
 

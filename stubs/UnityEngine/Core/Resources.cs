@@ -12,7 +12,7 @@
 //   .Type.member = value          a component's field or property: a reference to an object (below) when its
 //                                 type is GameObject or a component (that component of the object), else a
 //                                 number, a bool, an enum's name or the rest of the line as a string;
-//   .Type.member += value         adds the value to a list or array member;
+//   .Type.member += value         adds the value to an array member;
 //   .Type.event += path Method    wires a Button's onClick, a Toggle's onValueChanged, ... to a public method of
 //                                 the object at path or of its components: with no argument, or the event's own
 //   .Type.event += path Method(a) argument (a method of one parameter), or the argument a, a reference or a
@@ -365,18 +365,13 @@ namespace UnityEngine
                 }
                 throw new ArgumentException("no method " + methodName + " at " + value.Substring(0, space));
             }
-            if (add && memberType.IsArray)
+            if (add)
             {
                 Array old = (Array)current ?? Array.CreateInstance(memberType.GetElementType(), 0);
                 Array grown = Array.CreateInstance(memberType.GetElementType(), old.Length + 1);
                 Array.Copy(old, grown, old.Length);
                 grown.SetValue(Value(root, value, memberType.GetElementType()), old.Length);
                 current = grown;
-            }
-            else if (add)
-            {
-                if (current == null) current = Activator.CreateInstance(memberType);
-                ((System.Collections.IList)current).Add(Value(root, value, memberType.GetGenericArguments()[0]));
             }
             else current = Value(root, value, memberType);
             if (field != null) field.SetValue(c, current);
