@@ -13,12 +13,6 @@ using Xunit;
 /// </summary>
 public class BoardTests
 {
-    static void NoErrorsWhile(Action job)
-    {
-        System.Collections.Generic.List<string> errors = Harness.ErrorsWhile(job);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
-    }
-
     /// <summary>
     /// In the editor, on a scene that opens inside its building, both wall-drawing tools run their
     /// frames with no error, and each wall of the plan gets its length label.
@@ -33,7 +27,7 @@ public class BoardTests
         try
         {
             Harness.Start("edit", file);
-            NoErrorsWhile(() =>
+            Harness.NoErrorsWhile(() =>
             {
                 Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"DrawNormalWallState\"}");
                 Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"DrawRectWallState\"}");
@@ -58,7 +52,7 @@ public class BoardTests
     public void PlacemarkTextsWithLinkTitlesShowOneHelpButtonEachThatRunsItsCommands()
     {
         Harness.Start("view");
-        NoErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
             Harness.Send("SetCommand [{\"cmd\":\"CreatePlacemark\",\"placemarkId\":\"pm1\",\"uid\":\"box0\",\"templateName\":\"template_text\"},"
                 + "{\"cmd\":\"CreatePlacemark\",\"placemarkId\":\"pm2\",\"templateName\":\"template_text\",\"type\":\"World\",\"presetPos\":[1,2,3]}]");
@@ -104,7 +98,7 @@ public class BoardTests
             WebServerTests.Publish(topic, "{\"type\":\"告警\",\"objectid\":\"box0\",\"data\":\"too hot\"}");
             Assert.True(WebServerTests.RunFramesUntil(() => md.RealTimeData.Count == 2), "the broker's values did not reach the monitor data");
 
-            NoErrorsWhile(() => Harness.Send("LoadScriptString "
+            Harness.NoErrorsWhile(() => Harness.Send("LoadScriptString "
                 // The script engine reads no member of a generic type (a KeyValuePair) itself: the script reads them by reflection.
                 + "function get(o, name) { return o.GetType().GetProperty(name).GetValue(o, null); }"
                 + " var md = _userObjectManager_.FindObject('box0').MonitorDatas, d = md.RealTimeData, v = {};"

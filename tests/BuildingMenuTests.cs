@@ -18,11 +18,6 @@ public class BuildingMenuTests
         Harness.Start("edit", Path.Combine(AppContext.BaseDirectory, "data", "scene_rooms.json"));
     }
 
-    static void Select(string id)
-    {
-        Harness.Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"" + id + "\"]}");
-    }
-
     /// <summary>
     /// Each single object brings up its own menu, the one MiniMenu finds first among its children:
     /// the hung ceiling's menu (a ceiling menu) and the ceiling's each take their own object.
@@ -38,16 +33,16 @@ public class BuildingMenuTests
             new { id = "18", menu = typeof(HungCeilingMenu) },
             new { id = "3", menu = typeof(CornerMenu) },
         };
-        Assert.Empty(Harness.ErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
             foreach (var s in shown)
             {
-                Select(s.id);
+                Harness.Select(s.id);
                 BaseMenu[] up = Array.FindAll(MiniMenu.Instance.GetComponentsInChildren<BaseMenu>(), m => m.IsShow());
                 Assert.Equal(s.menu, Assert.Single(up).GetType());
                 Assert.True(up[0].transform.Find("menu").gameObject.activeSelf, s.id);
             }
-        }));
+        });
     }
 
     /// <summary>
@@ -59,12 +54,12 @@ public class BuildingMenuTests
     {
         StartOnRooms();
         BuildMenu menu = MiniMenu.Instance.GetComponentInChildren<BuildMenu>(true);
-        Assert.Empty(Harness.ErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
-            Select("bd1");
+            Harness.Select("bd1");
             Harness.Click(menu.transform.Find("menu/tgl_param").gameObject);
             Harness.Type(menu.transform.Find("panelParam/txt_rot/input").GetComponent<InputField>(), "30");
-        }));
+        });
         JsonData building = SceneModelTests.SavedScene()["objects"]["0"]["bds"]["bd1"];
         Assert.Equal("30.000", (string)building["angle"]);
         // Its corners turned with it: the first wall, along x before, now runs 30 degrees off it.

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using GallaTo;
 using LitJson;
 using Xunit;
@@ -11,11 +10,6 @@ using Xunit;
 /// </summary>
 public class DoorWallMenuTests
 {
-    static void Select(params string[] ids)
-    {
-        Harness.Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"" + string.Join("\",\"", ids) + "\"]}");
-    }
-
     static string SavedDoor(string wall, string door)
     {
         JsonData dws = SceneModelTests.SavedScene()["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"]["walls"][wall]["dws"];
@@ -26,7 +20,7 @@ public class DoorWallMenuTests
     static DoorMenu OpenDoorParam()
     {
         Harness.Start("edit", "doorwall_scene.json");
-        Select("d1");
+        Harness.Select("d1");
         DoorMenu menu = MiniMenu.Instance.GetComponentInChildren<DoorMenu>(true);
         Assert.True(menu.IsShow() && menu.gameObject.activeInHierarchy, "the door menu is not shown");
         Harness.Click(menu.toggleParam.gameObject);
@@ -43,28 +37,26 @@ public class DoorWallMenuTests
     public void TwoSelectedTogetherBringUpTheirMultiMenu(string first, string second, Type menuType)
     {
         Harness.Start("edit", "doorwall_scene.json");
-        List<string> errors = Harness.ErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
-            Select(first, second);
+            Harness.Select(first, second);
             BaseMenu menu = (BaseMenu)MiniMenu.Instance.GetComponentInChildren(menuType, true);
             Assert.True(menu.IsShow() && menu.gameObject.activeInHierarchy, menuType.Name + " is not shown");
             Harness.Click(menu.transform.Find("menu/tgl_param").gameObject);
             Assert.True(menu.transform.Find("panelParam").gameObject.activeInHierarchy);
         });
-        Assert.Empty(errors);
     }
 
     /// <summary>A single door brings up the door menu; a width typed in its panel is the door's saved scale.</summary>
     [Fact]
     public void DoorWidthTypedInTheDoorMenuIsSaved()
     {
-        List<string> errors = Harness.ErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
             DoorMenu menu = OpenDoorParam();
             Assert.Equal("1.00", menu.txtWidth.text);
             Harness.Type(menu.txtWidth, "1.5");
         });
-        Assert.Empty(errors);
         Assert.Contains("\"scl\":\"1.5,1,1\"", SavedDoor("2", "d1"));
     }
 
@@ -72,7 +64,7 @@ public class DoorWallMenuTests
     [Fact]
     public void NonNumericOrEmptyWidthChangesNothing()
     {
-        List<string> errors = Harness.ErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
             DoorMenu menu = OpenDoorParam();
             string before = SavedDoor("2", "d1");
@@ -80,6 +72,5 @@ public class DoorWallMenuTests
             Harness.Type(menu.txtHeight, "");
             Assert.Equal(before, SavedDoor("2", "d1"));
         });
-        Assert.Empty(errors);
     }
 }

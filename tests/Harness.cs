@@ -54,6 +54,12 @@ static class Harness
         return captured.ToString();
     }
 
+    /// <summary>The page's selection of these objects, by their ids, in place of none.</summary>
+    public static void Select(params string[] ids)
+    {
+        Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"" + string.Join("\",\"", ids) + "\"]}");
+    }
+
     /// <summary>The user's click on a control (a Button, a Toggle), as the event system sends it, then frames.</summary>
     public static void Click(GameObject control)
     {
@@ -72,9 +78,9 @@ static class Harness
         EngineLoop.RunFrames(FramesPerLine);
     }
 
-    /// <summary>The errors and exceptions logged while the job runs (the stand-in logs those of Start, Update,
-    /// SendMessage, coroutines and event handlers).</summary>
-    public static System.Collections.Generic.List<string> ErrorsWhile(Action job)
+    /// <summary>Runs the job and asserts that it logs no error or exception (the stand-in logs those of Start,
+    /// Update, SendMessage, coroutines and event handlers).</summary>
+    public static void NoErrorsWhile(Action job)
     {
         System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
         Application.LogCallback onLog = (message, stack, type) =>
@@ -90,7 +96,7 @@ static class Harness
         {
             Application.logMessageReceived -= onLog;
         }
-        return errors;
+        Assert.True(errors.Count == 0, errors.Count + " error(s) logged:\n" + string.Join("\n", errors));
     }
 }
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Dranonor;
 using GallaTo;
@@ -47,7 +46,7 @@ public class LineMenuTests
             new[] { "cl1", "CurvelineMenu" }, new[] { clPoint, "CurvelinePointMenu" }, new[] { "r1", "RouteMenu" },
             new[] { "pl1", "PiplineMenu" }, new[] { "lw1", "LeakWaterLineMenu" }, new[] { "p1", "PosPointMenu" } };
 
-        List<string> errors = Harness.ErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
             foreach (string[] e in expected)
             {
@@ -57,7 +56,6 @@ public class LineMenuTests
                 Assert.True(SimpleHandle.Instance.enabled, "no move handle for " + e[0]);
             }
         });
-        Assert.Empty(errors);
     }
 
     /// <summary>
@@ -68,13 +66,12 @@ public class LineMenuTests
     public void RouteMenuSetsTheRoutesUserId()
     {
         Harness.Start("edit", "data/linemenu_scene.json");
-        List<string> errors = Harness.ErrorsWhile(() =>
+        Harness.NoErrorsWhile(() =>
         {
             Select("r1");
             Harness.Click(Menu("RouteMenu/menu/tgl_param").gameObject);
             Harness.Type(Menu("RouteMenu/panelParam/txt_userID/input").GetComponent<InputField>(), " route-A ");
         });
-        Assert.Empty(errors);
         Assert.Equal("route-A", SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["routes"]["r1"]["uid"].ToString());
     }
 }

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using Dranonor;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// Panels, menus and widgets: the panels the editor and the viewer make at start, the property
@@ -13,49 +11,25 @@ using Xunit.Abstractions;
 /// </summary>
 public class PanelTests
 {
-    readonly ITestOutputHelper output;
-    readonly List<string> errors = new List<string>();
-
-    public PanelTests(ITestOutputHelper output)
-    {
-        this.output = output;
-    }
-
-    void Collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
-            errors.Add(type + ": " + message + "\n" + stack);
-    }
-
     /// <summary>
-    /// Runs the job with the errors and exceptions it logs collected (the stand-in logs those of
-    /// Start, Update, SendMessage and coroutines), then asserts there were none.
+    /// Runs the job with no error or exception logged (Harness.NoErrorsWhile), the GUI's focus given up after.
     /// </summary>
-    void NoErrorsWhile(Action job)
+    static void NoErrorsWhile(Action job)
     {
-        Application.logMessageReceived += Collect;
         try
         {
-            job();
+            Harness.NoErrorsWhile(job);
         }
         finally
         {
-            Application.logMessageReceived -= Collect;
             GUI.FocusControl(string.Empty);
         }
-        foreach (string e in errors) output.WriteLine(e);
-        Assert.True(errors.Count == 0, errors.Count + " error(s) logged, first: " + (errors.Count > 0 ? errors[0] : string.Empty));
     }
 
     /// <summary>The engine's GUI pass: GUIManager draws the enabled panels by depth.</summary>
     static void GuiPass()
     {
         GUIManager.Instance.SendMessage("OnGUI");
-    }
-
-    static void SelectByPage(BaseObject obj)
-    {
-        Harness.Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"" + obj.ID + "\"]}");
     }
 
     /// <summary>
@@ -129,7 +103,7 @@ public class PanelTests
         NoErrorsWhile(() =>
         {
             Placement box = (Placement)UserObjectManager.Instance.FindObject("box0");
-            SelectByPage(box);
+            Harness.Select(box.ID);
             BaseApp.Instance.ShowPropPanel(true);
 
             object warper = GallaTo.PropWarper.GetPropWarper(box);
@@ -152,7 +126,7 @@ public class PanelTests
         {
             BaseObject other = UserObjectManager.Instance.FindObject("box0");
             Placement box = (Placement)UserObjectManager.Instance.FindObject("box1");
-            SelectByPage(box);
+            Harness.Select(box.ID);
             BaseApp.Instance.ShowPropPanel(true);
 
             object warper = GallaTo.PropWarper.GetPropWarper(box);

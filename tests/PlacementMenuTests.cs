@@ -18,7 +18,7 @@ public class PlacementMenuTests
     static void StartAndSelect(params string[] ids)
     {
         Harness.Start("edit", Path.Combine(AppContext.BaseDirectory, "data", "placement_menu_scene.json"));
-        Harness.Send("SetCommand {\"cmd\":\"SelectList\",\"oldObjList\":[],\"newObjList\":[\"" + string.Join("\",\"", ids) + "\"]}");
+        Harness.Select(ids);
     }
 
     static T Menu<T>() where T : BaseMenu
@@ -41,16 +41,10 @@ public class PlacementMenuTests
         return SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["plcs"];
     }
 
-    static void AssertNoErrors(Action job)
-    {
-        System.Collections.Generic.List<string> errors = Harness.ErrorsWhile(job);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
-    }
-
     [Fact]
     public void TwoPlacementsSelectedTogetherBringUpTheMultiSelectionMenuAndTheMoveHandle()
     {
-        AssertNoErrors(() => StartAndSelect("box0", "box1"));
+        Harness.NoErrorsWhile(() => StartAndSelect("box0", "box1"));
         MuiltObjMenu menu = Menu<MuiltObjMenu>();
         Assert.True(menu.IsShow() && menu.gameObject.activeSelf);
         Assert.True(SimpleHandle.Instance.enabled);
@@ -61,7 +55,7 @@ public class PlacementMenuTests
     [InlineData("grp0", typeof(PlacementGroupMenu))]
     public void APlacementOrAGroupSelectedAloneBringsUpItsMenuAndTheMoveHandle(string id, Type menuType)
     {
-        AssertNoErrors(() => StartAndSelect(id));
+        Harness.NoErrorsWhile(() => StartAndSelect(id));
         BaseMenu menu = (BaseMenu)MiniMenu.Instance.GetComponentInChildren(menuType, true);
         Assert.True(menu.IsShow() && menu.gameObject.activeSelf);
         Assert.True(SimpleHandle.Instance.enabled);
@@ -74,7 +68,7 @@ public class PlacementMenuTests
         StartAndSelect("box0");
         PlacementMenu menu = Menu<PlacementMenu>();
         float unitLength = ((Placement)ObjectManager.Instance.FindObject("box0")).BodySize.x;
-        AssertNoErrors(() =>
+        Harness.NoErrorsWhile(() =>
         {
             Harness.Click(Part(menu, "menu/tgl_param"));
             Harness.Type(Field(menu, "panelParam/txt_name"), "Cabinet");
@@ -94,7 +88,7 @@ public class PlacementMenuTests
     {
         StartAndSelect("box0");
         PlacementMenu menu = Menu<PlacementMenu>();
-        AssertNoErrors(() =>
+        Harness.NoErrorsWhile(() =>
         {
             Harness.Click(Part(menu, "menu/tgl_param"));
             Harness.Type(Field(menu, "panelParam/txt_length"), "abc");
@@ -108,10 +102,10 @@ public class PlacementMenuTests
     {
         StartAndSelect("box0");
         PlacementMenu menu = Menu<PlacementMenu>();
-        AssertNoErrors(() => Harness.Click(Part(menu, "menu/btn_copy")));
+        Harness.NoErrorsWhile(() => Harness.Click(Part(menu, "menu/btn_copy")));
         JsonData plcs = SavedPlacements();
         Assert.Equal(4, plcs.Count);
-        AssertNoErrors(() => Harness.Click(Part(menu, "menu/btn_delete")));
+        Harness.NoErrorsWhile(() => Harness.Click(Part(menu, "menu/btn_delete")));
         plcs = SavedPlacements();
         Assert.Equal(3, plcs.Count);
         Assert.True(plcs.ContainsKey("box0"));
@@ -122,7 +116,7 @@ public class PlacementMenuTests
     {
         StartAndSelect("box0", "box1");
         MuiltObjMenu menu = Menu<MuiltObjMenu>();
-        AssertNoErrors(() =>
+        Harness.NoErrorsWhile(() =>
         {
             Harness.Click(Part(menu, "menu/tgl_param"));
             Harness.Click(Part(menu, "panelParam/ToggleGroup/tgl_Add"));

@@ -86,13 +86,13 @@ public class ViewPointPanelTests
         string oldHost = UserInfo.hostUrl;
         try
         {
-            Assert.Empty(Harness.ErrorsWhile(() =>
+            Harness.NoErrorsWhile(() =>
             {
                 Harness.Start("view", null, "{\"bundle\":\"bundles/lib.json\",\"language\":\"en\",\"hostUrl\":\"" + host + "\",\"sceneId\":\"" + SceneId + "\"}");
                 Assert.True(EngineLoop.RunUntil(() => ViewPointAnimManager.Instance.loadState == 0, 600), "the animation list did not load");
                 Harness.Send("SetCommand {\"cmd\":\"ShowPanel\",\"panel\":\"viewpointpanel\",\"shown\":true}");
                 job();
-            }));
+            });
         }
         finally
         {
