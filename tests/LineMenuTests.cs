@@ -74,4 +74,33 @@ public class LineMenuTests
         });
         Assert.Equal("route-A", SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["routes"]["r1"]["uid"].ToString());
     }
+
+    /// <summary>
+    /// A line point's rename field (opened by the menu's own toggle) renames it to a name no other
+    /// point of its line holds, and the line's path takes it; the other point's name shows the hint
+    /// and renames nothing.
+    /// </summary>
+    [Fact]
+    public void PosPointMenuRenamesToAFreeNameOnly()
+    {
+        Harness.Start("edit", "data/linemenu_scene.json");
+        Harness.Send("SetCommand {\"cmd\":\"EditLines\",\"lineDatas\":[{\"id\":\"L1\",\"pts\":[{\"id\":\"p1\",\"name\":\"A\",\"pos\":[0,0,0]},{\"id\":\"p2\",\"name\":\"B\",\"pos\":[4,0,0]}]}]}");
+        PosPoint p1 = ObjectManager.Instance.FindObject<PosPoint>("p1");
+        Harness.NoErrorsWhile(() =>
+        {
+            Select("p1");
+            Harness.Click(Menu("PosPointMenu/menu/tgl_rename").gameObject);
+            InputField field = Menu("PosPointMenu/panelRename/InputField").GetComponent<InputField>();
+            GameObject hints = Menu("PosPointMenu/panelRename/Hints").gameObject;
+
+            Harness.Type(field, "Gate");
+            Assert.False(hints.activeSelf);
+            Assert.Equal("Gate", p1.name);
+            Assert.Equal("Gate", LineTool.Instance.GetLinePath("L1").points[0].name);
+
+            Harness.Type(field, "B");
+            Assert.True(hints.activeSelf);
+            Assert.Equal("Gate", p1.name);
+        });
+    }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -59,7 +60,7 @@ public class ViewPointPanelTests
     }
 
     /// <summary>
-    /// The scene's saved files: two viewpoints (and View1's data), two animations (Tour shown in 3D, Walk not)
+    /// The scene's saved files: two viewpoints and their data, two animations (Tour shown in 3D, Walk not)
     /// and Tour's two keys.
     /// </summary>
     static ConcurrentDictionary<string, string> SavedFiles()
@@ -68,6 +69,7 @@ public class ViewPointPanelTests
         files["viewlist"] = "[{\"dir\":\"v1\",\"name\":\"View1\",\"img\":\"v1.jpg\",\"show\":true},"
             + "{\"dir\":\"v2\",\"name\":\"View2\",\"img\":\"v2.jpg\",\"show\":true}]";
         files["v1"] = "{\"dir\":\"v1\",\"name\":\"View1\",\"img\":\"v1.jpg\",\"show\":true,\"data\":[]}";
+        files["v2"] = "{\"dir\":\"v2\",\"name\":\"View2\",\"img\":\"v2.jpg\",\"show\":true,\"data\":[]}";
         files["animlist"] = "[{\"dir\":\"tour\",\"name\":\"Tour\",\"img\":\"\",\"show\":true,\"count\":2,\"time\":14},"
             + "{\"dir\":\"walk\",\"name\":\"Walk\",\"img\":\"\",\"show\":false,\"count\":0,\"time\":0}]";
         files["tour"] = "[{\"dir\":\"k1\",\"name\":\"K1\",\"img\":\"k1.jpg\",\"show\":true,\"keep\":5,\"time\":2,\"data\":[]},"
@@ -214,6 +216,70 @@ public class ViewPointPanelTests
             Until(() => JsonMapper.ToObject(files["tour"])[1]["keep"].ToString() == "3", "the keys were not saved");
             Assert.Equal("12", JsonMapper.ToObject(files["animlist"])[0]["time"].ToString());
         });
+    }
+
+    /// <summary>Two viewpoints, Front and Top, whose list entries name their own data files; a third one's file is missing.</summary>
+    static ConcurrentDictionary<string, string> FrontAndTop(bool withMissing)
+    {
+        ConcurrentDictionary<string, string> files = new ConcurrentDictionary<string, string>();
+        files["viewlist"] = "[{\"dir\":\"va\",\"name\":\"Front\",\"img\":\"\",\"show\":true},{\"dir\":\"vb\",\"name\":\"Top\",\"img\":\"\",\"show\":true}"
+            + (withMissing ? ",{\"dir\":\"vc\",\"name\":\"Gone\",\"img\":\"\",\"show\":true}]" : "]");
+        files["va"] = "{\"dir\":\"va\",\"name\":\"Front\",\"img\":\"\",\"show\":true,\"data\":[{\"OrbitCamera\":\"3,4,5,0,0,0,0,0\"}]}";
+        files["vb"] = "{\"dir\":\"vb\",\"name\":\"Top\",\"img\":\"\",\"show\":true,\"data\":[{\"OrbitCamera\":\"0,30,0,0,0,0,0,0\"}]}";
+        files["animlist"] = "[]";
+        return files;
+    }
+
+    static bool CameraAt(Vector3 at)
+    {
+        return (OrbitCamera.Instance.transform.position - at).magnitude < 1e-3f;
+    }
+
+    /// <summary>A listed viewpoint's apply button turns the camera to Front, the preview bar's item of Top to Top.</summary>
+    [Fact]
+    public void AListedViewpointIsAppliedFromTheListAndThePreviewBar()
+    {
+        WithPanels(FrontAndTop(false), () =>
+        {
+            Until(() => Rows("viewPoint", null).Length == 2, "the viewpoints were not listed");
+            Until(() => ViewPointManager.Instance.viewList.TrueForAll(v => v.loaded), "the viewpoints' data did not load");
+            Harness.Click(Find("viewUI/viewPoint/scroll/Items").transform.GetChild(0).Find("btn_apply").gameObject);
+            Assert.True(EngineLoop.RunUntil(() => CameraAt(new Vector3(3, 4, 5)), 600), "the camera did not turn to Front");
+
+            Harness.Send("SetCommand {\"cmd\":\"ShowPanel\",\"panel\":\"uiviewpointico\",\"shown\":true}");
+            Until(() => Find("preview/Items").transform.childCount == 2, "the preview bar was not filled");
+            Harness.Click(Find("preview/Items").transform.GetChild(1).gameObject);
+            Assert.True(EngineLoop.RunUntil(() => CameraAt(new Vector3(0, 30, 0)), 600), "the camera did not turn to Top");
+        });
+    }
+
+    /// <summary>A listed viewpoint whose data file the server lacks logs the error, and applying it leaves the camera.</summary>
+    [Fact]
+    public void AViewpointWithoutItsDataFileLeavesTheCamera()
+    {
+        string host;
+        HttpListener server = Serve(FrontAndTop(true), out host);
+        string oldHost = UserInfo.hostUrl;
+        List<string> errors = new List<string>();
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+        Application.logMessageReceived += onLog;
+        try
+        {
+            Harness.Start("view", null, "{\"bundle\":\"bundles/lib.json\",\"language\":\"en\",\"hostUrl\":\"" + host + "\",\"sceneId\":\"" + SceneId + "\"}");
+            Harness.Send("SetCommand {\"cmd\":\"ShowPanel\",\"panel\":\"viewpointpanel\",\"shown\":true}");
+            Until(() => Rows("viewPoint", null).Length == 3 && errors.Count == 1, "the missing data file was not reported");
+            Vector3 before = OrbitCamera.Instance.transform.position;
+            Harness.Click(Find("viewUI/viewPoint/scroll/Items").transform.GetChild(2).Find("btn_apply").gameObject);
+            EngineLoop.RunFrames(30);
+            Assert.True(CameraAt(before), "the camera moved");
+            Assert.Single(errors);
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+            UserInfo.hostUrl = oldHost;
+            server.Close();
+        }
     }
 
     /// <summary>The preview bar holds an item for each viewpoint and for each animation shown in 3D.</summary>

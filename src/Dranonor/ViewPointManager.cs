@@ -279,8 +279,9 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// The list entries carry no scene data; each is loaded on first use. Screenshots are
-        /// fetched one at a time, and an error ends the chain.
+        /// The list entries carry no scene data; each entry's own file is fetched now, so that it
+        /// can be applied from the list and the preview bar. Screenshots are fetched one at a
+        /// time, and an error ends the chain.
         /// </summary>
         private void ParseViewListJson(string jsonString)
         {
@@ -296,6 +297,7 @@ namespace Dranonor
             {
                 ViewPoint vp = new ViewPoint(new ViewPointBase(jsonRoot[i]));
                 viewList.Add(vp);
+                LoadViewPointData(vp, null);
                 if (!string.IsNullOrEmpty(vp.imgURL))
                 {
                     withImage.Add(vp);

@@ -130,10 +130,10 @@ namespace GallaTo
             }
             if (newName != posPoint.name)
             {
-                // An empty result means the name conflicts: the hint shows and nothing is renamed.
-                // Only an empty result blocks the rename; the typed name is what gets applied.
+                // A result (the line's id) means another point holds the name: the hint shows and
+                // nothing is renamed. An empty result applies the typed name.
                 string newName1 = LineTool.Instance.CheckSameName(posPoint, newName);
-                if (string.IsNullOrEmpty(newName1))
+                if (!string.IsNullOrEmpty(newName1))
                 {
                     hints.SetActive(true);
                 }

@@ -137,9 +137,9 @@ namespace QuameLor
             if (newName != posPoint.name)
             {
                 string tips = LineTool.Instance.CheckSameName(posPoint, newName);
-                // An empty result from CheckSameName shows the hint and skips the rename. Any
-                // non-empty result renames and hides the hint.
-                if (string.IsNullOrEmpty(tips))
+                // A result from CheckSameName (the line's id) shows the hint and skips the rename.
+                // An empty result renames and hides the hint.
+                if (!string.IsNullOrEmpty(tips))
                 {
                     hints.SetActive(true);
                 }
