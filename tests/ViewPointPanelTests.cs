@@ -79,28 +79,31 @@ public class ViewPointPanelTests
 
     /// <summary>
     /// Starts the viewer on the server, then runs the job with the viewpoint panels open (the page's
-    /// ShowPanel); asserts that nothing logged an error.
+    /// ShowPanel).
     /// </summary>
-    static void WithPanels(ConcurrentDictionary<string, string> files, System.Action job)
+    static void OnServer(ConcurrentDictionary<string, string> files, System.Action job)
     {
         string host;
         HttpListener server = Serve(files, out host);
         string oldHost = UserInfo.hostUrl;
         try
         {
-            Harness.NoErrorsWhile(() =>
-            {
-                Harness.Start("view", null, "{\"bundle\":\"bundles/lib.json\",\"language\":\"en\",\"hostUrl\":\"" + host + "\",\"sceneId\":\"" + SceneId + "\"}");
-                Assert.True(EngineLoop.RunUntil(() => ViewPointAnimManager.Instance.loadState == 0, 600), "the animation list did not load");
-                Harness.Send("SetCommand {\"cmd\":\"ShowPanel\",\"panel\":\"viewpointpanel\",\"shown\":true}");
-                job();
-            });
+            Harness.Start("view", null, "{\"bundle\":\"bundles/lib.json\",\"language\":\"en\",\"hostUrl\":\"" + host + "\",\"sceneId\":\"" + SceneId + "\"}");
+            Assert.True(EngineLoop.RunUntil(() => ViewPointAnimManager.Instance.loadState == 0, 600), "the animation list did not load");
+            Harness.Send("SetCommand {\"cmd\":\"ShowPanel\",\"panel\":\"viewpointpanel\",\"shown\":true}");
+            job();
         }
         finally
         {
             UserInfo.hostUrl = oldHost;
             server.Close();
         }
+    }
+
+    /// <summary>As OnServer, and asserts that nothing logged an error.</summary>
+    static void WithPanels(ConcurrentDictionary<string, string> files, System.Action job)
+    {
+        Harness.NoErrorsWhile(() => OnServer(files, job));
     }
 
     /// <summary>Runs frames until the condition holds (the server's answers have come), for at most five seconds.</summary>
@@ -257,28 +260,24 @@ public class ViewPointPanelTests
     [Fact]
     public void AViewpointWithoutItsDataFileLeavesTheCamera()
     {
-        string host;
-        HttpListener server = Serve(FrontAndTop(true), out host);
-        string oldHost = UserInfo.hostUrl;
         List<string> errors = new List<string>();
         Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
         Application.logMessageReceived += onLog;
         try
         {
-            Harness.Start("view", null, "{\"bundle\":\"bundles/lib.json\",\"language\":\"en\",\"hostUrl\":\"" + host + "\",\"sceneId\":\"" + SceneId + "\"}");
-            Harness.Send("SetCommand {\"cmd\":\"ShowPanel\",\"panel\":\"viewpointpanel\",\"shown\":true}");
-            Until(() => Rows("viewPoint", null).Length == 3 && errors.Count == 1, "the missing data file was not reported");
-            Vector3 before = OrbitCamera.Instance.transform.position;
-            Harness.Click(Find("viewUI/viewPoint/scroll/Items").transform.GetChild(2).Find("btn_apply").gameObject);
-            EngineLoop.RunFrames(30);
-            Assert.True(CameraAt(before), "the camera moved");
-            Assert.Single(errors);
+            OnServer(FrontAndTop(true), () =>
+            {
+                Until(() => Rows("viewPoint", null).Length == 3 && errors.Count == 1, "the missing data file was not reported");
+                Vector3 before = OrbitCamera.Instance.transform.position;
+                Harness.Click(Find("viewUI/viewPoint/scroll/Items").transform.GetChild(2).Find("btn_apply").gameObject);
+                EngineLoop.RunFrames(30);
+                Assert.True(CameraAt(before), "the camera moved");
+                Assert.Single(errors);
+            });
         }
         finally
         {
             Application.logMessageReceived -= onLog;
-            UserInfo.hostUrl = oldHost;
-            server.Close();
         }
     }
 
