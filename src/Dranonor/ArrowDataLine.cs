@@ -232,9 +232,9 @@ namespace Dranonor
                 }
             }
             int lineListCount = connectLinesList.Count;
-            // n vertices need n-1 segments. 4 vertices give 3 lines, and 0 vertices gives -1,
+            // n vertices need n-1 segments. 4 vertices give 3 lines, and 0 vertices gives 0,
             // which removes every line.
-            int vertCount = verticesCount - 1;
+            int vertCount = Mathf.Max(verticesCount - 1, 0);
             if (lineListCount < vertCount)
             {
                 int addCount = vertCount - lineListCount;
