@@ -127,11 +127,11 @@ namespace Dranonor
                     }
                     arrowTexBundleID = temp;
                     arrowTexBundleObj = GetArrowBundleObj(arrowTexBundleID);
-                    if (arrowTexBundleObj.type != BundleType.Texture && arrowTexBundleObj.type != BundleType.Custom)
+                    if (arrowTexBundleObj != null && arrowTexBundleObj.type != BundleType.Texture && arrowTexBundleObj.type != BundleType.Custom)
                     {
                         throw new Exception("bundle type not right!");
                     }
-                    if (!arrowTexBundleObj.ready)
+                    if (arrowTexBundleObj == null || !arrowTexBundleObj.ready)
                     {
                         arrowTex = DefaultResources.LoadingTexture;
                     }
@@ -230,12 +230,13 @@ namespace Dranonor
             }
             set
             {
+                bool wasPaused = isPauseDynamicExtensionAnim;
                 isPauseDynamicExtensionAnim = value;
                 if (deAnimRuning && isPauseDynamicExtensionAnim)
                 {
                     pauseDEAnimTime = DateTime.Now;
                 }
-                else
+                else if (deAnimRuning && wasPaused && !isPauseDynamicExtensionAnim)
                 {
                     // On resume, the start times move forward by the paused span, so elapsed
                     // animation time leaves out the pause.
@@ -601,7 +602,7 @@ namespace Dranonor
             arrowline.name = "(clone)" + TagString;
             arrowline.mLoadedPos = base.transform.localPosition;
             arrowline.mIsLoaded = false;
-            arrowline.verticesList = verticesList;
+            arrowline.verticesList = new List<Vector3>(verticesList);
             // Styling is copied through the decorate param, the same path a user edit takes.
             arrowline.SetDecorateParam(GetDecorateParam());
             return arrowline;

@@ -385,14 +385,15 @@ namespace Dranonor
             }
             set
             {
+                bool wasPaused = isPauseDynamicExtensionAnim;
                 isPauseDynamicExtensionAnim = value;
                 if (this.deAnimRuning == true && this.isPauseDynamicExtensionAnim == true)
                 {
                     pauseDEAnimTime = System.DateTime.Now;
                 }
-                else
+                else if (this.deAnimRuning == true && wasPaused)
                 {
-                    // Pausing records the moment only while the animation runs. Any other
+                    // Pausing records the moment only while the animation runs. The un-pausing
                     // assignment moves the start time forward by the time since that recorded
                     // moment, so the start time skips the paused span.
                     startDEAnimTime = startDEAnimTime.Add(System.DateTime.Now - pauseDEAnimTime);
