@@ -85,7 +85,7 @@ public class JSManager : MonoBehaviour
 	    // here, so it reaches Unity's log and the callback runs again next frame.
 	    if (renderCallback != null)
 	    {
-	        renderCallback.Call(null);
+	        renderCallback.Call(Undefined.Value);
 	    }
 	}
 

@@ -96,7 +96,7 @@ public class JSUtil {
     {
         try
         {
-            func.Call(null, param);
+            func.Call(Undefined.Value, param);
         }
         catch (JavaScriptException e)
         {

@@ -34,6 +34,6 @@ public class JSYield : MonoBehaviour
         Object.Destroy(gameObject);
 
         if(back != null)
-            back.Call(null);
+            back.Call(Jurassic.Undefined.Value);
     }
 }

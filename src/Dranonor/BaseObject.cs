@@ -753,7 +753,7 @@ namespace Dranonor
                 }
                 else if (key.Equals("complete") || key.Equals("oncomplete"))
                 {
-                    moveToCompleteFunction = kvp.Value as ScriptFunction;
+                    moveToCallBackFunctionInstance = kvp.Value as FunctionInstance;
                 }
             }
 
@@ -761,7 +761,7 @@ namespace Dranonor
                 , "delay",delay
                 , "easetype",easeType
                 , "looptype",loopType
-				, "oncomplete", "OnTweenComplete"
+				, "oncomplete", "OnTweenCompleteInJur"
                 ,"oncompletetarget",gameObject});
             if (isUseSpeed)
             {
@@ -815,11 +815,11 @@ namespace Dranonor
         {
             if (moveToCallBackFunctionInstance != null)
             {
-                moveToCallBackFunctionInstance.Call(null);
+                moveToCallBackFunctionInstance.Call(Undefined.Value);
             }
             if (rotateToCallBackFunctionInstance != null)
             {
-                rotateToCallBackFunctionInstance.Call(null);
+                rotateToCallBackFunctionInstance.Call(Undefined.Value);
             }
         }
 

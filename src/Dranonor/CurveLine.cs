@@ -1518,7 +1518,7 @@ namespace Dranonor
                 {
                     // Script errors are logged with their script stack trace and not passed on to
                     // the animation update.
-                    DynamicAnimCallBackFunctionInstance.Call(null, prog);
+                    DynamicAnimCallBackFunctionInstance.Call(Jurassic.Undefined.Value, prog);
                 }
                 catch (Jurassic.JavaScriptException e)
                 {

@@ -1392,7 +1392,7 @@ namespace Dranonor
 				try
 				{
 					// Script errors are logged with the JavaScript stack and not rethrown.
-					OnBuildCompleteJS.Call(null, plc.jsObject);
+					OnBuildCompleteJS.Call(Undefined.Value, plc.jsObject);
 				}
 				catch (JavaScriptException ex)
 				{
