@@ -157,14 +157,11 @@ namespace Dranonor
         {
             get
             {
-                // Built on the first read and cached; later reads return the same array instance.
-                if (plansJurArray == null)
+                // Rebuilt on every read so it follows the current planList.
+                plansJurArray = JSManager.Instance.engine.Array.Construct();
+                for (uint i = 0; i < planList.Count; i++)
                 {
-                    plansJurArray = JSManager.Instance.engine.Array.Construct();
-                    for (uint i = 0; i < planList.Count; i++)
-                    {
-                        plansJurArray.SetPropertyValue(i, planList[(int)i].jsObject, false);
-                    }
+                    plansJurArray.SetPropertyValue(i, planList[(int)i].jsObject, false);
                 }
                 return plansJurArray;
             }
@@ -173,14 +170,11 @@ namespace Dranonor
         {
             get
             {
-                // Built on the first read and cached, like plans.
-                if (facadesJurArray == null)
+                // Rebuilt on every read, like plans.
+                facadesJurArray = JSManager.Instance.engine.Array.Construct();
+                for (uint i = 0; i < facadeList.Count; i++)
                 {
-                    facadesJurArray = JSManager.Instance.engine.Array.Construct();
-                    for (uint i = 0; i < facadeList.Count; i++)
-                    {
-                        facadesJurArray.SetPropertyValue(i, facadeList[(int)i].jsObject, false);
-                    }
+                    facadesJurArray.SetPropertyValue(i, facadeList[(int)i].jsObject, false);
                 }
                 return facadesJurArray;
             }
@@ -544,7 +538,11 @@ namespace Dranonor
             Bounds tempBounds = new Bounds(structBounds.center, structBounds.size);
             // A zero-size bounds means "nothing to measure" and is left out so the merge does not
             // pull in the origin.
-            if (facadeBounds.size != Vector3.zero)
+            if (structBounds.size == Vector3.zero)
+            {
+                tempBounds = facadeBounds;
+            }
+            else if (facadeBounds.size != Vector3.zero)
             {
                 tempBounds.Encapsulate(facadeBounds);
             }
