@@ -1014,6 +1014,7 @@ namespace Dranonor
             {
                 if (!customTexObj.request)
                 {
+                    customTexObj.request = true;
                     StartDownloadURLTexture(customTexObj);
                 }
                 return 2;
@@ -1070,6 +1071,7 @@ namespace Dranonor
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.LogError("_DownloadURLTexture " + obj.id + ":" + www.error);
+                obj.request = false;
             }
             else
             {
