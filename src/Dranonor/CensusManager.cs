@@ -61,8 +61,8 @@ namespace Dranonor
                     objDict[item] = new Tuple<long, long>(tex, tri);
                     texCount += tex;
                     triCount += tri;
+                    objCount++;
                 }
-                objCount++;
             }
             
         }
@@ -129,10 +129,11 @@ namespace Dranonor
                 if (Util.FindInParents<BaseObject>(item.gameObject) != bo)
                     continue;
                 // Meshes with three vertices or fewer are left out.
-                if (item.mesh.vertexCount <= 3)
+                Mesh m = item.sharedMesh;
+                if (m == null || m.vertexCount <= 3)
                     continue;
                 // Triangle indices come in threes: 36 indices make 12 triangles.
-                result += item.mesh.triangles.Length / 3;
+                result += m.triangles.Length / 3;
             }
             return result;
         }

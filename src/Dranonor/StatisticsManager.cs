@@ -178,9 +178,9 @@ namespace Dranonor
                 {
                     // Counts only meshes for which FindInParents returns bo itself, so a child
                     // BaseObject's meshes are not counted again under its parent.
-                    if (Util.FindInParents<BaseObject>(mf.gameObject) == bo)
+                    if (Util.FindInParents<BaseObject>(mf.gameObject) == bo && mf.sharedMesh != null)
                     {
-                        size += mf.mesh.vertexCount;
+                        size += mf.sharedMesh.vertexCount;
                     }
                 }
             }
