@@ -68,10 +68,16 @@ namespace Dranonor
 			yield return www;
 			string ret = www.text;
 			// The response must be a JSON object with a "value" key. If the text cannot be parsed,
-			// or the key is missing, the coroutine stops before state becomes 2, and Update keeps
-			// returning false.
-			JsonData js = JsonMapper.ToObject(ret);
-			result = Util.GetValueByJsonData(js["value"]);
+			// or the key is missing, result keeps its previous value and state still becomes 2.
+			try
+			{
+				JsonData js = JsonMapper.ToObject(ret);
+				result = Util.GetValueByJsonData(js["value"]);
+			}
+			catch (System.Exception e)
+			{
+				Debug.LogWarning(e.Message);
+			}
 			state = 2;
 		}
 	}
