@@ -49,6 +49,7 @@ namespace Dranonor
             {
                 boTarget = GetFromBuffer(targetFromBuffer) as BaseObject;
             }
+            if (boTarget == null) return;
             List<BaseObject> boList = FindObjects();
             if (boList == null) return;
             for (int i = 0; i < boList.Count; i++)
