@@ -44,11 +44,11 @@ namespace Dranonor {
         public override void Execute() {
             // Unknown layer names are logged and nothing changes.
             if (PlacemarkManager.Instance.LayerPanelDict.ContainsKey(name)) {
-                // If "items" was never given, json stays null and Count throws. Each entry is
+                // If "items" was never given, json stays null and no items are listed. Each entry is
                 // passed to ChangeItem as its string form.
                 if (except == false) {
                     LayerPanel layerPanel = PlacemarkManager.Instance.LayerPanelDict[name];
-                    for (int i = 0; i < json.Count; i++) {
+                    for (int i = 0; json != null && i < json.Count; i++) {
                         layerPanel.ChangeItem(json[i].ToString(), state);
                     }
                 } else {
@@ -57,7 +57,7 @@ namespace Dranonor {
                     // list sets them all.
                     foreach (string itemStr in layerPanel.ToggleDic.Keys) {
                         bool bl = false;
-                        for (int i = 0; i < json.Count; i++) {
+                        for (int i = 0; json != null && i < json.Count; i++) {
                             if (itemStr == json[i].ToString()) {
                                 bl = true;
                             }
