@@ -20,13 +20,13 @@ namespace Dranonor {
         public override void Execute() {
             // The template name must exist, or the lookup fails before any button is touched.
             JsonData defaultMap = PlacemarkManager.Instance.PlacemarkTemplate["默认模版4"];
-            // Colors and sprites fall back to fixed values when no PropListPanel exists, but
-            // GetButtons below still dereferences the instance.
+            // Colors and sprites fall back to fixed values when no PropListPanel exists, and
+            // no buttons are updated in that case.
             Color ClickedColor = PropListPanel.Instance ? PropListPanel.Instance.clickedColor : new Color(0.337f, 0.666f, 0.372f, 1);
             Color UnClickedColor = PropListPanel.Instance ? PropListPanel.Instance.unclickedColor : new Color(0.415f, 0.839f, 0.462f, 1);
             Sprite null_sprite = PropListPanel.Instance ? PropListPanel.Instance.spriteDefault : Resources.Load<Sprite>("uGUI/PropListPanel/不按下");
             Sprite clicked_sprite = PropListPanel.Instance ? PropListPanel.Instance.spriteClick : Resources.Load<Sprite>("uGUI/PropListPanel/按下");
-            List<WidgetButton> myList = PropListPanel.Instance.GetButtons();
+            List<WidgetButton> myList = PropListPanel.Instance ? PropListPanel.Instance.GetButtons() : new List<WidgetButton>();
             for (int i = 0; i < items.Count; i++) {
                 string str = items[i].ToString();
                 for (int j = 0; j < myList.Count; j++) {
