@@ -48,7 +48,10 @@ namespace Dranonor {
             if (!string.IsNullOrEmpty(viewFrustumId))
             {
                 var viewFrustum = UserObjectManager.Instance.FindObject(viewFrustumId);
-                frustumList.Add(viewFrustum);
+                if (viewFrustum != null)
+                {
+                    frustumList.Add(viewFrustum);
+                }
 
             }
             else if (!string.IsNullOrEmpty(frustumBuffer.Key))
@@ -70,7 +73,7 @@ namespace Dranonor {
                     throw new System.Exception("Command " + this.GetType().Name + " parse \"frustumBuffer\", but cann't find " + frustumBuffer.Key);
                 }
             }
-            if (frustumList.Count == 0)
+            if (frustumList == null || frustumList.Count == 0)
             {
                 Debug.Log(string.Format("CmdCheckViewFrustum : don't find  BaseObject"));
                 return;
@@ -261,7 +264,7 @@ namespace Dranonor {
             }
             // Without a box, the objects go to the probe's object test. With one, each object adds
             // nine points built around its position.
-            if(!useBund)
+            if(!useBund || objs == null)
             {
                 return  CheckViewFrustum(probeList, objs);
             }

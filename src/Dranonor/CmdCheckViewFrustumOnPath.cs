@@ -48,7 +48,7 @@ namespace Dranonor {
                     throw new System.Exception("Command " + this.GetType().Name + " parse \"frustumBuffer\", but cann't find " + frustumBuffer.Key);
                 }
             }
-            if (frustumList.Count == 0)
+            if (frustumList == null || frustumList.Count == 0)
             {
                 Debug.Log(string.Format("CmdCheckViewFrustum : don't find  BaseObject"));
                 return;
@@ -225,6 +225,10 @@ namespace Dranonor {
                 {
                     throw new System.Exception("Command " + this.GetType().Name + " parse \"fromBuffer\", but cann't find " + fromBuffer.Key);
                 }
+            }
+            if (objs == null)
+            {
+                return null;
             }
             var targetObj = objs[0];
             if(!useBund)
