@@ -29,7 +29,10 @@ namespace Dranonor {
             if (!string.IsNullOrEmpty(viewFrustumId))
             {
                 var viewFrustum = UserObjectManager.Instance.FindObject(viewFrustumId);
-                frustumList.Add(viewFrustum);
+                if (viewFrustum != null)
+                {
+                    frustumList.Add(viewFrustum);
+                }
 
             }
             else if (!string.IsNullOrEmpty(frustumBuffer.Key))
