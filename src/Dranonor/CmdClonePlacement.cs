@@ -163,9 +163,9 @@ namespace Dranonor
 
             this.sourceID = jsonData["sID"].ToString();
             this.cloneID = jsonData["dID"].ToString();
-            this.parentId = jsonData["pID"].ToString();
-            this.bundleId = jsonData["bID"].ToString();
-            this.name = jsonData["name"].ToString();
+            this.parentId = jsonData["pID"] == null ? null : jsonData["pID"].ToString();
+            this.bundleId = jsonData["bID"] == null ? null : jsonData["bID"].ToString();
+            this.name = jsonData["name"] == null ? null : jsonData["name"].ToString();
             this.cloneMem = new Placement.PlacementMemento();
             this.cloneMem.DeseriallizeFromJson(jsonData["mem"]);
 
