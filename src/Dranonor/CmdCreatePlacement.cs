@@ -161,6 +161,10 @@ namespace Dranonor
                     pm.BuildParam(Placement.DefaultName, this.bundleId, this.pos, this.quat, this.scl);
                 }
             }
+            if(pm == null)
+            {
+                return;
+            }
             if(!string.IsNullOrEmpty(userId))
             {
                 pm.UserID = this.userId;
