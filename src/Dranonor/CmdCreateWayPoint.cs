@@ -60,7 +60,8 @@ namespace Dranonor
 
         public override void Execute()
         {
-            wayPoint = ObjectManager.Instance.CreateObject<WayPoint>(id, FloorPlan.current);
+            var floor = inFloor ? ObjectManager.Instance.FindObject<FloorPlan>(floorId) : FloorPlan.current;
+            wayPoint = ObjectManager.Instance.CreateObject<WayPoint>(id, floor);
             wayPoint.BuildByParam(name, pos);
 
             //set pt neighbors
