@@ -62,7 +62,7 @@ namespace Dranonor
             jsonWriter.WriteArrayStart();
             for (int i = 0; i < mCmdList.Count; ++i)
             {
-                mCmdList[i].ToJson();
+                LitJson.JsonMapper.ToObject(mCmdList[i].ToJson()).ToJson(jsonWriter);
             }
             jsonWriter.WriteArrayEnd();
 
