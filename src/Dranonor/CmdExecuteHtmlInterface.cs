@@ -211,9 +211,9 @@ namespace Dranonor
                 {
                     for (int i = 0; i < exArguments.Count; i++)
                     {
-                        // In this branch only JSON objects become JSON text. Arrays go through
-                        // ToString.
-                        if (exArguments[i].IsObject)
+                        // JSON objects and arrays are sent as JSON text, and other values as their
+                        // string form.
+                        if (exArguments[i].IsObject || exArguments[i].IsArray)
                         {
                             args[i + 1] = exArguments[i].ToJson();
                         }
