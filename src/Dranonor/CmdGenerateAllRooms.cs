@@ -157,7 +157,7 @@ namespace Dranonor
 			jsonWriter.WriteArrayStart();
 			for (int i = 0; i < mCmds.Count;++i )
 			{
-				mCmds[i].ToJson();
+				LitJson.JsonMapper.ToObject(mCmds[i].ToJson()).ToJson(jsonWriter);
 			}
 			jsonWriter.WriteArrayEnd();
 
