@@ -141,12 +141,12 @@ namespace Dranonor
                 if (islocal)
                 {
                     iparam["amount"] = position;
-                    checkPosition = position;
                     if (useFromPos)
                     {
                         // Set before the tween starts, so the move is measured from fromPos.
                         bo.transform.position = fromPos;
                     }
+                    checkPosition = bo.transform.position + bo.transform.TransformDirection(position);
 
                     iTween.MoveAdd(bo.gameObject, iparam);
 
