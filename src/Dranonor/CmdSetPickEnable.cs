@@ -37,6 +37,7 @@ namespace Dranonor
 			for (int i = 0; i < boList.Count; i++)
 			{
 				BaseObject bo = boList[i];
+				this.oldPickEnable = bo.PickEnabled;
 				bo.SetPickEnabled(newPickEnable);
 			}
         }
@@ -60,7 +61,6 @@ namespace Dranonor
 				return;
 			}
 
-			this.oldPickEnable = obj.PickEnabled;
 			obj.SetPickEnabled(oldPickEnable);
         }
 
