@@ -40,6 +40,10 @@ namespace Dranonor
 			for (int i = 0; i < boList.Count; i++)
 			{
 				BaseObject bo = boList[i];
+				if (i == 0)
+				{
+					this.oldShow = bo.IsShown;
+				}
 				bo.Show(this.newShow);
 			}
         }
@@ -63,7 +67,6 @@ namespace Dranonor
 				return;
 			}
 
-			this.oldShow = obj.IsShown;
 			obj.Show(this.oldShow);
         }
 
