@@ -84,7 +84,7 @@ namespace Dranonor
                 if (obj.ClsID != 25)
                 {
                     Debug.Log("target isn't a VideoProbe");
-                    return;
+                    continue;
                 }
 
                 // The VideoProbe is fetched as a component of the target rather than by casting
@@ -93,7 +93,7 @@ namespace Dranonor
                 if (probe == null)
                 {
                     Debug.Log("VideoProbe is null");
-                    return;
+                    continue;
                 }
 
                 if (showType != -1)
