@@ -176,7 +176,7 @@ namespace Dranonor{
 				Color standardkColor = _color;
 				standardkColor.a = ap;
 				
-				for (int i = 0; i < copyMatDic.Count; i++) {
+				for (int i = 0; i < copyMatList.Count; i++) {
 					Material mat = copyMatList [i];
 					mat.EnableKeyword ("_EMISSION");
 					mat.SetColor ("_EmissionColor", emissionColor);
