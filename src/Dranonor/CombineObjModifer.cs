@@ -117,6 +117,9 @@ namespace Dranonor
 			GameObject gobj = combineObj;
 			int objId = gobj.GetInstanceID ();
 			MeshRenderer rend = gobj.GetComponent<MeshRenderer> ();
+			if (rend == null && gobj.transform.childCount != 0) {
+				rend = gobj.transform.GetChild (0).GetComponent<MeshRenderer> ();
+			}
 			// Objects that were never applied are left as they are.
 			if (!orgMatDic.ContainsKey (objId)) {
 				return;
