@@ -105,11 +105,12 @@ namespace Dranonor
             if (Uv2s != null && Uv2s.Count != 0) {
                 mesh.uv2 = Uv2s.ToArray();
             }
+            int subMeshIndex = 0;
             for (int i = 0; i < Triangles.Count; i++) {
                 if (Triangles[i].Count == 0) { 
                     continue;
                 }
-                mesh.SetIndices(Triangles[i].ToArray(), MeshTopology.Triangles, i);
+                mesh.SetIndices(Triangles[i].ToArray(), MeshTopology.Triangles, subMeshIndex++);
             }
             render.materials = Materials.ToArray();
             filter.mesh = mesh;
