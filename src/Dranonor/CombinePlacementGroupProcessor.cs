@@ -35,12 +35,11 @@ namespace Dranonor
                 List<Quaternion> newRotList = new List<Quaternion>();
                 List<Vector3> newScaleList = new List<Vector3>();
                 List<Vector3> newPosList = new List<Vector3>();
-                // A bundle that fails to load ends this call, skipping the remaining placements
-                // and every nested group of this group.
+                // A bundle that fails to load skips only this placement.
                 bool initSuccess = InitCurPrefabBundleObj(BundleLibrary.Instance.FindBundleObj(plc.BundleId));
                 if(!initSuccess)
                 {
-                    return;
+                    continue;
                 }
 
                 // Parent entries go first, and FillPlacementMeshInfo then appends the placement's
