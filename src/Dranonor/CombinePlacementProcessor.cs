@@ -94,7 +94,7 @@ namespace Dranonor
                 return 3+ "_" + renderHashIds[1] + "_"
                          + renderHashIds[2] + "_" + renderHashIds[3];
             }
-            else if (!matsettingName.Equals(Language.get("默认")))
+            else if (matsettingName != Language.get("默认"))
             {
                 String[] renderHashIds = bRenderHashId.Split('_');
                 return 0+ "_" + renderHashIds[1] + "_"
