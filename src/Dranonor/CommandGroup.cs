@@ -17,16 +17,16 @@ namespace Dranonor
 		}
 
 		/// <summary>
-		/// True only when every command is dirty; the loop stops at the first clean one. An empty
+		/// True when any command is dirty; the loop stops at the first dirty one. An empty
 		/// group counts as dirty.
 		/// </summary>
 		public bool HasDirtyCommand ()
 		{
-			bool dirty = true;//添加这样的判断只是为了优化场景保存性能
+			bool dirty = commands.Count == 0;//添加这样的判断只是为了优化场景保存性能
 
 			foreach(BaseCommand cmd in commands){
 				dirty = cmd.DirtyScene;
-				if(cmd.DirtyScene == false){
+				if(cmd.DirtyScene == true){
 					break;
 				}
 			}
