@@ -243,6 +243,7 @@ namespace Dranonor
                     startDEAnimTime = startDEAnimTime.Add(DateTime.Now - pauseDEAnimTime);
 
                     secStartAnimTime = secStartAnimTime.Add(DateTime.Now - pauseDEAnimTime);
+                    lastUpdateDEAnimTime = DateTime.Now;
                 }
             }
         }

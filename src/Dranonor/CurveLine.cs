@@ -397,6 +397,7 @@ namespace Dranonor
                     // assignment moves the start time forward by the time since that recorded
                     // moment, so the start time skips the paused span.
                     startDEAnimTime = startDEAnimTime.Add(System.DateTime.Now - pauseDEAnimTime);
+                    lastUpdateDEAnimTime = System.DateTime.Now;
                 }
             }
         }
@@ -875,7 +876,7 @@ namespace Dranonor
 
             #region  编辑连线的增加和减少
             int lCount = connectLinesList.Count;
-            int lNum = vCount - 1;
+            int lNum = Mathf.Max(vCount - 1, 0);
             if (lCount < lNum)
             {
                 int num = lNum - lCount;
@@ -943,8 +944,8 @@ namespace Dranonor
                     {
                         connectLinesList[i].Path = new Vector3[]
                         {
-                            verticesList[i] + new Vector3(0f, 0.1f, 0f),
-                            verticesList[i + 1] + new Vector3(0f, 0.1f, 0f)
+                            verticesList[i] + new Vector3(0f, 0.1f, 0f) + this.transform.position,
+                            verticesList[i + 1] + new Vector3(0f, 0.1f, 0f) + this.transform.position
                         };
                         connectLinesList[i].SetColor(Color.red);
                         connectLinesList[i].Build();
@@ -1094,9 +1095,8 @@ namespace Dranonor
             obj.mLoadedPos = transform.localPosition; //默认克隆不允许在同级设置相同坐标
             obj.mIsLoaded = false;
 
-            // The clone receives this line's vertex list instance, not a copy. Vertex edits on
-            // either line change both.
-            obj.verticesList = verticesList;
+            // The clone receives its own copy of this line's vertex list.
+            obj.verticesList = new List<Vector3>(verticesList);
             obj.SetDecorateParam(this.GetDecorateParam());
             return obj;
         }

@@ -940,7 +940,7 @@ namespace Dranonor
 
 
             int curLineConnectSize = connectLinesList.Count;
-            int lineConnectListSize = verticesSize - 1;
+            int lineConnectListSize = Mathf.Max(verticesSize - 1, 0);
 
             if (curLineConnectSize < lineConnectListSize)
             {
