@@ -369,12 +369,15 @@ public class DeployManager : MonoBehaviour {
                 // compare and set
                 if (Vector3.Distance(pos, inputPos) > 0.01f) {
                     bo.transform.localPosition = inputPos;
+                    posDict[boID] = bo.transform.localPosition;
                 }
                 if (Math.Abs(Quaternion.Angle(rot, inputRot)) > 0.1f) {
                     bo.transform.localRotation = inputRot;
+                    rotDict[boID] = bo.transform.localRotation;
                 }
                 if (Vector3.Distance(scl, inputScl) > 0.01f) {
                     bo.transform.localScale = inputScl;
+                    sclDict[boID] = bo.transform.localScale;
                 }
             } else {
                 BaseObject parent;
@@ -575,12 +578,15 @@ public class DeployManager : MonoBehaviour {
                 // compare and set
                 if (Vector3.Distance(pos, inputPos) > 0.01f) {
                     bo.transform.localPosition = inputPos;
+                    posDict[boID] = bo.transform.localPosition;
                 }
                 if (Math.Abs(Quaternion.Angle(rot, inputRot)) > 0.1f) {
                     bo.transform.localRotation = inputRot;
+                    rotDict[boID] = bo.transform.localRotation;
                 }
                 if (Vector3.Distance(scl, inputScl) > 0.01f) {
                     bo.transform.localScale = inputScl;
+                    sclDict[boID] = bo.transform.localScale;
                 }
             } else {
                 BaseObject parent;
