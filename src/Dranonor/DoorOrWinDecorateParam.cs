@@ -51,11 +51,12 @@ namespace Dranonor
 
 		public virtual void DeseriallizeFromJson(JsonData json)
 		{
-			// The writer omits closed, isWin and dirIdx when they hold their defaults, so those
+			// The writer omits closed, isWin, dirIdx and sz when they hold their defaults, so those
 			// fields are reset here first, and a missing key reads back as the default.
 			IsClosed = true;
 			OpenDirIndex = 0;
 			IsWindow = false;
+			Size = Vector3.one;
 
 			BundleID = json["bID"].ToString();
 		
