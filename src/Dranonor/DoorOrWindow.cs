@@ -892,7 +892,7 @@ namespace Dranonor
             mClosed = param.IsClosed;
             mCurOpenDirIndex = param.OpenDirIndex;
             SuspendPercent = param.SuspendPercent;
-            mIsWindow = param.IsWindow;
+            IsWindow = param.IsWindow;
             BundleID = param.BundleID;
             Size = param.Size;
         }
@@ -1902,13 +1902,13 @@ namespace Dranonor
             // has loaded.
             string versoin = SceneLoader.Instance.GetBundleVersionByUsedIndex(usedIndex);
             BundleObj bobj = BundleLibrary.Instance.FindOrCreateBundleObj(bundleId, BundleType.Placement, versoin);
-            if (bobj.size == Vector3.zero)
-            {
-                bobj.size = SceneLoader.Instance.GetBundleSizeByUsedIndex(usedIndex);
-            }
             if (bobj == null)
             {
                 Debug.LogWarning("can not find bundle " + bundleId + ",version " + versoin);
+            }
+            else if (bobj.size == Vector3.zero)
+            {
+                bobj.size = SceneLoader.Instance.GetBundleSizeByUsedIndex(usedIndex);
             }
             // The position is stored for Build to apply, since the wall and parent may not be
             // ready while loading.
@@ -1985,9 +1985,6 @@ namespace Dranonor
 
             public void SerializeToJson(JsonWriter jsonWriter)
             {
-                isWindow = false;
-                openDirIndex = 0;
-                mIsClosed = true;
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(_id);
 
