@@ -91,7 +91,14 @@ namespace Dranonor
 
         private void SetDraggedPosition(PointerEventData data)
         {
-            draggingTrans.anchoredPosition = data.position;
+            Vector3 globalMousePos;
+            if (RectTransformUtility.ScreenPointToWorldPointInRectangle(draggingTrans.parent as RectTransform,
+                data.position,
+                data.pressEventCamera,
+                out globalMousePos))
+            {
+                draggingTrans.position = globalMousePos;
+            }
             Vector2 curPos;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(maskPlane,
                 data.position,
