@@ -224,7 +224,7 @@ namespace Dranonor
 						// The point is flattened to y = 0 before it is converted into the floor's
 						// parent space.
 						localPos.y = 0;
-						Vector3 insertPos = FloorPlan.current.transform.parent.InverseTransformPoint(localPos);
+						Vector3 insertPos = ( FloorPlan.current != null ? FloorPlan.current.transform.parent.InverseTransformPoint(localPos) : localPos );
 						WayPoint wp = InsertWayPoint(insertPos, pickWayEdge);
 						activeWP = wp;
 						ShowPreviewWayPoint(true);
@@ -233,7 +233,7 @@ namespace Dranonor
 					{
 						localPos = MousePickPoint(refPos, referPlane);
 						localPos.y = 0;
-						Vector3 insertPos = FloorPlan.current.transform.parent.InverseTransformPoint(localPos);
+						Vector3 insertPos = ( FloorPlan.current != null ? FloorPlan.current.transform.parent.InverseTransformPoint(localPos) : localPos );
 						// With an active point, the new point is linked from it. Without one, it
 						// starts a new path. CreateWayPoint makes the new point active, so the
 						// next click continues the chain.
