@@ -108,11 +108,7 @@ public class EventManager : ConfigManager {
                 // Lower priority values run first; handlers with equal priority have no fixed
                 // order.
                 tmpArray.Sort((a, b) => {
-                    if ((int) a["priority"] > (int) b["priority"]) {
-                        return 1;
-                    } else {
-                        return -1;
-                    }
+                    return ((int) a["priority"]).CompareTo((int) b["priority"]);
                 });
                 // Every non-ignored handler runs; the result is true if any returned true.
                 for (int i = 0; i < tmpArray.Count; i++) {
