@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -52,7 +53,7 @@ namespace Dranonor
                 limitFlag[2] = true;
             }
             float f = 0;
-            if (float.TryParse(figureStr, out f))
+            if (float.TryParse(figureStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f))
             {
                 return f;
             }
@@ -76,7 +77,7 @@ namespace Dranonor
         {
             if (type == typeof(float))
             {
-                figureStr = ((float)prevalue).ToString();
+                figureStr = ((float)prevalue).ToString(CultureInfo.InvariantCulture);
                 // 小数点后最多只保留两位（浮点数）。
                 if (figureStr.Contains(".") && figureStr.Split('.')[1].Length > 1)
                 {
@@ -86,7 +87,7 @@ namespace Dranonor
             }
             else if (type == typeof(double))
             {
-                figureStr = ((double)prevalue).ToString();
+                figureStr = ((double)prevalue).ToString(CultureInfo.InvariantCulture);
             }
             else if (type == typeof(int))
             {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Beebyte.Obfuscator;
 
@@ -41,7 +42,7 @@ namespace GallaTo
 			float tm = 0;
 			// Text that still will not parse, such as "1.2.3", returns value, which must be a
 			// boxed float.
-			if(float.TryParse(figureStr,out tm))
+			if(float.TryParse(figureStr,NumberStyles.Float | NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out tm))
 			{
 				return tm;
 			}			
@@ -57,7 +58,7 @@ namespace GallaTo
         {
             if (type == typeof(float))
             {
-                figureStr = ((float)prevalue).ToString();
+                figureStr = ((float)prevalue).ToString(CultureInfo.InvariantCulture);
                 // This truncates rather than rounds: 2.999 becomes "2.99".
                 if (figureStr.Contains(".") && figureStr.Split('.')[1].Length > 1)    //两位小数
                 {
@@ -66,7 +67,7 @@ namespace GallaTo
             }
             else if (type == typeof(double))
             {
-                figureStr = ((double)prevalue).ToString();
+                figureStr = ((double)prevalue).ToString(CultureInfo.InvariantCulture);
             }
             else if (type == typeof(int))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace QuameLor
 {
@@ -48,7 +49,7 @@ namespace QuameLor
             }
 
             float val = 0.0f;
-            if (float.TryParse(figureStr, out val))
+            if (float.TryParse(figureStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
                 return val;
 
             return (float)value;
@@ -67,7 +68,7 @@ namespace QuameLor
         {
             if (type == typeof(float))
             {
-                figureStr = ((float)prevalue).ToString();
+                figureStr = ((float)prevalue).ToString(CultureInfo.InvariantCulture);
 
                 if (figureStr.Contains("."))
                 {
@@ -80,7 +81,7 @@ namespace QuameLor
             }
             else if (type == typeof(double))
             {
-                figureStr = ((double)prevalue).ToString();
+                figureStr = ((double)prevalue).ToString(CultureInfo.InvariantCulture);
             }
             else if (type == typeof(int))
             {
