@@ -774,6 +774,7 @@ namespace Dranonor
                 l.transform.parent = null;
                 manager.DestroyObject(l.ID);
             }
+            curveLineList.Clear();
 
 
             //箭头轨迹线
@@ -783,6 +784,7 @@ namespace Dranonor
                 l.transform.parent = null;
                 manager.DestroyObject(l.ID);
             }
+            arrowLineList.Clear();
 
             //箭头数据画线
             for (int i = arrowDataLineList.Count - 1; i > -1; i--)
@@ -791,6 +793,7 @@ namespace Dranonor
                 l.transform.parent = null;
                 manager.DestroyObject(l.ID);
             }
+            arrowDataLineList.Clear();
 		
             for (int i = wayPointList.Count - 1; i > -1; i--)
             {
@@ -831,21 +834,40 @@ namespace Dranonor
             }
             longlineList.Clear();
 
+            for (int i = polygonList.Count - 1; i > -1; i--)
+            {
+                Polygon p = this.polygonList[i];
+                p.transform.parent = null;
+                manager.DestroyObject(p.ID);
+            }
+            polygonList.Clear();
+
+            for (int i = cubePolygonList.Count - 1; i > -1; i--)
+            {
+                CubePolygon p = this.cubePolygonList[i];
+                p.transform.parent = null;
+                manager.DestroyObject(p.ID);
+            }
+            cubePolygonList.Clear();
+
             //风管房间顶
             for (int i = 0; i < combineCeilingList.Count; i++)
             {
                 UnityEngine.Object.Destroy(combineCeilingList[i]);
             }
+            combineCeilingList.Clear();
             //平顶
             for (int i = 0; i < combineFloorList.Count; i++)
             {
                 UnityEngine.Object.Destroy(combineFloorList[i]);
             }
+            combineFloorList.Clear();
 
             for (int i = 0; i < combineRoofList.Count; i++)
             {
                 UnityEngine.Object.Destroy(combineRoofList[i]);
             }
+            combineRoofList.Clear();
 
             for (int i = 0; i < combineWallList.Count; i++)
             {
