@@ -364,7 +364,7 @@ namespace Dranonor
                             TextAnchor.MiddleCenter;
                         }
                         text.transform.localPosition = new Vector3(i * groupWidth , 0, 0);
-                        text.rectTransform.sizeDelta = new Vector2(bgWidth, titleHeight);
+                        text.rectTransform.sizeDelta = new Vector2(groupWidth, titleHeight);
                         text.text = title;
                     }
 
