@@ -280,7 +280,7 @@ namespace Dranonor
                 Selector.Instance.ClearSelection();
 
                 // move plane
-                referPlane = new Plane(plan.transform.up, pickObj.transform.position);
+                referPlane = new Plane(plan ? plan.transform.up : World.current.transform.up, pickObj.transform.position);
 
                 rawPos = pickObj.transform.position;
                 Vector3 hitPos = MousePickPoint(pickObj.transform.position, referPlane);
@@ -325,7 +325,7 @@ namespace Dranonor
                 dragMoving = false;
                 dragMovingObj = null;
 
-                referPlane = new Plane(plan.transform.up, plan.transform.position);
+                referPlane = plan ? new Plane(plan.transform.up, plan.transform.position) : new Plane(World.current.transform.up, World.current.transform.position);
             }
         }       
 
