@@ -462,7 +462,6 @@ namespace Dranonor
                     PipePoints[i].Build();
                 }
                 RefreshPoints();
-				BuildAfterCallback();
 			}
 			// LoadJson clears SectionPoints, so they are regenerated from the stored radius.
 			if (SectionPoints.Count == 0)
@@ -670,7 +669,7 @@ namespace Dranonor
 				}
 			}
 
-			for (int i = 0; i < cachedRenderers.Length; i++) {
+			if (cachedRenderers.Length > 0) {
                 MatManager.SaveJsonForRendererWrapper(cachedRenderers, jsonWriter);
 			}
 		}
