@@ -433,6 +433,10 @@ namespace Dranonor
             // pause. Example: a 3 s pause shifts the start by 3 s.
             set
             {
+                if (deAnimRuning && isPauseDynamicExtensionAnim && !value)
+                {
+                    lastUpdateDEAnimTime = lastUpdateDEAnimTime.Add(DateTime.Now - pauseDEAnimTime);
+                }
                 isPauseDynamicExtensionAnim = value;
                 if (deAnimRuning && isPauseDynamicExtensionAnim)
                 {
@@ -1004,7 +1008,7 @@ namespace Dranonor
                 {
                     if (i != verticesList.Count - 1)
                     {
-                        connectLinesList[i].Path = new Vector3[] { verticesList[i] + new Vector3(0, 0.1f, 0), verticesList[i + 1] + new Vector3(0, 0.1f, 0) };
+                        connectLinesList[i].Path = new Vector3[] { verticesList[i] + new Vector3(0, 0.1f, 0) + transform.position, verticesList[i + 1] + new Vector3(0, 0.1f, 0) + transform.position };
                         connectLinesList[i].SetColor(Color.red);
                         connectLinesList[i].Build();
                     }
