@@ -270,20 +270,19 @@ namespace Dranonor
                     lineMR = LineObject.AddComponent<MeshRenderer>();
                     mesh = new Mesh();
                     LineObject.transform.parent = parent.transform;
+                    parent.sublines.Add(LineObject);
                 }
                 mesh.subMeshCount = 1;
                 mesh.vertices = Vertices;
                 mesh.MarkDynamic();
                 mesh.SetIndices(Indexs, MeshTopology.LineStrip, 0);
-                // A new material is made on every build. Shader.Find succeeds only if the shader
+                // The material is made once per segment. Shader.Find succeeds only if the shader
                 // is included in the build.
-                Material m = new Material(Shader.Find("Unlit/Color"));
-                m.color = parent.color;
-
-                Material[] ms = lineMR.materials;
-                ms[0] = m;
-
-                lineMR.materials = ms;
+                if (lineMR.sharedMaterial == null)
+                {
+                    lineMR.material = new Material(Shader.Find("Unlit/Color"));
+                }
+                lineMR.material.color = parent.color;
                 lineMF.mesh = mesh;
             }
 
