@@ -1117,6 +1117,7 @@ namespace Dranonor
             {
                 this.name = other.name;
                 this.color = other.color;
+                this.texID = other.texID;
                 this.offset = other.offset;
                 this.scale = other.scale;
                 this.angle = other.angle;
