@@ -180,6 +180,8 @@ namespace Dranonor
                 if (fromBuffer.Key == "ObjectManager")
                 {
                     var o = Util.GetPropertyByPath(ObjectManager.Instance, fromBuffer.Value);
+                    if (o == null)
+                        return list;
                     var t = o.GetType();
                     if (t == Util.GetTypeBuffer("List<BaseObject>"))
                     {

@@ -127,6 +127,8 @@ namespace QuameLor {
 			if(!string.IsNullOrEmpty(fromBuffer.Key)) {
 				if(fromBuffer.Key == "ObjectManager") {
 					var pobj = Dranonor.Util.GetPropertyByPath(Dranonor.ObjectManager.Instance, fromBuffer.Value);
+					if(pobj == null)
+						return ret;
 					var pt = pobj.GetType();
 					if(pt == Util.GetTypeBuffer("List<BaseObject>")) {
 						var boList = pobj as List<BaseObject>;
