@@ -822,7 +822,7 @@ namespace Dranonor
         }
         /// <summary>
         /// The requested ID is prefixed first. If that ID is already registered, a fresh one from
-        /// GenObjectID replaces it, and that generated ID is used without a prefix. The pool call
+        /// GenObjectID replaces it, and that generated ID is prefixed the same way. The pool call
         /// takes the class ID from GetClsIdByType, so an unknown class name requests -1 from the
         /// pool.
         /// </summary>
@@ -831,7 +831,7 @@ namespace Dranonor
             id = AddPrefixToID(id);
             if (this.ContainObject(id))
             {
-                id = this.GenObjectID();
+                id = AddPrefixToID(this.GenObjectID());
             }
            
             BaseObject bo = ObjectPoolManager.Instance.GetObject(ObjectFactory.GetClsIdByType(cls));
@@ -898,7 +898,7 @@ namespace Dranonor
             id = AddPrefixToID(id);
             if (this.ContainObject(id))
             {
-                id = this.GenObjectID();
+                id = AddPrefixToID(this.GenObjectID());
             }
             BaseObject bo = ObjectPoolManager.Instance.GetObject(clsId);
             if (bo == null)
@@ -930,7 +930,7 @@ namespace Dranonor
             id = AddPrefixToID(id);
             if (ContainObject(id))
             {
-                id = GenObjectID();
+                id = AddPrefixToID(GenObjectID());
             }
             T bo = ObjectPoolManager.Instance.GetObject<T>();
             if (bo == null)
@@ -961,7 +961,7 @@ namespace Dranonor
             id = AddPrefixToID(id);
             if (this.ContainObject(id))
             {
-                id = this.GenObjectID();
+                id = AddPrefixToID(this.GenObjectID());
             }
             // The given object is deactivated before AddComponent, because Unity defers Awake of a
             // component added to an inactive GameObject until the object is activated again. ID,
@@ -1009,8 +1009,8 @@ namespace Dranonor
             if (this.OnDestroyObject != null)
             {
                 this.OnDestroyObject(baseObj);
-                this.RemoveFromAllGroup(baseObj);
             }
+            this.RemoveFromAllGroup(baseObj);
             if (enableFireEvent)
             {
                 EventManager.Instance.FireEvent(baseObj, EventType.DestroyObject, new EventParamsDestroyObject(baseObj));
