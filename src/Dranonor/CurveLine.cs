@@ -1482,17 +1482,13 @@ namespace Dranonor
         {
             get
             {
-                // The cached script array is reused whenever its length matches the point count.
-                // Replacing a point without changing the count keeps the old wrappers.
+                // The cached script array is reused whenever its length matches the point count,
+                // and its entries are refilled.
                 if(pointArrayJurIns == null 
                     || pointArrayJurIns.Length != Points.Count)
                 {
                     //重新生成
                     pointArrayJurIns = JSManager.Instance.engine.Array.Construct();
-                }
-                else if (pointArrayJurIns.Length == Points.Count)
-                {
-                    return pointArrayJurIns;
                 }
                 for(uint i = 0; i < Points.Count; ++i)
                 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using LitJson;
 using Jurassic.Library;
 
@@ -273,7 +274,7 @@ namespace Dranonor
             jsonWriter.Write(mSectionType.ToString());
 
             jsonWriter.WritePropertyName("rds");
-            jsonWriter.Write(mSectionRadius.ToString());
+            jsonWriter.Write(mSectionRadius.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -291,7 +292,7 @@ namespace Dranonor
 
             if (jsonData.ContainsKey("rds"))
             {
-                mSectionRadius = float.Parse(jsonData["rds"].ToString());
+                mSectionRadius = float.Parse(jsonData["rds"].ToString(), CultureInfo.InvariantCulture);
             }
         }
 
@@ -304,11 +305,9 @@ namespace Dranonor
             get 
             { 
                 // A new array is built only when the point count differs. With an equal count the
-                // cached array is returned as is.
+                // cached array is reused and its entries are refilled.
                 if (pointArrayJurIns == null || pointArrayJurIns.Length != PipePoints.Count)
                     pointArrayJurIns = JSManager.Instance.engine.Array.Construct();
-                else if (pointArrayJurIns.Length == PipePoints.Count)
-                    return pointArrayJurIns;
                 
                 for (uint i = 0; i < PipePoints.Count; i++)
                 {
