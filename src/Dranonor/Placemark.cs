@@ -303,7 +303,7 @@ namespace Dranonor {
                 }
                 // Once the parent GameObject has been destroyed, Unity's overloaded equality makes
                 // it compare equal to null, and the label asks the manager to remove it by id.
-                if (null == parentGameObject && existParentOrHostOb) {
+                if (null == parentGameObject && existParentOrHostOb && !ReferenceEquals(parentGameObject, null)) {
                     PlacemarkManager.Instance.DestroyPlacemark(placemarkId);
                     UnityEngine.Debug.Log("DestroyPlacemar [" + placemarkId + "]");
                 }
@@ -339,8 +339,8 @@ namespace Dranonor {
                 if (trackType == TrackType.NONE) {
 
                 } else if (trackType == TrackType.POINT) {// 跟踪相机的位置
-                    Vector3 dir = targetPos - this.transform.position;
-                    Vector3 powin = -dir;
+                    Vector3 dir = targetPos - placemarkRoot.transform.position;
+                    Vector3 powin = placemarkRoot.transform.position - dir;
                     placemarkRoot.transform.LookAt(powin);
 
                 } else if (trackType == TrackType.POINT_PARALLEL) { // 跟踪相机的位置，并且保持与相机平行
@@ -362,7 +362,7 @@ namespace Dranonor {
                     placemarkRoot.transform.LookAt(dir - goTarget.transform.position);
                 } else if (trackType == TrackType.AXIS_PARALLEL) { // 跟踪相机的轴，并且保持与相机平行
                     // For AXIS_PARALLEL, the component along the chosen axis is zeroed.
-                    Vector3 dir = placemarkRoot.transform.position + goTarget.transform.rotation * Vector3.forward;
+                    Vector3 dir = goTarget.transform.rotation * Vector3.forward;
                     if (axis == Vector3.up) {
                         dir.y = 0;
                     } else if (axis == Vector3.right) {
