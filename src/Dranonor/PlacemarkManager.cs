@@ -265,7 +265,7 @@ namespace Dranonor
                 else
                 {
                     // lastPickPlacemarkName is cleared here, so leave fires only once per exit.
-                    if (lastPickPlacemarkName != string.Empty && lastPickPlacemarkName == PickPlacemarkName)
+                    if (lastPickPlacemarkName != string.Empty && lastPickPlacemarkName == plamark.PlacemarkId)
                     {
                         lastPickPlacemarkName = string.Empty;
                         EventManager.Instance.FireEvent(plamark, EventType.OnMouseLeavePlacemark, new EventPlacemarkOnMouseLeave(plamark));
