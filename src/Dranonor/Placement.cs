@@ -661,6 +661,7 @@ namespace Dranonor
 
 			if (regBundleCallback) {
 				bundleObj.RemoveCallback(new BundleObj.CallbackDelegate(BundleCallback));
+				regBundleCallback = false;
 			}
 
 			if (monitorData != null) {
@@ -709,7 +710,9 @@ namespace Dranonor
 			if (state == BundleState.Error) {
 				Color c = Color.red;
 				c.a = 0.15f + prog * 0.75f;
-				dumpMaterial.color = c;
+				if (dumpMaterial) {
+					dumpMaterial.color = c;
+				}
 			}
 		}
 
@@ -1078,9 +1081,9 @@ namespace Dranonor
 			jsonWriter.WritePropertyName("pos");
 			jsonWriter.Write(StringConverter.ToString(transform.localPosition));
 			
-			// rot is written only when the world rotation is not identity. LoadJson leaves initRot
+			// rot is written only when the local rotation is not identity. LoadJson leaves initRot
 			// unchanged when rot is absent, and likewise for scl.
-			if (!transform.rotation.Equals(Quaternion.identity))
+			if (!transform.localRotation.Equals(Quaternion.identity))
 			{
 				jsonWriter.WritePropertyName("rot");
 				jsonWriter.Write(StringConverter.ToString(transform.localRotation));
