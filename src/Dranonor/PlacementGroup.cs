@@ -1316,7 +1316,7 @@ namespace Dranonor
 
                 this._name = jsonData["name"].ToString();
 
-                if (jsonData.ContainsKey("desc"))
+                if (jsonData.ContainsKey("desc") && jsonData["desc"] != null)
                 {
                     this._desc = jsonData["desc"].ToString();
                 }
