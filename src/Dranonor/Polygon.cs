@@ -377,6 +377,7 @@ namespace Dranonor
 			}
 			else
 			{
+                m.Clear( );
                 m.vertices = vertices;
                 m.normals = normals;
                 m.uv = uvs;
@@ -959,7 +960,7 @@ namespace Dranonor
 
 		/// <summary>
 		/// Registers with the floor plan and sits at the origin of its polygon root. A parent that
-		/// is not a FloorPlan gives null here.
+		/// is not a FloorPlan is left alone.
 		/// </summary>
 		protected override void NotifyParentChanged()
 		{
@@ -968,6 +969,10 @@ namespace Dranonor
 				return;
 			}
 			FloorPlan fp = ParentObject as FloorPlan;
+			if (fp == null)
+			{
+				return;
+			}
 			fp.polygonList.Add(this);
 			transform.parent = fp.polygonRoot;
 			transform.localPosition = Vector3.zero;
@@ -1219,7 +1224,7 @@ namespace Dranonor
 			}
 
 			// ClsID 2 is treated as a FloorPlan parent, whose polygon list must drop this entry.
-			if (ParentObject.ClsID == 2)
+			if (ParentObject != null && ParentObject.ClsID == 2)
 			{
 				FloorPlan fp = ParentObject as FloorPlan;
 				fp.polygonList.Remove( this );
