@@ -10,6 +10,7 @@ namespace Dranonor
         private Vector3 pos;
         private Vector3 scl;
         private PosPoint posPoint;
+        private FloorPlan floor;
         private int idx = -1;
 
         /// <summary>
@@ -23,6 +24,7 @@ namespace Dranonor
             this.name = name;
             pos = p;
             scl = s;
+            this.floor = floor;
         }
 
         public PosPoint GetResult()
@@ -32,7 +34,7 @@ namespace Dranonor
 
         public override void Execute()
         {
-            posPoint = ObjectManager.Instance.CreateObject<PosPoint>(id, FloorPlan.current);
+            posPoint = ObjectManager.Instance.CreateObject<PosPoint>(id, floor);
             posPoint.BuildByParam(name, pos, scl);
 
             // The updateFunc codes are 0 when added, 1 when removed, 2 when moved and 3 when
@@ -173,7 +175,8 @@ namespace Dranonor
         {
             // The object is recreated with the same id, so other commands holding that id keep
             // working. RestoreMemento must come before Build so the restored pos and scl are used.
-            BaseObject obj = ObjectManager.Instance.CreateObject(id, FloorPlan.current, mem.MementoType());
+            FloorPlan parent = inFloor ? ObjectManager.Instance.FindObject<FloorPlan>(floorId) : FloorPlan.current;
+            BaseObject obj = ObjectManager.Instance.CreateObject(id, parent, mem.MementoType());
             obj.RestoreMemento(mem);
             obj.Build();
             PosPoint pp = obj as PosPoint;
