@@ -32,21 +32,22 @@ namespace Dranonor
             if (d < threshold)
 			{
                 // Pick Range
+                float margin = Mathf.Sqrt(threshold);
                 float minX = Mathf.Min(start.x, end.x);
-                // Bounds have no margin. Along an axis where start and end match, any offset in
-                // pos fails.
+                // Bounds are widened by the threshold distance, so an offset along an axis where
+                // start and end match is still accepted.
                 float maxX = Mathf.Max(start.x, end.x);
-                if (pos.x < minX || pos.x > maxX)
+                if (pos.x < minX - margin || pos.x > maxX + margin)
                     return false;
 
                 float minY = Mathf.Min(start.y, end.y);
                 float maxY = Mathf.Max(start.y, end.y);
-                if (pos.y < minY || pos.y > maxY)
+                if (pos.y < minY - margin || pos.y > maxY + margin)
                     return false;
 
                 float minZ = Mathf.Min(start.z, end.z);
                 float maxZ = Mathf.Max(start.z, end.z);
-                if (pos.z < minZ || pos.z > maxZ)
+                if (pos.z < minZ - margin || pos.z > maxZ + margin)
                     return false;
 
                 return true;

@@ -409,22 +409,23 @@ public class WayEdge {
 		var dis = Vector3.Cross(pos - sPos, pos - ePos).sqrMagnitude / (ePos - sPos).sqrMagnitude;
 		if (dis < 0.1f) {
 			// The box checks keep the hit between the endpoints rather than anywhere on the
-			// extended line.
+			// extended line, widened by the threshold distance.
+			var margin = Mathf.Sqrt(0.1f);
 			var MinX = Mathf.Min(sPos.x, ePos.x);
 			var MaxX = Mathf.Max(sPos.x, ePos.x);
-			if (pos.x < MinX || pos.x > MaxX) {
+			if (pos.x < MinX - margin || pos.x > MaxX + margin) {
 				return false;
 			}
 
 			var MinY = Mathf.Min(sPos.y, ePos.y);
 			var MaxY = Mathf.Max(sPos.y, ePos.y);
-			if (pos.y < MinY || pos.y > MaxY) {
+			if (pos.y < MinY - margin || pos.y > MaxY + margin) {
 				return false;
 			}
 
 			var MinZ = Mathf.Min(sPos.z, ePos.z);
 			var MaxZ = Mathf.Max(sPos.z, ePos.z);
-			if (pos.z < MinZ || pos.z > MaxZ) {
+			if (pos.z < MinZ - margin || pos.z > MaxZ + margin) {
 				return false;
 			}
 			return true;
