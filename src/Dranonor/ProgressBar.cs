@@ -66,6 +66,10 @@ namespace Dranonor
 
         public void Hide()
         {
+            if (canvasRenderers == null)
+            {
+                canvasRenderers = GetComponentsInChildren<CanvasRenderer>();
+            }
             StartCoroutine(DelayHide());
         }
 
