@@ -741,7 +741,7 @@ namespace Dranonor
             string tttid = (uid as string).Trim();
             if (string.IsNullOrEmpty(tttid))
             {
-                if (target.UserID != tttid)
+                if (target.GetRoom().UserID != tttid)
                 {
                     CommandManager.Instance.Execute(
                         new CmdChangeUserID(target.GetRoom(), string.Empty));
@@ -751,7 +751,7 @@ namespace Dranonor
             BaseObject obj = UserObjectManager.Instance.FindObject(tttid);
             if (obj == null)
             {
-                if (target.UserID != tttid)
+                if (target.GetRoom().UserID != tttid)
                 {
                     CommandManager.Instance.Execute(
                         new CmdChangeUserID(target.GetRoom(), tttid));
@@ -760,7 +760,7 @@ namespace Dranonor
             }
             else
             {
-                if (obj != target)
+                if (obj != target.GetRoom())
                 {
                     if (InfoPushPanel.Instance != null)
                     {
