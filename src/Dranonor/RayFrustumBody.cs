@@ -142,6 +142,7 @@ namespace Dranonor
             {
                 rayPoints = new Vector3[rayCount + 1];
                 rayRates = new float[rayCount + 1];
+                laser.Resize(rayCount + 1);
             }
 
             // ray相交处理
@@ -195,7 +196,7 @@ namespace Dranonor
 
             //! --- 即时更新
             // laser射线
-            if (showLaser)
+            if (showLaser && rayPoints != null)
             {
                 for (int i = 0; i < rayPoints.Length; i++)
                 {
@@ -424,6 +425,7 @@ namespace Dranonor
             {
                 outPoints = new Vector3[4, rayCount + 1];
                 outRates = new float[4, rayCount + 1];
+                outline.Resize(rayCount * 4 + 1);
             }
 
             Vector3[] pts = new Vector3[5];

@@ -60,6 +60,13 @@ namespace Vectrosity
 
         public Material material { get; set; }
 
+        /// <summary>Cuts or pads (with zero points) the line's points to the given count.</summary>
+        public void Resize(int newCount)
+        {
+            if (points.Count > newCount) points.RemoveRange(newCount, points.Count - newCount);
+            while (points.Count < newCount) points.Add(Vector3.zero);
+        }
+
         public bool active { get; set; }
 
         /// <summary>Takes the current points as drawn, in world space.</summary>
