@@ -68,13 +68,14 @@ namespace Dranonor
             float x = ToFloat(data[0]);
             float z = ToFloat(data[1]);
             Vector3 floorPlanPos = FloorPlan.current.transform.position;
-            Core_WallCorner corner = FindCorner(x, z);
+            Core_WallCorner corner = FindCorner(x, -z);
             if (corner == null)
             {
                 corner = new Core_WallCorner(null);
                 Vector3 pos = new Vector3(x, 0, -z);
                 corner.LocalPosition = pos;
                 corner.Position = pos + floorPlanPos;
+                corners.Add(corner);
             }
             return corner;
         }
