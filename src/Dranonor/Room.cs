@@ -100,8 +100,9 @@ namespace Dranonor
         {
             get
             {
-                // The first fill covers a room that never moved from its starting position, where
-                // the move check below would not fire.
+                surroundPoints.Clear();
+                // The list is refilled on every read, so a changed outline is picked up even when
+                // the room has not moved.
                 if (surroundPoints.Count == 0)
                 {
                     Vector3 curPos = transform.position;
@@ -524,6 +525,7 @@ namespace Dranonor
                     // The outline is turned in place by the pending angle around the up axis.
                     Quaternion deltaRot = Quaternion.AngleAxis(deltaRotY, Vector3.up);
                     room_algorithm_data.ApplyRot(deltaRot);
+                    deltaRotY = 0;
                 }
                 #endregion
 
@@ -1055,7 +1057,7 @@ namespace Dranonor
         }
 
         /// <summary>
-        /// Written keys are the ones LoadJson reads: pos, rot, points, build, outIdx, floor,
+        /// Written keys are the ones LoadJson reads: pos, rot, points, build, outIdx, inIdx, floor,
         /// ceiling, hceiling, roof and camInfo. "build" is written only when false, since loading
         /// starts from true.
         /// </summary>
@@ -1094,6 +1096,23 @@ namespace Dranonor
                 for (int i = 0; i < room_algorithm_data.outside_poly_index.Count; i++)
                 {
                     jsonWriter.Write(room_algorithm_data.outside_poly_index[i]);
+                }
+                jsonWriter.WriteArrayEnd();
+            }
+
+            if (room_algorithm_data.inside_poly_list_index != null)
+            {
+                jsonWriter.WritePropertyName("inIdx");
+                jsonWriter.WriteArrayStart();
+                for (int i = 0; i < room_algorithm_data.inside_poly_list_index.Count; i++)
+                {
+                    List<int> oneRoomIndex = room_algorithm_data.inside_poly_list_index[i];
+                    jsonWriter.WriteArrayStart();
+                    for (int j = 0; j < oneRoomIndex.Count; j++)
+                    {
+                        jsonWriter.Write(oneRoomIndex[j]);
+                    }
+                    jsonWriter.WriteArrayEnd();
                 }
                 jsonWriter.WriteArrayEnd();
             }
