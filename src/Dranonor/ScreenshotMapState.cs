@@ -159,15 +159,17 @@ namespace Dranonor
         // Captures are taken in the 2D view.
         Switch3DPanel.Instance.Toggle3D = false;
         yield return new WaitForEndOfFrame();
-        // Here bo is expected to be a floor plan. Its dump plane and the floor below's reference
+        // When bo is a floor plan, its dump plane and the floor below's reference
         // display are hidden so they stay out of the image.
         if(Building.current)
         {
           var fp = bo as GallaTo.FloorPlan;
+          if(fp != null) {
           fp.DumpPlane.SetActive(false);
           var belowPlan = Building.current.FindPrevPlan(fp) as GallaTo.FloorPlan;
           if(belowPlan != null) {
           belowPlan.EnableReferenceMode = false;
+          }
           }
           // Centre reference: the building position for floors, the world position for the world
           // image. Update turns it into image pixels.
@@ -254,10 +256,13 @@ namespace Dranonor
             form.AddField(sd.id, sd.image);
           }
         }
-        // Closes the last building's floors and building, then buildings, the world entry and the
-        // root. This matches the opens only when there is at least one building.
-        SaveJson.WriteObjectEnd();
-        SaveJson.WriteObjectEnd();
+        // Closes the last building's floors and building when there is one, then buildings, the
+        // world entry and the root.
+        if(curBuildingId != string.Empty)
+        {
+          SaveJson.WriteObjectEnd();
+          SaveJson.WriteObjectEnd();
+        }
         SaveJson.WriteObjectEnd();
         SaveJson.WriteObjectEnd();
         SaveJson.WriteObjectEnd();
