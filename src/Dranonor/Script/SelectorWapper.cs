@@ -44,9 +44,11 @@ namespace Dranonor.Script
         {
             get
             {
-                for (uint i = 0; (long)i < World.current.buildingList[0].planList.Count; ++i)
+                var planList = World.current.buildingList[0].planList;
+                objectList.Length = (uint)planList.Count;
+                for (uint i = 0; (long)i < planList.Count; ++i)
                 {
-                    objectList.SetPropertyValue(i, new ClrInstanceWrapper(e, World.current.buildingList[0].planList[(int)i]), false);
+                    objectList.SetPropertyValue(i, new ClrInstanceWrapper(e, planList[(int)i]), false);
                 }
                 return objectList;
             }
