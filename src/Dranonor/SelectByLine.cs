@@ -8,6 +8,7 @@ namespace Dranonor {
         private static Vector3[] path;
         private static GameObject wireObjA;
         private static GameObject wireObjB;
+        private static Perfab_Line[] cubeLines;
         public static SelectByLine Instance { get; private set; }
 
         /// <summary>
@@ -33,10 +34,18 @@ namespace Dranonor {
 
             // Twelve edges from six polylines: the top and bottom loops each close back on their
             // first vertex, and four two-point lines join matching top and bottom corners.
+            if (cubeLines != null)
+            {
+                foreach (var old in cubeLines)
+                {
+                    if (old != null) GameObject.Destroy(old.gameObject);
+                }
+            }
             Perfab_Line[] lines = new Perfab_Line[6];
+            cubeLines = lines;
             for (int i = 0; i < lines.Length; i++)
             {
-                // Every call creates six new GameObjects and none are kept or destroyed here.
+                // Every call creates six new GameObjects; those from the previous call are destroyed above.
                 GameObject squareObj = new GameObject();
                 lines[i] = squareObj.AddComponent<Perfab_Line>();
                 lines[i].SetColor(Color.green);
