@@ -272,13 +272,14 @@ namespace Dranonor
                 for (int i = 0; i < player["snapshotData"].Count; i++)
                 {
                     JsonData obj = player["snapshotData"][i];
-                    if (obj.ContainsKey("OrbitCamera"))
+                    if (obj.ContainsKey("OrbitCamera") && !player.ContainsKey("isFlyTimeAdded"))
                     {
                         obj["OrbitCamera"] = obj["OrbitCamera"] + "," + player["camFlyTime"];
                     }
 
 
                 }   
+                player["isFlyTimeAdded"] = true;
                 SnapshotManager.Instance.Recover(player["snapshotData"]);
                 // Set after Recover so that, once recovery is reported finished, the next update
                 // enters the hold phase.
@@ -807,7 +808,7 @@ namespace Dranonor
                             }
 
                             string filepath = tempAnimList["dir"].ToString();
-                            if (tempAnimList["type"].ToString() == string.Empty)
+                            if (tempAnimList["type"].ToString() == SnapshotAnim.telnerio_AnimType_SNAPSHOT)
                             {
                                 animObj = new SnapshotAnim(name);
                             }
@@ -893,8 +894,8 @@ namespace Dranonor
 
             if (playjson.IsString)
             {
-                curPlayName = name;
-                Load(name);
+                curPlayName = (string)playjson;
+                Load((string)playjson);
             }
             else
             {
