@@ -104,6 +104,7 @@ namespace Dranonor
 			SnapshotBase module = mStepMap[name];
 			if(module != null)
 			{
+				mStepMap.Remove(name);
 				List<SnapshotBase> tmpList = mStepList[module.insertIndex];
 				for(int i = 0 ; i < tmpList.Count ; i++)
 				{
@@ -208,7 +209,7 @@ namespace Dranonor
 				var keys          = stepData.Inst_Object;
 				foreach( KeyValuePair<string,JsonData> key in keys)
 				{
-					if(mStepMap[key.Key] == module)
+					if(mStepMap.ContainsKey(key.Key) && mStepMap[key.Key] == module)
 					{
 						return stepData[key.Key];
 					}
@@ -269,7 +270,7 @@ namespace Dranonor
 					}
 					else
 					{
-						isOk = true ;
+						continue;
 					}
 				} 
 				if(isOk)
