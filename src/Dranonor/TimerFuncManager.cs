@@ -74,9 +74,17 @@ namespace Dranonor
             for (int i = 0; i < tempName.Count; i++)
             {
                 string key = tempName[i];
+                if (!_configLib.ContainsKey(key))
+                {
+                    continue;
+                }
                 if (_timerLib[key].jumpTime(_timeLib[key]))
                 {
                     _configLib[key]();
+                    if (!_configLib.ContainsKey(key))
+                    {
+                        continue;
+                    }
                     // Restarted after the callback, so a looping timer's next interval counts from
                     // now.
                     _timerLib[key].reset();
