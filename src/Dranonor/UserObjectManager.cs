@@ -124,6 +124,15 @@ namespace Dranonor
                     objectList.Remove(baseObj);
                 }
             }
+
+            for (int i = objectList.Count - 1; i >= 0; --i)
+            {
+                if (objectList[i].UserID == baseObj.UserID)
+                {
+                    objectDict[baseObj.UserID] = objectList[i];
+                    break;
+                }
+            }
         }
 
         public void OnDestroyObject(BaseObject bo)
