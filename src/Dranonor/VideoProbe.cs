@@ -972,6 +972,7 @@ namespace Dranonor
 				aspect = vp.aspect;
 				fieldOfView = vp.fieldOfView;
 				viewLength = vp.viewLength;
+				pitch = vp.pitch;
 				url = vp.URL;
 			}
 
@@ -1015,6 +1016,7 @@ namespace Dranonor
 				vp.aspect = aspect;
 				vp.fieldOfView = fieldOfView;
 				vp.viewLength = viewLength;
+				vp.Pitch = pitch;
 				vp.URL = this.url;
 			}
 		}
