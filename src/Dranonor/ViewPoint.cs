@@ -81,6 +81,8 @@ public class ViewPointBase
 		img.Apply();
 		Camera.main.targetTexture = null;
 		RenderTexture.active = null;
+		rt.Release();
+		UnityEngine.Object.Destroy(rt);
 		
 		Camera.main.rect = oldRect;
 		
