@@ -53,7 +53,7 @@ namespace Dranonor {
         /// </summary>
         public string GetAnimName() {
             if (Language.language == "cn") {
-                System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("动画\\d");
+                System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("^动画\\d+$");
                 int maxIdx = 0;
                 for (int i = 0; i < animList.Count; ++i) {
                     ViewPointAnim anim = animList[i];
@@ -67,7 +67,7 @@ namespace Dranonor {
                 maxIdx = maxIdx + 1;
                 return "动画" + maxIdx.ToString();     
             } else {
-                System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("Anim\\d");
+                System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("^Anim\\d+$");
                 int maxIdx = 0;
                 for (int i = 0; i < animList.Count; ++i) {
                     ViewPointAnim anim = animList[i];
@@ -303,7 +303,7 @@ namespace Dranonor {
 
         public void LoadAnimKey(ViewPointAnim vpAnim, bool loadImage) {
             // Setting 1 before the request makes repeat calls during the load do nothing. The
-            // error path also sets 0, so no later call retries.
+            // error path resets it to -1, so a later call retries.
             if(vpAnim.loadState == -1) {
                 vpAnim.loadState = 1;
                 ViewPointWebServer.Instance.LoadJson(vpAnim.dir,
@@ -312,7 +312,7 @@ namespace Dranonor {
                     ParseKeyJsonString(vpAnim, jsonStr, loadImage);
                     vpAnim.loadState = 0;
                 }, (string error) => {
-                    vpAnim.loadState = 0;
+                    vpAnim.loadState = -1;
                     Debug.LogError("________视点动画系统：载入 key Json出错：" + error);
                 });
             }           
@@ -325,6 +325,7 @@ namespace Dranonor {
                 return;
             }
 
+            vpAnim.keys.Clear();
             // Dictionary.Add throws if a key's imgURL is null or is shared by another key.
             Dictionary<string, ViewPointKey> imageDict = new Dictionary<string, ViewPointKey>();
             for (int i = 0; i < jsonRoot.Count; ++i) {
@@ -337,6 +338,8 @@ namespace Dranonor {
             if(loadImage) {
                 if (imageDict.Count > 0) {
                     LoadKeyImage(vpAnim, imageDict.GetEnumerator());
+                } else if (OnAnimKeyComplete != null) {
+                    OnAnimKeyComplete(vpAnim);
                 }
             } else {
                 if (OnAnimKeyComplete != null) {
