@@ -165,9 +165,11 @@ namespace Dranonor
             int num = viewCount - viewList.Count;
             if (num > 0)
             {
-                for (int i = viewList.Count; i < viewCount; i++)
+                for (int i = viewCount - 1; i >= viewList.Count; i--)
                 {
-                    DestroyObject(itemTrans.GetChild(i).gameObject);
+                    GameObject old = itemTrans.GetChild(i).gameObject;
+                    old.transform.SetParent(null);
+                    DestroyObject(old);
                 }
             }
             else if (num < 0)
@@ -184,9 +186,11 @@ namespace Dranonor
             num = animCount - animList.Count;
             if (num > 0)
             {
-                for (int i = animList.Count; i < animCount; i++)
+                for (int i = animCount - 1; i >= animList.Count; i--)
                 {
-                    DestroyObject(itemTrans.GetChild(viewCount + i).gameObject);
+                    GameObject old = itemTrans.GetChild(viewCount + i).gameObject;
+                    old.transform.SetParent(null);
+                    DestroyObject(old);
                 }
             }
             else if (num < 0)
