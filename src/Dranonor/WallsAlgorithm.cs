@@ -131,9 +131,9 @@ namespace Dranonor
                 }
                 if (IsWallsIntersect(wallA, wallB))
                 {
-                    // This is the same parallel test that throws in CalWallsIntersectPos, so
-                    // parallel pairs are skipped here and never reach that throw.
-                    if (!Mathf.Abs(Vector3.Dot(wallA.GetDirection(), wallB.GetDirection())).Equals(1))
+                    // This is an approximate form of the parallel test that throws in
+                    // CalWallsIntersectPos, so parallel pairs are skipped here and never reach that throw.
+                    if (!Mathf.Approximately(Mathf.Abs(Vector3.Dot(wallA.GetDirection(), wallB.GetDirection())), 1f))
                     {
                         List<Vector3> interectPoints = CalWallsIntersectPos(wallA, wallB);
                         for (int i = 0; i < interectPoints.Count; i++)
@@ -450,7 +450,7 @@ namespace Dranonor
             }
 
             int lastIndex = newCornerList.Count-1;
-            if (newCornerList[lastIndex].Equals(wall.StartCorner) || newCornerList[lastIndex].Equals(wall.EndCorner))
+            if (lastIndex > 1 && (newCornerList[lastIndex].Equals(wall.StartCorner) || newCornerList[lastIndex].Equals(wall.EndCorner)))
             {
                 Wall tmpWall = GetWallByCorners(newCornerList[lastIndex], newCornerList[lastIndex - 1], overlapWalls);
                 if (tmpWall == null)
