@@ -112,7 +112,7 @@ namespace Dranonor
             }
 
             // Ties and an unreachable lastWP both go to nextWP.
-            if (0 <= lastToDestDistance && lastToDestDistance < nextToDestDistance)
+            if (0 <= lastToDestDistance && (nextToDestDistance < 0 || lastToDestDistance < nextToDestDistance))
             {
                 startIdx = lastIdx;
                 idxList.Add(nextIdx);
