@@ -62,6 +62,7 @@ namespace Dranonor
             }
             last_index = 0;
             finish_move = false;
+            changeDirection();
         }
 
         public void setDestWayPoint(WayPoint anchor)
