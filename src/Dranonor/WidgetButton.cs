@@ -139,7 +139,7 @@ namespace Dranonor
                     {
                         Texture2D tex = null;
                         string imgUrl = stringSplit[1];
-                        if (0 > imgUrl.IndexOf("http://"))
+                        if (0 > imgUrl.IndexOf("http://") && 0 > imgUrl.IndexOf("https://"))
                         {
                             imgUrl = BaseApp.Instance.hostUrl + "/" + imgUrl;
                         }
