@@ -66,7 +66,7 @@ namespace Dranonor
                 {
                     Texture2D tex = null;
                     imgUrl = stringSplit[1];
-                    if (-1 == imgUrl.IndexOf("http://"))
+                    if (-1 == imgUrl.IndexOf("http://") && -1 == imgUrl.IndexOf("https://"))
                     {
                         imgUrl = BaseApp.Instance.hostUrl + "/" + imgUrl;
                     }
@@ -83,7 +83,10 @@ namespace Dranonor
 
                         tex = www.texture;
 
-                        PlacemarkManager.Instance.SetBufferTexture(imgUrl, tex);
+                        if (string.IsNullOrEmpty(www.error))
+                        {
+                            PlacemarkManager.Instance.SetBufferTexture(imgUrl, tex);
+                        }
                     }
 
                     sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height),new Vector2(0.5f, 0.5f));
@@ -130,7 +133,10 @@ namespace Dranonor
 
                     tex = www.texture;
 
-                    PlacemarkManager.Instance.SetBufferTexture(imgUrl, tex);
+                    if (string.IsNullOrEmpty(www.error))
+                    {
+                        PlacemarkManager.Instance.SetBufferTexture(imgUrl, tex);
+                    }
                 }
 
                 sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
