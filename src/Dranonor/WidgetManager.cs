@@ -107,7 +107,8 @@ namespace Dranonor
             // Requires an "image" entry in jsonData; the sprite is loaded from that Resources
             // path.
             Sprite sprite = Resources.Load<Sprite>(jsonData["image"].ToString());
-            JsonToUGUI.CreateImage(name, sprite, jsonData, parent);
+            WidgetImage image = JsonToUGUI.CreateImage(name, sprite, jsonData, parent);
+            WidgetImageDict.Add(parent.name, image);
             yield return null;
         }
         /// <summary>
