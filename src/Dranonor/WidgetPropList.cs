@@ -52,7 +52,7 @@ namespace Dranonor
 			foreach (KeyValuePair<string,LitJson.JsonData> item in infoObject.Inst_Object) {
 				
 				string key = item.Key;
-				string value = item.Value.ToString ();
+				string value = item.Value.IsObject ? item.Value.ToJson () : item.Value.ToString ();
 				
 				values.Add (key);
 				values.Add (value);
