@@ -44,7 +44,10 @@ public class FloorSplitModifer:MonoBehaviour
     /// </summary>
     void OnExecuteAnimComplete()
     {
-        this.Restore();
+        foreach (var item in targetPosDic)
+        {
+            item.Key.transform.position = item.Value;
+        }
         if (autoRemove)
         {
             Destroy(this);
