@@ -83,8 +83,8 @@ namespace GLTFExport.Json
         }
 
         /// <summary>
-        /// base.AddChild runs for every child first. Only corners, the two wall kinds, rooms,
-        /// placements and groups are also kept in typed lists here. Both wall kinds share one list,
+        /// base.AddChild runs for every child first. Corners, the two wall kinds, rooms, placements,
+        /// groups, video probes, routes and the line kinds are also kept in typed lists here. Both wall kinds share one list,
         /// so SaveJson writes them together in arrival order.
         /// </summary>
         public override void AddChild(BaseObject child)
@@ -114,6 +114,34 @@ namespace GLTFExport.Json
             else if (child.CLS_ID == CLSID.PLACE_GROUP)
             {
                 groups.Add(child as PlacementGroup);
+            }
+            else if (child.CLS_ID == CLSID.VIDEO_PROBE)
+            {
+                videoProbes.Add(child as VideoProbe);
+            }
+            else if (child.CLS_ID == CLSID.ROUTE)
+            {
+                routes.Add(child as Route);
+            }
+            else if (child.CLS_ID == CLSID.PIPE_LINE)
+            {
+                pipeLines.Add(child as PipeLine);
+            }
+            else if (child.CLS_ID == CLSID.CURVE_LINE)
+            {
+                curveLines.Add(child as CurveLine);
+            }
+            else if (child.CLS_ID == CLSID.ARROW_LINE)
+            {
+                arrowLines.Add(child as ArrowLine);
+            }
+            else if (child.CLS_ID == CLSID.ARROW_DATA_LINE)
+            {
+                arrowDataLines.Add(child as ArrowDataLine);
+            }
+            else if (child.CLS_ID == CLSID.LEAK_WATER_LINE)
+            {
+                leakWaterLines.Add(child as LeakWaterLine);
             }
         }
 

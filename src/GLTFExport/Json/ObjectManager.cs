@@ -120,7 +120,6 @@ namespace GLTFExport.Json
         }
 
         /// <summary>
-        /// The line, route and leak-water class ids have no case here and become plain BaseObject.
         /// ID, class id and parent are set, and AddChild runs, before registration. A duplicate ID
         /// therefore throws after the object is already attached to its parent.
         /// </summary>
@@ -171,6 +170,24 @@ namespace GLTFExport.Json
                     break;
                 case CLSID.PREFAB_WALL:
                     baseObject = new PrefabWall();
+                    break;
+                case CLSID.ARROW_DATA_LINE:
+                    baseObject = new ArrowDataLine();
+                    break;
+                case CLSID.ARROW_LINE:
+                    baseObject = new ArrowLine();
+                    break;
+                case CLSID.PIPE_LINE:
+                    baseObject = new PipeLine();
+                    break;
+                case CLSID.CURVE_LINE:
+                    baseObject = new CurveLine();
+                    break;
+                case CLSID.ROUTE:
+                    baseObject = new Route();
+                    break;
+                case CLSID.LEAK_WATER_LINE:
+                    baseObject = new LeakWaterLine();
                     break;
                 default:
                     baseObject = new BaseObject();
