@@ -3,6 +3,7 @@ using LitJson;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using Dranonor;
 
 namespace GLTFExport.Json
@@ -73,7 +74,7 @@ namespace GLTFExport.Json
                             // Expects four space-separated floats in r g b a order; for example "1
                             // 0.5 0 1" gives r=1, g=0.5, b=0, a=1.
                             string[] rgba = useData[2].ToString().Split(' ');
-                            color = new Color(float.Parse(rgba[0]), float.Parse(rgba[1]), float.Parse(rgba[2]), float.Parse(rgba[3]));
+                            color = new Color(float.Parse(rgba[0], CultureInfo.InvariantCulture), float.Parse(rgba[1], CultureInfo.InvariantCulture), float.Parse(rgba[2], CultureInfo.InvariantCulture), float.Parse(rgba[3], CultureInfo.InvariantCulture));
                             if (!colorDic.ContainsKey(i))
                             {
                                 colorDic.Add(i, color);
