@@ -72,7 +72,7 @@ namespace GLTFExport.Split
                             // The value is four space-separated floats, r g b a, e.g. "1 0.5 0 1".
                             // Fewer parts or a bad number throws out of Init.
                             string[] cs = propdata[2].ToString().Split(' ');
-                            color = new Color(float.Parse(cs[0]), float.Parse(cs[1]), float.Parse(cs[2]), float.Parse(cs[3]));
+                            color = new Color(float.Parse(cs[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(cs[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(cs[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(cs[3], System.Globalization.CultureInfo.InvariantCulture));
                             if (!colorDic.ContainsKey(i))
                             {
                                 colorDic.Add(i, color);
