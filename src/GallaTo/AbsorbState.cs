@@ -86,6 +86,10 @@ namespace GallaTo
                 srcTrans = pickTrans;
                 srcPos = pickPos;
                 srcOffset = pickOffset;
+                if (rawObj != null)
+                {
+                    Dranonor.CommandManager.Instance.Push(new Dranonor.CmdMovePositon(rawObj, rawObj.transform.position - rawPos));
+                }
                 rawObj = srcTrans.GetComponent<Dranonor.BaseObject>();
                 rawPos = rawObj.transform.position;
                 layerDict.Clear();
@@ -93,6 +97,9 @@ namespace GallaTo
                 for (int i = 0; i < cols.Length; i++)
                 {
                     layerDict.Add(cols[i], cols[i].gameObject.layer);
+                }
+                for (int i = 0; i < cols.Length; i++)
+                {
                     // The dragged object's colliders are put on Ignore Raycast so that picks reach
                     // the target beneath it. Their original layers are stored and put back on
                     // release.
