@@ -98,15 +98,15 @@ namespace GallaTo
             reDrw();
         }
 
-        void OnEnabled()
+        void OnEnable()
         {
-            lineRenderer.enabled = true;
+            if (lineRenderer != null) lineRenderer.enabled = true;
             StateManager.Instance.ChangeState(string.Empty);
             Selector.Instance.enabled = false;
         }
-        void OnDisabled()
+        void OnDisable()
         {
-            lineRenderer.enabled = false;
+            if (lineRenderer != null) lineRenderer.enabled = false;
             StateManager.Instance.ChangePrevState();
             Selector.Instance.enabled = true;
         }
