@@ -209,11 +209,20 @@ namespace GallaTo
              www = new WWW(fileName);
             Debug.Log(www.url);
             yield return www;
-            Texture2D tex = new Texture2D(www.texture.width, www.texture.height, TextureFormat.DXT1,false,false);
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Debug.Log(www.error);
+                www.Dispose();
+                yield break;
+            }
+            Texture2D downloaded = www.texture;
+            Texture2D tex = new Texture2D(downloaded.width, downloaded.height, TextureFormat.DXT1,false,false);
+            Destroy(downloaded);
             www.LoadImageIntoTexture(tex);
             SetupImage(tex);
             Iinteractable(true);
 
+            www.Dispose();
             www = null;
         }
 
