@@ -90,9 +90,9 @@ namespace GallaTo
             for (int i = 0; i < texts.Length; i++)
             {
                 string str = texts[i].input.text;
-                // Empty fields are skipped, so an earlier value under that title stays in
-                // propertyDict.
-                if (!string.IsNullOrEmpty(str))
+                // Empty fields are stored too, so a cleared field replaces an earlier value
+                // under that title in propertyDict.
+                if (str != null)
                 {
                     string name = "title" + i;
                     if (plc.propertyDict.ContainsKey(name))
