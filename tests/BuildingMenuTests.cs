@@ -67,4 +67,26 @@ public class BuildingMenuTests
         Vector3 wall = StringConverter.ParseVector3((string)corners["4"]["pos"]) - StringConverter.ParseVector3((string)corners["3"]["pos"]);
         Assert.Equal(-30f, Mathf.Atan2(wall.z, wall.x) * Mathf.Rad2Deg, 2);
     }
+
+    /// <summary>
+    /// Opening the building menu's parameter panel shows the sink of a building above the ground
+    /// as 0 and leaves the building where it is.
+    /// </summary>
+    [Fact]
+    public void OpeningTheBuildingParametersLeavesABuildingAboveTheGroundInPlace()
+    {
+        StartOnRooms();
+        BuildMenu menu = MiniMenu.Instance.GetComponentInChildren<BuildMenu>(true);
+        Dranonor.Building bd = Dranonor.ObjectManager.Instance.FindObject<Dranonor.Building>("bd1");
+        Vector3 p = bd.transform.position;
+        p.y = 3;
+        bd.transform.position = p;
+        Harness.NoErrorsWhile(() =>
+        {
+            Harness.Select("bd1");
+            Harness.Click(menu.transform.Find("menu/tgl_param").gameObject);
+        });
+        Assert.Equal("0", menu.txtS.text);
+        Assert.Equal(3f, bd.transform.position.y, 3);
+    }
 }

@@ -186,7 +186,9 @@ namespace GallaTo {
 				} else {
 					y = Mathf.Abs (y);
 				}
+				txtS.onValueChange.RemoveListener (OnChangeSnik);
 				txtS.text = y.ToString ();
+				txtS.onValueChange.AddListener (OnChangeSnik);
 			} else {
 				AcceptModify ();
 				StartCoroutine( MiniMenu.Instance.CloseMenuOnEndFrame (panelParam) );
