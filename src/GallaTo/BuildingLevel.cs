@@ -108,8 +108,8 @@ namespace GallaTo
 				inited = true;
             };
 
-			// Only re-enabled by endAct; if flying is disabled, endAct never runs and Selector and
-			// inited stay as they were.
+			// Re-enabled by endAct when the flight ends, or right away below if flying is
+			// disabled.
 			Selector.Instance.enabled = false;
             if (LevelManager.Instance.EnableFlyCamera)
             {
@@ -139,6 +139,11 @@ namespace GallaTo
                         lookAt.y + L * ratio.y, lookAt.z + L * ratio.z);
                     orbit.FlyTo(cameraPos, lookAt, 0.5f, endAct);
                 }
+            }
+            else
+            {
+                Selector.Instance.enabled = true;
+                inited = true;
             }
 
 			for (int i = 0; i < building.planList.Count; i++)
@@ -276,7 +281,7 @@ namespace GallaTo
                         bSelect = false;
                     }
                 }
-				if (pickedPlan != null)
+				if (bSelect && pickedPlan != null)
 				{
 					// Only one floor stays selected: the previous one is unselected before the new
 					// one is selected.
