@@ -89,4 +89,24 @@ public class BuildingMenuTests
         Assert.Equal("0", menu.txtS.text);
         Assert.Equal(3f, bd.transform.position.y, 3);
     }
+
+    /// <summary>
+    /// Opening the ceiling menu's parameter panel shows the tile size with two decimals and leaves
+    /// the ceiling's own value as it was.
+    /// </summary>
+    [Fact]
+    public void OpeningTheCeilingParametersKeepsTheExactTileSize()
+    {
+        StartOnRooms();
+        CeilingMenu menu = Array.Find(MiniMenu.Instance.GetComponentsInChildren<CeilingMenu>(true), m => m.GetType() == typeof(CeilingMenu));
+        Ceiling ceiling = Dranonor.ObjectManager.Instance.FindObject<Ceiling>("17");
+        ceiling.BlockSize = new Vector2(1.234f, 1.234f);
+        Harness.NoErrorsWhile(() =>
+        {
+            Harness.Select("17");
+            Harness.Click(menu.toggleParam.gameObject);
+        });
+        Assert.Equal("1.23", menu.txtTexW.text);
+        Assert.Equal(1.234f, ceiling.BlockSize.x, 4);
+    }
 }

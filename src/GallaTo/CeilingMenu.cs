@@ -29,6 +29,7 @@ namespace GallaTo {
 		float oldAboveHeight;
 		float oldRotAngle;
 		bool oldShow;
+		bool fillingFields;
 
 		protected override void Init() {
 			base.Init ();
@@ -138,6 +139,7 @@ namespace GallaTo {
 
 				// Each old value is captured before its field is filled. The snapshot therefore
 				// keeps the exact value, while F2 shows 1.234 as "1.23".
+				fillingFields = true;
 				oldGridSize = ceiling.BlockSize;
 				txtTexW.text = oldGridSize.x.ToString ("F2");
 				txtTexH.text = oldGridSize.y.ToString ("F2");
@@ -148,6 +150,7 @@ namespace GallaTo {
 				txtAbove.text = oldAboveHeight.ToString ("F2");
 				oldRotAngle = ceiling.BlockAngle;
 				txtRot.text = oldRotAngle.ToString ("F2");
+				fillingFields = false;
 			} else {
 				AcceptModify ();
 				StartCoroutine (MiniMenu.Instance.CloseMenuOnEndFrame (panelParam));
@@ -166,7 +169,7 @@ namespace GallaTo {
 		}
 
 		void OnChangeTextureWidth(string input) {
-			if (string.IsNullOrEmpty (input)) {
+			if (fillingFields || string.IsNullOrEmpty (input)) {
 				return;
 			}
 			float width;
@@ -180,7 +183,7 @@ namespace GallaTo {
 			}
 		}
 		void OnChangeTextureHeight(string input) {
-			if (string.IsNullOrEmpty (input)) {
+			if (fillingFields || string.IsNullOrEmpty (input)) {
 				return;
 			}
 			float height;
@@ -192,7 +195,7 @@ namespace GallaTo {
 			}
 		}
 		void OnChangeOffsetX(string input) {
-			if (string.IsNullOrEmpty (input)) {
+			if (fillingFields || string.IsNullOrEmpty (input)) {
 				return;
 			}
 			float v;
@@ -203,7 +206,7 @@ namespace GallaTo {
 			}
 		}
 		void OnChangeOffsetY(string input) {
-			if (string.IsNullOrEmpty (input)) {
+			if (fillingFields || string.IsNullOrEmpty (input)) {
 				return;
 			}
 			float v;
@@ -214,7 +217,7 @@ namespace GallaTo {
 			}
 		}
 		void OnChangeAbove(string input) {
-			if (string.IsNullOrEmpty (input)) {
+			if (fillingFields || string.IsNullOrEmpty (input)) {
 				return;
 			}
 			float v;
@@ -224,7 +227,7 @@ namespace GallaTo {
 			}
 		}
 		void OnChangeRotation(string input) {
-			if (string.IsNullOrEmpty (input)) {
+			if (fillingFields || string.IsNullOrEmpty (input)) {
 				return;
 			}
 			float v;

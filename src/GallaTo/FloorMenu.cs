@@ -52,6 +52,7 @@ namespace GallaTo
 		float oldAboveHeight;
 		float oldRotAngle;
 		bool oldShow;
+		bool fillingFields;
 
 		public FloorMenu()
 		{
@@ -235,9 +236,9 @@ namespace GallaTo
 				txtName.text = string.IsNullOrEmpty(oldName) ? string.Empty : room.name;
 				txtUserID.text = string.IsNullOrEmpty(oldUserID) ? string.Empty : room.UserID;
 
+				fillingFields = true;
 				oldGridSize = floor.BlockSize;
-				// Setting text raises onValueChange, so the handlers re-apply the two-decimal
-				// value; for example, 1.234 becomes 1.23.
+				// The handlers ignore these settings, so 1.234 is shown as 1.23 but kept as is.
 				txtTexW.text = oldGridSize.x.ToString("F2");
 				txtTexH.text = oldGridSize.y.ToString("F2");
 
@@ -249,6 +250,7 @@ namespace GallaTo
 				txtAbove.text = oldAboveHeight.ToString("F2");
 				oldRotAngle = floor.BlockAngle;
 				txtRot.text = oldRotAngle.ToString("F2");
+				fillingFields = false;
 				tglViewPick.isOn = SceneLoader.Instance.GetDisplaySetting().GetPickable(floor.ID);
 			}
 			else
@@ -326,7 +328,7 @@ namespace GallaTo
 		}
 		void OnChangeTextureWidth(string input)
 		{
-			if (string.IsNullOrEmpty(input))
+			if (fillingFields || string.IsNullOrEmpty(input))
 			{
 				return;
 			}
@@ -344,7 +346,7 @@ namespace GallaTo
 		}
 		void OnChangeTextureHeight(string input)
 		{
-			if (string.IsNullOrEmpty(input))
+			if (fillingFields || string.IsNullOrEmpty(input))
 			{
 				return;
 			}
@@ -359,7 +361,7 @@ namespace GallaTo
 		}
 		void OnChangeOffsetX(string input)
 		{
-			if (string.IsNullOrEmpty(input))
+			if (fillingFields || string.IsNullOrEmpty(input))
 			{
 				return;
 			}
@@ -373,7 +375,7 @@ namespace GallaTo
 		}
 		void OnChangeOffsetY(string input)
 		{
-			if (string.IsNullOrEmpty(input))
+			if (fillingFields || string.IsNullOrEmpty(input))
 			{
 				return;
 			}
@@ -387,7 +389,7 @@ namespace GallaTo
 		}
 		void OnChangeAbove(string input)
 		{
-			if (string.IsNullOrEmpty(input))
+			if (fillingFields || string.IsNullOrEmpty(input))
 			{
 				return;
 			}
@@ -400,7 +402,7 @@ namespace GallaTo
 		}
 		void OnChangeRotation(string input)
 		{
-			if (string.IsNullOrEmpty(input))
+			if (fillingFields || string.IsNullOrEmpty(input))
 			{
 				return;
 			}
