@@ -64,10 +64,11 @@ namespace GallaTo
             }
 
             if (this.pressed) {
-            }
-            // The texture is applied on button release, not on press.
-            if (Input.GetMouseButtonUp(0)) {
-                this.UpdateStuff();
+                // The texture is applied on button release, not on press.
+                if (Input.GetMouseButtonUp(0)) {
+                    this.pressed = false;
+                    this.UpdateStuff();
+                }
             }
             if (StateUtil.CheckReturnSelectState()) {
                 return;
