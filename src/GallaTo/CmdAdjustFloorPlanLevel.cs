@@ -74,12 +74,15 @@ namespace GallaTo
                         JsonWriter writer = new JsonWriter();
 
                         writer.WriteObjectStart();
-                        // Only the floor ID is written, so a command read back by FromJson carries
-                        // no old or new index.
+                        // The floor ID and the old and new indices are written for FromJson.
                         writer.WritePropertyName("cmd");
                         writer.Write(CmdName);
                         writer.WritePropertyName("id");
                         writer.Write(id);
+                        writer.WritePropertyName("oldIdx");
+                        writer.Write(oldIdx);
+                        writer.WritePropertyName("newIdx");
+                        writer.Write(newIdx);
 
 
                         writer.WriteObjectEnd();
@@ -91,6 +94,11 @@ namespace GallaTo
                         base.FromJson(jsonData);
 
                         id = jsonData["id"].ToString();
+                        System.Collections.IDictionary dict = jsonData;
+                        if (dict.Contains("oldIdx"))
+                                oldIdx = (int)jsonData["oldIdx"];
+                        if (dict.Contains("newIdx"))
+                                newIdx = (int)jsonData["newIdx"];
 
                 }
 
