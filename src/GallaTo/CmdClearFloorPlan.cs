@@ -104,6 +104,7 @@ namespace GallaTo
             // come back in the order they were queued.
             for (int i = 0; i < cmdList.Count; i++)
                 cmdList[i].UnExecute();
+            plan.Build();
         }
 
         public override string ToJson()
