@@ -55,9 +55,9 @@ namespace GallaTo
 
                 // The clone comes from the source floor by id, so this branch needs the source to
                 // still exist.
-                FloorPlan cloneFloor = (sourcePlan.Clone(cloneId)) as FloorPlan;
+                FloorPlan cloneFloor = (sourcePlan.Clone(cloneId, building)) as FloorPlan;
 
-                cloneFloor.ParentObject = cloneFloor.ParentObject;
+                cloneFloor.ParentObject = building;
                 cloneFloor.Offset = baseHeight;
 
                 cloneFloor.Build();
