@@ -177,7 +177,7 @@ namespace GallaTo
             var groupData = jsonData["groupCloneCmds"];
             for (int i = 0; i < groupData.Count; i++)
             {
-                var c = groupData[i];
+                var c = groupData[i].IsString ? LitJson.JsonMapper.ToObject((string)groupData[i]) : groupData[i];
                 CmdCloneGroup cmd = new CmdCloneGroup();
                 cmd.FromJson(c);
                 groupCloneCmds.Add(cmd);
@@ -186,7 +186,7 @@ namespace GallaTo
             var buildingData = jsonData["buildCloneCmds"];
             for (int i = 0; i < buildingData.Count; i++)
             {
-                var c = buildingData[i];
+                var c = buildingData[i].IsString ? LitJson.JsonMapper.ToObject((string)buildingData[i]) : buildingData[i];
                 CmdCloneBuilding cmd = new CmdCloneBuilding();
                 cmd.FromJson(c);
                 buildCloneCmds.Add(cmd);

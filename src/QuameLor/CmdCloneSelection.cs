@@ -115,8 +115,8 @@ namespace QuameLor
             for (int i = 0; i < groupCloneCmds.Count; ++i)
             {
                 // Each group command is written as its own JSON string, so the array holds strings
-                // rather than nested objects; FromJson passes each element to
-                // CmdCloneGroup.FromJson as is.
+                // rather than nested objects; FromJson parses each element before passing it to
+                // CmdCloneGroup.FromJson.
                 writer.Write(groupCloneCmds[i].ToJson());
             }
             writer.WriteArrayEnd();
@@ -147,7 +147,7 @@ namespace QuameLor
             JsonData groupCloneCmdsJson = jsonData["groupCloneCmds"];
             for (int i = 0; i < groupCloneCmdsJson.Count; ++i)
             {
-                JsonData tmpJsonData = groupCloneCmdsJson[i];
+                JsonData tmpJsonData = groupCloneCmdsJson[i].IsString ? JsonMapper.ToObject((string)groupCloneCmdsJson[i]) : groupCloneCmdsJson[i];
                 CmdCloneGroup cmdCloneGroup = new CmdCloneGroup();
                 cmdCloneGroup.FromJson(tmpJsonData);
                 groupCloneCmds.Add(cmdCloneGroup);
