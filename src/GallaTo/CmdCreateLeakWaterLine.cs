@@ -52,7 +52,7 @@ namespace GallaTo
         {
             // The parent is looked up by ID each time, so redo after undo attaches the line to the
             // current parent instance.
-            BaseObject parent = ObjectManager.Instance.FindObject(mParentID);
+            BaseObject parent = mParentID != null ? ObjectManager.Instance.FindObject(mParentID) : null;
             LeakWaterLine pl = LeakWaterLine.Create(mID, plPath, plColor, tex, parent);
             pl.Build();
             mCreatedPipeLine = pl;
@@ -101,7 +101,7 @@ namespace GallaTo
             plPath.Clear();
             base.FromJson(jsonData);
             mID = jsonData["id"].ToString();
-            mParentID = jsonData["pID"].ToString();
+            mParentID = jsonData["pID"] != null ? jsonData["pID"].ToString() : null;
             JsonData pa = jsonData["path"];
             for (int i = 0; i < pa.Count; ++i)
             {
