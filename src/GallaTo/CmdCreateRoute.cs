@@ -51,7 +51,7 @@ namespace GallaTo
         {
             // The parent is resolved by ID on every execute, so it survives undo and redo of the
             // parent.
-            BaseObject parent = ObjectManager.Instance.FindObject(mParentID);
+            BaseObject parent = mParentID == null ? null : ObjectManager.Instance.FindObject(mParentID);
             Route pl = Route.Create(mID, plPath, DefaultResources.RouteDefaultTex, plColor,parent);
             pl.Build();
             mCreatedRoute = pl;
@@ -97,7 +97,8 @@ namespace GallaTo
             plPath.Clear();
             base.FromJson(jsonData);
             mID = jsonData["id"].ToString();
-            mParentID = jsonData["pID"].ToString();
+            JsonData pID = jsonData["pID"];
+            mParentID = pID == null ? null : pID.ToString();
             JsonData pa = jsonData["path"];
             for(int i = 0; i < pa.Count; ++ i)
             {
