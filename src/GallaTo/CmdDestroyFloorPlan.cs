@@ -46,6 +46,11 @@ namespace GallaTo
 
                         
                         FloorPlan plan = ObjectManager.Instance.FindObject<FloorPlan>(id);
+                        if (mem == null)
+                        {
+                                mem = plan.CreateMemento();
+                                parentId = plan.ParentObject.ID;
+                        }
                         // Only a floor whose parent has class ID 1 is treated as a building floor;
                         // any other parent just has the floor removed and no floors shifted.
                         if (plan.ParentObject.ClsID == 1)
