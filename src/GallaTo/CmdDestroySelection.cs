@@ -32,8 +32,7 @@ namespace GallaTo
                 }
             }
 
-            // A door or window matched by tag in the first pass also gets a second command here if
-            // its class is eDoorOrWin.
+            // A door or window matched by tag in the first pass gets no second command here.
             for (int i = 0; i < Selector.Instance.SelectedList.Count; i++)
             {
                 BaseObject item = Selector.Instance.SelectedList[i].GetComponent<BaseObject>();
@@ -50,7 +49,8 @@ namespace GallaTo
                 else if (item.ClsID == (int)ObjClassID.eDoorOrWin)
                 {
                     //门窗
-                    mCmds.Add(new CmdDestroyDoorOrWin(item.ID));
+                    if (!item.CompareTag("DoorOrWindow"))
+                        mCmds.Add(new CmdDestroyDoorOrWin(item.ID));
                 }
                 else if (item.ClsID == (int)ObjClassID.ePipeLine)
                 {   //管线
@@ -204,11 +204,11 @@ namespace GallaTo
             LitJson.JsonData jsonMolds = jsonData["newObjList"];
             for (int i = 0; i < jsonMolds.Count; i++)
             {
-                LitJson.JsonData itemData = jsonMolds[i];
+                LitJson.JsonData itemData = LitJson.JsonMapper.ToObject(jsonMolds[i].ToString());
                 BaseCommand iCmd = null;
-                // Each entry is indexed again with the loop counter before "cmd" is read, so the
-                // shape must match what ToJson wrote.
-                string type = itemData[i]["cmd"].ToString();
+                // Each entry is a JSON string written by ToJson and is parsed before "cmd" is
+                // read.
+                string type = itemData["cmd"].ToString();
                 if (type == CmdDestroyWall.CmdName)
                 {
                     iCmd = new CmdDestroyWall();
@@ -241,7 +241,7 @@ namespace GallaTo
                 {
                     iCmd = new CmdDestroyObject();
                 }
-                iCmd.FromJson(itemData[i]);
+                iCmd.FromJson(itemData);
                 mCmds.Add(iCmd);
             }
         }

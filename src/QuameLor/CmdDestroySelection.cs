@@ -100,7 +100,7 @@ namespace QuameLor
 
             for (int i = 0; i < addObjListJson.Count; ++i)
             {
-                JsonData objJsonData = addObjListJson[i];
+                JsonData objJsonData = JsonMapper.ToObject(addObjListJson[i].ToString());
                 BaseCommand cmd = null;
                 string cmdName = objJsonData["cmd"].ToString();
 
