@@ -36,7 +36,7 @@ namespace GallaTo
             // html.
             if (!string.IsNullOrEmpty(htmlBuffer.Key))
             {
-                html = GetFromBuffer(htmlBuffer).ToString();
+                html = (GetFromBuffer(htmlBuffer) ?? string.Empty).ToString();
 
             }
             if (!string.IsNullOrEmpty(titleBuffer.Key))

@@ -39,7 +39,7 @@ namespace GallaTo
             // url is overwritten on each run.
             if((urlBuffer.Key != string.Empty) && (urlBuffer.Key == "ObjectManager"))
             {
-                url = Util.GetPropertyByPath(ObjectManager.Instance, urlBuffer.Value).ToString();
+                url = (Util.GetPropertyByPath(ObjectManager.Instance, urlBuffer.Value) ?? string.Empty).ToString();
                 Debug.Log("urlBuffer:" + url);
             }
             // The title accepts any non-empty buffer key through GetFromBuffer. A null result
