@@ -143,6 +143,8 @@ namespace GallaTo
 
 	    public override void UnExecute()
 	    {
+		    for (int j = destroyWallCmdList.Count - 1; j >= 0; j--)
+			    destroyWallCmdList[j].UnExecute();
 		    for (int i = 0; i < newWallCmdList.Count; i++)
 		    {
 			    newWallCmdList[i].UnExecute();
@@ -205,8 +207,9 @@ namespace GallaTo
                     splitWallCmdList.Add(new CmdSplitWallByPosList(curKey, curVal));
                 }
 
-                // The input wall is destroyed only when it produced segments.
-                destroyWallCmd = new CmdDestroyWall(wall);
+                // The input wall is destroyed only when it produced segments and is not split itself.
+                if (!splitPosDic.ContainsKey(wall))
+                    destroyWallCmd = new CmdDestroyWall(wall);
             }
         }
 
@@ -217,7 +220,7 @@ namespace GallaTo
 
         public override void Execute()
         {
-            // Null when the wall produced no segments.
+            // Null when the wall produced no segments or is split itself.
             if (destroyWallCmd != null)
                 destroyWallCmd.Execute();
             for (int i = 0; i < splitWallCmdList.Count; i++)
