@@ -110,6 +110,7 @@ namespace GallaTo
                         {
                             isExist = true;
                             reCreateWalls.Add(curwall);
+                            AddDoorOrWinCmds(neworgWall, curwall);
                             break;
                         }
                     if (GraphicAlgorithm.IsSegmentsOverlap(curwall.PathPoints, curNewP))
@@ -169,6 +170,8 @@ namespace GallaTo
                             }
                         }
 
+                        AddDoorOrWinCmds(neworgWall, trywall);
+
                         // Only the first overlapping wall that matches shapes this span.
                         break;
                     }
@@ -187,6 +190,7 @@ namespace GallaTo
                     trywall.EndCorner = nextCheced;
                     trywall.SetWallDecorateParam(neworgParam);
                     createNewWalls.Add(trywall);
+                    AddDoorOrWinCmds(neworgWall, trywall);
                 }
             }
 
@@ -228,6 +232,18 @@ namespace GallaTo
         {
             return mDelWallSegs;
         } 
+
+        private void AddDoorOrWinCmds(Wall fromWall, Wall toWall)
+        {
+            for (var i = 0; i < fromWall.doorOrWinList.Count; i++)
+            {
+                var dw = fromWall.doorOrWinList[i];
+                if (toWall.IsPointOnWall(dw.Position))
+                    mCreateDoorOrWinCmds.Add(
+                        new CmdCreateDoorOrWin(ObjectManager.Instance.GenObjectID(), dw.BundleId,
+                            dw.Position, dw.IsWindow, toWall.ID));
+            }
+        }
 
         public override void Execute()
         {
