@@ -141,6 +141,16 @@ namespace GallaTo
 			}
 			changedToCorner.ReBuildAllWalls();
 			updateCorner.ReBuildAllWalls();
+
+			//rebuild all door or windows
+			for(int i = 0; i < changedToCorner.Walls.Count; i ++)
+			{
+				changedToCorner.Walls[i].BuildAboutDoorOrWinsInfo();
+			}
+			for(int i = 0; i < updateCorner.Walls.Count; i ++)
+			{
+				updateCorner.Walls[i].BuildAboutDoorOrWinsInfo();
+			}
 			ChangeWallsIDList.Clear();
 		}
 
