@@ -73,4 +73,32 @@ public class DoorWallMenuTests
             Assert.Equal(before, SavedDoor("2", "d1"));
         });
     }
+
+    /// <summary>
+    /// A corner moved so that a door no longer fits on its wall, recorded as the multi-corner move records it (the
+    /// move's command, then the removal of a door whose middle left the wall), then undone, redone and undone again,
+    /// gives the wall its one door back.
+    /// </summary>
+    [Theory]
+    [InlineData(-2.2f)] // the door's middle leaves the wall
+    [InlineData(-1.7f)] // only the door's end leaves the wall
+    public void MovedCornerThatDropsADoorUndoneAfterRedoGivesTheDoorBackOnce(float dx)
+    {
+        Harness.Start("edit", "doorwall_scene.json");
+        WallCorner corner = Dranonor.ObjectManager.Instance.FindObject<WallCorner>("4");
+        Dranonor.Wall wall = Dranonor.ObjectManager.Instance.FindObject<Dranonor.Wall>("2");
+        UnityEngine.Vector3 offset = new UnityEngine.Vector3(dx, 0, 0);
+        Dranonor.CommandManager.Instance.Begin("Move WallCorner");
+        corner.Position = corner.Position + offset;
+        corner.ReBuildAllWalls();
+        Dranonor.CommandManager.Instance.Push(new CmdMoveMultiWallCorner(new System.Collections.Generic.List<Dranonor.WallCorner> { corner }, offset));
+        if (!wall.IsPointOnWall(wall.doorOrWinList[0].Position))
+            Dranonor.CommandManager.Instance.Execute(new CmdDestroyDoorOrWin(wall.doorOrWinList[0]));
+        Dranonor.CommandManager.Instance.Commit();
+
+        Dranonor.CommandManager.Instance.Undo();
+        Dranonor.CommandManager.Instance.Redo();
+        Dranonor.CommandManager.Instance.Undo();
+        Assert.Single(Dranonor.ObjectManager.Instance.FindObject<Dranonor.Wall>("2").doorOrWinList);
+    }
 }
