@@ -178,6 +178,7 @@ namespace GallaTo {
 			mCmds.Clear();
 			mPosList.Clear();
 			mWallID = jsonData["id"].ToString();
+			mDesWallCmd = new CmdDestroyWall(mWallID);
 			mNewWalls.Clear();
 			JsonData poss = jsonData["posList"];
 			for (int i = 0; i < poss.Count; i++) {
