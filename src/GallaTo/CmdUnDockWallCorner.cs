@@ -94,8 +94,10 @@ namespace GallaTo {
 			writer.Write(mNewWallID);
 			writer.WritePropertyName("cmd");
 			writer.Write(CmdName);
-			writer.WritePropertyName("cWCmd");
-			writer.Write(mNewWallCmd.ToJson());
+			if (mNewWallCmd != null) {
+				writer.WritePropertyName("cWCmd");
+				writer.Write(mNewWallCmd.ToJson());
+			}
 			writer.WritePropertyName("param");
 			writer.WriteObjectStart();
 			mParam.SerializeToJson(writer);
@@ -117,7 +119,11 @@ namespace GallaTo {
 		public override void FromJson(JsonData jsonData) {
 			mDestroyWallCmds.Clear();
 			mNewWallID = jsonData["nWID"].ToString();
-			mNewWallCmd.FromJson(JsonMapper.ToObject(jsonData["cWCmd"].ToString()));
+			if (jsonData.ContainsKey("cWCmd")) {
+				mNewWallCmd.FromJson(JsonMapper.ToObject(jsonData["cWCmd"].ToString()));
+			} else {
+				mNewWallCmd = null;
+			}
 			// Without "param", mParam keeps its previous value.
 			if (jsonData.ContainsKey("param")) {
 				JsonData paramJson = jsonData["param"];
