@@ -63,6 +63,7 @@ namespace GallaTo
             Selector.Instance.enabled = true;
 			puttingBuilding.SetActive( false );
             OrbitCamera.Instance.enableLBInput = true;
+            ObjectManager.Instance.OnCreateObject -= OnCreateObject;
         }
 
         private void Update() {
