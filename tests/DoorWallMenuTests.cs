@@ -75,6 +75,22 @@ public class DoorWallMenuTests
     }
 
     /// <summary>
+    /// A height above the floor typed in the multi-door menu that lifts one of the doors past the top of its own
+    /// wall (d2's wall is 2.8 high, d1's is 3) changes no door.
+    /// </summary>
+    [Fact]
+    public void MultiDoorAboveHeightTooTallForOneDoorsWallChangesNoDoor()
+    {
+        Harness.Start("edit", "doorwall_scene.json");
+        Harness.Select("d1", "d2");
+        DoorMuiltMenu menu = MiniMenu.Instance.GetComponentInChildren<DoorMuiltMenu>(true);
+        Harness.Click(menu.toggleParam.gameObject);
+        string before = SavedDoor("8", "d2");
+        Harness.Type(menu.txtAbove, "0.9");
+        Assert.Equal(before, SavedDoor("8", "d2"));
+    }
+
+    /// <summary>
     /// A corner moved so that a door no longer fits on its wall, recorded as the multi-corner move records it (the
     /// move's command, then the removal of a door whose middle left the wall), then undone, redone and undone again,
     /// gives the wall its one door back.

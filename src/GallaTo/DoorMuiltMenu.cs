@@ -139,6 +139,16 @@ namespace GallaTo
                    d1.SuspendPercent == d2.SuspendPercent &&
                    d1.IsWindow == d2.IsWindow);
         }
+        void RebuildWalls()
+        {
+            HashSet<Wall> walls = new HashSet<Wall>();
+            foreach (KeyValuePair<DoorOrWindow, DoorOrWinDecorateParam> objs in selObjs)
+            {
+                Wall wall = objs.Key.AttachWall;
+                if (walls.Add(wall))
+                    wall.BuildAboutDoorOrWinsInfo();
+            }
+        }
         //编辑上部面板相关
         public void OnParam(Toggle toggle)
         {
@@ -154,10 +164,10 @@ namespace GallaTo
                 txtWidth.text = string.Empty;
                 txtHeight.text = string.Empty;
                 txtThick.text = string.Empty;
-                tglOpen.isOn = false;
-
-                // OnChangeOpen skips the next toggle event that arrives after the panel opens.
+                // OnChangeOpen skips the toggle event raised by resetting the toggle.
                 first = true;
+                tglOpen.isOn = false;
+                first = false;
             }
             else
             {
@@ -199,19 +209,19 @@ namespace GallaTo
             float height;
             if (float.TryParse(input, out height))
             {
-                // selObjs must not be empty here, otherwise door stays null.
                 DoorOrWindow door = null;
+                bool exceed = false;
                 foreach (var item in selObjs)
                 {
                     door = item.Key;
-                    break;
+                    // The range is checked against every selected object and its own wall. For
+                    // example, with a wall height of 3.0 and a door height of 2.1, values from 0
+                    // up to 0.9 pass.
+                    float upHight = height + door.Size.y;
+                    if (upHight > door.AttachWall.Height || height < 0f)
+                        exceed = true;
                 }
-                Wall wall = door.AttachWall;
-                // The range is checked against the first selected object and its wall. For
-                // example, with a wall height of 3.0 and a door height of 2.1, values up to 0.9
-                // pass.
-                float upHight = height + door.Size.y;
-                if (upHight > wall.Height || upHight < 0f)
+                if (exceed)
                 {
                     PromptPanel.Instance.ShowInfo(Language.get(PromptPanelMesg.ExceedHeight));
                     return;
@@ -227,9 +237,9 @@ namespace GallaTo
                     objs.Key.Build();
                     door = objs.Key;
                 }
-                // The wall rebuilds its door and window information once, after all objects are
-                // rebuilt.
-                wall.BuildAboutDoorOrWinsInfo();
+                // Each wall holding a selected object rebuilds its door and window information
+                // once, after all objects are rebuilt.
+                RebuildWalls();
             }
         }
         void OnChangeWidth(string input)
@@ -261,10 +271,9 @@ namespace GallaTo
                     objs.Key.Build();
                     door = objs.Key;
                 }
-                // Uses the wall of the last object in the loop, and needs at least one selected
+                // Rebuilds the door and window information of every wall that holds a selected
                 // object.
-                Wall wall = door.AttachWall;
-                wall.BuildAboutDoorOrWinsInfo();
+                RebuildWalls();
             }
         }
         void OnChangeHeight(string input)
@@ -294,8 +303,7 @@ namespace GallaTo
                     objs.Key.Build();
                     door = objs.Key;
                 }
-                Wall wall = door.AttachWall;
-                wall.BuildAboutDoorOrWinsInfo();
+                RebuildWalls();
             }
         }
         void OnChangeThick(string input)
@@ -325,8 +333,7 @@ namespace GallaTo
                     objs.Key.Build();
                     door = objs.Key;
                 }
-                Wall wall = door.AttachWall;
-                wall.BuildAboutDoorOrWinsInfo();
+                RebuildWalls();
             }
         }
 

@@ -24,7 +24,7 @@ namespace QuameLor
 		public Toggle tglOpen;			//是否开启开门动画
 
         /// <summary>
-        /// Set when the panel opens. The next OnChangeOpen call is ignored and clears it.
+        /// Set while the panel's opening resets the open toggle, so OnChangeOpen ignores that event.
         /// </summary>
         private bool first;
 
@@ -123,6 +123,16 @@ namespace QuameLor
             return !(d1.IsClosed == d2.IsClosed && d1.Size == d2.Size && d1.OpenDirIndex == d2.OpenDirIndex && d1.BundleID == d2.BundleID && d1.SuspendPercent == d2.SuspendPercent && d1.IsWindow == d2.IsWindow);
         }
 
+        void RebuildWalls()
+        {
+            HashSet<Wall> walls = new HashSet<Wall>();
+            foreach (var item in selObjs)
+            {
+                if (walls.Add(item.Key.AttachWall))
+                    item.Key.AttachWall.BuildAboutDoorOrWinsInfo();
+            }
+        }
+
         /// <summary>
         /// The fields start empty because the doors may differ. The handlers return early on empty
         /// text, so clearing them changes no door.
@@ -140,9 +150,9 @@ namespace QuameLor
                 txtWidth.text = string.Empty;
                 txtHeight.text = string.Empty;
                 txtThick.text = string.Empty;
-				tglOpen.isOn = false;
-
                 first = true;
+				tglOpen.isOn = false;
+                first = false;
             }
             else
             {
@@ -170,9 +180,8 @@ namespace QuameLor
         }
 
         /// <summary>
-        /// The limit is checked against the first door in enumeration order and its wall, and the
-        /// same height is then applied to every door. This expects at least one door in selObjs,
-        /// because door stays null otherwise.
+        /// The limit is checked against every door and its own wall, and the same height is then
+        /// applied to every door.
         /// </summary>
         private void OnChangeAbove(string input)
         {
@@ -185,16 +194,16 @@ namespace QuameLor
             if (float.TryParse(input, out height))
             {
                 DoorOrWindow door = null;
+                bool exceed = false;
                 foreach (var item in selObjs)
                 {
                     door = item.Key;
-                    break;
+                    float h = height + door.Size.y;
+                    if (h > door.AttachWall.Height || height < 0f)
+                        exceed = true;
                 }
 
-                Wall wall = door.AttachWall;
-
-                float h = height + door.Size.y;
-                if (h > wall.Height || h < 0f)
+                if (exceed)
                 {
                     PromptPanel.Instance.ShowInfo(Language.get(PromptPanelMesg.ExceedHeight));
                     return;
@@ -210,8 +219,8 @@ namespace QuameLor
                     door = item.Key;
                 }
 
-                // Only the wall taken from the first door is rebuilt.
-                wall.BuildAboutDoorOrWinsInfo();
+                // Each wall holding a selected door is rebuilt once.
+                RebuildWalls();
             }
         }
 
@@ -244,10 +253,7 @@ namespace QuameLor
                     door = item.Key;
                 }
 
-                // Only one wall is rebuilt: the wall of the last door in the loop.
-                Wall wall = door.AttachWall;
-                
-                wall.BuildAboutDoorOrWinsInfo();
+                RebuildWalls();
             }
         }
 
@@ -279,9 +285,7 @@ namespace QuameLor
                     door = item.Key;
                 }
 
-                Wall wall = door.AttachWall;
-
-                wall.BuildAboutDoorOrWinsInfo();
+                RebuildWalls();
             }
         }
 
@@ -313,9 +317,7 @@ namespace QuameLor
                     door = item.Key;
                 }
 
-                Wall wall = door.AttachWall;
-
-                wall.BuildAboutDoorOrWinsInfo();
+                RebuildWalls();
             }
         }
 
