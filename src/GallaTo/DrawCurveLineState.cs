@@ -57,6 +57,9 @@ namespace GallaTo
             {
                 ObjectManager.Instance.DestroyObject(mCreatingRoute);
                 CommandManager.Instance.CancelCommit();
+                mCreatingRoute = null;
+                mCreateing = false;
+                clPoint = null;
             }
 
             Selector.Instance.enabled = true;
