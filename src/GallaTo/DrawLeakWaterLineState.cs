@@ -38,7 +38,9 @@ namespace GallaTo {
             if (mCreatingRoute != null) {
                 ObjectManager.Instance.DestroyObject(mCreatingRoute);
                 CommandManager.Instance.CancelCommit();
+                mCreatingRoute = null;
             }
+            mCreateing = false;
             Selector.Instance.enabled = true;
             OrbitCamera.Instance.enableLBInput = true;
         }
