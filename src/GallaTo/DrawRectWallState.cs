@@ -415,7 +415,7 @@ namespace GallaTo
                     mRectOtherTwoCorner.PickEnabled = false;
 
                     // Placeholders stay out of saves until the second click clears the flag.
-                    mRectStartCorner.DoNotSave = true;
+                    mRectStartCorner.DoNotSave = mAdsorbWallCorner == null;
                     mRectEndCorner.DoNotSave = true;
                     mRectOtherOneCorner.DoNotSave =true;
                     mRectOtherTwoCorner.DoNotSave =true;
