@@ -58,6 +58,8 @@ namespace GallaTo
             {
                 ObjectManager.Instance.DestroyObject(mCreatingRoute);
                 CommandManager.Instance.CancelCommit();
+                mCreatingRoute = null;
+                mCreateing = false;
             }
             Selector.Instance.enabled = true;
 

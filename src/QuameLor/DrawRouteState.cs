@@ -64,6 +64,8 @@ namespace QuameLor
             {
                 ObjectManager.Instance.DestroyObject(mCreatingRoute);
                 CommandManager.Instance.CancelCommit();
+                mCreatingRoute = null;
+                mCreateing = false;
             }
             Selector.Instance.enabled = true;
         }
