@@ -169,6 +169,15 @@ namespace GallaTo
 					ObjectManager.Instance.DestroyObject (mSelectedDoorOrWin);
 					CommandManager.Instance.CancelCommit ();
 				}
+				else
+				{
+					mSelectedDoorOrWin.SetDecorateParam (mOldDoorOrWinParam);
+					mSelectedDoorOrWin.AttachWall = mOldWall;
+					mSelectedDoorOrWin.Position = mSeledOldPos;
+					mOldWall.BuildAboutDoorOrWinsInfo();
+					mOldWall.Build();
+					mSelectedDoorOrWin.PickEnabled = true;
+				}
 				StateManager.Instance.ChangeState ("SelectState");
 			}
 			else if(Input.GetMouseButtonUp(0))
@@ -190,6 +199,7 @@ namespace GallaTo
 						mSelectedDoorOrWin.AttachWall = mOldWall;
 						mSelectedDoorOrWin.Position = mSeledOldPos;
 						mOldWall.BuildAboutDoorOrWinsInfo();
+						mOldWall.Build();
 					}
 					else if (tempWall.Length<mSelectedDoorOrWin.Size.x)
 					{
@@ -197,6 +207,7 @@ namespace GallaTo
 						mSelectedDoorOrWin.AttachWall = mOldWall;
 						mSelectedDoorOrWin.Position = mSeledOldPos;
 						mOldWall.BuildAboutDoorOrWinsInfo();
+						mOldWall.Build();
 						PromptPanel.Instance.ShowInfo (Language.get ("墙的长度太短,不适合放此门窗"), 5.0f);
 					}
 					else
