@@ -120,6 +120,7 @@ namespace GallaTo
                             {
                                 bd.IsLoadedChildren = false;
                                 bd.IsBuildedChildren = false;
+                                delayLoadBuildingJsonDic[bd.ID] = bdValue;
                                 continue;
                             } 
                             // 批不解析到buildABle时 需要解析到这里
@@ -255,15 +256,16 @@ namespace GallaTo
                 yield return new WaitForFixedUpdate();
             }
             // With "oblaren" source or "enterBuilding", the first building and its first floor become
-            // current. This happens only when a current building with floors already exists.
+            // current. The building is set when the world has one, and the floor when it has floors.
             if (LoadFromOBLAREN || EnterBuilding)
             {
                 
-                    if (World.current.buildingList.Count > 0 && Building.current != null && Building.current.planList.Count > 0)
+                    if (World.current.buildingList.Count > 0)
                     {
                         Building.current = World.current.buildingList[0] as Building;
                        
-                        FloorPlan.current = Building.current.planList[0] as FloorPlan;
+                        if (Building.current.planList.Count > 0)
+                            FloorPlan.current = Building.current.planList[0] as FloorPlan;
                     }
                 
             }

@@ -824,12 +824,13 @@ namespace QuameLor
                 yield return new WaitForFixedUpdate();
             }
 
-            // At least one building with at least one plan is required, because index 0 is read on
-            // both lists.
-            if (LoadFromOBLAREN || EnterBuilding)
+            // The first building becomes current when the world has one, and its first floor when it
+            // has floors.
+            if ((LoadFromOBLAREN || EnterBuilding) && World.current.buildingList.Count > 0)
             {
                 Building.current = World.current.buildingList[0];
-                FloorPlan.current = Building.current.planList[0];
+                if (Building.current.planList.Count > 0)
+                    FloorPlan.current = Building.current.planList[0];
             }
 
         }
