@@ -76,12 +76,13 @@ namespace GallaTo.Export.Class_3
                 pos = obj.transform.position;
                 BundleObj bundleObj = BundleLibrary.Instance.FindBundleObj(bundleId);
                 string[] strs = null;
-                // If the suffixed bundle ID is unknown, the part before the first '_' is looked up
-                // instead and the second part is appended to the title. For example, "b_frame"
+                // If the suffixed bundle ID is unknown, the part before the last '_' is looked up
+                // instead and the part after it is appended to the title. For example, "b_frame"
                 // looks up "b" and yields "<title>_frame".
                 if (bundleObj == null)
                 {
-                    strs = bundleId.Split('_');
+                    int sep = bundleId.LastIndexOf('_');
+                    strs = sep < 0 ? new string[] { bundleId } : new string[] { bundleId.Substring(0, sep), bundleId.Substring(sep + 1) };
                     bundleObj = BundleLibrary.Instance.FindBundleObj(strs[0]);
                 }
                 if (!string.IsNullOrEmpty(bundleObj.clsId))
