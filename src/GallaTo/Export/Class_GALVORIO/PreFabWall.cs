@@ -70,9 +70,10 @@ namespace GallaTo.Export.Class_GALVORIO
                 if (bobj == null)//墙体格式门窗等bundleid带着后缀未在本地库中查找到资源的临时处理
                 {
                     // Example: "abc_frame" is looked up as "abc", and the product becomes
-                    // title_frame. The suffix after the first underscore is appended, so the ID
+                    // title_frame. The suffix after the last underscore is appended, so the ID
                     // must contain one.
-                    bundleIdFilter = bundleId.Split('_');
+                    int sep = bundleId.LastIndexOf('_');
+                    bundleIdFilter = sep < 0 ? new string[] { bundleId } : new string[] { bundleId.Substring(0, sep), bundleId.Substring(sep + 1) };
                     bobj = BundleLibrary.Instance.FindBundleObj(bundleIdFilter[0]);
                 }
                 if (!string.IsNullOrEmpty(bobj.clsId))
