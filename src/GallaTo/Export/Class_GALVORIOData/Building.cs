@@ -335,6 +335,7 @@ namespace GallaTo.Export.Class_GALVORIOData
             jd[ExportDataKeys.SHAPECLASS] = LanguageE.get("房间");
 
             LitJson.JsonData offsetData = Util.ChangeVector3ToListF(offset);
+            jd["_OFFSET_"] = offsetData;
             LitJson.JsonData extendData = new LitJson.JsonData();
             extendData["ROOMINDEX"] = CadJsonArrayIndex;
             jd["_EXTEND_"] = extendData;
