@@ -310,6 +310,25 @@ namespace GallaTo
                 }
                 jsonWriter.WriteArrayEnd();
 
+                jsonWriter.WritePropertyName("_arrowLineMemList");
+                jsonWriter.WriteArrayStart();
+                for (int i = 0; i < _arrowLineMemList.Count; i++)
+                {
+                    _arrowLineMemList[i].SerializeToJson(jsonWriter);
+                }
+                jsonWriter.WriteArrayEnd();
+
+                jsonWriter.WritePropertyName("_arrowDataLineMemList");
+                jsonWriter.WriteArrayStart();
+                for (int i = 0; i < _arrowDataLineMemList.Count; i++)
+                {
+                    _arrowDataLineMemList[i].SerializeToJson(jsonWriter);
+                }
+                jsonWriter.WriteArrayEnd();
+
+                jsonWriter.WritePropertyName("localRot");
+                jsonWriter.Write(StringConverter.ToString(localRot.eulerAngles));
+
                 // camInfo is written only when set, and then only its first two entries.
                 // DeseriallizeFromJson reads it back only when the key is present.
                 if (_camInfo != null)
@@ -340,7 +359,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonGroupArray[i];
                     IMemento group = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    group.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    group.DeseriallizeFromJson(mementodata);
                     _groupMemList.Add(group);
                 }
 
@@ -350,7 +369,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonPlaceArray[i];
                     IMemento place = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    place.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    place.DeseriallizeFromJson(mementodata);
                     _placeMemList.Add(place);
                 }
 
@@ -360,7 +379,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonCornerArray[i];
                     IMemento corner = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    corner.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    corner.DeseriallizeFromJson(mementodata);
                     _cornerMemList.Add(corner);
                 }
 
@@ -370,7 +389,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonWallArray[i];
                     IMemento wall = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    wall.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    wall.DeseriallizeFromJson(mementodata);
                     _wallMemList.Add(wall);
                 }
 
@@ -380,7 +399,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonRoomArray[i];
                     IMemento room = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    room.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    room.DeseriallizeFromJson(mementodata);
                     _roomMemList.Add(room);
                 }
 
@@ -390,7 +409,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonRouteArray[i];
                     IMemento route = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    route.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    route.DeseriallizeFromJson(mementodata);
                     _routeMemList.Add(route);
                 }
 
@@ -400,7 +419,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonPipeLineArray[i];
                     IMemento pipeLine = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    pipeLine.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    pipeLine.DeseriallizeFromJson(mementodata);
                     _pipeLineMemList.Add(pipeLine);
                 }
 
@@ -410,7 +429,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonLeakWaterLineArray[i];
                     IMemento leakWaterLine = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    leakWaterLine.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    leakWaterLine.DeseriallizeFromJson(mementodata);
                     _leakWaterLineMemList.Add(leakWaterLine);
                 }
 
@@ -420,7 +439,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonLineArray[i];
                     IMemento line = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    line.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    line.DeseriallizeFromJson(mementodata);
                     _lineMemList.Add(line);
                 }
 
@@ -430,7 +449,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonText3DArray[i];
                     IMemento text3D = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    text3D.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    text3D.DeseriallizeFromJson(mementodata);
                     _text3DMemList.Add(text3D);
                 }
 
@@ -440,7 +459,7 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonWayPointArray[i];
                     IMemento wayPoint = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    wayPoint.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    wayPoint.DeseriallizeFromJson(mementodata);
                     _wayPointMemList.Add(wayPoint);
                 }
 
@@ -450,8 +469,39 @@ namespace GallaTo
                 {
                     JsonData mementodata = (JsonData)jsonCurveLineArray[i];
                     IMemento curveLine = ObjectFactory.CreateMemento(mementodata["type"].ToString());
-                    curveLine.DeseriallizeFromJson((JsonData)mementodata.ToString());
+                    curveLine.DeseriallizeFromJson(mementodata);
                     _curveLineMemList.Add(curveLine);
+                }
+
+                _arrowLineMemList.Clear();
+                if (jsonData.Inst_Object.ContainsKey("_arrowLineMemList"))
+                {
+                    JsonData jsonArrowLineArray = jsonData["_arrowLineMemList"];
+                    for (int i = 0; i < jsonArrowLineArray.Count; i++)
+                    {
+                        JsonData mementodata = (JsonData)jsonArrowLineArray[i];
+                        IMemento arrowLine = ObjectFactory.CreateMemento(mementodata["type"].ToString());
+                        arrowLine.DeseriallizeFromJson(mementodata);
+                        _arrowLineMemList.Add(arrowLine);
+                    }
+                }
+
+                _arrowDataLineMemList.Clear();
+                if (jsonData.Inst_Object.ContainsKey("_arrowDataLineMemList"))
+                {
+                    JsonData jsonArrowDataLineArray = jsonData["_arrowDataLineMemList"];
+                    for (int i = 0; i < jsonArrowDataLineArray.Count; i++)
+                    {
+                        JsonData mementodata = (JsonData)jsonArrowDataLineArray[i];
+                        IMemento arrowDataLine = ObjectFactory.CreateMemento(mementodata["type"].ToString());
+                        arrowDataLine.DeseriallizeFromJson(mementodata);
+                        _arrowDataLineMemList.Add(arrowDataLine);
+                    }
+                }
+
+                if (jsonData.Inst_Object.ContainsKey("localRot"))
+                {
+                    localRot = Quaternion.Euler(StringConverter.ParseVector3(jsonData["localRot"].ToString()));
                 }
 
                 if (jsonData.Inst_Object.ContainsKey("camInfo") && jsonData["camInfo"].IsArray)
