@@ -183,7 +183,7 @@ namespace GallaTo
 				Selector.Instance.enabled = true;
 			};
 			
-			Selector.Instance.enabled = false;
+			Selector.Instance.enabled = !LevelManager.Instance.EnableFlyCamera;
 
 			BaseObject preBaseObj = LevelManager.Instance.PreBaseObj;
 			if (LevelManager.Instance.EnableFlyCamera)
