@@ -440,6 +440,7 @@ namespace GallaTo
             // Only the first selected object decides whether the panel applies, but the whole
             // selection goes to MatChanger.
             BaseObject obj = Selector.Instance.SelectedList[0];
+            itemList = null;
 
             // Only Placement objects or class IDs 21 and 28 pass. ID 29, doors, windows, walls and
             // wall corners are turned away after that.
@@ -483,7 +484,7 @@ namespace GallaTo
 
         void OnChangeSelection()
         {
-            if(!enabled || Selector.Instance.SelectedList.Count == 0)
+            if(!enabled || Selector.Instance.SelectedList.Count == 0 || lastChangeColorObj != null)
             {
                 showColorPicker = false;
 
@@ -502,7 +503,7 @@ namespace GallaTo
 
                         // The curve already carries the new colour from ChangeMatColor, so only an
                         // undo step holding the old and new colour is pushed. This happens once,
-                        // when the curve is deselected or the panel turns off, and the reference
+                        // when the selection changes or the panel turns off, and the reference
                         // is then dropped.
                         CommandManager.Instance.Push(new CmdChangeCurveLineDecorateParam(curve, oldParam, newParam));
                     }
