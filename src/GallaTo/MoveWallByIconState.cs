@@ -209,10 +209,8 @@ namespace GallaTo
             for (int k = 0; k < corners.Count; ++k)
             {
                 cornersRelate.Add(corners[k]);
-                // Index k selects both the corner and one of its walls. Corner k must therefore
-                // have more than k walls. For a single corner this is the far corner of its first
-                // wall.
-                cornersRelate.Add(corners[k].Walls[k].GetAnothorCorner(corners[k]) as WallCorner);
+                // For each corner this is the far corner of its first wall.
+                cornersRelate.Add(corners[k].Walls[0].GetAnothorCorner(corners[k]) as WallCorner);
             }
             // All collected corners are built before any wall. A corner that appears twice is
             // built twice.
