@@ -1,6 +1,7 @@
 using System;
 using GallaTo;
 using LitJson;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -43,6 +44,23 @@ public class DoorWallMenuTests
             BaseMenu menu = (BaseMenu)MiniMenu.Instance.GetComponentInChildren(menuType, true);
             Assert.True(menu.IsShow() && menu.gameObject.activeInHierarchy, menuType.Name + " is not shown");
             Harness.Click(menu.transform.Find("menu/tgl_param").gameObject);
+            Assert.True(menu.transform.Find("panelParam").gameObject.activeInHierarchy);
+        });
+    }
+
+    /// <summary>The multi-wall menu's parameter panel opens again, with no error, after it was opened and closed.</summary>
+    [Fact]
+    public void MultiWallParamPanelOpensASecondTime()
+    {
+        Harness.Start("edit", "doorwall_scene.json");
+        Harness.NoErrorsWhile(() =>
+        {
+            Harness.Select("2", "5");
+            MuiltWallMenu menu = MiniMenu.Instance.GetComponentInChildren<MuiltWallMenu>(true);
+            GameObject toggle = menu.transform.Find("menu/tgl_param").gameObject;
+            Harness.Click(toggle);
+            Harness.Click(toggle);
+            Harness.Click(toggle);
             Assert.True(menu.transform.Find("panelParam").gameObject.activeInHierarchy);
         });
     }

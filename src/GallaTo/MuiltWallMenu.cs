@@ -107,8 +107,7 @@ namespace GallaTo
             }
             else
             {
-                // Clearing here is what lets DoParamDict take fresh baselines the next time the
-                // panel opens.
+                // Clearing here drops the baselines once the menu hides.
                 this.walls.Clear();
                 this.paramDict.Clear();
                 this.oldParamDict.Clear();
@@ -154,10 +153,10 @@ namespace GallaTo
                     foreach (var item in this.oldParamDict)
                     {
                         var w = item.Key;
-                        PrefabWallDecorateParam oldParam = item.Value as PrefabWallDecorateParam;
+                        WallDecorateParam oldParam = item.Value;
                         // The new value is read back from the wall rather than from paramDict, so
                         // what gets recorded is what the wall actually holds.
-                        PrefabWallDecorateParam newParam = (w as PrefabWall).GetDecorateParam() as PrefabWallDecorateParam;
+                        WallDecorateParam newParam = w.GetDecorateParam();
                         //若两个参数值不完全相同
                         if (NeedUpdate(oldParam, newParam))
                             CommandManager.Instance.Push(new CmdChangeWallDecorate(w, oldParam, newParam));
@@ -173,8 +172,8 @@ namespace GallaTo
                     foreach (var item in this.oldParamDict)
                     {
                         var w = item.Key;
-                        StraightWallDecorateParam oldParam = item.Value as StraightWallDecorateParam;
-                        StraightWallDecorateParam newParam = (w as StraightManualWall).GetDecorateParam() as StraightWallDecorateParam;
+                        WallDecorateParam oldParam = item.Value;
+                        WallDecorateParam newParam = w.GetDecorateParam();
                         //若两个参数值不完全相同
                         if (NeedUpdate(oldParam, newParam))
                             CommandManager.Instance.Push(new CmdChangeWallDecorate(w, oldParam, newParam));
@@ -191,6 +190,15 @@ namespace GallaTo
         private bool NeedUpdate(PrefabWallDecorateParam w1, PrefabWallDecorateParam w2)
         {
             return !(w1.ShowStatus == w2.ShowStatus && w1.Height == w2.Height && w1.Thick == w2.Thick && w1.Type == w2.Type && w1.PrefabBundleID == w2.PrefabBundleID);
+        }
+
+        private bool NeedUpdate(WallDecorateParam w1, WallDecorateParam w2)
+        {
+            if (w1 is PrefabWallDecorateParam && w2 is PrefabWallDecorateParam)
+                return NeedUpdate((PrefabWallDecorateParam)w1, (PrefabWallDecorateParam)w2);
+            if (w1 is StraightWallDecorateParam && w2 is StraightWallDecorateParam)
+                return NeedUpdate((StraightWallDecorateParam)w1, (StraightWallDecorateParam)w2);
+            return false;
         }
 
         private bool NeedUpdate(StraightWallDecorateParam w1, StraightWallDecorateParam w2)
@@ -245,11 +253,13 @@ namespace GallaTo
         }
 
         /// <summary>
-        /// Add throws on a duplicate key, so both dictionaries have to be empty here; Show(false)
-        /// is the only place that clears them.
+        /// Add throws on a duplicate key, so both dictionaries are cleared here before the
+        /// baselines are taken.
         /// </summary>
         private void DoParamDict()
         {
+            this.paramDict.Clear();
+            this.oldParamDict.Clear();
             for (int i = 0; i < this.walls.Count; i++)
             {
                 // Two separate GetDecorateParam calls per wall. The input handlers edit the
@@ -380,7 +390,7 @@ namespace GallaTo
                     foreach (var item in paramDict)
                     {
                         StraightWallDecorateParam param = item.Value as StraightWallDecorateParam;
-                        if (param.UVMultiple[0] != value)
+                        if (param != null && param.UVMultiple[0] != value)
                             param.UVMultiple[0] = value;
                     }
                     StartCoroutine(SetWallsParamByCoroutine(paramDict));
@@ -400,7 +410,7 @@ namespace GallaTo
                     foreach (var item in paramDict)
                     {
                         StraightWallDecorateParam param = item.Value as StraightWallDecorateParam;
-                        if (param.UVMultiple[1] != value)
+                        if (param != null && param.UVMultiple[1] != value)
                             param.UVMultiple[1] = value;
                     }
                     StartCoroutine(SetWallsParamByCoroutine(paramDict));
