@@ -181,13 +181,13 @@ namespace GallaTo
                 Dranonor.Wall tmpCompWall = calWallList[i];
                 for (int j = 0; j < tmpGetWalls.Count; j++)
                 {
-                    if (tmpCalWalls[j].Equals(tmpCompWall)||tmpGetWalls.Contains(tmpCalWalls[j]))
+                    if (tmpGetWalls[j].Equals(tmpCompWall))
                     {
                         continue;
                     }
-                    if (Dranonor.WallsAlgorithm.IsWallOverlap(tmpCalWalls[j], tmpCompWall))
+                    if (Dranonor.WallsAlgorithm.IsWallOverlap(tmpGetWalls[j], tmpCompWall))
                     {
-                        return tmpCalWalls[j];
+                        return tmpGetWalls[j];
                     }
                 }
             }
@@ -375,7 +375,7 @@ namespace GallaTo
                     // windows, so one undo reverts all of them.
                     Dranonor.CommandManager.Instance.Begin("Move WallCorner");
                     
-                    var tmpDisPos = mPickedPos - mStartMovePos;
+                    var tmpDisPos = adSorbPos - mStartMovePos;
                     CmdMoveMultiWallCorner cmdMoveCorner = new CmdMoveMultiWallCorner(moveCorners, tmpDisPos);
                     Dranonor.CommandManager.Instance.Push(cmdMoveCorner);
                     //build relate infomation
