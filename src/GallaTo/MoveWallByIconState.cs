@@ -142,6 +142,8 @@ namespace GallaTo
                 mMoveWallPathPointsV2List.Add(wall.PathPointsV2);
             }
             mMoveWallDir = mSelectedWall.GetDirection();
+            mPerpendicularWallDir = Vector3.Cross(mMoveWallDir, Vector3.up);
+            mPerpendicularWallDir.Normalize();
         }
         private void InitVerticalMoveWall()
         {
