@@ -148,7 +148,7 @@ namespace GallaTo
 
             base.FromJson(jsonData);
             mID = jsonData["id"].ToString();
-            mName = jsonData["name"].ToString();
+            mName = jsonData["name"] != null ? jsonData["name"].ToString() : null;
             mBundleID = jsonData["bID"].ToString();
             mPosition = StringConverter.ParseVector3(jsonData["pos"].ToString());
             mWallID = jsonData["wID"].ToString();
@@ -247,6 +247,7 @@ namespace GallaTo
             writer.WriteObjectStart();
             writer.WritePropertyName("id"); writer.Write(mID);
             writer.WritePropertyName("pID"); writer.Write(mParentId);
+            writer.WritePropertyName("wID"); writer.Write(mAttachWallId);
 
             // The memento writes its own properties inside this nested object.
             writer.WritePropertyName("mem");
@@ -263,6 +264,10 @@ namespace GallaTo
         {
             mID = jsonData["id"].ToString();
             mParentId = jsonData["pID"].ToString();
+            if (jsonData.ContainsKey("wID"))
+            {
+                mAttachWallId = jsonData["wID"].ToString();
+            }
             JsonData memJson = jsonData["mem"];
             mMemo.DeseriallizeFromJson(memJson);
         }
@@ -375,6 +380,7 @@ namespace GallaTo
             // The position is left as is; this command only switches the wall link.
             doorOrWin.AttachWall = newWall;
             newWall.BuildAboutDoorOrWinsInfo();
+            ObjectManager.Instance.FindObject<Wall>(mOldWallID).BuildAboutDoorOrWinsInfo();
         }
 
         public override void UnExecute()
@@ -383,6 +389,7 @@ namespace GallaTo
             DoorOrWindow doorOrWin = ObjectManager.Instance.FindObject<DoorOrWindow>(mDoorOrWinID);
             doorOrWin.AttachWall = oldWall;
             oldWall.BuildAboutDoorOrWinsInfo();
+            ObjectManager.Instance.FindObject<Wall>(mNewWallID).BuildAboutDoorOrWinsInfo();
         }
 
         public void Parse(string cmd)
@@ -438,6 +445,7 @@ namespace GallaTo
             doorOrWin.AttachWall = willCloneDoorOrWin.AttachWall;
 
             doorOrWin.Build();
+            doorOrWin.AttachWall.BuildAboutDoorOrWinsInfo();
             mResult = doorOrWin;
         }
 
