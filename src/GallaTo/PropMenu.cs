@@ -917,8 +917,9 @@ namespace GallaTo
                 }
                 else
                 {
-                    // Any other element type receives a boxed int 0, which the list must accept.
-                    n_result.Add(0);
+                    // Any other value type receives its default value; other element types receive
+                    // a boxed int 0, which the list must accept.
+                    n_result.Add(elemType.IsValueType ? Activator.CreateInstance(elemType) : 0);
                 }
             }
             #endregion

@@ -848,8 +848,9 @@ namespace QuameLor
                 }
                 else
                 {
-                    // Any other element type gets a boxed int 0.
-                    arr.Add(0);
+                    // Any other value type gets its default value; other element types get a
+                    // boxed int 0.
+                    arr.Add(elemType.IsValueType ? System.Activator.CreateInstance(elemType) : 0);
                 }
 
             }
