@@ -683,7 +683,7 @@ namespace GallaTo
             string tempID = ((string)uid).Trim();
             if (string.IsNullOrEmpty(tempID))
             {
-                if (target.UserID != tempID) { CommandManager.Instance.Execute(new CmdChangeUserID(target.GetRoom(), string.Empty)); }
+                if (target.GetRoom().UserID != tempID) { CommandManager.Instance.Execute(new CmdChangeUserID(target.GetRoom(), string.Empty)); }
 
                 return uid;
             }
@@ -691,9 +691,9 @@ namespace GallaTo
             BaseObject obj = UserObjectManager.Instance.FindObject(tempID);
             if (obj == null)
             {
-                if (target.UserID != tempID) { CommandManager.Instance.Execute(new CmdChangeUserID(target.GetRoom(), tempID)); return uid; }
+                if (target.GetRoom().UserID != tempID) { CommandManager.Instance.Execute(new CmdChangeUserID(target.GetRoom(), tempID)); return uid; }
             }
-            else if (obj != target)
+            else if (obj != target.GetRoom())
             {
 
                 if (InfoPushPanel.Instance != null)
