@@ -221,9 +221,10 @@ namespace GallaTo
             // inputNullStyle has no background, so the clear button is an invisible 13x13 hit
             // area.
             rc = new Rect(this.dialogRect.x + x + inputStyle.normal.background.width - 26, this.dialogRect.y + y + 7, 13, 13);
-            // This runs on every GUI event, so a space typed at either end is removed at once.
-            // Spaces stay only when inserted between existing characters.
-            UserInfo.sceneName = UserInfo.sceneName.Trim();
+            // This runs only while the name field is not focused, so spaces typed at either end
+            // stay until focus leaves the field.
+            if (GUI.GetNameOfFocusedControl() != "sceneNameInput")
+                UserInfo.sceneName = UserInfo.sceneName.Trim();
             // 功能上的优化，剔除字符串左右两侧的空格；
             // 删除键按钮
             if (GUI.Button(rc, string.Empty, inputNullStyle))
@@ -243,9 +244,10 @@ namespace GallaTo
             rc = new Rect(this.dialogRect.x + x + 12, this.dialogRect.y + y + 5, inputStyle.normal.background.width - 16, inputStyle.normal.background.height - 8);
             GUI.SetNextControlName("sceneDescInput");
             // Caps the description at 80 characters. The trim below drops a trailing space or
-            // newline as soon as it is typed.
+            // newline once focus leaves the field.
             UserInfo.sceneDesc = GUI.TextArea(rc, UserInfo.sceneDesc, 80, inputTextAreaNullStyle);
-            UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
+            if (GUI.GetNameOfFocusedControl() != "sceneDescInput")
+                UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
     // 功能上的优化，剔除字符串左右两侧的空格；
 
             y += inputStyle.normal.background.height + 15;
@@ -260,8 +262,10 @@ namespace GallaTo
                 if (GUI.Button(rc, string.Empty, btnSaveAsStyle))
                 {
                     
-                    // The name is trimmed every frame, so a name of only spaces arrives here empty
+                    // The name is trimmed here, so a name of only spaces arrives here empty
                     // and is rejected.
+                    UserInfo.sceneName = UserInfo.sceneName.Trim();
+                    UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
                     if (string.IsNullOrEmpty(UserInfo.sceneName))
                     {
                         InfoPushPanel.Instance.ShowInfo(Language.get("场景名不能为空" ), 3);
@@ -294,6 +298,8 @@ namespace GallaTo
             // 保存按钮
             if (GUI.Button(rc, string.Empty, btnSaveStyle))
             {
+                UserInfo.sceneName = UserInfo.sceneName.Trim();
+                UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
                 if (string.IsNullOrEmpty(UserInfo.sceneName))
                 {
                     InfoPushPanel.Instance.ShowInfo(Language.get("场景名不能为空"), 3);
