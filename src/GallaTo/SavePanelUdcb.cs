@@ -234,9 +234,9 @@ namespace GallaTo
             // inputNullStyle has no background, so the clear button is an invisible 13x13 hit
             // area.
             rc = new Rect(this.dialogRect.x + x + inputStyle.normal.background.width - 26, this.dialogRect.y + y + 7, 13, 13);
-            // This runs on every GUI event, so a space typed at either end is removed at once.
-            // Spaces stay only when inserted between existing characters.
-            UserInfo.sceneName = UserInfo.sceneName.Trim();
+            // Leading spaces are removed on every GUI event; trailing spaces are removed once the
+            // field loses focus, so words can be typed with spaces between them.
+            UserInfo.sceneName = GUI.GetNameOfFocusedControl() == "sceneNameInput" ? UserInfo.sceneName.TrimStart() : UserInfo.sceneName.Trim();
             // 功能上的优化，剔除字符串左右两侧的空格；
             // 删除键按钮
             if (GUI.Button(rc, string.Empty, inputNullStyle))
@@ -257,9 +257,9 @@ namespace GallaTo
             rc = new Rect(this.dialogRect.x + x + 12, this.dialogRect.y + y + 5, inputStyle.normal.background.width - 16, inputStyle.normal.background.height - 8);
             GUI.SetNextControlName("sceneDescInput");
             // Caps the description at 80 characters. The trim below drops a trailing space or
-            // newline as soon as it is typed.
+            // newline once the field loses focus.
             UserInfo.sceneDesc = GUI.TextArea(rc, UserInfo.sceneDesc, 80, inputTextAreaNullStyle);
-            UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
+            UserInfo.sceneDesc = GUI.GetNameOfFocusedControl() == "sceneDescInput" ? UserInfo.sceneDesc.TrimStart() : UserInfo.sceneDesc.Trim();
             // 功能上的优化，剔除字符串左右两侧的空格；
 
             y += 85;
@@ -276,8 +276,10 @@ namespace GallaTo
                     if (GUI.Button(rc, string.Empty, btnSaveAsStyle))
                     {
 
-                        // The name is trimmed every frame, so a name of only spaces arrives here
-                        // empty and is rejected.
+                        // The name is trimmed here, so a name of only spaces arrives here empty
+                        // and is rejected.
+                        UserInfo.sceneName = UserInfo.sceneName.Trim();
+                        UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
                         if (string.IsNullOrEmpty(UserInfo.sceneName))
                         {
                             InfoPushPanel.Instance.ShowInfo(Language.get("场景名不能为空"), 3);
@@ -306,6 +308,8 @@ namespace GallaTo
             // 保存按钮
             if (GUI.Button(rc, string.Empty, btnSaveStyle))
             {
+                UserInfo.sceneName = UserInfo.sceneName.Trim();
+                UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
                 if (string.IsNullOrEmpty(UserInfo.sceneName))
                 {
                     InfoPushPanel.Instance.ShowInfo(Language.get("场景名不能为空"), 3);
@@ -342,6 +346,8 @@ namespace GallaTo
                 if (GUI.Button(rc, string.Empty, btnSaveAsPrivateStyle))
                 {
 
+                    UserInfo.sceneName = UserInfo.sceneName.Trim();
+                    UserInfo.sceneDesc = UserInfo.sceneDesc.Trim();
                     if (string.IsNullOrEmpty(UserInfo.sceneName))
                     {
                         InfoPushPanel.Instance.ShowInfo(Language.get("场景名不能为空"), 3);
