@@ -770,7 +770,7 @@ namespace GallaTo
 						new CmdMovePositon(Selector.Instance.SelectedList,new Vector3(0, heightValue, 0)));
 				}
 
-				if(doingRot)
+				if(doingRot && (target == null || !target.CompareTag("Loft")))
 				{
 					CommandManager.Instance.Push( new CmdRotation(Selector.Instance.SelectedList, rotAnchor, rotAxis, rotAngle));						
 				}
@@ -813,7 +813,8 @@ namespace GallaTo
 				routeState.ClearPointInWhichPlanUpdate();
 			}
 			else if(target.ClsID == TYPE_DEF.CURVE_LINE 
-			        || target.ClsID == TYPE_DEF.CURVE_LINE_TEST)
+			        || target.ClsID == TYPE_DEF.CURVE_LINE_TEST
+			        || target.ClsID == TYPE_DEF.CURVE_LINE_LAMP)
 			{
 				var line = target as  CurveLine; 
 				var currPos = line.transform.position;
