@@ -144,6 +144,7 @@ public class StraightManualWall : Dranonor.StraightManualWall
                 {
                     coreWall.EdgeMaterial = mEdgeTextureBundleObj.material;
                 }
+                coreWall.EdgeTextureBundleID = mEdgeTextureBundleID;
             }
         }
     }
@@ -421,7 +422,10 @@ public class StraightManualWall : Dranonor.StraightManualWall
         {
             doorOrWinList[i].Show(flag);
             doorOrWinList[i].EnableCollide = flag;
-            doorOrWinList[i].Switch3D(!Global.mainCamera.orthographic);
+            if (Global.mainCamera != null)
+            {
+                doorOrWinList[i].Switch3D(!Global.mainCamera.orthographic);
+            }
         }
 
         for (int i = 0; i < subWallList.Count; i++)
