@@ -169,8 +169,8 @@ public class SubDoorWinPrefabWall : SubPrefabWall
 	}
 
 	/// <summary>
-	/// Returns the split body in either layout. A missing "Body" or "Splitbody" child makes the
-	/// lookup throw.
+	/// Returns the split body in either layout. A missing "Splitbody" child makes the lookup
+	/// throw.
 	/// </summary>
 	public GameObject GetBodyObj(GameObject parent)
 	{
@@ -179,7 +179,7 @@ public class SubDoorWinPrefabWall : SubPrefabWall
 		{
 			return tra.FindChild("Splitbody").gameObject; 
 		}
-		return parent.transform.FindChild("Body").FindChild("Splitbody").gameObject; 
+		return parent.transform.FindChild("Splitbody").gameObject; 
 	}
 
     protected override void IncreaseWallObjList(int addObjNum)
@@ -241,7 +241,7 @@ public class SubDoorWinPrefabWall : SubPrefabWall
 			return traFrame.FindChild("Frame").gameObject; 
 		}
 		
-		return parent.transform.FindChild("Body").FindChild("Frame_down").gameObject; 
+		return parent.transform.FindChild("Frame").gameObject; 
 	}
 
     protected override void _Build()
