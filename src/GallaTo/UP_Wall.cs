@@ -153,7 +153,7 @@ namespace GallaTo
                 oldParam = target.GetDecorateParam();
                 // This is the baseline for EndEditWallLength, which turns the accumulated corner
                 // move into one undo step.
-                oldEndCornerPos = wall.EndCorner.Position;
+                oldEndCornerPos = target.EndCorner.Position;
             }
         }
 
@@ -244,7 +244,7 @@ namespace GallaTo
             {
                 BaseCommand cmd = new CmdDestroyDoorOrWin(list[i]);
                 cmd.Execute();
-                CommandManager.Instance.Execute(cmd);
+                CommandManager.Instance.Push(cmd);
             }
         }
 
@@ -268,6 +268,7 @@ namespace GallaTo
                 // Rooms are regenerated after openings are removed, since room shapes depend on
                 // the final walls.
                 CommandManager.Instance.Execute(new CmdGenerateAllRooms(FloorPlan.current));
+                oldEndCornerPos = target_wall.EndCorner.Position;
             }
 
             CommandManager.Instance.Commit();
@@ -459,18 +460,18 @@ namespace GallaTo
             {
                 return;
             }
-            if (first)
-            {
-                // The baseline is taken from the wall passed in, before any redirect to the
-                // parent.
-                oldParam = wall.GetDecorateParam();
-                oldEndCornerPos = wall.EndCorner.Position;
-            }
-
             if (wall.ClsID == 8 || wall.ClsID == 9)
             {
                 target = wall.ParentObject as PrefabWall;
             }
+            if (first)
+            {
+                // The baseline is taken from the target, after any redirect to the
+                // parent.
+                oldParam = target.GetDecorateParam();
+                oldEndCornerPos = target.EndCorner.Position;
+            }
+
             // smParam is re-read on every call, so it always belongs to the current target.
             smParam = target.GetDecorateParam();
         }
@@ -553,7 +554,7 @@ namespace GallaTo
             {
                 BaseCommand cmd = new CmdDestroyDoorOrWin(list[i]);
                 cmd.Execute();
-                CommandManager.Instance.Execute(cmd);
+                CommandManager.Instance.Push(cmd);
             }
         }
 
@@ -572,6 +573,7 @@ namespace GallaTo
                 CommandManager.Instance.Push(cmdCorner);
                 CheckDoorOrWinCorrect(target_wall.EndCorner as WallCorner);
                 CommandManager.Instance.Execute(new CmdGenerateAllRooms(FloorPlan.current));
+                oldEndCornerPos = target_wall.EndCorner.Position;
             }
 
             CommandManager.Instance.Commit();
