@@ -39,6 +39,9 @@ public class JSComponent : MonoBehaviour {
         if ( has_update ){
             objInst.CallMemberFunction( "update", null );
         }
+        else if ( has_Update ){
+            objInst.CallMemberFunction( "Update", null );
+        }
 	}
 
     void OnGUI() 
