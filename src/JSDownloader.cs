@@ -84,6 +84,7 @@ public class JSDownloader : MonoBehaviour{
 
 	void InitTexture( Texture2D texture ) {
 		Texture2D tx = new Texture2D( texture.width, texture.height, TextureFormat.RGBA32, true );
+		Destroy( texture );
 		www.LoadImageIntoTexture( tx );
 		if ( success != null ) {
 			JSUtil.CallFunction( success, new ClrInstanceWrapper( JSManager.Instance.engine, tx) );
