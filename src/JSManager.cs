@@ -61,7 +61,7 @@ public class JSManager : MonoBehaviour
         }
     }
 
-    private string jsScriptConfigPath = Application.streamingAssetsPath + "/Scripts/config.js";
+    private string jsScriptConfigPath;
     private Dictionary<string, BaseObject> objectsBornInScript = new Dictionary<string, BaseObject>();
     public static JSManager Instance { get; private set; }
     /// <summary>
@@ -71,6 +71,7 @@ public class JSManager : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+        jsScriptConfigPath = Application.streamingAssetsPath + "/Scripts/config.js";
     }
 
     // Use this for initialization
