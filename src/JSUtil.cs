@@ -15,8 +15,7 @@ public class JSUtil {
 
     /// <summary>
     /// t is compared by its ToString, so either a Type or a full type name string works.
-    /// Type.GetType with a bare name only finds types in this assembly or mscorlib; for other types
-    /// it returns null and IsSubclassOf throws.
+    /// A name that matches no type in the loaded assemblies gives false.
     /// </summary>
     public static Boolean CheckType(object o, object t)
     {
@@ -25,14 +24,25 @@ public class JSUtil {
             return true;
         }
 
-        Type sourceType = System.Type.GetType(o.GetType().ToString());
-        Type destType = System.Type.GetType(t.ToString());
-        if (sourceType.IsSubclassOf(destType))
+        Type sourceType = o.GetType();
+        Type destType = t as Type ?? FindLoadedType(t.ToString());
+        if (destType != null && sourceType.IsSubclassOf(destType))
         {
             return true;
         }
 
         return false;
+    }
+
+    private static Type FindLoadedType(string name)
+    {
+        foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+        {
+            Type found = a.GetType(name);
+            if (found != null)
+                return found;
+        }
+        return null;
     }
 
     public static Texture2D LoadResourceTexture2D(String path)
