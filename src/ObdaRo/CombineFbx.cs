@@ -243,7 +243,7 @@ namespace ObdaRo
                     {
                         // 新开创一个submesh
                         curCombineObj.Triangles.Add(new List<int>());
-                        curList = curCombineObj.Triangles[trianglesCount + i];
+                        curList = curCombineObj.Triangles[curCombineObj.Triangles.Count - 1];
                         // Requires the renderer to have at least as many shared materials as the
                         // mesh has submeshes.
                         curCombineObj.Materials.Add(mr.sharedMaterials[i]);
@@ -260,13 +260,13 @@ namespace ObdaRo
                     // relies on the count from before this copy.
                     TransformToWorldCoordinateSystem(triangles, vertices, pos, rotList, scaleList);
 
-                    for (int j = 0; j < uvs.Length; ++j)
+                    for (int j = 0; j < vertices.Length; ++j)
                     {
-                        curCombineObj.Uvs.Add(uvs[j]);
+                        curCombineObj.Uvs.Add(j < uvs.Length ? uvs[j] : Vector2.zero);
                     }
-                    for (int j = 0; j < normals.Length; ++j)
+                    for (int j = 0; j < vertices.Length; ++j)
                     {
-                        curCombineObj.Normals.Add(totalQt * normals[j]);
+                        curCombineObj.Normals.Add(j < normals.Length ? totalQt * normals[j] : Vector3.zero);
                     }
                 }
             }
@@ -302,7 +302,9 @@ namespace ObdaRo
         /// </summary>
         void RecursionProcessMeshInfo(GameObject obj, ref List<Quaternion> rotList, ref List<Vector3> scaleList)
         {
-            FillMeshInfo(obj, ref rotList, ref scaleList);
+            List<Quaternion> meshRotList = new List<Quaternion>(rotList);
+            List<Vector3> meshScaleList = new List<Vector3>(scaleList);
+            FillMeshInfo(obj, ref meshRotList, ref meshScaleList);
             int childCount = obj.transform.childCount;
             if (childCount != 0)
             {
