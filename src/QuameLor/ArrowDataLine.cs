@@ -83,7 +83,7 @@ namespace QuameLor
             }
 
             int connectCount = connectLinesList.Count;
-            int needCount = verticesCount - 1;
+            int needCount = Mathf.Max(verticesCount - 1, 0);
             if (connectCount < needCount)
             {
                 int addCount = needCount - connectCount;
