@@ -113,6 +113,14 @@ namespace QuameLor
         /// </summary>
         public void RemoveBrowser(GameObject go)
         {
+            // A GameObject with a RawImage got its Browser through the image path, so it is
+            // removed the same way, GUIBrowserUI included.
+            RawImage img = go.GetComponent<RawImage>();
+            if (img != null)
+            {
+                RemoveBrowser(img);
+                return;
+            }
             Browser gui = go.GetComponent<Browser>();
 
             if (gui != null)
@@ -129,7 +137,7 @@ namespace QuameLor
                 }
 
                 // Destroy removes only the Browser component, after the current frame. The
-                // GameObject, RawImage and any GUIBrowserUI stay.
+                // GameObject stays.
                 Destroy(gui);
 
                 gui = null;
@@ -142,7 +150,8 @@ namespace QuameLor
         public void RemoveBrowser(RawImage img)
         {
 
-            // Same teardown as the GameObject overload, looked up through the image's GameObject.
+            // Same teardown as the GameObject overload, looked up through the image's GameObject,
+            // except that the GUIBrowserUI marker is removed as well and removal is immediate.
             Browser gui = img.gameObject.GetComponent<Browser>();
 
             if (gui != null)
@@ -157,7 +166,13 @@ namespace QuameLor
                     browserList.Remove(gui);
                 }
 
-                Destroy(gui);
+                GUIBrowserUI marker = img.gameObject.GetComponent<GUIBrowserUI>();
+                if (marker != null)
+                {
+                    DestroyImmediate(marker);
+                }
+
+                DestroyImmediate(gui);
 
                 gui = null;
             }
