@@ -200,7 +200,7 @@ namespace QuameLor
         /// </summary>
         private void ExpandPlansByVertical(Vector3 offset, bool enableAnim, bool autoFlyCamera)
         {
-            animFinish = false;
+            animFinish = !enableAnim;
             List<Dranonor.FloorPlan> plans = this.planList;
             float radius = 0;
 
@@ -266,10 +266,10 @@ namespace QuameLor
         /// </summary>
         private void ExpandPlansByHorizontal(ExpandType type, Vector3 offset, bool enableAnim, bool autoFlyCamera)
         {
-            animFinish = false;
             List<Dranonor.FloorPlan> plans = this.planList;
             if (plans.Count < 2)
                 return;
+            animFinish = !enableAnim;
             float radius = 0;
 
             Bounds totalBounds = new Bounds();
