@@ -29,6 +29,7 @@ namespace QuameLor
         private float oldAboveHeight;
         private float oldRotAngle;
         private bool oldShow;
+        private bool fillingParamText;
 
         /// <summary>
         /// Uses the Chinese panel only when Language.language is "cn", and the English one
@@ -179,8 +180,9 @@ namespace QuameLor
                 panelParam.SetActive(true);
 
                 // The snapshot is refreshed on each opening, so the undo step covers only edits
-                // made while the panel was open. Setting the text with "F2" passes through the
-                // change handlers, so a stored size of 1.234 is written back as 1.23.
+                // made while the panel was open. The text is set with "F2" while the change
+                // handlers ignore it, so a stored size of 1.234 is shown as 1.23 but kept as is.
+                fillingParamText = true;
                 oldGridSize = ceiling.BlockSize;
                 txtTexW.text = oldGridSize.x.ToString("F2");
                 txtTexH.text = oldGridSize.y.ToString("F2");
@@ -194,6 +196,7 @@ namespace QuameLor
 
                 oldRotAngle = ceiling.BlockAngle;
                 txtRot.text = oldRotAngle.ToString("F2");
+                fillingParamText = false;
             }
             else
             {
@@ -216,7 +219,7 @@ namespace QuameLor
 
         void OnChangeTextureWidth(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
             {
                 return;
             }
@@ -237,7 +240,7 @@ namespace QuameLor
 
         void OnChangeTextureHeight(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
             {
                 return;
             }
@@ -253,7 +256,7 @@ namespace QuameLor
         }
         void OnChangeOffsetX(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
             {
                 return;
             }
@@ -269,7 +272,7 @@ namespace QuameLor
 
         void OnChangeOffsetY(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
             {
                 return;
             }
@@ -285,7 +288,7 @@ namespace QuameLor
 
         void OnChangeAbove(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
             {
                 return;
             }
@@ -300,7 +303,7 @@ namespace QuameLor
 
         void OnChangeRotation(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
             {
                 return;
             }

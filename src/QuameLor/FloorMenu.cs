@@ -39,6 +39,7 @@ namespace QuameLor
         private float oldAboveHeight;
         private float oldRotAngle;
         private bool oldShow;
+        private bool fillingParamText;
 
         protected override void Init()
         {
@@ -198,6 +199,7 @@ namespace QuameLor
                 txtName.text = string.IsNullOrEmpty(oldName) ? string.Empty : room.name;
                 txtUserID.text = string.IsNullOrEmpty(oldUserID) ? string.Empty : room.UserID;
 
+                fillingParamText = true;
                 oldGridSize = floor.BlockSize;
                 // Fields show two decimals, e.g. 1.5 shows as "1.50".
                 txtTexW.text = oldGridSize.x.ToString("F2");
@@ -212,6 +214,7 @@ namespace QuameLor
 
                 oldRotAngle = floor.BlockAngle;
                 txtRot.text = oldRotAngle.ToString("F2");
+                fillingParamText = false;
 
                 tglViewPick.isOn = SceneLoader.Instance.GetDisplaySetting().GetPickable(floor.ID);
             }
@@ -275,7 +278,7 @@ namespace QuameLor
         /// </summary>
         void OnChangeTextureWidth(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
                 return;
             float number;
             if (float.TryParse(input, out number))
@@ -289,7 +292,7 @@ namespace QuameLor
 
         void OnChangeTextureHeight(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
                 return;
             float number;
             if (float.TryParse(input, out number))
@@ -303,7 +306,7 @@ namespace QuameLor
 
         void OnChangeOffsetX(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
                 return;
             float number;
             if (float.TryParse(input, out number))
@@ -316,7 +319,7 @@ namespace QuameLor
 
         void OnChangeOffsetY(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
                 return;
             float number;
             if (float.TryParse(input, out number))
@@ -332,7 +335,7 @@ namespace QuameLor
         /// </summary>
         void OnChangeAbove(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
                 return;
             float number;
             if (float.TryParse(input, out number))
@@ -344,7 +347,7 @@ namespace QuameLor
 
         void OnChangeRotation(string input)
         {
-            if (string.IsNullOrEmpty(input))
+            if (fillingParamText || string.IsNullOrEmpty(input))
                 return;
             float number;
             if (float.TryParse(input, out number))

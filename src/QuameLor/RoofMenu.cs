@@ -31,6 +31,7 @@ namespace QuameLor
         private float oldAboveHeight;
         private float oldRotAngle;
         private Boolean oldShow;
+        private bool fillingParamText;
 		// Use this for initialization
 		protected override void Init()
         {
@@ -178,6 +179,7 @@ namespace QuameLor
 				panelParam.SetActive (true);
                 
 
+                fillingParamText = true;
                 oldGridSize = roof.BlockSize;
 
 				txtTexW.text = oldGridSize.x.ToString("F2");
@@ -195,6 +197,7 @@ namespace QuameLor
                 oldRotAngle = roof.BlockAngle;
 
                 txtRot.text = oldRotAngle.ToString("F2");
+                fillingParamText = false;
             }
             else
             {
@@ -221,7 +224,7 @@ namespace QuameLor
         {
             // Empty input is skipped, and input that does not parse (e.g. "-" or ".") leaves the
             // current value unchanged.
-            if (string.IsNullOrEmpty(input)) return;
+            if (fillingParamText || string.IsNullOrEmpty(input)) return;
 
             float width;
 
@@ -240,7 +243,7 @@ namespace QuameLor
 
 		private void OnChangeTextureHeight(string input)
         {
-            if (string.IsNullOrEmpty(input)) return;
+            if (fillingParamText || string.IsNullOrEmpty(input)) return;
 
             float height;
 
@@ -257,7 +260,7 @@ namespace QuameLor
 
 		private void OnChangeOffsetX(string input)
         {
-            if (string.IsNullOrEmpty(input)) return;
+            if (fillingParamText || string.IsNullOrEmpty(input)) return;
 
             float x;
 
@@ -272,7 +275,7 @@ namespace QuameLor
 
 		private void OnChangeOffsetY(string input)
         {
-            if (string.IsNullOrEmpty(input)) return;
+            if (fillingParamText || string.IsNullOrEmpty(input)) return;
 
             float y;
 
@@ -286,7 +289,7 @@ namespace QuameLor
 
 		private void OnChangeAbove(string input)
         {
-            if (string.IsNullOrEmpty(input)) return;
+            if (fillingParamText || string.IsNullOrEmpty(input)) return;
 
             float h;
 
@@ -300,7 +303,7 @@ namespace QuameLor
 
 		private void OnChangeRotation(string input)
         {
-            if (string.IsNullOrEmpty(input)) return;
+            if (fillingParamText || string.IsNullOrEmpty(input)) return;
 
             float a;
 
