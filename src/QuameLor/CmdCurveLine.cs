@@ -135,7 +135,8 @@ namespace QuameLor
         public override void Execute()
         {
             var obj = FindObject();
-            obj.Show(show);
+            if (obj != null)
+                obj.Show(show);
         }
 
         public override void FromJson(JsonData jsonData)
