@@ -25,11 +25,6 @@ namespace Dranonor
         private HungCeiling hungCeiling;
         private Roof roof;
 
-        /// <summary>
-        /// World position at which the surroundPoints cache was last filled; SurroundPoints
-        /// compares against it to detect a move.
-        /// </summary>
-        private Vector3 pos = Vector3.zero;
         private List<DVector3> surroundPoints = new List<DVector3>();
 
         /// <summary>
@@ -93,36 +88,21 @@ namespace Dranonor
 
         /// <summary>
         /// World-space outline flattened to y = 0. For example, local point (1, 5, 2) in a room at
-        /// (10, 3, -4) becomes (11, 0, -2). The list is cached and returned by reference, so
-        /// callers see it change after the room moves.
+        /// (10, 3, -4) becomes (11, 0, -2). One list is returned by reference and refilled on
+        /// each read.
         /// </summary>
         public List<DVector3> SurroundPoints
         {
             get
             {
+                // The list is refilled on every read, so a changed outline or a moved room is
+                // picked up.
                 surroundPoints.Clear();
-                // The list is refilled on every read, so a changed outline is picked up even when
-                // the room has not moved.
-                if (surroundPoints.Count == 0)
+                Vector3 curPos = transform.position;
+                for (int i = 0; i < room_algorithm_data.mSurroundPoints.Count; i++)
                 {
-                    Vector3 curPos = transform.position;
-                    for (int i = 0; i < room_algorithm_data.mSurroundPoints.Count; i++)
-                    {
-                        DVector3 dv3 = room_algorithm_data.mSurroundPoints[i];
-                        surroundPoints.Add(new DVector3(dv3.x + curPos.x, 0, dv3.z + curPos.z));
-                    }
-                }
-
-                if (!Util.IsVector3ApproximatelyEqual(pos, transform.position))//房间位置发生了移动需要更新边界图形
-                {
-                    surroundPoints.Clear();
-                    Vector3 curPos = transform.position;
-                    for (int i = 0; i < room_algorithm_data.mSurroundPoints.Count; i++)
-                    {
-                        DVector3 dv3 = room_algorithm_data.mSurroundPoints[i];
-                        surroundPoints.Add(new DVector3(dv3.x + curPos.x, 0, dv3.z + curPos.z));
-                    }
-                    pos = curPos;
+                    DVector3 dv3 = room_algorithm_data.mSurroundPoints[i];
+                    surroundPoints.Add(new DVector3(dv3.x + curPos.x, 0, dv3.z + curPos.z));
                 }
                 return surroundPoints;
             }
