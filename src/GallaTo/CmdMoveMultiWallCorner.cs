@@ -16,7 +16,6 @@ namespace GallaTo
 		private Vector3 offSetMove;
 
 		List<BaseCommand> mDelDoorOrWinCmds = new List<BaseCommand>();
-		List<string> mDelDoorOrWinIDs = new List<string>();
 		/// <summary>
 		/// Destroys, right away, every door or window on this corner's walls whose start or end no
 		/// longer lies on its wall. The commands are added to the list so undo can restore them.
@@ -46,7 +45,6 @@ namespace GallaTo
 			{
 				BaseCommand cmd = new CmdDestroyDoorOrWin(doorOrWinList[i]);
 				mDelDoorOrWinCmds.Add(cmd);
-				mDelDoorOrWinIDs.Add(doorOrWinList[i].ID);
 				cmd.Execute();
 			}
 		}
@@ -123,7 +121,6 @@ namespace GallaTo
 			// This runs after all walls are rebuilt, so door and window ends are tested against
 			// the final wall geometry.
 			mDelDoorOrWinCmds.Clear();
-			mDelDoorOrWinIDs.Clear();
 			for(int i = 0; i < movedCornerList.Count; i ++)
 			{
 				CheckDoorOrWinCorrect(movedCornerList[i]);
@@ -188,13 +185,9 @@ namespace GallaTo
 			
 			for(int i = mDelDoorOrWinCmds.Count - 1; i >= 0; i --)
 			{
-				// A door or window already brought back by the caller's own destroy command in the
-				// same group is not created a second time.
-				if(ObjectManager.Instance.FindObject<DoorOrWindow>(mDelDoorOrWinIDs[i]) == null)
-					mDelDoorOrWinCmds[i].UnExecute();
+				mDelDoorOrWinCmds[i].UnExecute();
 			}
 			mDelDoorOrWinCmds.Clear();
-			mDelDoorOrWinIDs.Clear();
 			for(int i = 0; i < movedCornerList.Count; i ++)
 			{
 				CheckDoorOrWinCorrect(movedCornerList[i]);

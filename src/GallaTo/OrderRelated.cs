@@ -230,6 +230,10 @@ namespace GallaTo
 
         public override void UnExecute()
         {
+            // Does nothing if the object is already back (another command of the same group
+            // brought it back first).
+            if (ObjectManager.Instance.FindObject<DoorOrWindow>(mID) != null)
+                return;
             BaseObject parent = ObjectManager.Instance.FindObject<BaseObject>(mParentId);
             // Recreated under the same ID and parent. The memento is restored first, then the wall
             // is re-attached, then the object is built and the wall's info rebuilt.
