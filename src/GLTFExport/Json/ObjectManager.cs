@@ -77,31 +77,38 @@ namespace GLTFExport.Json
                 case CLSID.FACADE:
                     baseObject = new Facade();
                     break;
-                case CLSID.ARROW_DATA_LINE:
-                    baseObject = new ArrowDataLine();
-                    break;
-                case CLSID.ARROW_LINE:
-                    baseObject = new ArrowLine();
-                    break;
-                case CLSID.PIPE_LINE:
-                    baseObject = new PipeLine();
-                    break;
-                case CLSID.CURVE_LINE:
-                    baseObject = new CurveLine();
-                    break;
-                case CLSID.ROUTE:
-                    baseObject = new Route();
-                    break;
-                case CLSID.LEAK_WATER_LINE:
-                    baseObject = new LeakWaterLine();
-                    break;
                 default:
-                    baseObject = new BaseObject();
+                    baseObject = NewLine(uBaseObject.ClsID) ?? new BaseObject();
                     break;
             }
             objDic.Add(uBaseObject.ID,baseObject);
             objList.Add(baseObject);
             return baseObject;
+        }
+
+        /// <summary>
+        /// The line and route kinds, which both CreateObject overloads with a class id map alike;
+        /// null for any other class id.
+        /// </summary>
+        private static BaseObject NewLine(int clsID)
+        {
+            switch (clsID)
+            {
+                case CLSID.ARROW_DATA_LINE:
+                    return new ArrowDataLine();
+                case CLSID.ARROW_LINE:
+                    return new ArrowLine();
+                case CLSID.PIPE_LINE:
+                    return new PipeLine();
+                case CLSID.CURVE_LINE:
+                    return new CurveLine();
+                case CLSID.ROUTE:
+                    return new Route();
+                case CLSID.LEAK_WATER_LINE:
+                    return new LeakWaterLine();
+                default:
+                    return null;
+            }
         }
 
         /// <summary>
@@ -171,26 +178,8 @@ namespace GLTFExport.Json
                 case CLSID.PREFAB_WALL:
                     baseObject = new PrefabWall();
                     break;
-                case CLSID.ARROW_DATA_LINE:
-                    baseObject = new ArrowDataLine();
-                    break;
-                case CLSID.ARROW_LINE:
-                    baseObject = new ArrowLine();
-                    break;
-                case CLSID.PIPE_LINE:
-                    baseObject = new PipeLine();
-                    break;
-                case CLSID.CURVE_LINE:
-                    baseObject = new CurveLine();
-                    break;
-                case CLSID.ROUTE:
-                    baseObject = new Route();
-                    break;
-                case CLSID.LEAK_WATER_LINE:
-                    baseObject = new LeakWaterLine();
-                    break;
                 default:
-                    baseObject = new BaseObject();
+                    baseObject = NewLine(clsID) ?? new BaseObject();
                     break;
             }
 
