@@ -155,21 +155,7 @@ namespace GallaTo
                         createNewWalls.Add(trywall);
                         isExist = true;
 
-                        var doorOrWinCount = curwall.doorOrWinList.Count;
-                        if (doorOrWinCount > 0)
-                        {
-                            for (var idwi = 0; idwi < doorOrWinCount; idwi++)
-                            {
-                                var dw = curwall.doorOrWinList[idwi];
-                                // Only doors and windows whose position lies on the new span are
-                                // carried over, each under a fresh ID.
-                                if (trywall.IsPointOnWall(dw.Position))
-                                    mCreateDoorOrWinCmds.Add(
-                                        new CmdCreateDoorOrWin(ObjectManager.Instance.GenObjectID(), dw.BundleId,
-                                            dw.Position, dw.IsWindow, trywall.ID));
-                            }
-                        }
-
+                        AddDoorOrWinCmds(curwall, trywall);
                         AddDoorOrWinCmds(neworgWall, trywall);
 
                         // Only the first overlapping wall that matches shapes this span.
@@ -238,6 +224,8 @@ namespace GallaTo
             for (var i = 0; i < fromWall.doorOrWinList.Count; i++)
             {
                 var dw = fromWall.doorOrWinList[i];
+                // Only doors and windows whose position lies on the new span are carried over,
+                // each under a fresh ID.
                 if (toWall.IsPointOnWall(dw.Position))
                     mCreateDoorOrWinCmds.Add(
                         new CmdCreateDoorOrWin(ObjectManager.Instance.GenObjectID(), dw.BundleId,
