@@ -68,6 +68,11 @@ namespace QuameLor
 			{
 				this.urlBuffer = this.ParseBufferFromJson (jsonData["urlBuffer"]);
 			}
+
+			if(jsonData.ContainsKey ("paramBuffer"))
+			{
+				this.paramBuffer = this.ParseBufferFromJson (jsonData["paramBuffer"]);
+			}
 		}
 	}
 }
