@@ -10,8 +10,6 @@ namespace Dranonor
 	/// </summary>
 	public class CmdSetPosition : ObjectCommand
 	{
-		string id;
-		string userId;
 		Vector3 pos;
 		string target;
 		Vector3 oldpos;

@@ -10,10 +10,6 @@ namespace QuameLor
 	/// </summary>
 	public class CmdSetPosition : ObjectCommand
 	{
-		private string id;
-
-		private string userId;
-
 		private Vector3 pos;
 
 		private string target;
