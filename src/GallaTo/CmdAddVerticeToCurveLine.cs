@@ -38,6 +38,7 @@ namespace GallaTo
         {
             var line = ObjectManager.Instance.FindObject<CurveLine>(lineId);
             line.RemovePoint(pointIdx);
+            line.Build();
         }
     }
 }

@@ -88,6 +88,8 @@ namespace QuameLor.Deploy
             CurveLine line = ObjectManager.Instance.FindObject<CurveLine>(this.lineId);
 
             line.RemovePoint(this.pointIdx);
+
+            line.Build();
         }
 
         private Vector3 vertice;
