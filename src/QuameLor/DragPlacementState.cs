@@ -58,6 +58,7 @@ namespace QuameLor
 		private void OnDisable()
 		{
 			DragIcon.Instance.ShowIcon(false);
+			ObjectManager.Instance.OnCreateObject -= this.OnCreateObjectByManager;
 			if (this.puttingObject)
 			{
 				ObjectManager.Instance.DestroyObject(this.puttingObject.GetComponent<BaseObject>());
