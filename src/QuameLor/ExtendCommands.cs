@@ -199,6 +199,11 @@ namespace QuameLor
 		public override void Execute()
 		{
 			List<BaseObject> objs = FindObjects();
+			if(objs==null || objs.Count==0)
+			{
+				Debug.Log("未找到指定对象");
+				return;
+			}
 			Building bd = objs[0] as Building;
 			if(bd==null)
 			{
@@ -279,9 +284,9 @@ namespace QuameLor
 			}
 			
 			string assetID = obj.ID;
-			matModifyName = matModifyName + "_" + assetID;
-			roomModifyName = roomModifyName + "_" + assetID;
-			combineModifyName = combineModifyName + "_" + assetID;
+			string matModifyName = this.matModifyName + "_" + assetID;
+			string roomModifyName = this.roomModifyName + "_" + assetID;
+			string combineModifyName = this.combineModifyName + "_" + assetID;
 
 			//设置物件材质
 			MaterialModifier mfer = ModifierManager.Instance.FindModifier<MaterialModifier>(matModifyName);
@@ -406,9 +411,9 @@ namespace QuameLor
 			string assetID = obj.ID;
 			// The wall, placement and whole-plan commands all use the same base names, so this
 			// reset finds whatever any of them added for this plan.
-			matModifyName = matModifyName + "_" + assetID;
-			roomModifyName = roomModifyName + "_" + assetID;
-			combineModifyName = combineModifyName+"_"+assetID;
+			string matModifyName = this.matModifyName + "_" + assetID;
+			string roomModifyName = this.roomModifyName + "_" + assetID;
+			string combineModifyName = this.combineModifyName+"_"+assetID;
 			
 			MaterialModifier mfer = ModifierManager.Instance.FindModifier<MaterialModifier>(matModifyName);
 			if(mfer!=null)
@@ -463,8 +468,8 @@ namespace QuameLor
 			}
 			
 			string assetID = obj.ID;
-			matModifyName = matModifyName + "_" + assetID;
-			combineModifyName = combineModifyName + "_" + assetID;
+			string matModifyName = this.matModifyName + "_" + assetID;
+			string combineModifyName = this.combineModifyName + "_" + assetID;
 			
 			MaterialModifier mfer = ModifierManager.Instance.FindModifier<MaterialModifier>(matModifyName);
 			if(mfer == null)
@@ -536,8 +541,8 @@ namespace QuameLor
 			}
 			
 			string assetID = obj.ID;
-			matModifyName = matModifyName + "_" + assetID;
-			combineModifyName = combineModifyName+"_"+assetID;
+			string matModifyName = this.matModifyName + "_" + assetID;
+			string combineModifyName = this.combineModifyName+"_"+assetID;
 			
 			MaterialModifier mfer = ModifierManager.Instance.FindModifier<MaterialModifier>(matModifyName);
 			if(mfer!=null)
@@ -586,7 +591,7 @@ namespace QuameLor
 			}
 			
 			string assetID = obj.ID;
-			matModifyName = matModifyName + "_" + assetID;
+			string matModifyName = this.matModifyName + "_" + assetID;
 			
 			MaterialModifier mfer = ModifierManager.Instance.FindModifier<MaterialModifier>(matModifyName);
 			if(mfer == null)
@@ -680,7 +685,7 @@ namespace QuameLor
 			string assetID = obj.ID;
 			// The material modifier name is shared with the wall and whole-plan commands, so this
 			// also finds doors and windows added by them.
-			matModifyName = matModifyName + "_" + assetID;
+			string matModifyName = this.matModifyName + "_" + assetID;
 			
 			MaterialModifier mfer = ModifierManager.Instance.FindModifier<MaterialModifier>(matModifyName);
 			if(mfer!=null)
