@@ -136,4 +136,15 @@ public class DoorLineRouteTests
         Assert.Equal(new Color(0.9f, 0.9f, 0.9f, 1f), BundleTests.ModelRenderer(loaded).sharedMaterials[1].color);
         Assert.Equal(new Color(0.2f, 0.4f, 0.6f, 1f), BundleTests.ModelRenderer(BundleTests.FindPlacement("lib2")).sharedMaterials[0].color);
     }
+
+    /// <summary>The wall and floor fill state, entered before any brush is chosen, runs its frames without an error.</summary>
+    [Fact]
+    public void FillingWallsAndFloorsWithNoBrushChosenRunsWithoutAnError()
+    {
+        Harness.Start("edit");
+        // The brushes are static: an earlier job in this process may have chosen one.
+        Brush.WALL_MAT_BUNDLEID = string.Empty;
+        Brush.WALL_PREFAB_BUNDLEID = string.Empty;
+        Harness.NoErrorsWhile(() => Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"FillWallAndFloorState\"}"));
+    }
 }

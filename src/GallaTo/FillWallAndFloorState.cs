@@ -123,7 +123,7 @@ namespace GallaTo
 							Dranonor.PromptPanel.Instance.ShowInfo (Language.get (PromptPanelMesg.FillMatWallMesg));
 							Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.FILLWALL, mPickedOrgPos);
                         }
-                        else if (bundleObj.id.Equals(Dranonor.StraightManualWall.DefaultWallBundleID))
+                        else if (bundleObj != null && bundleObj.id.Equals(Dranonor.StraightManualWall.DefaultWallBundleID))
                         {
 							Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.PEN, mPickedOrgPos);
                         }
@@ -135,7 +135,7 @@ namespace GallaTo
                     }
                     else
                     {
-                        if (!bundleObj.id.Equals(Dranonor.StraightManualWall.DefaultWallBundleID))
+                        if (bundleObj == null || !bundleObj.id.Equals(Dranonor.StraightManualWall.DefaultWallBundleID))
                         {
 							Dranonor.PromptPanel.Instance.ShowInfo (Language.get (PromptPanelMesg.NotFillMatWallMesg));
 							Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.UNFILL, mPickedOrgPos);
@@ -217,7 +217,7 @@ namespace GallaTo
                     // with a prefab brush or the default wall bundle.
                     if (Input.GetMouseButtonUp(0))
                     {
-                        if (Dranonor.Brush.WALL_PREFAB_BUNDLEID != string.Empty || bundleObj.id.Equals(Dranonor.StraightManualWall.DefaultWallBundleID))
+                        if (Dranonor.Brush.WALL_PREFAB_BUNDLEID != string.Empty || (bundleObj != null && bundleObj.id.Equals(Dranonor.StraightManualWall.DefaultWallBundleID)))
                         {
                             int stage = Dranonor.ToolBoxPanel.Instance.CurrentStage;
                         

@@ -114,7 +114,7 @@ namespace QuameLor
                             PuttingCursor.Instance.Show(true, CursorType.FILLWALL, mPickedOrgPos);
 
                         }
-                        else if (bundleObj.id.Equals(StraightManualWall.DefaultWallBundleID))
+                        else if (bundleObj != null && bundleObj.id.Equals(StraightManualWall.DefaultWallBundleID))
                         {
                             PuttingCursor.Instance.Show(true, CursorType.PEN, mPickedOrgPos);
                         }
@@ -124,7 +124,7 @@ namespace QuameLor
                             PuttingCursor.Instance.Show(true, CursorType.UNFILL, mPickedOrgPos);
                         }
                     }
-                    else if (!bundleObj.id.Equals(StraightManualWall.DefaultWallBundleID))
+                    else if (bundleObj == null || !bundleObj.id.Equals(StraightManualWall.DefaultWallBundleID))
                     {
                         PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.NotFillMatWallMesg));
                         PuttingCursor.Instance.Show(true, CursorType.UNFILL, mPickedOrgPos);
