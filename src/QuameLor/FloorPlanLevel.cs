@@ -228,10 +228,9 @@ namespace QuameLor
             }
             else
             {
-                // Without a flight, the load completes at once with the building rather than the
-                // plan.
+                // Without a flight, the load completes at once with the entered plan.
                 Dranonor.Selector.Instance.enabled = true;
-                Dranonor.LevelManager.Instance.CompleteDelayLoadLevel(cur_building);
+                Dranonor.LevelManager.Instance.CompleteDelayLoadLevel(obj);
             }
 
             CheckUnderGround();
