@@ -201,6 +201,8 @@ namespace QuameLor {
         }
 
         void DoParamDict() {
+            paramDict.Clear();
+            oldParamDict.Clear();
             for(int i = 0; i < walls.Count; i++) {
                 // Each wall's decorate param is fetched twice, once per dictionary. The change
                 // handlers only ever modify the paramDict entries.
@@ -264,6 +266,9 @@ namespace QuameLor {
                     // Assumes every entry is a StraightWallDecorateParam. The tiling fields are
                     // only shown when the first wall is not a PrefabWall.
                     var par = item.Value as StraightWallDecorateParam;
+                    if(par == null) {
+                        continue;
+                    }
                     // UVMultiple[0] holds width tiling and UVMultiple[1] holds height tiling.
                     if(par.UVMultiple[0] != matW) {
                         par.UVMultiple[0] = matW;
@@ -282,6 +287,9 @@ namespace QuameLor {
             if(float.TryParse(input, out matH) && paramDict.Count > 0) {
                 foreach(var item in paramDict) {
                     var par = item.Value as StraightWallDecorateParam;
+                    if(par == null) {
+                        continue;
+                    }
                     if(par.UVMultiple[1] != matH) {
                         par.UVMultiple[1] = matH;
                     }
