@@ -302,6 +302,7 @@ namespace QuameLor
                         int k = i - ShowHideTools.Length;
                         toolItem = toolItemList[k];
                         
+                        if (!toolItem.show) continue;
                         txt = toolItem.name;
                         hintTxt = string.Empty;
                     }
