@@ -177,8 +177,8 @@ namespace Dranonor
             }
             if (wall.ClsID == 8 || wall.ClsID == 9)
             {
-                // Here the parent is cast to PrefabWall.
-                this.target = wall.ParentObject as PrefabWall;
+                // A side or section edits its parent wall.
+                this.target = wall.ParentObject as Wall;
             }
             // This is the base WallDecorateParam, so only the height is exposed.
             smParam = this.target.GetDecorateParam();

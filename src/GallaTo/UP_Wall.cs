@@ -462,7 +462,7 @@ namespace GallaTo
             }
             if (wall.ClsID == 8 || wall.ClsID == 9)
             {
-                target = wall.ParentObject as PrefabWall;
+                target = wall.ParentObject as Wall;
             }
             if (first)
             {

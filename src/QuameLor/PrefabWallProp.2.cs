@@ -21,9 +21,8 @@ namespace QuameLor{
 		{
 			target = wall;
 			if(target == null) return;
-			// A side or section edits its parent here too; if that parent is not a prefab wall,
-			// the cast leaves target null.
-			if(wall.ClsID == (int) ObjCls.WALLSIDE || wall.ClsID == (int) ObjCls.WALLSECTION) target = wall.ParentObject as PrefabWall;
+			// A side or section edits its parent wall here too.
+			if(wall.ClsID == (int) ObjCls.WALLSIDE || wall.ClsID == (int) ObjCls.WALLSECTION) target = wall.ParentObject as Wall;
 			smParam = target.GetDecorateParam();
 		}
 
