@@ -144,6 +144,37 @@ public class PanelTests
     }
 
     /// <summary>
+    /// A row added in the multi-selection menu's property panel, given only a value, writes the
+    /// property under the row's default key to both placements; removing that row removes it again.
+    /// </summary>
+    [Fact]
+    public void PropertyPanelRemovesANewRowGivenOnlyAValueFromTheSelectedPlacements()
+    {
+        Harness.Start("edit", "scene.json");
+        Harness.Send("SetCommand [{\"cmd\":\"CreatePlacement\",\"id\":\"box1\",\"uid\":\"box1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}]");
+        Harness.Select("box0", "box1");
+        GallaTo.MuiltObjMenu menu = GallaTo.MiniMenu.Instance.GetComponentInChildren<GallaTo.MuiltObjMenu>(true);
+        Transform panel = menu.transform.Find("panelProperty");
+        BaseObject box0 = UserObjectManager.Instance.FindObject("box0");
+        BaseObject box1 = UserObjectManager.Instance.FindObject("box1");
+        string key = Language.get("属性");
+        NoErrorsWhile(() =>
+        {
+            Harness.Click(menu.transform.Find("menu/tgl_property").gameObject);
+            Harness.Click(panel.Find("btn_add").gameObject);
+            Transform row = panel.Find("items").GetChild(0);
+            Harness.Type(row.Find("Value").GetComponent<UnityEngine.UI.InputField>(), "5");
+            Assert.Equal("5", box0.propertyDict[key]);
+
+            Harness.Click(row.gameObject);
+            Harness.Click(panel.Find("btn_sub").gameObject);
+        });
+        Assert.False(box0.propertyDict.ContainsKey(key), "the property stayed on box0");
+        Assert.False(box1.propertyDict.ContainsKey(key), "the property stayed on box1");
+        Assert.Equal(0, panel.Find("items").childCount);
+    }
+
+    /// <summary>
     /// The page's SaveScene takes the scene's picture and opens the save panel.
     /// </summary>
     [Fact]

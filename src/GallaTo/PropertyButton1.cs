@@ -147,9 +147,9 @@ namespace GallaTo
             {
                 return false;
             }
-            // A new row still holding the placeholder key returns false, so the panel destroys it
+            // A new row not yet written to the objects returns false, so the panel destroys it
             // without rebuilding.
-            if (key == Language.get("属性"))
+            if (option == PropertyPanel.CustomPropertyOption.CPO_New)
             {
                 return false;
             }

@@ -134,9 +134,9 @@ namespace QuameLor
                 return false;
             }
 
-            // A row still holding the default key text is never removed from the targets. The
-            // panel then only destroys the row.
-            if (key == Language.get("属性"))
+            // A new row whose key and value were never written is not removed from the targets.
+            // The panel then only destroys the row.
+            if (option == PropertyPanel.CustomPropertyOption.CPO_New)
             {
                 return false;
             }
