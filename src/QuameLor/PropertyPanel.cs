@@ -208,9 +208,9 @@ namespace QuameLor
 
         public void SetKey(string oldKey, string newKey, string propValue, PropertyButton1 pBtn)
         {
-            // A key that differs across targets is never renamed. The row is redrawn with the old
-            // key.
-            if (pBtn.option == CustomPropertyOption.CPO_00)
+            // A key that differs across targets, or a new key already used by a target, is never
+            // renamed. The row is redrawn with the old key.
+            if (pBtn.option == CustomPropertyOption.CPO_00 || IsKeyTaken(oldKey, newKey))
             {
                 pBtn.SetKeyValue(oldKey, propValue, pBtn.option);
             }
@@ -241,6 +241,22 @@ namespace QuameLor
                 // A K0 row keeps "*". Every other row now agrees everywhere and becomes KV.
                 pBtn.SetKeyValue(newKey, propValue, cpo);
             }
+        }
+
+        private bool IsKeyTaken(string oldKey, string newKey)
+        {
+            if (newKey == oldKey)
+            {
+                return false;
+            }
+            for (int i = 0; i < objList.Count; i++)
+            {
+                if (objList[i].propertyDict.ContainsKey(newKey))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public void SetValue(string key, string propV, PropertyButton1 pBtn)
