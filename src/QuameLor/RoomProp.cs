@@ -58,7 +58,7 @@ namespace QuameLor
             string value = ((string)uid).Trim();
             if (string.IsNullOrEmpty(value))
             {
-                if (target.UserID != value)
+                if (target.GetRoom().UserID != value)
                 {
                     Dranonor.CommandManager.Instance.Execute(new CmdChangeUserID(target.GetRoom(), string.Empty));
                 }
@@ -69,13 +69,13 @@ namespace QuameLor
             Dranonor.BaseObject cur = Dranonor.UserObjectManager.Instance.FindObject(value);
             if (cur == null)
             {
-                if (target.UserID != value)
+                if (target.GetRoom().UserID != value)
                 {
                     Dranonor.CommandManager.Instance.Execute(new CmdChangeUserID(target.GetRoom(), value));
                     return uid;
                 }
             }
-            else if (cur != target)
+            else if (cur != target.GetRoom())
             {
                 if(Dranonor.InfoPushPanel.Instance != null)
                 {
