@@ -80,6 +80,7 @@ namespace QuameLor
             base.Show(show,obj);
 			
 			this.show = show;
+			waterLine = null;
 			
 			if (show)
             {
