@@ -14,8 +14,8 @@ namespace GallaTo
         Wall wall;
 
         /// <summary>
-        /// x: the clicked point's distance from the start corner over the wall's length; y: its
-        /// world height.
+        /// x: the clicked point's distance along the wall from the start corner over the wall's
+        /// length; y: its world height.
         /// </summary>
         Vector3 offsetPos = Vector3.zero;
 
@@ -46,13 +46,14 @@ namespace GallaTo
 
         public override Vector3 GetWorldPos()
         {
-            if (wall == null || wall.StartCorner == null || wall.Length <= 0)
+            if (wall == null || wall.StartCorner == null || wall.EndCorner == null || wall.Length <= 0)
             {
                 return base.GetWorldPos();
             }
             Vector3 clickPos = GetClickPos(wall.GetCenter());
             Vector3 start = wall.StartCorner.transform.position;
-            offsetPos = new Vector3((clickPos - start).magnitude / wall.Length, clickPos.y, 0f);
+            Vector3 dir = (wall.EndCorner.transform.position - start).normalized;
+            offsetPos = new Vector3(Vector3.Dot(clickPos - start, dir) / wall.Length, clickPos.y, 0f);
             return clickPos;
         }
 

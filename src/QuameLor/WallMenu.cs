@@ -126,10 +126,10 @@ namespace QuameLor
 
             Vector3 start = wall.StartCorner.transform.position;
             Vector3 end = wall.EndCorner.transform.position;
-            // tt is the straight-line distance from the start corner to the click, divided by the
+            // tt is the distance along the wall from the start corner to the click, divided by the
             // wall length. For example, 1 unit along a 4-unit wall gives 0.25. The click height
-            // also counts in that distance.
-            float tt = (mousePos - start).magnitude / wall.Length;
+            // does not count in that distance.
+            float tt = Vector3.Dot(mousePos - start, (end - start).normalized) / wall.Length;
 			// x holds the fraction along the wall and y holds the click's world height. GetBuffPos
 			// turns these back into a point on the wall's current corners.
 			offsetPos = new Vector3(tt,mousePos.y, 0.0f);
