@@ -43,6 +43,13 @@ public class WebServerTests
             Publish(SceneTopic, "{\"type\":\"动作\",\"data\":{\"cmd\":\"CreatePlacement\",\"id\":\"box1\",\"uid\":\"box1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}}");
             Assert.True(RunFramesUntil(() => UserObjectManager.Instance.FindObject("box1") != null),
                 "the broker's action message did not run its command");
+
+            // A data table keeps a number beyond the int range, such as a millisecond timestamp.
+            Publish(SceneTopic, "{\"box0\":{\"ts\":1700000000000}}");
+            Assert.True(RunFramesUntil(() => box0.data != null), "the broker's data table did not reach the placement");
+            var entry = box0.data.GetIterator();
+            Assert.True(entry.MoveNext());
+            Assert.Equal(1700000000000d, entry.Current.Value.ObjectValue);
         }
         finally
         {

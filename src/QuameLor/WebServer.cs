@@ -106,7 +106,11 @@ namespace QuameLor {
             Debug.Log("MQTT Server Connected!");
             // Topics must be assigned before Connect, since Length is read here. An empty array
             // subscribes to nothing.
-            if (topics.Length > 0) client.Subscribe(topics, new[] {MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE});
+            if (topics.Length > 0) {
+                var qosLevels = new byte[topics.Length];
+                for (int i = 0; i < qosLevels.Length; ++i) qosLevels[i] = MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE;
+                client.Subscribe(topics, qosLevels);
+            }
         }
 
         /// <summary>
@@ -160,7 +164,7 @@ namespace QuameLor {
                 }
                 else if (value.Value.IsInt || value.Value.IsLong) {
                     // Ints and longs are both stored as script doubles, like JSON doubles.
-                    int ivalue = (int) value.Value;
+                    double ivalue = value.Value.IsInt ? (int) value.Value : (long) value.Value;
                     data = script.CreateDouble(ivalue);
                 }
                 else if (value.Value.IsDouble) {
@@ -201,7 +205,7 @@ namespace QuameLor {
                     data = script.CreateString(svalue);
                 }
                 else if (value.IsInt || value.IsLong) {
-                    int ivalue = (int)value;
+                    double ivalue = value.IsInt ? (int)value : (long)value;
                     data = script.CreateDouble(ivalue);
                 }
                 else if (value.IsDouble) {
