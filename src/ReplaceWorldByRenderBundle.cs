@@ -73,8 +73,16 @@ public class ReplaceWorldByRenderBundle : MonoBehaviour
                 continue;
             }
 
-            MeshFilter meshFilter = floor.gameObject.AddComponent<MeshFilter>();
-            MeshRenderer meshRenderer = floor.gameObject.AddComponent<MeshRenderer>();
+            MeshFilter meshFilter = floor.gameObject.GetComponent<MeshFilter>();
+            if (meshFilter == null)
+            {
+                meshFilter = floor.gameObject.AddComponent<MeshFilter>();
+            }
+            MeshRenderer meshRenderer = floor.gameObject.GetComponent<MeshRenderer>();
+            if (meshRenderer == null)
+            {
+                meshRenderer = floor.gameObject.AddComponent<MeshRenderer>();
+            }
             meshRenderer.useLightProbes = false;
             meshRenderer.reflectionProbeUsage =  UnityEngine.Rendering.ReflectionProbeUsage.Off;
             MeshFilter meshFilter1 = floor.gameObject.GetComponent<MeshFilter>();
