@@ -148,7 +148,7 @@ public class SliceData
             {
                 for (int j = 0; j < TEX_HEIGHT; j++)
                 {
-                    value_table[i, j] = Calculate((float)i, (float)j);
+                    value_table[i, j] = Calculate(i, j);
                 }
             }
         }
@@ -321,10 +321,10 @@ public class SliceData
         int TEX_HEIGHT;
         if (max_data < min_data)
         {
-            // Here data is indexed [i, j] with i below w and j below h.
-            for (int i = 0; i < w; i++)
+            // Here data is indexed [i, j] with i below h and j below w.
+            for (int i = 0; i < h; i++)
             {
-                for (int j = 0; j < h; j++)
+                for (int j = 0; j < w; j++)
                 {
                     max_data = max_data > data[i, j] ? max_data : data[i, j];
                     min_data = min_data < data[i, j] ? min_data : data[i, j];
@@ -349,7 +349,7 @@ public class SliceData
                 float value = tex_value_table[i, j];
                 // Maps the range onto colour indices 0..99. With min 0 and max 50, a value of 25
                 // gives (int)(25·99/50) = 49.
-                Color c =  color_table.GetColor((int)((value - min_data) * (ColorTable.NUM_OF_COLORS - 1) / (this.max_data - this.min_data)));
+                Color c =  color_table.GetColor(this.max_data == this.min_data ? 0 : (int)((value - min_data) * (ColorTable.NUM_OF_COLORS - 1) / (this.max_data - this.min_data)));
                 texture.SetPixel(i, j, c);
             }
         }
@@ -404,7 +404,7 @@ public class SliceData
                 {
                     value = max_data;
                 }
-                Color c = color_table.GetColor((int)((value - min_data) * 99 / (this.max_data - this.min_data)));
+                Color c = color_table.GetColor(this.max_data == this.min_data ? 0 : (int)((value - min_data) * 99 / (this.max_data - this.min_data)));
                 texture.SetPixel(i, j, c);
             }
         }
