@@ -204,10 +204,12 @@ namespace TorveLin
             Triangles[0] = new int[tris.Length * 2];
 
             Vector2[] tmpUVs = (Vector2[])uvs.Clone ();
+            transMat = rotMat * moveMat;
             for(int i = 0 ; i < tmpUVs.Length ; i++)
             {
                 tmpUVs[i].x = tmpUVs[i].x / blockSize.x;
                 tmpUVs[i].y = tmpUVs[i].y / blockSize.y;
+                tmpUVs[i] = transMat.MultiplyPoint3x4(tmpUVs[i]);
                 mMeshUV[i] = tmpUVs[i];
             }
 
