@@ -214,6 +214,30 @@ public class SceneModelTests
     }
 
     /// <summary>
+    /// A door whose bundle is not in the library (no size yet) before a sized door on a wall of prefab
+    /// modules leaves the wall split around the sized one, with no error.
+    /// </summary>
+    [Fact]
+    public void ADoorWithNoSizeBeforeASizedDoorOnAPrefabWallLeavesItSplitAroundTheSizedOne()
+    {
+        JsonData scene = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "doorwall_scene.json")));
+        JsonData record = scene["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"]["walls"]["2"];
+        record["clsId"] = 7;
+        record["bIdx"] = 1;
+        scene["bIdList"].Add(JsonMapper.ToObject("[\"W1\",\"1\",\"Module\",\"1,3,0.2\",\"WallPrefab\"]"));
+        string file = Path.Combine(AppContext.BaseDirectory, "scenemodel_" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(file, scene.ToJson());
+        Harness.Start("edit", file);
+        Wall wall = Find<Wall>("2");
+        Assert.IsAssignableFrom<PrefabWall>(wall);
+        int pieces = wall.CoreWall.subWallList.Count;
+        Harness.NoErrorsWhile(() => Harness.Send("SetCommand {\"cmd\":\"CreateDoorOrWin\",\"id\":\"d0\",\"name\":\"Door\",\"bID\":\"P9\",\"pos\":\"0.8,0,0\",\"wID\":\"2\"}"));
+        Assert.Equal(2, wall.doorOrWinList.Count);
+        Assert.Equal(pieces, wall.CoreWall.subWallList.Count);
+        Assert.Contains(wall.CoreWall.subWallList, w => w.EndCorner == wall.CoreWall.EndCorner);
+    }
+
+    /// <summary>
     /// A group of two placements stands at the bottom centre of their bounds with the placements
     /// where they were; its clone stands where the page puts it, with copies of the children in
     /// the same places relative to it; ungrouping hands the children back to the floor plan where

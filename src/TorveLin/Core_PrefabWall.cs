@@ -249,6 +249,7 @@ namespace TorveLin
 
 			//sort by windows
 			List<Core_DoorOrWindow> dws = SortDoorOrWins ();
+			dws = dws.FindAll (d => !d.Size.Equals (Vector3.zero));
 
 			//decorate here
 			WallDecorateParam param = GetDecorateParam ();
