@@ -290,6 +290,48 @@ public class SceneModelTests
         AssertNear(new Vector3(4, 0, 3), floor.size);
     }
 
+    /// <summary>
+    /// A door whose bundle is not in the library (no size yet) stands on a wall beside a door that has one:
+    /// the wall is still split around the sized door, from its start corner to its end corner, with no error.
+    /// </summary>
+    [Theory]
+    [InlineData("0.8,0,0")] // before the sized door
+    [InlineData("3.2,0,0")] // after it
+    public void ADoorWithNoSizeBesideASizedDoorLeavesTheWallSplitAroundTheSizedOne(string pos)
+    {
+        Harness.Start("edit", "doorwall_scene.json");
+        Wall wall = Find<Wall>("2");
+        int pieces = wall.CoreWall.subWallList.Count;
+        Harness.NoErrorsWhile(() => Harness.Send("SetCommand {\"cmd\":\"CreateDoorOrWin\",\"id\":\"d0\",\"name\":\"Door\",\"bID\":\"P9\",\"pos\":\"" + pos + "\",\"wID\":\"2\"}"));
+        Assert.Equal(2, wall.doorOrWinList.Count);
+        Assert.Equal(pieces, wall.CoreWall.subWallList.Count);
+        Assert.Same(wall.CoreWall.StartCorner, wall.CoreWall.subWallList[0].StartCorner);
+        Assert.Contains(wall.CoreWall.subWallList, w => w.EndCorner == wall.CoreWall.EndCorner);
+    }
+
+    /// <summary>
+    /// A wall whose top leans back along it (its saved top offset points from its end to its start) keeps
+    /// that lean when its height is changed in the multi-wall menu.
+    /// </summary>
+    [Fact]
+    public void AWallLeaningBackKeepsItsLeanWhenItsHeightIsChanged()
+    {
+        JsonData scene = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "scene_rooms.json")));
+        scene["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"]["walls"]["2"]["tpOS"] = "-0.5,0,0";
+        string file = Path.Combine(AppContext.BaseDirectory, "scenemodel_" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(file, scene.ToJson());
+        Harness.Start("edit", file);
+
+        Harness.Select("2", "5");
+        GallaTo.MuiltWallMenu menu = GallaTo.MiniMenu.Instance.GetComponentInChildren<GallaTo.MuiltWallMenu>(true);
+        Harness.Click(menu.toggleParam.gameObject);
+        Harness.Type(menu.txtWallH, "3.5");
+
+        JsonData wall = SavedScene()["objects"]["0"]["bds"]["bd1"]["plans"]["fp1"]["walls"]["2"];
+        Assert.Equal("3.5", wall["ht"].ToString());
+        AssertNear(new Vector3(-0.5f, 0, 0), StringConverter.ParseVector3(wall["tpOS"].ToString()));
+    }
+
     [Fact]
     public void SceneTextFormsReadBackAsTheLoadersUseThem()
     {

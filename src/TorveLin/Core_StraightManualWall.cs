@@ -269,19 +269,19 @@ namespace TorveLin
 				result.z = proZDistance.magnitude;
 				var xAngle = Vector3.Angle (proXDistance, GetDirection ());
 				var zAngle = Vector3.Angle (proZDistance, dir);
-				if (xAngle > 0) {
+				if (xAngle > 90f) {
 					result.x = -result.x;
 				}
-				if (zAngle > 0) {
+				if (zAngle > 90f) {
 					result.z = -result.z;
 				}
-				if (result.x < 0.001f) {
+				if (Mathf.Abs (result.x) < 0.001f) {
 					result.x = 0;
 				}
 				if (result.y < 0.001f) {
 					result.y = 0;
 				}
-				if (result.z < 0.001f) {
+				if (Mathf.Abs (result.z) < 0.001f) {
 					result.z = 0;
 				}
 				return result;
@@ -559,6 +559,8 @@ namespace TorveLin
 			// nothing is created. Corner IDs take the form ID_index_1 and ID_index_2.
 			var orderedDoorDount = SortDoorOrWins ();
 			var wallDecorateParam = GetDecorateParam ();
+			var prevIndex = -1;
+			var lastIndex = orderedDoorDount.FindLastIndex (d => d.Size != Vector3.zero);
 			for (int i = 0; i < orderedDoorDount.Count; i++) {
 				var doorOrWin = orderedDoorDount [i];
 				// Zero-size openings get no corners and no pieces.
@@ -571,7 +573,7 @@ namespace TorveLin
 				var cornerEnd = Core_WallCorner.CreateSubWallCorner (ID + "_" + i + "_2", dotStart_Ends [1], dotStart_Ends [3], this);
 				AddSubWallCorner (cornerStart);
 				AddSubWallCorner (cornerEnd);
-				if (i == 0) {
+				if (prevIndex < 0) {
 					var wall1 = new Core_SubStraightManualWall ();
 					subWallList.Add (wall1);
 					wall1.StartCorner = this.mStartCorner;
@@ -598,7 +600,7 @@ namespace TorveLin
 					wall1.ParentWall = this;
 					CalLightUV (wall1);
 				} else {
-					var doorSubOrWin = orderedDoorDount [i - 1];
+					var doorSubOrWin = orderedDoorDount [prevIndex];
 					var dotSubStart_Ends = GetDoorOrWinStartAndEndPos (doorSubOrWin);
 					var winSubRects = GetDoorOrWinRectPoints (doorSubOrWin);
 					// Finds the previous opening's end corner by position (within 0.01) instead of
@@ -631,7 +633,7 @@ namespace TorveLin
 					wall2.ParentWall = this;
 					CalLightUV (wall2);
 				}
-				if (i == orderedDoorDount.Count - 1) {
+				if (i == lastIndex) {
 					var wall3 = new Core_SubStraightManualWall ();
 					subWallList.Add (wall3);
 					wall3.StartCorner = cornerEnd;
@@ -656,6 +658,7 @@ namespace TorveLin
 					CalLightUV (wall3);
 				}
 				BuildHeadAndFootWall (doorOrWin, cornerStart, cornerEnd);
+				prevIndex = i;
 			}
 		}
 
