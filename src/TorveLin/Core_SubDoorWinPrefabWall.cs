@@ -67,6 +67,13 @@ namespace TorveLin
         protected override void _Build()
         {
             if (BundlePrefab == null) return;
+            FrameObjPosList.Clear();
+            FrameObjLocalPosList.Clear();
+            FrameObjScaleList.Clear();
+            SplitBodyObjPosList.Clear();
+            SplitBodyObjLocalPosList.Clear();
+            SplitBodyObjScaleList.Clear();
+            PrefabObjRotList.Clear();
             InitSplitObjSize();
             mPrefabLen = BundleSize.x;
             thick = BundleSize.z;
@@ -119,9 +126,9 @@ namespace TorveLin
                 SplitBodyObjLocalPosList.Add(wallNewInitProportPos - wallPosition);
                 FrameObjScaleList.Add(new Vector3(1, heightRatio, 1));
                 SplitBodyObjScaleList.Add(new Vector3(1, num5, 1));
-                // On every piece but the last, a raised wall puts the frame on top of the body;
-                // otherwise the body is lifted above the frame.
-                if (i != PrefabNum - 1)
+                // On every piece but a shortened last one, a raised wall puts the frame on top of
+                // the body; otherwise the body is lifted above the frame.
+                if (i != PrefabNum - 1 || num2 == num3)
                 {
                     if (Suspend > 0f)
                     {
