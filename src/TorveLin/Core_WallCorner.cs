@@ -358,7 +358,7 @@ namespace TorveLin
                                     Vector3 newDir_1 = Vector3.Cross(dir_1, Vector3.up);
                                     newDir_1.Normalize();
                                     SetDefaultCornerVertices(firstWall, true);
-                                    SetDefaultCornerVertices(secondWall, true);
+                                    SetDefaultCornerVertices(secondWall, false);
                                 }
                                 else
                                 {
