@@ -10,16 +10,12 @@ public class TwinkleModifier : MonoBehaviour
 	private GameObject target;
 	private Color targetColor = Color.red;
 	private float tweenTime = 1f;
-	private Dictionary<int, Color> rawColors;
-	private Dictionary<int, Color> rawEmission;
+	private Dictionary<int, Color> rawColors = new Dictionary<int, Color>();
+	private Dictionary<int, Color> rawEmission = new Dictionary<int, Color>();
 	private Renderer[] renders;
 
 	void Start()
 	{
-		// The dictionaries must exist before SetTarget, because SetTarget calls Restore and
-		// Execute, which both use them.
-		rawColors = new Dictionary<int, Color>();
-		rawEmission = new Dictionary<int, Color>();
 		if (target == null) SetTarget(this.gameObject);
 		else SetTarget(target);
 		Execute();
@@ -92,7 +88,8 @@ public class TwinkleModifier : MonoBehaviour
 			"delay", 0,
 			"looptype", iTween.LoopType.pingPong,
 			"easetype", iTween.EaseType.easeInOutQuad,
-			"onupdate", "OnColorUpate"
+			"onupdate", "OnColorUpate",
+			"onupdatetarget", this.gameObject
 			);
 		iTween.ValueTo(target, hash);
 	}
