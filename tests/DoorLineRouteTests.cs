@@ -147,4 +147,16 @@ public class DoorLineRouteTests
         Brush.WALL_PREFAB_BUNDLEID = string.Empty;
         Harness.NoErrorsWhile(() => Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"FillWallAndFloorState\"}"));
     }
+
+    /// <summary>Leaving the route drawing state gives the camera its left-button orbit back.</summary>
+    [Fact]
+    public void LeavingRouteDrawingGivesTheCameraItsLeftButtonBack()
+    {
+        Harness.Start("edit");
+        Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"DrawRouteState\"}");
+        Assert.False(OrbitCamera.Instance.enableLBInput);
+
+        Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"SelectState\"}");
+        Assert.True(OrbitCamera.Instance.enableLBInput);
+    }
 }

@@ -62,6 +62,7 @@ namespace GallaTo
                 mCreateing = false;
             }
             Selector.Instance.enabled = true;
+            OrbitCamera.Instance.enableLBInput = true;
 
 
         }

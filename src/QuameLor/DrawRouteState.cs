@@ -68,6 +68,7 @@ namespace QuameLor
                 mCreateing = false;
             }
             Selector.Instance.enabled = true;
+            OrbitCamera.Instance.enableLBInput = true;
         }
 
         void Update()
