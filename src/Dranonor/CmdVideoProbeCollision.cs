@@ -46,7 +46,7 @@ namespace Dranonor
             for (int i = 0; i < objList.Count; i++)
             {
                 BaseObject obj = objList[i];
-                if (obj.ClsID != 25)
+                if (obj.ClsID != ObjectFactory.CLSID_VIDEOPROBE)
                 {
                     Debug.Log("target isn't a VideoProbe");
                     continue;

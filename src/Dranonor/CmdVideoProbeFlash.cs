@@ -32,7 +32,7 @@ namespace Dranonor
             }
 
             BaseObject obj = objList[0];
-            if (obj.ClsID != 25)
+            if (obj.ClsID != ObjectFactory.CLSID_VIDEOPROBE)
             {
                 Debug.Log("target isn't a VideoProbe");
                 return;

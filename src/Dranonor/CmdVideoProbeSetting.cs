@@ -81,7 +81,7 @@ namespace Dranonor
             {
                 BaseObject obj = objList[i];
 
-                if (obj.ClsID != 25)
+                if (obj.ClsID != ObjectFactory.CLSID_VIDEOPROBE)
                 {
                     Debug.Log("target isn't a VideoProbe");
                     continue;

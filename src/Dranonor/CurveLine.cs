@@ -573,7 +573,7 @@ namespace Dranonor
             {
                 return;
             }
-            if (this.parentObject.ClsID == 2)
+            if (this.parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan fp = this.parentObject as FloorPlan;
                 fp.curveLineList.Remove(this);
@@ -716,9 +716,9 @@ namespace Dranonor
             if (BundleState.Progress == state)
             {
                 Color startColor = new Color(1f, 1f, 1f, 0f);
-                // Under a parent with ClsID 34, the mesh stays hidden from the first progress
+                // Under a Polygon parent, the mesh stays hidden from the first progress
                 // report until the texture arrives.
-                if ((meshRender != null) && ParentObject.ClsID == 34)
+                if ((meshRender != null) && ParentObject.ClsID == ObjectFactory.CLSID_POLYGON)
                 {
                     meshRender.enabled = false;
                 }
@@ -733,7 +733,7 @@ namespace Dranonor
                 {
                     this.StartDynamicExtensionAnim();
                 }
-                if ((meshRender != null) && ParentObject.ClsID == 34)
+                if ((meshRender != null) && ParentObject.ClsID == ObjectFactory.CLSID_POLYGON)
                 {
                     meshRender.enabled = true;
                 }
@@ -794,7 +794,7 @@ namespace Dranonor
         {
             // Under a FloorPlan, the line sits beneath curveLineRoot. Under any other parent, it
             // sits directly beneath the parent's transform, at zero local offset in both cases.
-            if (ParentObject.ClsID == 2)
+            if (ParentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan fp = ParentObject as FloorPlan;
                 fp.curveLineList.Add(this);
@@ -1301,8 +1301,8 @@ namespace Dranonor
                 this.textureBundleObj.RemoveCallback(TextureBundleCallback);
             }
             this.regBundleCallback = false;
-            // A parent with ClsID 2 is a FloorPlan that tracks its curve lines in curveLineList.
-            if (ParentObject.ClsID == 2)
+            // A FloorPlan parent tracks its curve lines in curveLineList.
+            if (ParentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan fp = ParentObject as FloorPlan;
                 fp.curveLineList.Remove(this);
