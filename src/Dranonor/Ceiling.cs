@@ -144,7 +144,7 @@ namespace Dranonor{
 				}
 				prevShowState = StateShow;
 				// Layer 2 is Unity's Ignore Raycast layer, so a hidden ceiling cannot be picked.
-				this.gameObject.layer = render.enabled?Global.LayerMaskDefault:2;
+				this.gameObject.layer = render.enabled?Global.LayerMaskDefault:BaseLyaerCode.LayerMask.IGNORERAYCAST;
 			}
 		}
 		
@@ -160,7 +160,7 @@ namespace Dranonor{
 		public override void SetPickEnabled (bool bEnable)
 		{
 			base.SetPickEnabled (bEnable);
-			this.gameObject.layer = bEnable?Global.LayerMaskDefault:2;
+			this.gameObject.layer = bEnable?Global.LayerMaskDefault:BaseLyaerCode.LayerMask.IGNORERAYCAST;
 		}
 	}
 

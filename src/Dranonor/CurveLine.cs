@@ -1148,7 +1148,7 @@ namespace Dranonor
             }
             else
             {
-                this.gameObject.layer = 2;
+                this.gameObject.layer = BaseLyaerCode.LayerMask.IGNORERAYCAST;
             }
         }
 
