@@ -84,7 +84,7 @@ namespace Dranonor {
                 // Both checks must pass: the class id marks the object as a camera, and the
                 // VideoProbe component runs the test. Other objects are logged and skipped, so
                 // fset may end up empty.
-                if (bo.ClsID != (int)ObjectClassID.VIDEOPROBE) {
+                if (bo.ClsID != ObjectClassID.VIDEOPROBE) {
                     Debug.Log("target isn't a VideoProbe");
                     continue;
                 }

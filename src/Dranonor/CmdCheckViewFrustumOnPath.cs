@@ -60,7 +60,7 @@ namespace Dranonor {
             for (int i = 0; i < frustumList.Count; ++i)
             {
                 BaseObject bo = frustumList[i];
-                if (bo.ClsID != (int)ObjectClassID.VIDEOPROBE)
+                if (bo.ClsID != ObjectClassID.VIDEOPROBE)
                 {
                     Debug.Log("target isn't a VideoProbe");
                     continue;

@@ -185,7 +185,7 @@ namespace Dranonor
                         }
                         // Video probe fields are added only for Placement objects whose ClsID is
                         // VideoProbe.
-                        if (baseObject.ClsID==(int)ClassIDType.VideoProbe)
+                        if (baseObject.ClsID==ClassIDType.VideoProbe)
                         {
                             VideoProbe videoProbe = (VideoProbe)baseObjects[i];
                             baseObjectJson["URL"] = videoProbe.URL;

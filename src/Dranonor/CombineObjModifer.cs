@@ -26,7 +26,7 @@ namespace Dranonor
 
 		protected override void applyModify (BaseObject bo)
 		{
-			if (bo.ClsID != (int)BaseObject.CLASS_ID.FLOOR_PLAN) {
+			if (bo.ClsID != BaseObject.CLASS_ID.FLOOR_PLAN) {
 				return;
 			}
 			
@@ -131,7 +131,7 @@ namespace Dranonor
 		
 		protected override void resetModify (BaseObject bo)
 		{
-			if (bo.ClsID != (int)BaseObject.CLASS_ID.FLOOR_PLAN) {
+			if (bo.ClsID != BaseObject.CLASS_ID.FLOOR_PLAN) {
 				return;
 			}
 			
