@@ -100,13 +100,13 @@ namespace Dranonor
                     if (posFromBuffer.Key != string.Empty)
                     {
                         Vector3 posFromBufferValue = (Vector3)GetFromBuffer(posFromBuffer);
-                        JsonData json2 = new JsonData();
-                        json2.SetJsonType(JsonType.Array);
-                        json2.Add((double)posFromBufferValue.x);
-                        json2.Add((double)posFromBufferValue.y);
-                        json2.Add((double)posFromBufferValue.z);
+                        JsonData presetPosJson = new JsonData();
+                        presetPosJson.SetJsonType(JsonType.Array);
+                        presetPosJson.Add((double)posFromBufferValue.x);
+                        presetPosJson.Add((double)posFromBufferValue.y);
+                        presetPosJson.Add((double)posFromBufferValue.z);
 
-                        json["presetPos"] = json2;
+                        json["presetPos"] = presetPosJson;
                     }
                 }
             }

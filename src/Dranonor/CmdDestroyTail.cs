@@ -18,12 +18,12 @@ namespace Dranonor
             UiTail tail = null;
             // Only a direct child named "Tail" under the billboard root is searched.
             Transform tf = GUIManager.Instance.BillboardRoot.transform.FindChild("Tail");
-            GameObject o = null;
+            GameObject tailObject = null;
             // With no such child, the command does nothing.
             if (tf != null)
             {
-                o = tf.gameObject;
-                tail = o.GetComponent<UiTail>();
+                tailObject = tf.gameObject;
+                tail = tailObject.GetComponent<UiTail>();
                 tail.DestroyTail();
             }
 

@@ -22,14 +22,14 @@ namespace Dranonor
 
         public override void Execute()
         {
-            List<Placement> _list = ObjectManager.Instance.FindAllObjectByType<Placement>();
+            List<Placement> placements = ObjectManager.Instance.FindAllObjectByType<Placement>();
 
-            for (int i = 0; i < _list.Count; ++i )
+            for (int i = 0; i < placements.Count; ++i )
             {
-                Placement temp = _list[i];
-                if (temp.ClsID == clsId)
+                Placement placement = placements[i];
+                if (placement.ClsID == clsId)
                 {
-                    temp.ReceiveDataEnabled = enable;
+                    placement.ReceiveDataEnabled = enable;
                 }
             }
         }

@@ -24,8 +24,8 @@ namespace Dranonor
         {
             if (fromBuffer.Key == "ObjectManager")
             {
-                bool flag = (bool)Util.GetPropertyByPath(ObjectManager.Instance, fromBuffer.Value);
-                if (flag==true)
+                bool condition = (bool)Util.GetPropertyByPath(ObjectManager.Instance, fromBuffer.Value);
+                if (condition==true)
                 {
                     CommandManager.Instance.RunJson(trueCmds,true);
                 }

@@ -18,13 +18,13 @@ namespace Dranonor
         /// </summary>
         public override void Execute()
         {
-            List<Placement> _list = ObjectManager.Instance.FindAllObjectByType<Placement>();
-            for (int i = 0; i < _list.Count; ++i)
+            List<Placement> placements = ObjectManager.Instance.FindAllObjectByType<Placement>();
+            for (int i = 0; i < placements.Count; ++i)
             {
-                Placement temp = _list[i];
-                if (string.IsNullOrEmpty(temp.UserID))
+                Placement placement = placements[i];
+                if (string.IsNullOrEmpty(placement.UserID))
                 {
-                    temp.UserID = temp.ID;
+                    placement.UserID = placement.ID;
                 }
             }
         }

@@ -47,10 +47,10 @@ namespace Dranonor
             if (bo == null && autoCreate)
             {
                 string id = ObjectManager.Instance.GenObjectID();
-                var fp2 = ObjectManager.Instance.CreateObject<Placement>(id, FloorPlan.current);
-                fp2.BuildParam("AutoCreatePlacement", bundleId);
-                fp2.UserID = userId;
-                bo = fp2;
+                var placement = ObjectManager.Instance.CreateObject<Placement>(id, FloorPlan.current);
+                placement.BuildParam("AutoCreatePlacement", bundleId);
+                placement.UserID = userId;
+                bo = placement;
 
                 foreach (var kv in propDict)
                 {

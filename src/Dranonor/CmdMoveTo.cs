@@ -72,12 +72,12 @@ namespace Dranonor
                 // props, group, receiveData and rotation from the "autoCreate" block.
                 if (bo == null && autoCreate)
                 {
-                    string id2 = ObjectManager.Instance.GenObjectID();
-                    var fp2 = ObjectManager.Instance.CreateObject<Placement>(id2, FloorPlan.current);
-                    fp2.BuildParam("AutoCreatePlacement", bundleId);
-                    fp2.UserID = userId;
-                    fp2.ReceiveDataEnabled = this.receiveData;
-                    bo = fp2;
+                    string newId = ObjectManager.Instance.GenObjectID();
+                    var placement = ObjectManager.Instance.CreateObject<Placement>(newId, FloorPlan.current);
+                    placement.BuildParam("AutoCreatePlacement", bundleId);
+                    placement.UserID = userId;
+                    placement.ReceiveDataEnabled = this.receiveData;
+                    bo = placement;
                     foreach (var kv in propDict)
                     {
                         bo.PropertyDict.Add(kv.Key, kv.Value);
@@ -264,53 +264,53 @@ namespace Dranonor
             }
             if (jsonData.ContainsKey("autoCreate"))
             {
-                var s2 = jsonData["autoCreate"];
-                foreach (KeyValuePair<string, JsonData> kv3 in s2.Inst_Object)
+                var autoCreateJson = jsonData["autoCreate"];
+                foreach (KeyValuePair<string, JsonData> entry in autoCreateJson.Inst_Object)
                 {
-                    var key3 = kv3.Key.ToString();
-                    switch (key3)
+                    var key = entry.Key.ToString();
+                    switch (key)
                     {
                         case "enable":
-                            autoCreate = bool.Parse(s2["enable"].ToString());
+                            autoCreate = bool.Parse(autoCreateJson["enable"].ToString());
 
                             break;
                         case "bundleId":
-                            bundleId = s2["bundleId"].ToString();
+                            bundleId = autoCreateJson["bundleId"].ToString();
 
                             break;
                         // Parsed after the top-level "fromPos", so this one wins. When Execute
                         // creates the object, it may still replace this with the autoCreate
                         // target's position.
                         case "pos":
-                            var ss = s2["pos"];
-                            fromPos = JsonConverter.ParseVector3(ss);
+                            var posJson = autoCreateJson["pos"];
+                            fromPos = JsonConverter.ParseVector3(posJson);
                             useFromPos = true;
                            
 
                             break;
                         case "targetUid":
-                            autoCreateTarget = s2["targetUid"].ToString();
+                            autoCreateTarget = autoCreateJson["targetUid"].ToString();
                             useFromPos = true;
                             break;
                         case "props":
-                            var s3 = s2["props"];
-                            foreach (KeyValuePair<string, JsonData> kv4 in s3.Inst_Object)
+                            var propsJson = autoCreateJson["props"];
+                            foreach (KeyValuePair<string, JsonData> prop in propsJson.Inst_Object)
                             {
-                                var key4 = kv4.Key;
-                                var val4 = kv4.Value.ToString();
-                                propDict.Add(key4, val4);
+                                var propKey = prop.Key;
+                                var propValue = prop.Value.ToString();
+                                propDict.Add(propKey, propValue);
                             }
                             break;
                         case "groupName":
-                            autoCreateGroup = s2["groupName"].ToString();
+                            autoCreateGroup = autoCreateJson["groupName"].ToString();
                             break;
                         case "receiveData":
                             // An unreadable value leaves receiveData false instead of throwing,
                             // unlike "enable", which uses bool.Parse.
-                            bool.TryParse(s2["receiveData"].ToString(), out receiveData);
+                            bool.TryParse(autoCreateJson["receiveData"].ToString(), out receiveData);
                             break;
                         case "rot":
-                            this.rot = JsonConverter.ParseVector3(s2["rot"]);
+                            this.rot = JsonConverter.ParseVector3(autoCreateJson["rot"]);
                             break;
                     }
                 }

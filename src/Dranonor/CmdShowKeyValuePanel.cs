@@ -39,22 +39,22 @@ namespace Dranonor
                 {
                     JsonData keyValue = (JsonData)obj;
                     // The JsonData must be a JSON object for Inst_Object to hold its entries.
-                    foreach (KeyValuePair<string, JsonData> key in keyValue.Inst_Object)
+                    foreach (KeyValuePair<string, JsonData> entry in keyValue.Inst_Object)
                     {
-                        string key2 = key.Key;
-                        string value = key.Value.ToString();
-                        keyValueArray.Add(key2);
+                        string key = entry.Key;
+                        string value = entry.Value.ToString();
+                        keyValueArray.Add(key);
                         keyValueArray.Add(value);
                     }
                 }
                 else if (obj.GetType() == Util.GetTypeBuffer("Dictionary<string,string>"))
                 {
                     Dictionary<string, string> keyValue = (Dictionary<string, string>)obj;
-                    foreach (KeyValuePair<string, string> key in keyValue)
+                    foreach (KeyValuePair<string, string> entry in keyValue)
                     {
-                        string key2 = key.Key;
-                        string value = key.Value.ToString();
-                        keyValueArray.Add(key2);
+                        string key = entry.Key;
+                        string value = entry.Value.ToString();
+                        keyValueArray.Add(key);
                         keyValueArray.Add(value);
                     }
                 }

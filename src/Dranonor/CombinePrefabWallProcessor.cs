@@ -119,12 +119,12 @@ namespace Dranonor
                 Debug.LogWarning("没找到prefab的数据");
                 return;
             }
-            int num = wall.PrefabNum;
+            int prefabCount = wall.PrefabNum;
             string bundleId = wall.BundleID;
             Vector3 position = wall.LocalPosition + curPlan.transform.position;
             // PrefabObjScaleList, PrefabObjRotList and PrefabObjLocalPosList need at least
             // PrefabNum entries each.
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < prefabCount; i++)
             {
                 Vector3 scale = wall.PrefabObjScaleList[i];
                 Quaternion rot = wall.PrefabObjRotList[i];
@@ -208,11 +208,11 @@ namespace Dranonor
 
         private void ProcessSubDoorOrWinWall(TorveLin.Core_SubDoorWinPrefabWall wall)
         {
-            int num = wall.PrefabNum;
+            int prefabCount = wall.PrefabNum;
             Vector3 position = wall.LocalPosition + curPlan.transform.position;
             // Each prefab yields two pieces, the frame and the split body. Both take the wall's
             // rotation for index i combined with the child's own localRotation.
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < prefabCount; i++)
             {
                 GameObject obj = null;
                 Transform curTrans = splitFrameTrans;
@@ -259,22 +259,22 @@ namespace Dranonor
             Vector2[] uvs = mesh.uv;
             Vector2[] uv2s = mesh.uv2;
             int[] triangles = mesh.triangles;
-            CombineObject obj1 = GetCombineObject(renderHashId, vertices.Length);
-            obj1.PickEnabled = true;
+            CombineObject curCombineObj = GetCombineObject(renderHashId, vertices.Length);
+            curCombineObj.PickEnabled = true;
             // Captured before the vertices are added, as in the other processors.
-            int count = obj1.Vertices.Count;
+            int count = curCombineObj.Vertices.Count;
             List<int> triangle;
-            if (!obj1.HashIDs.Contains(combineId))
+            if (!curCombineObj.HashIDs.Contains(combineId))
             {
                 triangle = new List<int>();
-                obj1.Triangles.Add(triangle);
-                obj1.HashIDs.Add(combineId);
-                obj1.Materials.Add(mat);
+                curCombineObj.Triangles.Add(triangle);
+                curCombineObj.HashIDs.Add(combineId);
+                curCombineObj.Materials.Add(mat);
                 curBundleHashIds.Add(combineId);
             }
             else
             {
-                triangle = obj1.Triangles[obj1.HashIDs.IndexOf(combineId)];
+                triangle = curCombineObj.Triangles[curCombineObj.HashIDs.IndexOf(combineId)];
             }
             for (int j = 0; j < triangles.Length; j++)
             {
@@ -286,22 +286,22 @@ namespace Dranonor
                 v.x *= localScale.x;
                 v.y *= localScale.z;
                 v.z *= localScale.y;
-                obj1.Vertices.Add(rot * v + pos);
+                curCombineObj.Vertices.Add(rot * v + pos);
             }
             for (int j = 0; j < uvs.Length; j++)
             {
-                obj1.Uvs.Add(uvs[j]);
+                curCombineObj.Uvs.Add(uvs[j]);
             }
             if (uv2s.Length > 0)
             {
                 for (int j = 0; j < uv2s.Length; j++)
                 {
-                    obj1.Uv2s.Add(uv2s[j]);
+                    curCombineObj.Uv2s.Add(uv2s[j]);
                 }
             }
             for (int j = 0; j < normals.Length; j++)
             {
-                obj1.Normals.Add(rot * normals[j]);
+                curCombineObj.Normals.Add(rot * normals[j]);
             }
         }
 
