@@ -78,12 +78,12 @@ namespace Dranonor {
                 Debug.Log(string.Format("CmdCheckViewFrustum : don't find  BaseObject"));
                 return;
             }
-            List<VideoProbe> fset = new List<VideoProbe>();
+            List<VideoProbe> probes = new List<VideoProbe>();
             for (int i = 0; i < frustumList.Count; ++i) {
                 BaseObject bo = frustumList[i];
                 // Both checks must pass: the class id marks the object as a camera, and the
                 // VideoProbe component runs the test. Other objects are logged and skipped, so
-                // fset may end up empty.
+                // probes may end up empty.
                 if (bo.ClsID != ObjectClassID.VIDEOPROBE) {
                     Debug.Log("target isn't a VideoProbe");
                     continue;
@@ -93,22 +93,22 @@ namespace Dranonor {
                     Debug.Log("VideoProbe is null");
                     continue;
                 }
-                fset.Add(vp);
+                probes.Add(vp);
             }
             List<BaseObject> set = null;
             switch ( mode)
             {
                 case 0:
-                    set = CheckViewFrustum(fset, position);
+                    set = CheckViewFrustum(probes, position);
                     break;
                 case 1:
-                    set = CheckViewFrustum(fset,pointBuffer);
+                    set = CheckViewFrustum(probes,pointBuffer);
                     break;
                 case 2:
-                   set= CheckViewFrustum(fset, objUid);
+                   set= CheckViewFrustum(probes, objUid);
                     break;
                 case 3:
-                    set = CheckViewFrustum1(fset, objBuffer);
+                    set = CheckViewFrustumOfObjectBuffer(probes, objBuffer);
                     break;
             }
             // set is null when the target could not be resolved or was empty, and it is saved as
@@ -156,11 +156,11 @@ namespace Dranonor {
             {
                 if (buffer.Key == "ObjectManager")
                 {
-                  object v3 =  Util.GetPropertyByPath(ObjectManager.Instance, buffer.Value);
-                  if (v3 is Vector3) { posList.Add((Vector3)v3); }
-                  else if (v3 is List<Vector3>)
+                  object bufferValue =  Util.GetPropertyByPath(ObjectManager.Instance, buffer.Value);
+                  if (bufferValue is Vector3) { posList.Add((Vector3)bufferValue); }
+                  else if (bufferValue is List<Vector3>)
                   {
-                      posList = v3 as List<Vector3>;
+                      posList = bufferValue as List<Vector3>;
                   }
                 }
                 else
@@ -170,29 +170,29 @@ namespace Dranonor {
             }
             // With a box set, each buffered point grows into nine, so n points cost 9n tests per
             // camera.
-            List<Vector3> tem = new List<Vector3>();
+            List<Vector3> checkPoints = new List<Vector3>();
             for (int i = 0; i < posList.Count; i++)
             {
                 if (!useBund)
                 {
-                    tem.Add(posList[i]);
+                    checkPoints.Add(posList[i]);
                 }
                 else
                 {
                     Vector3 pos0 = posList[i] - bundOffset;
 
-                    tem.Add(pos0);
-                    tem.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
-                    tem.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
-                    tem.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
-                    tem.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
-                    tem.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
-                    tem.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
-                    tem.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
-                    tem.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0);
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
                 }
             }
-            return CheckViewFrustum(probeList, tem);
+            return CheckViewFrustum(probeList, checkPoints);
 
         }
         #region objectUid
@@ -242,7 +242,7 @@ namespace Dranonor {
         /// <summary>
         /// This needs its own name because its parameter list matches the point-buffer overload.
         /// </summary>
-        private List<BaseObject> CheckViewFrustum1(List<VideoProbe> probeList,KeyValuePair<string,string> buffer)
+        private List<BaseObject> CheckViewFrustumOfObjectBuffer(List<VideoProbe> probeList,KeyValuePair<string,string> buffer)
         {
            
             List<BaseObject> objs = null;

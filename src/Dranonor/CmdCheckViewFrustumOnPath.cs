@@ -56,7 +56,7 @@ namespace Dranonor {
                 Debug.Log(string.Format("CmdCheckViewFrustum : don't find  BaseObject"));
                 return;
             }
-            List<VideoProbe> fset = new List<VideoProbe>();
+            List<VideoProbe> probes = new List<VideoProbe>();
             for (int i = 0; i < frustumList.Count; ++i)
             {
                 BaseObject bo = frustumList[i];
@@ -71,7 +71,7 @@ namespace Dranonor {
                     Debug.Log("VideoProbe is null");
                     continue;
                 }
-                fset.Add(vp);
+                probes.Add(vp);
             }
             List<BaseObject> set = null;
             switch (mode)
@@ -79,16 +79,16 @@ namespace Dranonor {
                 // Modes 0 and 1 both sample the path only; the parsed target point or point buffer
                 // is not used here.
                 case 0:
-                    set = CheckViewFrustumOnPath(fset);
+                    set = CheckViewFrustumOnPath(probes);
                     break;
                 case 1:
-                    set = CheckViewFrustumOnPath(fset);
+                    set = CheckViewFrustumOnPath(probes);
                     break;
                 case 2:
-                    set = CheckViewFrustumOnPath(fset, objUid);
+                    set = CheckViewFrustumOnPath(probes, objUid);
                     break;
                 case 3:
-                    set = CheckViewFrustumOnPath(fset, objBuffer);
+                    set = CheckViewFrustumOnPath(probes, objBuffer);
                     break;
             }
             // A null or empty result leaves toBuffer as it was.
@@ -102,26 +102,26 @@ namespace Dranonor {
             if (path == null || path.Count == 0) {
                 return null;
             }
-            List<Vector3> list = new List<Vector3>();
+            List<Vector3> checkPoints = new List<Vector3>();
             // A single point is tested on its own. With two or more points, each segment is
             // sampled.
             if ( path.Count == 1 )
             {
                 if(!useBund)
                 {
-                    list.Add(path[0]);
+                    checkPoints.Add(path[0]);
                 }else
                 {
                     Vector3 pos0 = path[0] - bundOffset;
-                    list.Add(pos0);
-                    list.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
-                    list.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
-                    list.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
-                    list.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
-                    list.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
-                    list.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
-                    list.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
-                    list.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0);
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
+                    checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
                 }
             } else {
                 for (int i = 0; i < path.Count - 1; ++i) {
@@ -137,20 +137,20 @@ namespace Dranonor {
                         Vector3 item = start + o * step / distance * offset;
                         if (!useBund)
                         {
-                            list.Add(item);
+                            checkPoints.Add(item);
                         }
                         else
                         {
                             Vector3 pos0 = item - bundOffset;
-                            list.Add(pos0);
-                            list.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
-                            list.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
-                            list.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
-                            list.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
-                            list.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
-                            list.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
-                            list.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
-                            list.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
+                            checkPoints.Add(pos0);
+                            checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
+                            checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
+                            checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
+                            checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
+                            checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
+                            checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
+                            checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
+                            checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
                         }
                     }
                     // Every segment adds its end, so inner points appear again as the next
@@ -158,24 +158,24 @@ namespace Dranonor {
                     // added only once.
                     if (!useBund)
                     {
-                        list.Add(end);
+                        checkPoints.Add(end);
                     }
                     else
                     {
                         Vector3 pos0 = end - bundOffset;
-                        list.Add(pos0);
-                        list.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
-                        list.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
-                        list.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
-                        list.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
-                        list.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
-                        list.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
-                        list.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
-                        list.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
+                        checkPoints.Add(pos0);
+                        checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, bundSize.z));
+                        checkPoints.Add(pos0 + new Vector3(bundSize.x, bundSize.y, -bundSize.z));
+                        checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, bundSize.z));
+                        checkPoints.Add(pos0 + new Vector3(bundSize.x, -bundSize.y, -bundSize.z));
+                        checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, bundSize.z));
+                        checkPoints.Add(pos0 + new Vector3(-bundSize.x, bundSize.y, -bundSize.z));
+                        checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, bundSize.z));
+                        checkPoints.Add(pos0 + new Vector3(-bundSize.x, -bundSize.y, -bundSize.z));
                     }
                 }
             }
-            return CheckViewFrustum(probeList, list);
+            return CheckViewFrustum(probeList, checkPoints);
         }
 
         /// <summary>
