@@ -19,12 +19,12 @@ namespace Dranonor
         /// </summary>
         public override void Execute()
         {
-            List<BaseObject> _list = FindObjects();
-            if (_list.Count == 0)
+            List<BaseObject> objs = FindObjects();
+            if (objs.Count == 0)
                 return;
-            for (int i = 0; i < _list.Count; ++i)
+            for (int i = 0; i < objs.Count; ++i)
             {
-                Placement plc = _list[i] as Placement;
+                Placement plc = objs[i] as Placement;
                 if (plc != null)
                 {
                     plc.ReceiveDataEnabled = enable;

@@ -110,11 +110,11 @@ namespace Dranonor
                 for (int i = 0; i < objUIDPath.Length; i++)
                 {
                     string uid = objUIDPath[i];
-                    BaseObject boTemp = UserObjectManager.Instance.FindObject(uid);
-                    if (boTemp)
+                    BaseObject waypointObj = UserObjectManager.Instance.FindObject(uid);
+                    if (waypointObj)
                     {
-                        tempWaypoints.Add(boTemp.transform);
-                        waypoints[i] = boTemp.transform;
+                        tempWaypoints.Add(waypointObj.transform);
+                        waypoints[i] = waypointObj.transform;
                     }
                 }
 

@@ -106,10 +106,10 @@ namespace Dranonor
                 for (int i = 0; i < objUIDPath.Length; i++)
                 {
                     string uid = objUIDPath[i];
-                    BaseObject boTemp = UserObjectManager.Instance.FindObject(uid);
-                    if (boTemp)
+                    BaseObject waypointObj = UserObjectManager.Instance.FindObject(uid);
+                    if (waypointObj)
                     {
-                        tempWaypoints.Add(boTemp.transform);
+                        tempWaypoints.Add(waypointObj.transform);
                     }
                 }
                 if (tempWaypoints.Count > 0)

@@ -49,7 +49,6 @@ namespace Dranonor{
 
 		protected override void applyModify (BaseObject bo)
 		{
-			BaseObject _bo = bo;
 			MeshRenderer rend = bo.GetComponent<MeshRenderer>();
 			
 			//记录原材质

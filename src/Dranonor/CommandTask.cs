@@ -19,31 +19,31 @@ namespace Dranonor
             // Input without a "cmd" key is ignored and nothing is queued.
             if (!jsonData.Inst_Object.ContainsKey("cmd"))
                 return;
-            string strT = jsonData.Inst_Object["cmd"].ToString();
+            string cmdName = jsonData.Inst_Object["cmd"].ToString();
 
-            string typeNameL = null;
+            string typeName = null;
             System.Type cmdType = null;
-            typeNameL = "Dranonor.Cmd" + strT;
+            typeName = "Dranonor.Cmd" + cmdName;
             // Lookup order is Dranonor, then GallaTo or QuameLor by mode, then the
             // registry. The first type found wins.
-            cmdType = System.Type.GetType(typeNameL); if(cmdType == null) {
+            cmdType = System.Type.GetType(typeName); if(cmdType == null) {
                 if(BaseApp.Instance.IsEditing) {
-                    typeNameL = "GallaTo.Cmd" + strT;
+                    typeName = "GallaTo.Cmd" + cmdName;
                 }
                 else {
-                    typeNameL = "QuameLor.Cmd" + strT;
+                    typeName = "QuameLor.Cmd" + cmdName;
                 }
-                cmdType = System.Type.GetType(typeNameL);
+                cmdType = System.Type.GetType(typeName);
             }
             if (cmdType == null) {
-                cmdType = CommandManager.Instance.GetRigesterCmdType(strT);
+                cmdType = CommandManager.Instance.GetRigesterCmdType(cmdName);
             }
             if (cmdType != null)
             {
                 var obj = System.Activator.CreateInstance(cmdType);
                 var cmd = obj as BaseCommand;
                 if (cmd == null) {
-                    Debug.LogError("RunJson Error Activator.CreateInstance: " + typeNameL + " not found");
+                    Debug.LogError("RunJson Error Activator.CreateInstance: " + typeName + " not found");
                 }
                 else
                 {
@@ -53,7 +53,7 @@ namespace Dranonor
             }
             else
             {
-                Debug.LogError("RunJson Error type not found: " + typeNameL + " not found");
+                Debug.LogError("RunJson Error type not found: " + typeName + " not found");
             }
         }
 
@@ -64,11 +64,11 @@ namespace Dranonor
             // Each call does at most one step of an ongoing command, then breaks. One-shot
             // commands ahead of it run back to back in this same call.
             while (cmdQueue.Count > 0) {
-                BaseCommand tempC = cmdQueue.Peek();
-                if (tempC.OneShot)
+                BaseCommand cmd = cmdQueue.Peek();
+                if (cmd.OneShot)
                 {
                     try {
-                        tempC.Execute();
+                        cmd.Execute();
                     }catch(System.Exception e) {
                         Debug.LogError(e);
                         // A throwing one-shot command is dropped and the call stops. The rest wait
@@ -80,13 +80,13 @@ namespace Dranonor
                 }
                 else
                 {
-                    if (tempC.Update()) {
+                    if (cmd.Update()) {
                         cmdQueue.Dequeue();
                     }else {
                         // An unfinished command goes to the back of the queue, so ongoing commands
                         // take turns across calls instead of keeping their place.
                         cmdQueue.Dequeue();
-                        cmdQueue.Enqueue(tempC);
+                        cmdQueue.Enqueue(cmd);
                     }
                     break;
                 }
@@ -105,8 +105,8 @@ namespace Dranonor
         {
             while (cmdQueue.Count > 0)
             {
-                BaseCommand tempC = cmdQueue.Dequeue();
-                tempC.Execute();
+                BaseCommand cmd = cmdQueue.Dequeue();
+                cmd.Execute();
             }
             state = CommandTaskState.Completed;
         }

@@ -854,8 +854,8 @@ namespace Dranonor
             // Surplus items are removed from the front of each list.
             if (pCount < vCount)
             {
-                int num = vCount - pCount;
-                for (int i = 0; i < num; i++)
+                int addCount = vCount - pCount;
+                for (int i = 0; i < addCount; i++)
                 {
                     //此处生成编辑点
                     CurveLinePoint cp = ObjectManager.Instance.CreateObject<CurveLinePoint>(ObjectManager.Instance.GenObjectID(), this);
@@ -864,12 +864,12 @@ namespace Dranonor
             }
             else if (pCount > vCount)
             {
-                int num = pCount - vCount;
-                for (int i = 0; i < num; i++)
+                int removeCount = pCount - vCount;
+                for (int i = 0; i < removeCount; i++)
                 {
-                    CurveLinePoint curveline = pointsList[0];
-                    curveline.Clear();
-                    pointsList.Remove(curveline);
+                    CurveLinePoint point = pointsList[0];
+                    point.Clear();
+                    pointsList.Remove(point);
                 }
             }
             #endregion
@@ -879,8 +879,8 @@ namespace Dranonor
             int lNum = Mathf.Max(vCount - 1, 0);
             if (lCount < lNum)
             {
-                int num = lNum - lCount;
-                for (int i = 0; i < num; i++)
+                int addCount = lNum - lCount;
+                for (int i = 0; i < addCount; i++)
                 {
                     Line line = ObjectManager.Instance.CreateObject<Line>(ObjectManager.Instance.GenObjectID(), this);
                     line.transform.parent = transform;
@@ -890,8 +890,8 @@ namespace Dranonor
             }
             else if (lCount > lNum)
             {
-                int num = lCount - lNum;
-                for (int i = 0; i < num; i++)
+                int removeCount = lCount - lNum;
+                for (int i = 0; i < removeCount; i++)
                 {
                     Line baseObject = connectLinesList[0];
                     connectLinesList.Remove(baseObject);
@@ -1321,8 +1321,8 @@ namespace Dranonor
 
         public override void RestoreMemento(IMemento mem)
         {
-            CurveLineMemento mm = mem as CurveLineMemento;
-            mm.Restore(this);
+            CurveLineMemento memento = mem as CurveLineMemento;
+            memento.Restore(this);
         }
 
         public override void SaveJson(JsonWriter jsonWriter)
