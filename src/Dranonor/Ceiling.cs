@@ -59,8 +59,8 @@ namespace Dranonor{
 			base.blockOffset = Vector2.zero;
 			
 			// Only zero hides. Any other value shows.
-			int st = GetTempShow();
-			if(st == 0){
+			int tempShow = GetTempShow();
+			if(tempShow == 0){
 				showState = false;
 			}
 			else{

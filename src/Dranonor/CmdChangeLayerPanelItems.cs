@@ -56,13 +56,13 @@ namespace Dranonor {
                     // Except mode sets every toggle key not listed in items, so an empty items
                     // list sets them all.
                     foreach (string itemStr in layerPanel.ToggleDic.Keys) {
-                        bool bl = false;
+                        bool isListed = false;
                         for (int i = 0; json != null && i < json.Count; i++) {
                             if (itemStr == json[i].ToString()) {
-                                bl = true;
+                                isListed = true;
                             }
                         }
-                        if (bl == false) {
+                        if (isListed == false) {
                             layerPanel.ChangeItem(itemStr, state);
                         }
                     }

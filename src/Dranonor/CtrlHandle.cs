@@ -35,8 +35,8 @@ public class CtrlHandle : MonoBehaviour {
 	private Vector3 startPos;
 	private TransParam transParam = new TransParam();
 	private Vector3 rotDir;
-	private Vector3 rotDir2;
-	private Vector3 startPos2;
+	private Vector3 prevRotDir;
+	private Vector3 prevRotPos;
 
 	private Vector3 anchorPos;
 	private Quaternion anchorRot;
@@ -177,7 +177,7 @@ public class CtrlHandle : MonoBehaviour {
 	{
 		// Moving a part to the "RenderHide" layer takes it out of the "CtrlHandle" raycast mask,
 		// so it can no longer be picked.
-		int x = LayerMask.NameToLayer("RenderHide");
+		int hideLayer = LayerMask.NameToLayer("RenderHide");
 
 		int[] ax;
 		int[] ax_r;
@@ -219,25 +219,25 @@ public class CtrlHandle : MonoBehaviour {
 		for(int i = 0; i < ax.Length; i++) {
 			if(bMove)
 			{
-				moveArr[ax[i]].layer = x;
-				axisArr[ax[i]].layer = x;
+				moveArr[ax[i]].layer = hideLayer;
+				axisArr[ax[i]].layer = hideLayer;
 			}
 			if(bZoom)
-				zoomArr[ax[i]].layer = x;
+				zoomArr[ax[i]].layer = hideLayer;
 		}
 		// Rotation rings use ax_r, the other axes: a ring about Y lies in the XZ plane, so when
 		// the view runs along X that ring is seen edge-on.
 		if(bRot)
 		{
 			for(int i = 0; i < ax_r.Length; i++)
-				rotArr[ax_r[i]].layer = x;
+				rotArr[ax_r[i]].layer = hideLayer;
 		}
 	}
 	
 	//解冻指定操作轴的操作
 	public void UnfreezeAxis(ReferAxis axis, bool bMove, bool bZoom,  bool bRot) 
 	{
-		int x = LayerMask.NameToLayer("CtrlHandle");
+		int handleLayer = LayerMask.NameToLayer("CtrlHandle");
 
 		int[] ax;
 		int[] ax_r;
@@ -277,16 +277,16 @@ public class CtrlHandle : MonoBehaviour {
 		for(int i = 0; i < ax.Length; i++) {
 			if(bMove)
 			{
-				moveArr[ax[i]].layer = x;
-				axisArr[ax[i]].layer = x;
+				moveArr[ax[i]].layer = handleLayer;
+				axisArr[ax[i]].layer = handleLayer;
 			}
 			if(bZoom)
-				zoomArr[ax[i]].layer = x;
+				zoomArr[ax[i]].layer = handleLayer;
 		}
 		if(bRot)
 		{
 			for(int i = 0; i < ax_r.Length; i++)
-				rotArr[ax_r[i]].layer = x;
+				rotArr[ax_r[i]].layer = handleLayer;
 		}
 	}
 
@@ -635,8 +635,8 @@ public class CtrlHandle : MonoBehaviour {
 				// the angle.
 				rotDir = Vector3.Cross(dragPlane.normal, startPos - rawTrans.position);
 
-				startPos2 = startPos;
-				rotDir2 = rotDir;
+				prevRotPos = startPos;
+				prevRotDir = rotDir;
 				
 				transParam.rotAngle = 0.0f;
 
@@ -737,11 +737,11 @@ public class CtrlHandle : MonoBehaviour {
 		// rotDir is the tangent at the start point, so a hit more than 90 degrees from it lies on
 		// the other side of the start radius and the angle becomes negative. The angle is measured
 		// from the drag start, so it is the total rotation since the press.
-		float state = 1;
+		float sign = 1;
 		if(Vector3.Angle(rotDir, hitPoint - rawTrans.position) > 90)
-			state = -1;
+			sign = -1;
 		
-		float angle = Vector3.Angle(startPos - rawTrans.position, hitPoint - rawTrans.position) * state;
+		float angle = Vector3.Angle(startPos - rawTrans.position, hitPoint - rawTrans.position) * sign;
 
 		Vector3 axis = Vector3.up;
 		switch(referAxis) {
@@ -765,15 +765,15 @@ public class CtrlHandle : MonoBehaviour {
 		if(UpdateDrag != null) UpdateDrag(target, transMode, transParam, rawTrans);
 
         //更新累积角度
-        state = 1;
-		if(Vector3.Angle(rotDir2, hitPoint - rawTrans.position) > 90)
-			state = -1;
-		float step2 = Vector3.Angle(startPos2 - rawTrans.position, hitPoint - rawTrans.position) * state;
-		transParam.rotAngle += step2;
+        sign = 1;
+		if(Vector3.Angle(prevRotDir, hitPoint - rawTrans.position) > 90)
+			sign = -1;
+		float angleStep = Vector3.Angle(prevRotPos - rawTrans.position, hitPoint - rawTrans.position) * sign;
+		transParam.rotAngle += angleStep;
 		while(transParam.rotAngle >= 360.0f) transParam.rotAngle -= 360.0f;
 		while(transParam.rotAngle <= -360.0f) transParam.rotAngle += 360.0f;
-		startPos2 = hitPoint;
-		rotDir2 = Vector3.Cross(dragPlane.normal, startPos2 - rawTrans.position);       
+		prevRotPos = hitPoint;
+		prevRotDir = Vector3.Cross(dragPlane.normal, prevRotPos - rawTrans.position);       
 
 	}
 
