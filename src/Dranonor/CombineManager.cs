@@ -607,7 +607,7 @@ namespace Dranonor {
                         // Shadow flags are stored as 0 or 1, reflection as its integer value.
                         int shadowC = reWrappers[ri].castShadows ? 1 : 0;
                         int shadowR = reWrappers[ri].receiveShadows ? 1 : 0;
-                        int reflec = (int)reWrappers[ri].reflection;
+                        int reflec = reWrappers[ri].reflection;
                         Transform tParent = reWrappers[ri].Render.transform;
                         // Key is the raw material index followed by sibling indices, walking up
                         // until a transform whose tag is not Untagged. Raw index 2 on an untagged

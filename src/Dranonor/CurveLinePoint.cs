@@ -44,8 +44,7 @@ namespace Dranonor
       
         public override IMemento CreateMemento()
         {
-            CurveLinePointMemento mem = new CurveLinePointMemento(this);
-            return mem;
+            return new CurveLinePointMemento(this);
         }
 
         /// <summary>
