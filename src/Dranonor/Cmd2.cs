@@ -94,23 +94,23 @@ namespace Dranonor
 
         }
 
-        public CmdChangeState(string stName)
+        public CmdChangeState(string stateName)
         {
             // The current state name and parameter are captured at construction, so undo goes back
             // to the state that was active when the command was built.
             oldName = StateManager.Instance.CurState.name;
             oldParam = StateManager.Instance.Param;
-            newName = stName;
+            newName = stateName;
             // The one-argument form switches states with a null parameter.
             newParam = null;
         }
 
-        public CmdChangeState(string stName, object stParam)
+        public CmdChangeState(string stateName, object stateParam)
         {
             oldName = StateManager.Instance.CurState.name;
             oldParam = StateManager.Instance.Param;
-            newName = stName;
-            newParam = stParam;
+            newName = stateName;
+            newParam = stateParam;
         }
 
         public override void Execute()

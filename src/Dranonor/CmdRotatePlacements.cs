@@ -21,7 +21,7 @@ namespace Dranonor
 		{
 		}
 
-		public CmdRotatePlacements(List<BaseObject> objs, float d, bool csa)
+		public CmdRotatePlacements(List<BaseObject> objs, float deltaAngle, bool commonSelfAxis)
 		{
 			for (int i = 0; i < objs.Count; i++)
 			{
@@ -32,8 +32,8 @@ namespace Dranonor
 				this.center += bo.transform.position;
 			}
 			this.center = this.center / objs.Count;
-			this.deltaAngle = d;
-			this.commonSelfAxis = csa;
+			this.deltaAngle = deltaAngle;
+			this.commonSelfAxis = commonSelfAxis;
         }
 
         public override void Execute()

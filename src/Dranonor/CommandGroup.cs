@@ -11,9 +11,9 @@ namespace Dranonor
 		public string caption;
 		private List<BaseCommand> commands = new List<BaseCommand>();
 
-		public CommandGroup (string cc)
+		public CommandGroup (string caption)
 		{
-			this.caption = cc;
+			this.caption = caption;
 		}
 
 		/// <summary>

@@ -400,16 +400,16 @@ namespace Dranonor
 		/// <summary>
 		/// Registers the command type.
 		/// </summary>
-		/// <param name="tpName">Tp name.</param>
-		/// <param name="tp">Tp.</param>
-		public void RegisterCommandType (string tpName, Type tp)
+		/// <param name="typeName">Type name.</param>
+		/// <param name="type">Type.</param>
+		public void RegisterCommandType (string typeName, Type type)
 		{
 			// The first registration for a name wins; later ones are ignored.
-			if(commandTypeMap.ContainsKey(tpName)){
+			if(commandTypeMap.ContainsKey(typeName)){
 				return;
 			}
 			
-			commandTypeMap[tpName] = tp;
+			commandTypeMap[typeName] = type;
 		}
 		
 		
@@ -417,15 +417,15 @@ namespace Dranonor
 		/// Gets the rigester cmd type.
 		/// </summary>
 		/// <returns>The rigester cmd type.</returns>
-		/// <param name="tpName">Tp name.</param>
-		public Type GetRigesterCmdType (string tpName)
+		/// <param name="typeName">Type name.</param>
+		public Type GetRigesterCmdType (string typeName)
 		{
 			// Unknown names give null.
-			if (!commandTypeMap.ContainsKey (tpName)) {
+			if (!commandTypeMap.ContainsKey (typeName)) {
 				return null;
 			}
 			
-			return commandTypeMap [tpName];
+			return commandTypeMap [typeName];
 		}
 		
 		
