@@ -57,14 +57,14 @@ namespace Dranonor {
             var bdList = World.current.buildingList;
             for (int i = 0; i < bdList.Count; i++) {
                 Building bd = bdList[i];
-                Bounds vbd = new Bounds();
+                Bounds validBounds = new Bounds();
                 // Buildings whose children are not both loaded and built are skipped here and keep
                 // their IsCombined value, but still get their bounds recalculated below.
                 if (bd.IsLoadedChildren && bd.IsBuildedChildren) {
                     for (int pli = 0; pli < bd.planList.Count; pli++) {
                         CombineFloorPlan(bd.planList[pli]);
                         bd.planList[pli].IsCombined = true;
-                        vbd.Encapsulate(bd.planList[pli].ValidBounds);
+                        validBounds.Encapsulate(bd.planList[pli].ValidBounds);
                         // Time is counted as one fixedDeltaTime per plan, not measured; at Unity's
                         // default of 0.02 s a yield comes after about 26 plans.
                         allElapseTime += Time.fixedDeltaTime;
@@ -115,12 +115,12 @@ namespace Dranonor {
             var bdList = World.current.buildingList;
             for (int i = 0; i < bdList.Count; i++) {
                 Building bd = bdList[i];
-                Bounds vbd = new Bounds();
+                Bounds validBounds = new Bounds();
                 if (bd.IsLoadedChildren && bd.IsBuildedChildren) {
                     for (int pli = 0; pli < bd.planList.Count; pli++) {
                         CombineFloorPlan(bd.planList[pli]);
                         bd.planList[pli].IsCombined = true;
-                        vbd.Encapsulate(bd.planList[pli].ValidBounds);
+                        validBounds.Encapsulate(bd.planList[pli].ValidBounds);
                     }
                     bd.IsCombined = true;
                 }

@@ -209,7 +209,7 @@ namespace Dranonor
                     string keyName = bSiblingIdList[i];
                     string matHash;
                     List<int> curTriangleList;
-                    DateTime st = DateTime.Now;
+                    DateTime startTime = DateTime.Now;
                     // Entries keyed by sibling id win over the material setting for that submesh.
                     // In both callers, plc and curAddPlacement are the same object.
                     if (curAddPlacement.MatLoadInfo.Count > 0 &&
@@ -267,7 +267,7 @@ namespace Dranonor
                         }
                     }
                     // Only the material lookup is timed.
-                    spanTime += DateTime.Now - st;
+                    spanTime += DateTime.Now - startTime;
 
                     for (int k = 0; k < t.Length; k++)
                     {

@@ -1336,10 +1336,10 @@ namespace Dranonor
             jsonWriter.WriteArrayStart();
             for (int i = 0; i < this.Vertices.Count; i++)
             {
-                Vector3 path = this.Vertices[i];
+                Vector3 vertex = this.Vertices[i];
                 // Numbers are written with float.ToString and read back with float.Parse, both in
                 // the current culture, so the two must stay paired.
-                jsonWriter.Write(path.x + " " + path.y + " " + path.z);
+                jsonWriter.Write(vertex.x + " " + vertex.y + " " + vertex.z);
             }
             jsonWriter.WriteArrayEnd();
             // The texture is stored as the scene's used-bundle index, not as the id.
@@ -1410,8 +1410,8 @@ namespace Dranonor
                 for (int i = 0; i < arrPath.Count; i++)
                 {
                     string[] pathStr = arrPath[i].ToString().Split(' ');
-                    Vector3 path = new Vector3(float.Parse(pathStr[0]), float.Parse(pathStr[1]), float.Parse(pathStr[2]));
-                    verticesList.Add(path);
+                    Vector3 vertex = new Vector3(float.Parse(pathStr[0]), float.Parse(pathStr[1]), float.Parse(pathStr[2]));
+                    verticesList.Add(vertex);
                 }
             }
             if (jsonData.ContainsKey("texTl"))
