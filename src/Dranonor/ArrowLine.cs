@@ -67,7 +67,7 @@ namespace Dranonor
             if(parentObject == null){
                 return;
             }
-            if(parentObject.ClsID== 2){
+            if(parentObject.ClsID== ObjectFactory.CLSID_FLOORPLAN){
                 FloorPlan floorplan = parentObject as FloorPlan; 
                 // This pairs with NotifyParentChanged, which adds the line to the new FloorPlan's
                 // list.

@@ -28,7 +28,7 @@ namespace Dranonor
                 return "Building";
             }
         }
-        public override int ClsID { get { return 1; } }
+        public override int ClsID { get { return ObjectFactory.CLSID_BUILDING; } }
         public override string TagString
         {
             get

@@ -66,10 +66,10 @@ public class DeployManager : MonoBehaviour {
                         BaseObject bo = list[i];
                         
                         // ClsID 23 objects are never tracked, here or in the other add paths.
-                        if (bo.ClsID == 23) {
+                        if (bo.ClsID == ObjectFactory.CLSID_LOFTPOINT) {
                             continue;
                         }
-                        if (bo.ClsID == 15) {
+                        if (bo.ClsID == ObjectFactory.CLSID_ROUTE) {
                             // ClsID 15 keeps a null bundle entry so the key exists when Snapshot
                             // reads it.
                             bundleDict[bo.ID] = null;
@@ -102,9 +102,9 @@ public class DeployManager : MonoBehaviour {
         if (!isDeploying || recoverState == "recovering") {
             return;
         }
-        if (bo.ClsID == 23) {
+        if (bo.ClsID == ObjectFactory.CLSID_LOFTPOINT) {
             return;
-        } else if (bo.ClsID == 15) {
+        } else if (bo.ClsID == ObjectFactory.CLSID_ROUTE) {
             bundleDict[bo.ID] = null;
         } else if (bo is Placement) {
             Placement pp = (Placement) bo;
@@ -162,9 +162,9 @@ public class DeployManager : MonoBehaviour {
             if(objectDict.ContainsKey(bo.ID)) {
                 continue;
             }
-            if (bo.ClsID == 23) {
+            if (bo.ClsID == ObjectFactory.CLSID_LOFTPOINT) {
                 continue;
-            } else if (bo.ClsID == 15) {
+            } else if (bo.ClsID == ObjectFactory.CLSID_ROUTE) {
                 bundleDict[bo.ID] = null;
             } else if (bo is Placement) {
                 Placement pp = (Placement) bo;
@@ -228,7 +228,7 @@ public class DeployManager : MonoBehaviour {
             }
             JsonData tmp = new JsonData();
             // The bundle is read from the live object rather than the captured value.
-            if (bo.ClsID == 15) {
+            if (bo.ClsID == ObjectFactory.CLSID_ROUTE) {
                 bundleDict[bo.ID] = null;
             } else if (bo is Placement) {
                 Placement pp = (Placement) bo;
@@ -283,7 +283,7 @@ public class DeployManager : MonoBehaviour {
                 vp.SaveJson(writer, true);
                 writer.WriteObjectEnd();
                 tmp["videoProbe"] = JsonMapper.ToObject(writer.ToString());
-            } else if (bo.ClsID == 15) {
+            } else if (bo.ClsID == ObjectFactory.CLSID_ROUTE) {
                 Route route = bo as Route;
                 tmp["cls"] = "Route";
                 JsonWriter writer = new JsonWriter();
@@ -291,7 +291,7 @@ public class DeployManager : MonoBehaviour {
                 route.SaveJson(writer, true);
                 writer.WriteObjectEnd();
                 tmp["route"] = JsonMapper.ToObject(writer.ToString());
-            } else if (bo.ClsID == 31) {
+            } else if (bo.ClsID == ObjectFactory.CLSID_ARROWLINE) {
                 ArrowLine line = bo as ArrowLine;
                 tmp["cls"] = "ArrowLine";
                 JsonWriter writer = new JsonWriter();
@@ -299,7 +299,7 @@ public class DeployManager : MonoBehaviour {
                 line.SaveJson(writer);
                 writer.WriteObjectEnd();
                 tmp["arrow"] = JsonMapper.ToObject(writer.ToString());
-            } else if (bo.ClsID == 28) {
+            } else if (bo.ClsID == ObjectFactory.CLSID_CURVELINE) {
                 CurveLine line = bo as CurveLine;
                 tmp["cls"] = "CurveLine";
                 JsonWriter writer = new JsonWriter();
@@ -332,7 +332,7 @@ public class DeployManager : MonoBehaviour {
                 if (bo is VideoProbe && jo.ContainsKey("videoProbe")) {
                     VideoProbe vp = bo as VideoProbe;
                     vp.LoadJson(jo["videoProbe"], true);
-                } else if (bo.ClsID == 15 && jo.ContainsKey("route")) {
+                } else if (bo.ClsID == ObjectFactory.CLSID_ROUTE && jo.ContainsKey("route")) {
                     Route route = bo as Route;
                     route.LoadJson(jo["route"], true);
                 } else if (bo is CurveLine && jo.ContainsKey("curve")) {
@@ -545,7 +545,7 @@ public class DeployManager : MonoBehaviour {
                 if (bo is VideoProbe && jo.ContainsKey("videoProbe")) {
                     VideoProbe vp = bo as VideoProbe;
                     vp.LoadJson(jo["videoProbe"], true);
-                } else if (bo.ClsID == 15 && jo.ContainsKey("route")) {
+                } else if (bo.ClsID == ObjectFactory.CLSID_ROUTE && jo.ContainsKey("route")) {
                     Route route = bo as Route;
                     route.LoadJson(jo["route"], true);
                 } else if (bo is CurveLine && jo.ContainsKey("curve")) {

@@ -20,7 +20,7 @@ namespace Dranonor
 		{
 			//通用
 			jsonWriter.WritePropertyName("type");
-			jsonWriter.Write(10);
+			jsonWriter.Write(ObjectFactory.CLSID_DOORORWINDOW);
 			jsonWriter.WritePropertyName("bID");	
 			jsonWriter.Write(BundleID);
 			// Written only when open; a missing key means closed.

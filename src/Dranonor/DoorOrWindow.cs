@@ -8,7 +8,7 @@ namespace Dranonor
     {
         #region static vars
         public override string Cls { get { return "DoorOrWindow"; } }
-        public override int ClsID { get { return 10; } }
+        public override int ClsID { get { return ObjectFactory.CLSID_DOORORWINDOW; } }
         public override string TagString { get { return "DoorOrWindow"; } }
         #endregion
 

@@ -25,7 +25,7 @@ namespace Dranonor
         }
         public override int ClsID
         {
-            get { return 23; }
+            get { return ObjectFactory.CLSID_LOFTPOINT; }
         }
         public override string TagString
         {

@@ -152,7 +152,7 @@ namespace Dranonor
 
         public override int ClsID
         {
-            get { return 38; }
+            get { return ObjectFactory.CLSID_LONGCURVELINE; }
         }
 
         public override string TagString
@@ -805,7 +805,7 @@ namespace Dranonor
 			// whose ClsID is 34.
 			if(state == BundleState.Progress)
 			{
-                if (meshRender != null && ParentObject.ClsID == 34)
+                if (meshRender != null && ParentObject.ClsID == ObjectFactory.CLSID_POLYGON)
 						meshRender.enabled = false;
 			}
             // Build runs before any deferred animation start so that the sublines exist and carry
@@ -818,7 +818,7 @@ namespace Dranonor
                 {
                     StartDynamicExtensionAnim();
                 }
-                if (meshRender != null && ParentObject.ClsID == 34)
+                if (meshRender != null && ParentObject.ClsID == ObjectFactory.CLSID_POLYGON)
                     meshRender.enabled = true;
             }
 		}
@@ -872,7 +872,7 @@ namespace Dranonor
         /// </summary>
         protected override void NotifyParentChanged()
         {
-            if (ParentObject.ClsID == 2)
+            if (ParentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 
                 FloorPlan plan = ParentObject as FloorPlan;
@@ -1394,7 +1394,7 @@ namespace Dranonor
             }
             regBundleCallback = false;
 
-            if (ParentObject.ClsID == 2)
+            if (ParentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
 				FloorPlan fp = ParentObject as FloorPlan;
                 fp.longCurvelineList.Remove(this);

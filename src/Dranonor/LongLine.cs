@@ -28,7 +28,7 @@ namespace Dranonor
         /// </summary>
         public override int ClsID
         {
-            get { return 39; }
+            get { return ObjectFactory.CLSID_LONGLINE; }
         }
 
         public override string TagString
@@ -139,7 +139,7 @@ namespace Dranonor
         {
             // Only a parent with ClsID 2 registers the line and reparents it. Any other parent
             // leaves the transform as it is.
-            if (parentObject.ClsID == 2)
+            if (parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan floorplan = (ParentObject as FloorPlan);
 
@@ -302,7 +302,7 @@ namespace Dranonor
             transform.parent = null;
 
             // Unregisters only from a ClsID 2 parent, matching NotifyParentChanged.
-            if (ParentObject.ClsID == 2)
+            if (ParentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan floorplan = (ParentObject as FloorPlan);
 

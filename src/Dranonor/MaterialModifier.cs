@@ -67,7 +67,7 @@ namespace Dranonor
         /// </summary>
         protected override void applyModify(BaseObject bo)
         {
-            if (bo == null || (!bo.CompareTag("Placement") && !bo.CompareTag("Facade") && bo.ClsID != 10))
+            if (bo == null || (!bo.CompareTag("Placement") && !bo.CompareTag("Facade") && bo.ClsID != ObjectFactory.CLSID_DOORORWINDOW))
             {
                 return;
             }
@@ -179,7 +179,7 @@ namespace Dranonor
         /// </summary>
         protected override void resetModify(BaseObject bo)
         {
-            if (bo == null || (!bo.CompareTag("Placement") && !bo.CompareTag("Facade") && bo.ClsID != 10))
+            if (bo == null || (!bo.CompareTag("Placement") && !bo.CompareTag("Facade") && bo.ClsID != ObjectFactory.CLSID_DOORORWINDOW))
             {
                 return;
             }

@@ -114,7 +114,7 @@ namespace Dranonor
 
             // Only owners with ClsID 3 give the panel a Placement. The as cast yields null for any
             // other type.
-            if (owner.ClsID == 3)
+            if (owner.ClsID == ObjectFactory.CLSID_PLACEMENT)
             {
                 boardPanel.parentPlacement = owner as Placement;
             }
@@ -203,7 +203,7 @@ namespace Dranonor
             alarmPanel = alarmObj.GetComponent<AlarmPanel>();
             alarmPanel.ParentSize = bounds.size;
 
-            if (owner.ClsID == 3)
+            if (owner.ClsID == ObjectFactory.CLSID_PLACEMENT)
             {
                 alarmPanel.parentPlacement = owner as Placement;
             }

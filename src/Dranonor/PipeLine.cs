@@ -59,7 +59,7 @@ namespace Dranonor
         /// </summary>
         public override int ClsID
         {
-            get { return 21; }
+            get { return ObjectFactory.CLSID_PIPELINE; }
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace Dranonor
 
 		public override int ClsID 
 		{
-			get { return 3; }
+			get { return ObjectFactory.CLSID_PLACEMENT; }
 		}
 		
 		public override string TagString
@@ -450,10 +450,10 @@ namespace Dranonor
 			if (this.parentObject == null) {
 				return;
 			}
-			if (parentObject.ClsID == 2) {
+			if (parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN) {
 				FloorPlan fp = parentObject as FloorPlan;
 				fp.placementList.Remove(this);
-			} else if (parentObject.ClsID == 4) {
+			} else if (parentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP) {
 				PlacementGroup pg = parentObject as PlacementGroup;
 				pg.placementList.Remove(this);
 			}
@@ -461,17 +461,17 @@ namespace Dranonor
 
 		protected override void NotifyParentChanged()
 		{
-			if (parentObject.ClsID == 2) {
+			if (parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN) {
 				FloorPlan fp = parentObject as FloorPlan;
 				this.transform.parent = fp.placementRoot;
 				fp.placementList.Add(this);
 				highColor = Color.blue;
-			} else if (parentObject.ClsID == 4) {
+			} else if (parentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP) {
 				PlacementGroup pg = parentObject as PlacementGroup;
 				this.transform.parent = pg.transform;
 				pg.placementList.Add(this);
 				highColor = Color.yellow;
-			} else if (parentObject.ClsID == 3) {
+			} else if (parentObject.ClsID == ObjectFactory.CLSID_PLACEMENT) {
 				Placement plc = parentObject as Placement;
 				this.transform.parent = plc.transform;
 			}
@@ -512,9 +512,9 @@ namespace Dranonor
 		 */
 		public override void OnSelect()
 		{
-			if (parentObject.ClsID == 2) {
+			if (parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN) {
 				highColor = Color.blue;
-			} else if (parentObject.ClsID == 4) {
+			} else if (parentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP) {
 				// Inside a group, blue marks the only selected object; otherwise yellow shows
 				// group membership.
 				if (Selector.Instance.SelectedList.Count == 1 &&
@@ -523,7 +523,7 @@ namespace Dranonor
 				} else {
 					highColor = Color.yellow;
 				}
-			} else if(parentObject.ClsID == 3) {
+			} else if(parentObject.ClsID == ObjectFactory.CLSID_PLACEMENT) {
 				highColor = Color.blue;
 			}
 			
@@ -643,7 +643,7 @@ namespace Dranonor
 			if (!inited) {
 				return;
 			}
-			if (this.ParentObject != null && this.ParentObject.ClsID == 4) {
+			if (this.ParentObject != null && this.ParentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP) {
 				var pg = this.ParentObject as PlacementGroup;
 				pg.childIDs.Remove(ID);
 			}
@@ -849,7 +849,7 @@ namespace Dranonor
 				if (isFromClone)
 				{
 					MatManager.Instance.ReadyCloneMaterial(cachedRenderers, matCfgInfo);
-					if (this.ParentObject.ClsID == 4)
+					if (this.ParentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
 					{
 						var pg = this.ParentObject as PlacementGroup;
 						if (!pg.childIDs.Contains(this.ID))
@@ -2344,7 +2344,7 @@ namespace Dranonor
 			{
 				jsonWriter.WritePropertyName("type");
 				// 3 matches Placement's ClsID.
-				jsonWriter.Write(3);
+				jsonWriter.Write(ObjectFactory.CLSID_PLACEMENT);
 				jsonWriter.WritePropertyName("id");
 				jsonWriter.Write(_id);
 				jsonWriter.WritePropertyName("pID");

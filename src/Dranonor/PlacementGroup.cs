@@ -180,17 +180,17 @@ namespace Dranonor
             if (parentObject == null)
                 return;
 
-            if (parentObject.ClsID == 2)
+            if (parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan floorPlan = parentObject as FloorPlan;
                 floorPlan.groupList.Remove(this);
             }
-            else if (parentObject.ClsID == 4)
+            else if (parentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
             {
                 PlacementGroup group = parentObject as PlacementGroup;
                 group.groupList.Remove(this);
             }
-            else if (parentObject.ClsID == 1)
+            else if (parentObject.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 Building building = parentObject as Building;
                 building.groupList.Remove(this);
@@ -203,19 +203,19 @@ namespace Dranonor
         /// </summary>
         protected override void NotifyParentChanged()
         {
-            if (parentObject.ClsID == 2)
+            if (parentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan floorPlan = parentObject as FloorPlan;
                 transform.parent = floorPlan.placementRoot;
                 floorPlan.groupList.Add(this);
             }
-            else if (parentObject.ClsID == 4)
+            else if (parentObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
             {
                 PlacementGroup group = parentObject as PlacementGroup;
                 transform.parent = group.transform;
                 group.groupList.Add(this);
             }
-            else if (parentObject.ClsID == 1)
+            else if (parentObject.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 Building building = parentObject as Building;
                 transform.parent = building.facadeRoot;
@@ -370,7 +370,7 @@ namespace Dranonor
         /// </summary>
         public FloorPlan GetFloorPlanFromParent(BaseObject obj)
         {
-            if (obj.ClsID == 2)
+            if (obj.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 return obj as FloorPlan;
             }
@@ -1267,7 +1267,7 @@ namespace Dranonor
             {
                 jsonWriter.WritePropertyName("type");
                 // Type 4 is the same value as ClsID.
-                jsonWriter.Write(4);
+                jsonWriter.Write(ObjectFactory.CLSID_PLACEMENTGROUP);
 
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(this._id);

@@ -31,7 +31,7 @@ namespace Dranonor
 
 		#region BaseObject
 		public override string Cls { get { return "Polygon"; } }
-		public override int ClsID { get { return 34; } }
+		public override int ClsID { get { return ObjectFactory.CLSID_POLYGON; } }
 		public override string TagString { get { return "Polygon"; } }
 		#endregion
 
@@ -1224,7 +1224,7 @@ namespace Dranonor
 			}
 
 			// ClsID 2 is treated as a FloorPlan parent, whose polygon list must drop this entry.
-			if (ParentObject != null && ParentObject.ClsID == 2)
+			if (ParentObject != null && ParentObject.ClsID == ObjectFactory.CLSID_FLOORPLAN)
 			{
 				FloorPlan fp = ParentObject as FloorPlan;
 				fp.polygonList.Remove( this );

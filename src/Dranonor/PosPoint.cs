@@ -7,7 +7,7 @@ namespace Dranonor
     public class PosPoint : BaseObject
     {
         public override string Cls { get { return "PosPoint"; } }
-        public override int ClsID { get { return 19; } }
+        public override int ClsID { get { return ObjectFactory.CLSID_POSPOINT; } }
         public override string TagString { get { return "PosPoint"; } }
         protected Vector3 pos = Vector3.zero;
         protected Vector3 scl = Vector3.one;
@@ -102,7 +102,7 @@ namespace Dranonor
             {
                 jsonWriter.WritePropertyName("type");
                 // Matches ClsID.
-                jsonWriter.Write(19);
+                jsonWriter.Write(ObjectFactory.CLSID_POSPOINT);
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(_id);
                 jsonWriter.WritePropertyName("pID");

@@ -54,7 +54,7 @@ namespace Dranonor
         }
         public override int ClsID
         {
-            get { return 14; }
+            get { return ObjectFactory.CLSID_ROOM; }
         }
 
         public override string TagString
@@ -451,7 +451,7 @@ namespace Dranonor
 
             while (tmpRoom != null)
             {
-                if (tmpRoom.ClsID == 1)
+                if (tmpRoom.ClsID == ObjectFactory.CLSID_BUILDING)
                 {
                     Vector3 axis = Vector3.up;
                     float value;
@@ -1387,7 +1387,7 @@ namespace Dranonor
             public void SerializeToJson(LitJson.JsonWriter jsonWriter)
             {
                 jsonWriter.WritePropertyName("type");
-                jsonWriter.Write(14);
+                jsonWriter.Write(ObjectFactory.CLSID_ROOM);
 
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(mID);

@@ -22,7 +22,7 @@ namespace Dranonor
 		protected override void applyModify(BaseObject bo)
 		{
 			// Only ClsID 14 is handled.
-			if (bo.ClsID != 14) return;
+			if (bo.ClsID != ObjectFactory.CLSID_ROOM) return;
 
 			Room room = bo as Room;
 			// Rooms that are not built are left alone.
@@ -183,7 +183,7 @@ namespace Dranonor
 		/// </summary>
 		protected override void resetModify(BaseObject bo)
 		{
-			if (bo.ClsID != 14) return;
+			if (bo.ClsID != ObjectFactory.CLSID_ROOM) return;
 			string id = bo.ID;
 			if (orgMatDic.ContainsKey(id))
 			{

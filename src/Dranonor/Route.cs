@@ -49,7 +49,7 @@ namespace Dranonor
         /// </summary>
         public override int ClsID
         {
-            get { return 15; }
+            get { return ObjectFactory.CLSID_ROUTE; }
         }
 
         public override string TagString

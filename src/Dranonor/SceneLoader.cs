@@ -975,7 +975,7 @@ namespace Dranonor
                 BaseObject obj = objectManager.objectList[i];
                 // ClsID 25 and 3 are taken to be VideoProbe and Placement; the "as" casts rely on
                 // that pairing.
-                if (obj.ClsID == 25)
+                if (obj.ClsID == ObjectFactory.CLSID_VIDEOPROBE)
                 {
                     probeCount++;
                     VideoProbe probe = obj as VideoProbe;
@@ -984,7 +984,7 @@ namespace Dranonor
                         recvDataCount++;
                     }
                 }
-                else if (obj.ClsID == 3)
+                else if (obj.ClsID == ObjectFactory.CLSID_PLACEMENT)
                 {
                     Placement placement = obj as Placement;
                     if (placement.ReceiveDataEnabled)
@@ -1188,41 +1188,41 @@ namespace Dranonor
                 BaseObject obj = objList[i];
                 int clsId = obj.ClsID;
                                 
-                if (clsId == 1 || clsId == 2) // 建筑类型
+                if (clsId == ObjectFactory.CLSID_BUILDING || clsId == ObjectFactory.CLSID_FLOORPLAN) // 建筑类型
                 {
                     obj.PickEnabled = true; // 可以选中
                 }
-                else if (clsId == 14)// 格物类型不能拾取
+                else if (clsId == ObjectFactory.CLSID_ROOM)// 格物类型不能拾取
                 {
                     
                 }
-                else if (clsId == 12 || clsId == 13)// 屏幕
+                else if (clsId == ObjectFactory.CLSID_ROOF || clsId == ObjectFactory.CLSID_CEILING)// 屏幕
                 {
                     obj.PickEnabled = false; // 不能被选中
                 }
-                else if (clsId == 40) // 格子物体
+                else if (clsId == ObjectFactory.CLSID_HUNGCEILING) // 格子物体
                 {
                     obj.PickEnabled = false;
                 }
-                else if (clsId == 11) // //房间设置床位
+                else if (clsId == ObjectFactory.CLSID_FLOOR) // //房间设置床位
                 {
                     BaseObject parent = obj.ParentObject.ParentObject as FloorPlan;
                 }
-                else if (clsId == 3 || // Placement类型
-                    clsId == 4 || // Placement固定类型
-                    clsId == 17 || // 浄墙
-                    clsId == 34 || // 小楼梯
-                    clsId == 21 || // 标签
-                    clsId == 24 || // 大楼梯
-                    clsId == 15 || // 地面
-                    clsId == 28 || // 路径物体
-                    clsId == 31 || // 管道物体
-                    clsId == 32 //泄漏管道物体
+                else if (clsId == ObjectFactory.CLSID_PLACEMENT || // Placement类型
+                    clsId == ObjectFactory.CLSID_PLACEMENTGROUP || // Placement固定类型
+                    clsId == ObjectFactory.CLSID_TEXT3D || // 浄墙
+                    clsId == ObjectFactory.CLSID_POLYGON || // 小楼梯
+                    clsId == ObjectFactory.CLSID_PIPELINE || // 标签
+                    clsId == ObjectFactory.CLSID_LEAKWATERLINE || // 大楼梯
+                    clsId == ObjectFactory.CLSID_ROUTE || // 地面
+                    clsId == ObjectFactory.CLSID_CURVELINE || // 路径物体
+                    clsId == ObjectFactory.CLSID_ARROWLINE || // 管道物体
+                    clsId == ObjectFactory.CLSID_ARROWDATALINE //泄漏管道物体
                     )
                 {
                     obj.PickEnabled = false; // 不能被选中
                 }
-                else if (clsId == 27) // 通知类型
+                else if (clsId == ObjectFactory.CLSID_FACADE) // 通知类型
                 {
                     obj.PickEnabled = true;  // 可以被选中
                 }

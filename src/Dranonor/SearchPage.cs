@@ -204,9 +204,9 @@ namespace Dranonor
                     BaseObject tempObj = this.searchResult[i];
                     // Unless the object is ClsID 1, this walks up until it reaches ClsID 2, so
                     // such an ancestor must exist.
-                    if (tempObj.ClsID != 1)
+                    if (tempObj.ClsID != ObjectFactory.CLSID_BUILDING)
                     {
-                        while (tempObj.ClsID != 2)
+                        while (tempObj.ClsID != ObjectFactory.CLSID_FLOORPLAN)
                         {
                             tempObj = tempObj.ParentObject;
                         }

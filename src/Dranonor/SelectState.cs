@@ -214,7 +214,7 @@ namespace Dranonor
                 }
                 return false;
             }
-            if (selector.SelectedList[0].ClsID == 5)
+            if (selector.SelectedList[0].ClsID == ObjectFactory.CLSID_WALLCORNER)
             {
                 return ChangeStateIfRegistered("NewMoveMultiCornerByIconState", pickedPos);
             }
@@ -301,7 +301,7 @@ namespace Dranonor
             }
             string text = string.Empty;
             BaseObject bo = pickedObj != null ? pickedObj.GetComponent<BaseObject>() : null;
-            if (bo != null && !bo.IsSelected && (bo.ClsID == 3 || bo.ClsID == 4 || bo.ClsID == 27))
+            if (bo != null && !bo.IsSelected && (bo.ClsID == ObjectFactory.CLSID_PLACEMENT || bo.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || bo.ClsID == ObjectFactory.CLSID_FACADE))
             {
                 if (!string.IsNullOrEmpty(bo.Name) && !string.IsNullOrEmpty(bo.UserID))
                 {

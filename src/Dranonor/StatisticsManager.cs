@@ -67,7 +67,7 @@ namespace Dranonor
             areaSum = 0;
             heightSum = 0;
             
-		    if (bo.ClsID == 0)
+		    if (bo.ClsID == ObjectFactory.CLSID_WORLD)
 		    {
 		        World w = bo as World;
 		        for (int i = 0; i < w.plan.roomList.Count; ++i)
@@ -76,7 +76,7 @@ namespace Dranonor
 		            areaSum += tmpArea;
 		        }
 		    }
-		    else if (bo.ClsID == 1)
+		    else if (bo.ClsID == ObjectFactory.CLSID_BUILDING)
 		    {
 		        Building b = bo as Building;
                 for (int j = 0; j < b.planList.Count; j++)
@@ -90,7 +90,7 @@ namespace Dranonor
                     heightSum += fp.Height;
                 }
 		    }
-            else if (bo.ClsID == 2)
+            else if (bo.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 FloorPlan fp = bo as FloorPlan;
                 for (int i = 0; i < fp.roomList.Count; ++i)
@@ -103,7 +103,7 @@ namespace Dranonor
 		}
         private void OnAddBaseObject(BaseObject target)
         {
-            if (target.ClsID == 14)
+            if (target.ClsID == ObjectFactory.CLSID_ROOM)
             {
                 CalArea(LevelManager.Instance.CurBaseObj);
             }
@@ -138,7 +138,7 @@ namespace Dranonor
 
         private void OnRemoveBaseObject(BaseObject target)
         {
-            if (target.ClsID == 14)
+            if (target.ClsID == ObjectFactory.CLSID_ROOM)
             {
                 CalArea(LevelManager.Instance.CurBaseObj);
             }
@@ -237,7 +237,7 @@ namespace Dranonor
             
             // CurBaseObj must be non-null here. Height is omitted for World, which never sets
             // heightSum.
-            if (LevelManager.Instance.CurBaseObj.ClsID != 0)
+            if (LevelManager.Instance.CurBaseObj.ClsID != ObjectFactory.CLSID_WORLD)
                 label += "   " + Language.get("高度") + ":" + heightSum.ToString("F2") + "m";
 
             GUI.Label(new Rect(statisticsPanel.xMax, statisticsPanel.y, 1000, statisticsPanel.height), label);

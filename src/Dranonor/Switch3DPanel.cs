@@ -194,7 +194,7 @@ public class Switch3DPanel : GUIPanel {
             if (BaseApp.Instance.IsEditing)
             {
                 // The outdoor toggle appears only when the current object's ClsID is 1 or 2.
-                if (LevelManager.Instance.CurBaseObj.ClsID == 2 || LevelManager.Instance.CurBaseObj.ClsID == 1)
+                if (LevelManager.Instance.CurBaseObj.ClsID == ObjectFactory.CLSID_FLOORPLAN || LevelManager.Instance.CurBaseObj.ClsID == ObjectFactory.CLSID_BUILDING)
                 {
                     if (GUI.Button(new UnityEngine.Rect(x, y, buttons[4].normal.background.width, buttons[4].normal.background.height), new GUIContent(string.Empty, Language.get(World.current.plan.IsShown ? buttonNames[3] : buttonNames[4])), World.current.plan.IsShown ? buttons[4] : buttons[5]))
                     {
@@ -222,7 +222,7 @@ public class Switch3DPanel : GUIPanel {
                 {
                     fShow = curBuilding.IsExpanded;
                 }
-                if (LevelManager.Instance.CurBaseObj.ClsID == 1)
+                if (LevelManager.Instance.CurBaseObj.ClsID == ObjectFactory.CLSID_BUILDING)
                 {
                     if (GUI.Button(new UnityEngine.Rect(x, y, buttons[6].normal.background.width, buttons[6].normal.background.height), new GUIContent(string.Empty, Language.get(fShow ? buttonNames[5] : buttonNames[6])), fShow ? buttons[6] : buttons[7]))
                     {

@@ -84,7 +84,7 @@ namespace Dranonor
 
 		public override string Cls{ get { return "VideoProbe"; }}
 
-		public override int ClsID { get { return 25; } }
+		public override int ClsID { get { return ObjectFactory.CLSID_VIDEOPROBE; } }
 
 		//视频URL
 		public string URL {
@@ -373,7 +373,7 @@ namespace Dranonor
 			BaseObject floorPlan = bo;
 			while(floorPlan != null)
 			{
-				if (floorPlan.ClsID == 2)
+				if (floorPlan.ClsID == ObjectFactory.CLSID_FLOORPLAN)
 				{
 					break;
 				}
@@ -512,7 +512,7 @@ namespace Dranonor
 			while (objs.Count > 0)
 			{
 				BaseObject cur = objs.Dequeue();
-				if (cur.ClsID == 25)
+				if (cur.ClsID == ObjectFactory.CLSID_VIDEOPROBE)
 				{
 					VideoProbe vp = cur as VideoProbe;
 					// The frustum is recomputed before ResetShow so the rebuilt body uses fresh
@@ -521,7 +521,7 @@ namespace Dranonor
 					vp.ResetShow();
 					vp.canUpdate = true;
 				}
-				else if (cur.ClsID == 4)
+				else if (cur.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
 				{
 					PlacementGroup group = cur as PlacementGroup;
 					for (int i = 0; i < group.groupList.Count; i++)

@@ -1369,12 +1369,12 @@ namespace Dranonor
                 if (MementoType().Equals("PrefabWall"))
                 {
                     jsonWriter.WritePropertyName("type");
-                    jsonWriter.Write(7);
+                    jsonWriter.Write(ObjectFactory.CLSID_PREFABWALL);
                 }
                 else if (MementoType().Equals("StraightManualWall"))
                 {
                     jsonWriter.WritePropertyName("type");
-                    jsonWriter.Write(6);
+                    jsonWriter.Write(ObjectFactory.CLSID_STRAIGHTMANUALWALL);
                 }
                 jsonWriter.WritePropertyName("sID");
                 jsonWriter.Write(startCornerID);

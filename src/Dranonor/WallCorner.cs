@@ -63,7 +63,7 @@ public class WallCorner : BaseObject {
 
 	public override int ClsID {
 		get {
-			return 5;
+			return ObjectFactory.CLSID_WALLCORNER;
 		}
 	}
 

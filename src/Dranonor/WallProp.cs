@@ -36,7 +36,7 @@ namespace Dranonor
             }           
             // ClsID 8 or 9 sends the edits to the parent object, so changes land on the parent
             // wall rather than on the picked part.
-            if (wall.ClsID == 8 || wall.ClsID == 9)
+            if (wall.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || wall.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL)
             {
                 this.target = wall.ParentObject as Wall;
             }
@@ -175,7 +175,7 @@ namespace Dranonor
             {
                 return;
             }
-            if (wall.ClsID == 8 || wall.ClsID == 9)
+            if (wall.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || wall.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL)
             {
                 // A side or section edits its parent wall.
                 this.target = wall.ParentObject as Wall;

@@ -13,7 +13,7 @@ public class WayPoint : BaseObject {
 
 	public override int ClsID{
 		get {
-			return 18;
+			return ObjectFactory.CLSID_WAYPOINT;
 		}
 	}
 

@@ -15,7 +15,7 @@ public class World : BaseObject {
 
 	public override int ClsID{
 		get {
-			return 0;
+			return ObjectFactory.CLSID_WORLD;
 		}
 	}
 
