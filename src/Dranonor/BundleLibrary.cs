@@ -598,40 +598,40 @@ namespace Dranonor
                 }
                 else if (item.Key == "type")
                 {
-                    string tmp = item.Value.ToString();
-                    if (tmp == "Placement")
+                    string typeName = item.Value.ToString();
+                    if (typeName == "Placement")
                     {
                         bundleObj.type = BundleType.Placement;
                     }
-                    else if (tmp == "Door")
+                    else if (typeName == "Door")
                     {
                         bundleObj.type = BundleType.Door;
                     }
-                    else if (tmp == "Window")
+                    else if (typeName == "Window")
                     {
                         bundleObj.type = BundleType.Window;
                     }
-                    else if (tmp == "WallPrefab")
+                    else if (typeName == "WallPrefab")
                     {
                         bundleObj.type = BundleType.WallPrefab;
                     }
-                    else if (tmp == "Texture")
+                    else if (typeName == "Texture")
                     {
                         bundleObj.type = BundleType.Texture;
                     }
-                    else if (tmp == "VideoProbe")
+                    else if (typeName == "VideoProbe")
                     {
                         bundleObj.type = BundleType.VideoProbe;
                     }
-                    else if (tmp == "Building")
+                    else if (typeName == "Building")
                     {
                         bundleObj.type = BundleType.Building;
                     }
-                    else if (tmp == "Shape")
+                    else if (typeName == "Shape")
                     {
                         bundleObj.type = BundleType.Shape;
                     }
-                    else if (tmp == "Custom")
+                    else if (typeName == "Custom")
                     {
                         bundleObj.type = BundleType.Custom;
                     }
@@ -642,10 +642,10 @@ namespace Dranonor
                 }
                 else if (item.Key == "above")
                 {
-                    string tmp = item.Value.ToString();
+                    string aboveText = item.Value.ToString();
                     // float.Parse uses the current culture and throws on text that is not a
                     // number.
-                    bundleObj.above = float.Parse(tmp);
+                    bundleObj.above = float.Parse(aboveText);
                 }
                 else if (item.Key == "clsid")
                 {

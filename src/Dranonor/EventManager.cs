@@ -97,7 +97,7 @@ public class EventManager : ConfigManager {
         object value = GetConfig(obj, eventName, ignoreDefault);
         if (value != null) {
             if (isMulti) {
-                bool flag = false;
+                bool anyHandled = false;
                 Dictionary<string, object> tmp =
                     (Dictionary<string, object>) value;
                 List<Dictionary<string, object>> tmpArray =
@@ -122,10 +122,10 @@ public class EventManager : ConfigManager {
                         continue;
                     }
                     if (_fireEvent(obj, dic, eventParam)) {
-                        flag = true;
+                        anyHandled = true;
                     }
                 }
-                return flag;
+                return anyHandled;
             } else {
                 return _fireEvent(obj,
                     (Dictionary<string, object>) value, eventParam);

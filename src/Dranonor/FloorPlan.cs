@@ -475,16 +475,16 @@ namespace Dranonor
         /// </summary>
         public bool IsEmpty()
         {
-            bool temp = true;
+            bool isEmpty = true;
             if (roomList.Count > 0 || wallList.Count > 0 || groupList.Count > 0 || placementList.Count > 0 || routeList.Count > 0 ||
                 pipeLineList.Count > 0 || leakWaterLineList.Count > 0 ||
                 combineWallList.Count > 0 || combineFloorList.Count > 0 || combineCeilingList.Count > 0 || combinePlacementList.Count > 0 || combineRoofList.Count > 0 ||
                 curveLineList.Count > 0 || arrowDataLineList.Count > 0 || arrowLineList.Count > 0 || polygonList.Count > 0 || cubePolygonList.Count > 0)
             {
-                temp = false;
+                isEmpty = false;
             }
 
-            return temp;
+            return isEmpty;
         }
 
         /// <summary>
@@ -492,13 +492,13 @@ namespace Dranonor
         /// </summary>
         public bool IsEmptyWalls()
         {
-            bool temp = true;
+            bool isEmpty = true;
             if (roomList.Count > 0 || wallList.Count > 0 || combineWallList.Count > 0 )
             {
-                temp = false;
+                isEmpty = false;
             }
 
-            return temp;
+            return isEmpty;
         }
 
         /// <summary>

@@ -304,8 +304,8 @@ namespace Dranonor
 
                 foreach (KeyValuePair<string, JsonData> cfg in cfgJd.Inst_Object)
                 {
-                    float tmp;
-                    bool isf = float.TryParse(cfg.Key, out tmp);
+                    float parsedKey;
+                    bool isf = float.TryParse(cfg.Key, out parsedKey);
                     if (isf == false)
                     {
                         conditions = null;
@@ -315,7 +315,7 @@ namespace Dranonor
                     {
                         conditions = new List<KeyValuePair<float, object>>();
                     }
-                    conditions.Add(new KeyValuePair<float, object>(tmp, cfg.Value));
+                    conditions.Add(new KeyValuePair<float, object>(parsedKey, cfg.Value));
                 }
                 if (conditions == null)
                 {

@@ -173,14 +173,14 @@ namespace Dranonor
                         JsonData jd = config["objectPropertyMapping"];
                         foreach (KeyValuePair<string, JsonData> pair in jd.Inst_Object)
                         {
-                            float tmp;
-                            bool isf = float.TryParse(pair.Key, out tmp);
+                            float parsedKey;
+                            bool isf = float.TryParse(pair.Key, out parsedKey);
                             if (isf == false)
                             {
                                 ps = null;
                                 break;
                             }
-                            ps.Add(new KeyValuePair<float, System.Object>(tmp, pair.Value));
+                            ps.Add(new KeyValuePair<float, System.Object>(parsedKey, pair.Value));
                         }
                         if (ps != null)
                         {

@@ -251,8 +251,8 @@ namespace Dranonor
 			InitEdit( );
 			RefreshEdgeLine( );
 			// Always shown when IsShowEdgeLine is set, otherwise only while selected.
-			bool flag = isShowEdgeLine ? true:selected;
-			ShowEdgeLine( flag );
+			bool edgeLineShown = isShowEdgeLine ? true:selected;
+			ShowEdgeLine( edgeLineShown );
 		}
 
 		/// <summary>
@@ -721,8 +721,8 @@ namespace Dranonor
 		/// </summary>
 		protected virtual void InitEdit( )
 		{
-			int dest_num0 = pointsList.Count;
-			int dest_num = vertices.Count;
+			int editPointCount = pointsList.Count;
+			int vertexCount = vertices.Count;
 
 			string pickNamePrefix;
 			if (string.IsNullOrEmpty( UserID ))
@@ -734,19 +734,19 @@ namespace Dranonor
 				pickNamePrefix = UserID;
 			}
 
-			if (dest_num0 < dest_num)
+			if (editPointCount < vertexCount)
 			{
-				int num = dest_num - dest_num0;
-				for (int i = 0; i < num; i++)
+				int addCount = vertexCount - editPointCount;
+				for (int i = 0; i < addCount; i++)
 				{
 					PolygonEditPoint plyPoint = ObjectManager.Instance.CreateObject<PolygonEditPoint>( ObjectManager.Instance.GenObjectID( ), this );
 					pointsList.Add( plyPoint );
 				}
 			}
-			else if (dest_num0 > dest_num)
+			else if (editPointCount > vertexCount)
 			{
-				int num = dest_num0 - dest_num;
-				for (int i = 0; i < num; i++)
+				int removeCount = editPointCount - vertexCount;
+				for (int i = 0; i < removeCount; i++)
 				{
 					PolygonEditPoint plyPoint = pointsList[0];
 					plyPoint.Clear( );
@@ -759,12 +759,12 @@ namespace Dranonor
 				pointsList[i].Show(IsEditing);
 			}
 
-			int dest_num1 = connectLinesList.Count;
-			int dest_num2 = dest_num;
-			if (dest_num1 < dest_num2)
+			int lineCount = connectLinesList.Count;
+			int wantedLineCount = vertexCount;
+			if (lineCount < wantedLineCount)
 			{
-				int num = dest_num2 - dest_num1;
-				for (int i = 0; i < num; i++)
+				int addCount = wantedLineCount - lineCount;
+				for (int i = 0; i < addCount; i++)
 				{
 					Line connectLine = ObjectManager.Instance.CreateObject<Line>( ObjectManager.Instance.GenObjectID( ), this );
 					connectLine.transform.parent = this.transform;
@@ -772,19 +772,19 @@ namespace Dranonor
 					connectLine.transform.position = transform.position;
 				}
 			}
-			else if (dest_num1 > dest_num2)
+			else if (lineCount > wantedLineCount)
 			{
-				int num = dest_num1 - dest_num2;
-				for (int i = 0; i < num; i++)
+				int removeCount = lineCount - wantedLineCount;
+				for (int i = 0; i < removeCount; i++)
 				{
 					Line connectLine = connectLinesList[0];
 					connectLinesList.Remove( connectLine );
 					ObjectManager.Instance.DestroyObject( connectLine );
 				}
 			}
-			for (int i = 0; i < dest_num; i++ )
+			for (int i = 0; i < vertexCount; i++ )
 			{
-				if( i != dest_num - 1 )
+				if( i != vertexCount - 1 )
 				{
 					// Lifted 0.1 so the lines draw above the filled surface.
 					connectLinesList[i].Path = new Vector3[2]
@@ -1039,7 +1039,7 @@ namespace Dranonor
 			int count = 0;
 			for (int i = 0; i < vertices.Length; i++)
 			{
-				bool flag = true;
+				bool isInside = true;
 				if (verIndex.Contains(i))
 				{
 					continue;
@@ -1052,11 +1052,11 @@ namespace Dranonor
 					float d = Vector3.Cross(cur, nex).y;
 					if (d < 0)
 					{
-						flag = false;
+						isInside = false;
 						break;
 					}
 				}
-				if (flag)
+				if (isInside)
 				{
 					count++;
 					break;
@@ -1132,7 +1132,7 @@ namespace Dranonor
 		/// </summary>
 		private bool IsLineCross( Vector3 point, List<Vector3> pointsList )
 		{
-			bool flag = false;
+			bool crosses = false;
 			if( pointsList.Count >= 2 )
 			{
 				Vector3 line1 = point - pointsList[pointsList.Count - 1];
@@ -1160,11 +1160,11 @@ namespace Dranonor
 					{//共线
 						continue;
 					}
-					flag = true;
+					crosses = true;
 					break;
 				}
 			}
-			return flag;
+			return crosses;
 		}
 
 		public void AddVertice( Vector3 pos )
@@ -1208,8 +1208,8 @@ namespace Dranonor
 				//two points
 				//P1.x × P2.y - P2.x × P1.y
 				Vector3 result = Vector3.Cross( vertices[i], vertices[j] );
-				float temp = result.normalized.y > 0.0f ? 1 : -1;
-				area += result.magnitude * temp * 0.5f;
+				float sign = result.normalized.y > 0.0f ? 1 : -1;
+				area += result.magnitude * sign * 0.5f;
 			}
 			return area;
 		}
@@ -1302,7 +1302,7 @@ namespace Dranonor
 		public void buildBorder()
 		{
 			RefreshEdgeLine( );
-			bool flag = isShowEdgeLine ? true : selected;
+			bool edgeLineShown = isShowEdgeLine ? true : selected;
 			// Follows IsShown; the computed flag is not used.
 			ShowEdgeLine( IsShown );
 		}

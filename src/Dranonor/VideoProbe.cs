@@ -299,8 +299,8 @@ namespace Dranonor
 			// One hidden camera and one set of materials are shared by all probes and loaded once,
 			// guarded by bodyMat.
 			if (cam == null) {
-				GameObject tmp = new GameObject ("cam");
-				cam = tmp.AddComponent<Camera> ();
+				GameObject camObject = new GameObject ("cam");
+				cam = camObject.AddComponent<Camera> ();
 				cam.enabled = false;
 			}
 			if (bodyMat == null) {
@@ -327,23 +327,23 @@ namespace Dranonor
 			// so no Empty event is fired at that point.
 			if (!IsShowFrustumBody ())
 				return;
-			bool flag = false;
+			bool anyObjectInView = false;
 			// Stops at the first visible object, because only whether any object is seen matters.
 			for (int i = 0; i < UserObjectManager.Instance.objectList.Count; i++) {
 				BaseObject bo = UserObjectManager.Instance.objectList [i];
 				if (CheckViewFrustum (bo)) {
-					flag = true;
+					anyObjectInView = true;
 					break;
 				}
 			}
 			// Events fire only on transitions, so an object staying in view raises one Detective
 			// event, not one per frame.
-			if (flag && !actived) {
+			if (anyObjectInView && !actived) {
 				actived = true;
 				EventParamsVideoProbeDetective vEvent = new EventParamsVideoProbeDetective(null);
 				EventManager.Instance.FireEvent(null, EventType.VideoProbeDetective, vEvent);
 			}
-			if (!flag && actived) {
+			if (!anyObjectInView && actived) {
 				actived = false;
 				EventParamsVideoProbeEmpty vEvent = new EventParamsVideoProbeEmpty(null);
 				EventManager.Instance.FireEvent(null, EventType.VideoProbeEmpty, vEvent);
@@ -833,27 +833,27 @@ namespace Dranonor
 		{
 			// The body is rebuilt only when none exists, its type no longer matches showType, or a
 			// reset is asked for. Properties are reapplied in every case.
-			bool flag = false;
+			bool needsCreate = false;
 			if (frustumBody == null) {
 				if (this.showType == 0) {
 					frustumBody = new SolidFrustumBody ();
 				} else {
 					frustumBody = new RayFrustumBody ();
 				}
-				flag = true;
+				needsCreate = true;
 			} else if (frustumBody is RayFrustumBody && this.showType == 0) {
 				frustumBody.ClearBody ();
 				frustumBody = new SolidFrustumBody ();
-				flag = true;
+				needsCreate = true;
 			} else if (frustumBody is SolidFrustumBody && this.showType == 1) {
 				frustumBody.ClearBody ();
 				frustumBody = new RayFrustumBody ();
-				flag = true;
+				needsCreate = true;
 			} else if(bReset){
 				frustumBody.ClearBody ();
-				flag = true;
+				needsCreate = true;
 			}
-			if (flag) {
+			if (needsCreate) {
 				frustumBody.CreateBody (this.frustumObj.transform);
 			}
 			SetFrustumBodyProperty ();

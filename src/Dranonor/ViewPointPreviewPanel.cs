@@ -162,8 +162,8 @@ namespace Dranonor
             // Buttons are added or removed to match the list sizes, not rebuilt. New view buttons
             // are inserted at index i so they stay ahead of the animation buttons. For example,
             // going from 3 to 4 views puts the new one at index 3, before the animations.
-            int num = viewCount - viewList.Count;
-            if (num > 0)
+            int surplusButtons = viewCount - viewList.Count;
+            if (surplusButtons > 0)
             {
                 for (int i = viewCount - 1; i >= viewList.Count; i--)
                 {
@@ -172,7 +172,7 @@ namespace Dranonor
                     DestroyObject(old);
                 }
             }
-            else if (num < 0)
+            else if (surplusButtons < 0)
             {
                 for (int i = viewCount; i < viewList.Count; i++)
                 {
@@ -183,8 +183,8 @@ namespace Dranonor
             }
             viewCount = viewList.Count;
 
-            num = animCount - animList.Count;
-            if (num > 0)
+            surplusButtons = animCount - animList.Count;
+            if (surplusButtons > 0)
             {
                 for (int i = animCount - 1; i >= animList.Count; i--)
                 {
@@ -193,7 +193,7 @@ namespace Dranonor
                     DestroyObject(old);
                 }
             }
-            else if (num < 0)
+            else if (surplusButtons < 0)
             {
                 for (int i = animCount; i < animList.Count; i++)
                 {
