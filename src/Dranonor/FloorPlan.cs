@@ -283,7 +283,7 @@ namespace Dranonor
         {
             get
             {
-                return (int)BaseObjID.FloorPlan;
+                return BaseObjID.FloorPlan;
             }
         }
 
@@ -434,7 +434,7 @@ namespace Dranonor
         {
             // A World parent makes this floor the world's single plan. Any other parent is treated
             // as a Building, which lists the floor in planList and holds it under planRoot.
-            if (parentObject.ClsID == (int)BaseObjID.World)
+            if (parentObject.ClsID == BaseObjID.World)
             {
                 this.transform.parent = parentObject.transform;
                 World world = parentObject as World;
@@ -526,7 +526,7 @@ namespace Dranonor
 
             // Inside a building, the combined placements start visible only if
             // alwaysShowInsideObjs is set.
-            if (this.ParentObject.ClsID != (int)BaseObjID.World)
+            if (this.ParentObject.ClsID != BaseObjID.World)
             {
                 this.combinePlacmentRoot.gameObject.SetActive(alwaysShowInsideObjs);
             }
@@ -916,7 +916,7 @@ namespace Dranonor
         {
             // A floor directly under the World gets a zero-scale collider cube, so it has no pick
             // volume, and its bounds are left untouched.
-            if (ParentObject.ClsID == (int)BaseObjID.World)
+            if (ParentObject.ClsID == BaseObjID.World)
             {
                 colliderCube.transform.localScale = Vector3.zero;
             }

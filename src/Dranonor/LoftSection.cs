@@ -41,8 +41,8 @@ namespace Dranonor
         public static List<Vector2> GenerateTriangle(float mul)
         {
             Vector2 point1 = new Vector2(0, mul);
-            Vector2 point2 = new Vector2(-mul * Mathf.Cos((float)(Mathf.PI / 6)), -mul * Mathf.Sin((float)(Mathf.PI / 6)));
-            Vector2 point3 = new Vector2(mul * Mathf.Cos((float)(Mathf.PI / 6)), -mul * Mathf.Sin((float)(Mathf.PI / 6)));
+            Vector2 point2 = new Vector2(-mul * Mathf.Cos(Mathf.PI / 6), -mul * Mathf.Sin(Mathf.PI / 6));
+            Vector2 point3 = new Vector2(mul * Mathf.Cos(Mathf.PI / 6), -mul * Mathf.Sin(Mathf.PI / 6));
             List<Vector2> sectionPoints = new List<Vector2>();
             sectionPoints.Add(point1);
             sectionPoints.Add(point2);
