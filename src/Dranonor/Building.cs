@@ -1175,17 +1175,17 @@ namespace Dranonor
             }
         }
 
-        public override void Show(bool b)
+        public override void Show(bool bShow)
         {
-            base.Show(b);
+            base.Show(bShow);
 
             if (body)
             {
-                // The placeholder is shown only when b is true and it should be shown.
-                body.SetActive(b && ShouldShowDumpBody());
+                // The placeholder is shown only when bShow is true and it should be shown.
+                body.SetActive(bShow && ShouldShowDumpBody());
             }
             FloorPlan top = GetTopPlan();
-            if (b)
+            if (bShow)
             {
                 for (int i = 0; i < planList.Count; i++)
                 {

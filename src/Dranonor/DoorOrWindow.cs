@@ -946,9 +946,9 @@ namespace Dranonor
         /// Nothing happens when the state is unchanged. Only the model's child renderers are
         /// toggled.
         /// </summary>
-        public void Show(bool flag)
+        public void Show(bool bShow)
         {
-            if (flag == isShown)
+            if (bShow == isShown)
             {
                 return;
             }
@@ -957,13 +957,13 @@ namespace Dranonor
                 int length = renderArray.Length;
                 for (int i = 0; i < length; ++i)
                 {
-                    renderArray[i].enabled = flag;
+                    renderArray[i].enabled = bShow;
                 }
             }
-            isShown = flag;
+            isShown = bShow;
             if (mIconPrefab != null)
             {
-                mIconPrefab.SetActive(flag);
+                mIconPrefab.SetActive(bShow);
             }
         }
         #endregion

@@ -541,12 +541,12 @@ namespace Dranonor
 			clone.mIsLoadedMatConfigByClone = false;
 			return clone;
 		}
-		public override void Show(bool flag)
+		public override void Show(bool bShow)
 		{
-			base.Show(flag);
+			base.Show(bShow);
 			for (int i = 0; i < PipePoints.Count; i++)
 			{
-				PipePoints[i].Show(flag);
+				PipePoints[i].Show(bShow);
 			}
 		}
 		public virtual LoftDecorateParam GetDecorateParam()

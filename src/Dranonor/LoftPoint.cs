@@ -89,9 +89,9 @@ namespace Dranonor
 			GameObject.Destroy(mAnchor);
 			ObjectManager.Instance.DestroyObject(ID);
 		}
-        public override void Show(bool b)
+        public override void Show(bool bShow)
 		{
-			base.Show(b);
+			base.Show(bShow);
 		}
         /// <summary>
         /// Requires Build to have run, with a first renderer holding at least two materials; the

@@ -76,9 +76,9 @@ namespace Dranonor
 
         private Segment currentSegment;
 
-        public override void Show(bool flag)
+        public override void Show(bool bShow)
         {
-            gameObject.SetActive(flag);
+            gameObject.SetActive(bShow);
         }
 
         /// <summary>

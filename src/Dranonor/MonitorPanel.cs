@@ -71,9 +71,9 @@ namespace Dranonor
             Show(false);
         }
 
-        public void Show(bool b)
+        public void Show(bool bShow)
         {
-            gameObject.SetActive(b);
+            gameObject.SetActive(bShow);
         }
 
         public void DefaultValues()

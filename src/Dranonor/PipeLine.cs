@@ -182,9 +182,9 @@ namespace Dranonor
         /// 管线的显示性
         /// </summary>
         /// <param name="flag"></param>
-        public override void Show(bool flag)
+        public override void Show(bool bShow)
         {
-            // This runs before the unchanged-flag early return, so handles are hidden on every
+            // This runs before the unchanged-value early return, so handles are hidden on every
             // call while editing is off.
             if (!ShouldEdit)
             {
@@ -193,7 +193,7 @@ namespace Dranonor
             }
 
             // Repeating the current visibility leaves the renderers untouched.
-            if (flag == isShown)
+            if (bShow == isShown)
                 return;
 
             if (cachedRenderers != null)
@@ -201,10 +201,10 @@ namespace Dranonor
                 int len = cachedRenderers.Length;
                 for (int i = 0; i < len; ++i)
                 {
-                    MatChanger.SetEnable(cachedRenderers[i], flag);
+                    MatChanger.SetEnable(cachedRenderers[i], bShow);
                 }
             }
-            isShown = flag;
+            isShown = bShow;
         }
 
         /// <summary>

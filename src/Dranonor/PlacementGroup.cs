@@ -584,20 +584,20 @@ namespace Dranonor
         /// Child IDs that no longer resolve are skipped. Combine objects are toggled with
         /// SetActive, not through Show.
         /// </summary>
-        public override void Show(bool b)
+        public override void Show(bool bShow)
         {
             for (int i = 0; i < childIDs.Count; i++)
             {
                 BaseObject baseObj = manager.FindObject(childIDs[i]);
                 if (baseObj != null)
                 {
-                    baseObj.Show(b);
+                    baseObj.Show(bShow);
                 }
             }
 
             for (int i = 0; i < combineGroupObjList.Count; i++)
             {
-                combineGroupObjList[i].SetActive(b);
+                combineGroupObjList[i].SetActive(bShow);
             }
         }
 

@@ -96,8 +96,8 @@ namespace Dranonor{
 			ParentObject.OnDeselect();
 		}
 		
-		public override void Show(bool b){
-			anchor.SetActive(b);
+		public override void Show(bool bShow){
+			anchor.SetActive(bShow);
 		}
 		
 		public Vector3 GetPosition(){

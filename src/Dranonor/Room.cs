@@ -536,7 +536,7 @@ namespace Dranonor
             ClearChildren();
         }
 
-        public override void Show(bool b)
+        public override void Show(bool bShow)
         {
             ShowRoomItems();
         }

@@ -655,10 +655,10 @@ namespace Dranonor
             return this.gameObject.transform.position;
         }
 
-        public override void Show(bool flag)
+        public override void Show(bool bShow)
         {
-            base.Show(flag);
-            gameObject.SetActive(flag);
+            base.Show(bShow);
+            gameObject.SetActive(bShow);
         }
 
         public override void SaveJson(JsonWriter jsonWriter)
