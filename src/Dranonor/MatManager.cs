@@ -175,17 +175,17 @@ namespace Dranonor
                 object value = null;
                 switch (type)
                 {
-                    case 0: // Color
+                    case (int)MpType.COLOR: // Color
                         value = StringConverter.ParseColor(sdProp["value"].ToString());
                         break;
-                    case 1: // Vector4
+                    case (int)MpType.VECTOR: // Vector4
                         value = StringConverter.ParseVector4(sdProp["value"].ToString());
                         break;
-                    case 2: // Float
-                    case 3: // Range
+                    case (int)MpType.FLOAT: // Float
+                    case (int)MpType.RANGE: // Range
                         value = float.Parse(sdProp["value"].ToString());
                         break;
-                    case 4: // Texture
+                    case (int)MpType.TEX: // Texture
                         value = string.Empty;
                         break;
                 }
@@ -319,17 +319,17 @@ namespace Dranonor
             object value = null;
             switch (type)
             {
-                case 0: // Color
+                case (int)MpType.COLOR: // Color
                     value = material.GetColor(name);
                     break;
-                case 1: // Vector4
+                case (int)MpType.VECTOR: // Vector4
                     value = material.GetVector(name);
                     break;
-                case 2: // Float
-                case 3: // Range
+                case (int)MpType.FLOAT: // Float
+                case (int)MpType.RANGE: // Range
                     value = material.GetFloat(name);
                     break;
-                case 4: // Texture
+                case (int)MpType.TEX: // Texture
                     value = TextureWrapper.GetTextureHash(material.GetTexture(name));
                     break;
                 default:
@@ -341,7 +341,7 @@ namespace Dranonor
             {
                 // Offset and scale are appended so that the same texture with different tiling
                 // hashes differently.
-                if (type == 4)
+                if (type == (int)MpType.TEX)
                 {
                     Vector2 offset = material.GetTextureOffset(name);
                     Vector2 scale = material.GetTextureScale(name);
@@ -457,7 +457,7 @@ namespace Dranonor
             for (int i = 0; i < props.Count; i++)
             {
                 MatPropertyWrapper prop = props[i];
-                if (prop.type == 4)
+                if (prop.type == (int)MpType.TEX)
                 {
                     texKeys.Add(prop.name);
                 }
@@ -593,29 +593,29 @@ namespace Dranonor
                     // 记录
                     switch(mProp.type)
                     {
-                        case 0: // Color
+                        case (int)MpType.COLOR: // Color
                             jsonWriter.WriteArrayStart();
                             jsonWriter.Write(mProp.name);
                             jsonWriter.Write(mProp.type);
                             jsonWriter.Write(StringConverter.ToString((Color)mProp.Value, "G3"));
                             jsonWriter.WriteArrayEnd();
                             break;
-                        case 1: // Vector4
+                        case (int)MpType.VECTOR: // Vector4
                             jsonWriter.WriteArrayStart();
                             jsonWriter.Write(mProp.name);
                             jsonWriter.Write(mProp.type);
                             jsonWriter.Write(StringConverter.ToString((Vector4)mProp.Value));
                             jsonWriter.WriteArrayEnd();
                             break;
-                        case 2: // Float
-                        case 3: // Range
+                        case (int)MpType.FLOAT: // Float
+                        case (int)MpType.RANGE: // Range
                             jsonWriter.WriteArrayStart();
                             jsonWriter.Write(mProp.name);
                             jsonWriter.Write(mProp.type);
                             jsonWriter.Write(mProp.Value.ToString());
                             jsonWriter.WriteArrayEnd();
                             break;
-                        case 4: // Texture
+                        case (int)MpType.TEX: // Texture
                             // A texture value is a hash. If that hash is not in texDict1, the
                             // property is left out of the file entirely.
                             TextureWrapper uTex = FindTexture((string)mProp.Value);
@@ -712,20 +712,20 @@ namespace Dranonor
                     {
                         switch (pType)
                         {
-                            case 0: // Color
+                            case (int)MpType.COLOR: // Color
                                 Color color = StringConverter.ParseColor(sdProp[2].ToString());
                                 uMat.SetColor(pName, color);
                                 break;
-                            case 1: // Vector4
+                            case (int)MpType.VECTOR: // Vector4
                                 Vector4 vtr = StringConverter.ParseVector4(sdProp[2].ToString());
                                 uMat.SetVector(pName, vtr);
                                 break;
-                            case 2: // Float
-                            case 3: // Range
+                            case (int)MpType.FLOAT: // Float
+                            case (int)MpType.RANGE: // Range
                                 float fValue = float.Parse(sdProp[2].ToString());
                                 uMat.SetFloat(pName, fValue);
                                 break;
-                            case 4: // Texture
+                            case (int)MpType.TEX: // Texture
                                 string texName = sdProp[2].ToString();
                                 if (texName == Self_Texture)
                                 {
@@ -812,7 +812,7 @@ namespace Dranonor
             bool isReplaced = false;
             for (int i = 0; i < uMat.props.Count; i++)
             {
-                if (uMat.props[i].type == 4)
+                if (uMat.props[i].type == (int)MpType.TEX)
                 {
                     string hash = (string)uMat.props[i].Value;
                     string[] items = hash.Split(',');
@@ -866,7 +866,7 @@ namespace Dranonor
                         MaterialWrapper uMat = Instance.GetLoadMaterial(matIdx);
                         for (int k = 0; k < uMat.props.Count; k++)
                         {
-                            if (uMat.props[k].type == 4)
+                            if (uMat.props[k].type == (int)MpType.TEX)
                             {
                                 // Self_Texture means the texture is the one on the renderer's
                                 // current material, so it must be read before SetMaterialWrapper
@@ -1364,7 +1364,7 @@ namespace Dranonor
                 MaterialWrapper uMat = Instance.GetLoadMaterial(matIdx);
                 for (int i = 0; i < uMat.props.Count; i++)
                 {
-                    if ((uMat.props[i].type == 4) && ((string)uMat.props[i].Value != Self_Texture))
+                    if ((uMat.props[i].type == (int)MpType.TEX) && ((string)uMat.props[i].Value != Self_Texture))
                     {
                         string hash = (string)uMat.props[i].Value;
                         uri = hash;
