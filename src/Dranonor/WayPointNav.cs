@@ -23,7 +23,7 @@ namespace Dranonor
         /// <summary>
         /// Route length from i to j. -1 marks unreachable and the diagonal is 0.
         /// </summary>
-        private static float[,] d_a_m;
+        private static float[,] all_move_length;
 
         private static bool isOpen;
 
@@ -101,14 +101,14 @@ namespace Dranonor
             List<int> idxList = new List<int>();
             float lastToDestDistance = -1;
             float nextToDestDistance = -1;
-            if (0 <= d_a_m[lastIdx, destIdx])
+            if (0 <= all_move_length[lastIdx, destIdx])
             {
-                lastToDestDistance = Vector3.Distance(curPos, lastP) + d_a_m[lastIdx, destIdx];
+                lastToDestDistance = Vector3.Distance(curPos, lastP) + all_move_length[lastIdx, destIdx];
             }
 
-            if (0 <= d_a_m[nextIdx, destIdx])
+            if (0 <= all_move_length[nextIdx, destIdx])
             {
-                nextToDestDistance = Vector3.Distance(curPos, nextP) + d_a_m[nextIdx, destIdx];
+                nextToDestDistance = Vector3.Distance(curPos, nextP) + all_move_length[nextIdx, destIdx];
             }
 
             // Ties and an unreachable lastWP both go to nextWP.
@@ -191,17 +191,17 @@ namespace Dranonor
             int count = anchors.Count;
 
             all_move_path = new List<int>[count, count];
-            d_a_m = new float[count, count];
+            all_move_length = new float[count, count];
 
             for (int i = 0; i < count; ++i)
             {
                 for (int j = 0; j < count; ++j)
                 {
                     all_move_path[i, j] = new List<int>();
-                    d_a_m[i, j] = -1;
+                    all_move_length[i, j] = -1;
                     if (i == j)
                     {
-                        d_a_m[i, j] = 0;
+                        all_move_length[i, j] = 0;
                     }
                 }
 
@@ -209,7 +209,7 @@ namespace Dranonor
                 {
                     WayPoint anchor = ObjectManager.Instance.FindObject<WayPoint>(outPt);
                     int id = anchor_index_dic[anchor];
-                    d_a_m[i, id] = Vector3.Distance(anchors[i].transform.position, anchor.transform.position);
+                    all_move_length[i, id] = Vector3.Distance(anchors[i].transform.position, anchor.transform.position);
                     all_move_path[i, id].Add(id);
                 }
             }
@@ -222,11 +222,11 @@ namespace Dranonor
                     {
                         // Relaxes through k only when both legs are reachable, so -1 is never
                         // summed.
-                        if (0 <= d_a_m[i, k] && 0 <= d_a_m[k, j])
+                        if (0 <= all_move_length[i, k] && 0 <= all_move_length[k, j])
                         {
-                            if (d_a_m[i, j] < 0 || d_a_m[i, j] > d_a_m[i, k] + d_a_m[k, j])
+                            if (all_move_length[i, j] < 0 || all_move_length[i, j] > all_move_length[i, k] + all_move_length[k, j])
                             {
-                                d_a_m[i, j] = d_a_m[i, k] + d_a_m[k, j];
+                                all_move_length[i, j] = all_move_length[i, k] + all_move_length[k, j];
                                 all_move_path[i, j].Clear();
                                 // The route to k ends in k and the route from k omits k, so
                                 // joining them lists k once.
