@@ -114,7 +114,7 @@ namespace Dranonor
 
             // Only owners with ClsID 3 give the panel a Placement. The as cast yields null for any
             // other type.
-            if (owner.ClsID == 3)
+            if (owner.ClsID == ObjectFactory.CLSID_PLACEMENT)
             {
                 boardPanel.parentPlacement = owner as Placement;
             }
@@ -203,7 +203,7 @@ namespace Dranonor
             alarmPanel = alarmObj.GetComponent<AlarmPanel>();
             alarmPanel.ParentSize = bounds.size;
 
-            if (owner.ClsID == 3)
+            if (owner.ClsID == ObjectFactory.CLSID_PLACEMENT)
             {
                 alarmPanel.parentPlacement = owner as Placement;
             }
@@ -304,8 +304,8 @@ namespace Dranonor
 
                 foreach (KeyValuePair<string, JsonData> cfg in cfgJd.Inst_Object)
                 {
-                    float tmp;
-                    bool isf = float.TryParse(cfg.Key, out tmp);
+                    float parsedKey;
+                    bool isf = float.TryParse(cfg.Key, out parsedKey);
                     if (isf == false)
                     {
                         conditions = null;
@@ -315,7 +315,7 @@ namespace Dranonor
                     {
                         conditions = new List<KeyValuePair<float, object>>();
                     }
-                    conditions.Add(new KeyValuePair<float, object>(tmp, cfg.Value));
+                    conditions.Add(new KeyValuePair<float, object>(parsedKey, cfg.Value));
                 }
                 if (conditions == null)
                 {
