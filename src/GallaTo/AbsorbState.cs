@@ -278,7 +278,7 @@ namespace GallaTo
                 if (t.CompareTag("Placement") || t.CompareTag("PlacementGroup") || t.CompareTag("Facade"))
                 {
                     Dranonor.BaseObject szObj = t.GetComponent<Dranonor.BaseObject>();
-                    while (szObj.ParentObject.ClsID != 2)
+                    while (szObj.ParentObject.ClsID != ObjectFactory.CLSID_FLOORPLAN)
                     {
                         szObj = szObj.ParentObject;
                     }

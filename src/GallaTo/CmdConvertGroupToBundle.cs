@@ -48,7 +48,7 @@ namespace GallaTo
 
                 // Only ClsID 4 is accepted; anything else logs and returns null, and Execute then
                 // sends nothing.
-                if (bo.ClsID != 4) {
+                if (bo.ClsID != ObjectFactory.CLSID_PLACEMENTGROUP) {
                     Debug.LogError("please select group object!");
                     return null;
                 }

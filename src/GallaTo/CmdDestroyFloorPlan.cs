@@ -53,7 +53,7 @@ namespace GallaTo
                         }
                         // Only a floor whose parent has class ID 1 is treated as a building floor;
                         // any other parent just has the floor removed and no floors shifted.
-                        if (plan.ParentObject.ClsID == 1)
+                        if (plan.ParentObject.ClsID == ObjectFactory.CLSID_BUILDING)
                         {
                                 Building building = plan.ParentObject as Building;
                                 List<Dranonor.FloorPlan> upperPlans = building.GetAllUpperPlans(plan);

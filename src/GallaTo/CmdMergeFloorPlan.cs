@@ -169,7 +169,7 @@ namespace GallaTo
                                 // A floor whose parent has class ID 0 hides roof and ceilings;
                                 // leaving such a floor shows them again, and entering one hides
                                 // them, in that order so the destination decides.
-                                if(srcPlan.ParentObject.ClsID == 0)
+                                if(srcPlan.ParentObject.ClsID == ObjectFactory.CLSID_WORLD)
                                 {
                                         RM.GetRoof().StateShow = true;
                                         RM.GetCeiling().StateShow = true;
@@ -177,7 +177,7 @@ namespace GallaTo
 
                                 }
 
-                                if(destPlan.ParentObject.ClsID == 0)
+                                if(destPlan.ParentObject.ClsID == ObjectFactory.CLSID_WORLD)
                                 {
                                         RM.GetRoof().StateShow = false;
                                         RM.GetCeiling().StateShow = false;

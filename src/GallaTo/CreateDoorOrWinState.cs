@@ -72,7 +72,7 @@ namespace GallaTo
             }
 
             //过滤倾斜墙体的情况 没有使用 定义子墙体 为内部类包含 该种情况
-            if ( mAdsorbWall != null && mAdsorbWall.ClsID == 6 ) {
+            if ( mAdsorbWall != null && mAdsorbWall.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL ) {
                 StraightManualWall wall = mAdsorbWall as StraightManualWall;
                 if ( wall.TopOffSet != Vector3.zero) {
                     Vector3 verticalLine = wall.InclineOffSet;

@@ -67,7 +67,7 @@ namespace GallaTo
         {
             // Objects tagged ArrowLine or with ClsID 32 also open this menu. Show logs when such
             // an object is not a CurveLine.
-            return bo.TagString == "CurveLine" || bo.TagString == "ArrowLine" || bo.ClsID == 32;
+            return bo.TagString == "CurveLine" || bo.TagString == "ArrowLine" || bo.ClsID == ObjectFactory.CLSID_ARROWDATALINE;
         }
 
         private void Start() {

@@ -47,7 +47,7 @@ namespace GallaTo {
         public void CheckPointInWhichPlanUpdate(Vector3 point) {
             // Cross-floor behaviour is skipped when the current plan's parent has ClsID 0, and the
             // hotkeys use the same check.
-            if (FloorPlan.current == null || FloorPlan.current.ParentObject.ClsID == 0)
+            if (FloorPlan.current == null || FloorPlan.current.ParentObject.ClsID == ObjectFactory.CLSID_WORLD)
                 return;
             var bd = Building.current as Building;
             var plan = GetBelongToPlan(point, bd) as FloorPlan;
@@ -246,7 +246,7 @@ namespace GallaTo {
                 return;
             // Only ClsID 2 objects get a hover highlight, and hovering anything else drops the
             // previous highlight.
-            if (pickedBaseObj.ClsID == 2) {
+            if (pickedBaseObj.ClsID == ObjectFactory.CLSID_FLOORPLAN) {
                 if (lastPickedBaseObj != null && !lastPickedBaseObj.ID.Equals(pickedBaseObj.ID)) {
                     lastPickedBaseObj.OnDeselect();
                 }
@@ -261,7 +261,7 @@ namespace GallaTo {
             // On left release over a ClsID 2 object, that object becomes editPlan. Every floor
             // except the current and the picked one is hidden, its highlight and selection cube
             // go, its dump plane shows and creating resumes.
-            if (Input.GetMouseButtonUp(0) && pickedBaseObj.ClsID == 2) {
+            if (Input.GetMouseButtonUp(0) && pickedBaseObj.ClsID == ObjectFactory.CLSID_FLOORPLAN) {
                 var bd = Building.current as Building;
                 FloorPlan currPlan = FloorPlan.current as FloorPlan;
                 for (int i = 0; i < bd.planList.Count; i++) {
@@ -291,7 +291,7 @@ namespace GallaTo {
             // Only the left Control key counts. Ctrl+Q starts plan selection from EXIT. From any
             // other phase it restores all floors and returns to the current one.
             if (Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.Q)) {
-                if (FloorPlan.current != null && FloorPlan.current.ParentObject.ClsID == 0)
+                if (FloorPlan.current != null && FloorPlan.current.ParentObject.ClsID == ObjectFactory.CLSID_WORLD)
                     return;
                 switch (curPhase) {
                     case SelectNewPlanPhase.EXIT:
@@ -315,7 +315,7 @@ namespace GallaTo {
             }
             // Ctrl+W toggles the current floor's walls, placements and rooms on and off.
             if (Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.W)) {
-                if (FloorPlan.current != null && FloorPlan.current.ParentObject.ClsID == 0)
+                if (FloorPlan.current != null && FloorPlan.current.ParentObject.ClsID == ObjectFactory.CLSID_WORLD)
                     return;
                 if (isHideOrgPlan == false) {
                     FloorPlan.current.wallRoot.gameObject.SetActive(false);

@@ -376,9 +376,9 @@ namespace GallaTo
             }
             BaseObject obj2 = obj;
             string clsStr = null;
-            if (obj.ClsID == 4) {
+            if (obj.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP) {
                 clsStr = "plcs";
-            } else if (obj.ClsID == 1) {
+            } else if (obj.ClsID == ObjectFactory.CLSID_BUILDING) {
                 clsStr = "bds";
             } else {
                 return null;
@@ -462,16 +462,16 @@ namespace GallaTo
                 BaseObject obj = objs[i];
                 // The "Wall" tag is tested before ClsID 14 and the generic case, so tagged walls
                 // always also rebuild their door and window info after Build.
-                if (obj.ClsID == 1) // building
+                if (obj.ClsID == ObjectFactory.CLSID_BUILDING) // building
                 {
                     Building building = obj as Building;
                     building.BuildSelf();
 
-                } else if (obj.ClsID == 0) // world
+                } else if (obj.ClsID == ObjectFactory.CLSID_WORLD) // world
                 {
                     World world = obj as World;
                     world.BuildSelf();
-                } else if (obj.ClsID == 2) // floorPlan
+                } else if (obj.ClsID == ObjectFactory.CLSID_FLOORPLAN) // floorPlan
                 {
 
                     FloorPlan plan = obj as FloorPlan;
@@ -482,7 +482,7 @@ namespace GallaTo
                     Wall wall = obj as Wall;
                     wall.BuildAboutDoorOrWinsInfo();
                 }
-                else if (obj.ClsID == 14) {
+                else if (obj.ClsID == ObjectFactory.CLSID_ROOM) {
                     obj.Build();
                 
                 }
@@ -592,7 +592,7 @@ namespace GallaTo
                 }
                 // Doors and windows are shown and matched to the 3D toggle only when the current
                 // level object is not a floor plan (ClsID 2).
-                if (LevelManager.Instance.CurBaseObj.ClsID != 2)
+                if (LevelManager.Instance.CurBaseObj.ClsID != ObjectFactory.CLSID_FLOORPLAN)
                 {
 
                     for (int i = 0; i < plan.doorOrWindowList.Count; i++)
@@ -964,20 +964,20 @@ namespace GallaTo
 
                     // Only clsId 3, 4 and 25 are created; any other entry is skipped and does not
                     // appear in the returned list.
-                    if (clsId == 3)
+                    if (clsId == ObjectFactory.CLSID_PLACEMENT)
                     {
                         var placement = ObjectManager.Instance.CreateObject<Placement>(placementId, curParent);
                         placement.LoadJson(placementValue);
                         plcList.Add(placement);
                     }
-                    else if (clsId == 4)
+                    else if (clsId == ObjectFactory.CLSID_PLACEMENTGROUP)
                     {
                         var plcGroup = ObjectManager.Instance.CreateObject<PlacementGroup>(placementId, curParent);
                         plcGroup.LoadJson(placementValue);
                         plcList.Add(plcGroup);
                     }
                     // 增加摄像头
-                    else if (clsId == 25)
+                    else if (clsId == ObjectFactory.CLSID_VIDEOPROBE)
                     {
                         var videoProbe = ObjectManager.Instance.CreateObject<VideoProbe>(placementId, curParent);
                         videoProbe.LoadJson(placementValue);

@@ -222,7 +222,7 @@ namespace GallaTo
             {
                 // Only ClsID 7 walls are exported one by one, and the cast below assumes each of
                 // them is a PrefabWall.
-                if (fp.wallList[wallIndex].ClsID == 7)
+                if (fp.wallList[wallIndex].ClsID == ObjectFactory.CLSID_PREFABWALL)
                 {
                     Wall west_wall = fp.wallList[wallIndex];
                     string wallID = west_wall.ID;

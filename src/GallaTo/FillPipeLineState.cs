@@ -10,7 +10,7 @@ namespace GallaTo
     /// </summary>
     public class FillPipeLineState : MonoBehaviour 
     {	
-        private const int PIPELINE_CLASSID = 21;
+        private const int PIPELINE_CLASSID = ObjectFactory.CLSID_PIPELINE;
 
         private Vector3 mHitNormal;
         private OrbitCamera orbit = null;

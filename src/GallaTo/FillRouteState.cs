@@ -10,7 +10,7 @@ namespace GallaTo
     /// </summary>
     public class FillRouteState : MonoBehaviour 
     {	
-        private const int ROUTE_CLASSID = 15;
+        private const int ROUTE_CLASSID = ObjectFactory.CLSID_ROUTE;
 
         private Vector3 mHitNormal;
         private OrbitCamera orbit = null;

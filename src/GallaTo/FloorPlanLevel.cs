@@ -191,7 +191,7 @@ namespace GallaTo
 				// Coming from a sibling floor of the same building, the camera keeps its height
 				// relative to the floor: leaving a floor at offset 3 with the camera at y 8 and
 				// entering one at offset 6 puts it at y 11.
-				if (preBaseObj != null && preBaseObj.ClsID == 2 &&
+				if (preBaseObj != null && preBaseObj.ClsID == ObjectFactory.CLSID_FLOORPLAN &&
 				   preBaseObj.ParentObject.ID.Equals(floorPlan.ParentObject.ID))
 				{
 					if (floorPlan.CamInfo != null)
@@ -258,7 +258,7 @@ namespace GallaTo
 		{
 			yield return new WaitForSeconds(0.5f);
 			BaseObject obj = LevelManager.Instance.PreBaseObj;
-			if (obj.ClsID == 1 || obj.ClsID == 0)
+			if (obj.ClsID == ObjectFactory.CLSID_BUILDING || obj.ClsID == ObjectFactory.CLSID_WORLD)
 			{
 				if (FloorPlan.current != null && FloorPlan.current.ParentObject is Building)
 				{
@@ -318,7 +318,7 @@ namespace GallaTo
 		private Room GetRoom(BaseObject obj)
 		{
 			// Only these class IDs belong to a room; their parent is returned as the room.
-			if (obj.ClsID == 11 || obj.ClsID == 13 || obj.ClsID == 40 || obj.ClsID == 12)
+			if (obj.ClsID == ObjectFactory.CLSID_FLOOR || obj.ClsID == ObjectFactory.CLSID_CEILING || obj.ClsID == ObjectFactory.CLSID_HUNGCEILING || obj.ClsID == ObjectFactory.CLSID_ROOF)
 			{
 				return obj.ParentObject as Room;
 			}
@@ -383,9 +383,9 @@ namespace GallaTo
 				// Listed class IDs are selected directly; any other candidate is selected only if
 				// its parent is the entered floor, otherwise the search continues up the
 				// hierarchy.
-				if (obj.ClsID == 11 || obj.ClsID == 13 || obj.ClsID == 40 || obj.ClsID == 12 ||
-				    obj.ClsID == 29 || obj.ClsID == 33 || obj.ClsID == 31 ||
-				   obj.ClsID == 32 || obj.ClsID == 33 || obj.ClsID == 23 )
+				if (obj.ClsID == ObjectFactory.CLSID_FLOOR || obj.ClsID == ObjectFactory.CLSID_CEILING || obj.ClsID == ObjectFactory.CLSID_HUNGCEILING || obj.ClsID == ObjectFactory.CLSID_ROOF ||
+				    obj.ClsID == ObjectFactory.CLSID_CURVELINEPOINT || obj.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT || obj.ClsID == ObjectFactory.CLSID_ARROWLINE ||
+				   obj.ClsID == ObjectFactory.CLSID_ARROWDATALINE || obj.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT || obj.ClsID == ObjectFactory.CLSID_LOFTPOINT )
 				{
 					baseObj = obj;
 					break;

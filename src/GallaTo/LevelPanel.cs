@@ -256,7 +256,7 @@ namespace GallaTo
             // ClsID 2 gets the layout that passes "floor" to BackButton, 1 the "building" one and
             // 14 the "room" one; anything else, including no current object, gets the world
             // layout.
-            if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == 2)
+            if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == ObjectFactory.CLSID_FLOORPLAN)
             {
                 x = BackButton(x, "floor");
                 x = BuildingButton(x);
@@ -277,7 +277,7 @@ namespace GallaTo
                 x = DeleteButton(x);
                 x = BackgroundBox(x);
             }
-            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == 1)
+            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 x = BackButton(x, "building");
                 x = BuildingButton(x);
@@ -290,7 +290,7 @@ namespace GallaTo
                 x = BuildEyeButton(x);
                 x = BackgroundBox(x);
             }
-            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == 14)
+            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == ObjectFactory.CLSID_ROOM)
             {
                 x = BackButton(x, "room");
                 x = BuildingButton(x);

@@ -444,12 +444,12 @@ namespace GallaTo
 
             // Only Placement objects or class IDs 21 and 28 pass. ID 29, doors, windows, walls and
             // wall corners are turned away after that.
-            if (!(obj is Placement) && obj.ClsID != 21 && obj.ClsID != 28)
+            if (!(obj is Placement) && obj.ClsID != ObjectFactory.CLSID_PIPELINE && obj.ClsID != ObjectFactory.CLSID_CURVELINE)
             {
                 return;
             }
 
-            if (obj.ClsID == 29)
+            if (obj.ClsID == ObjectFactory.CLSID_CURVELINEPOINT)
             {
                 return;
             }

@@ -237,10 +237,10 @@ namespace GallaTo {
                 var muilt = Dranonor.Selector.Instance.SelectedList[0];
                 // The group menu type comes from the first selected object's ClsID. 3, 4, 25 and
                 // 27 give MuiltItem, 10 gives MuiltDoor, and anything else gives MuiltWall.
-                if(muilt.ClsID == 3 || muilt.ClsID == 4 || muilt.ClsID == 27 || muilt.ClsID == 25) {
+                if(muilt.ClsID == ObjectFactory.CLSID_PLACEMENT || muilt.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || muilt.ClsID == ObjectFactory.CLSID_FACADE || muilt.ClsID == ObjectFactory.CLSID_VIDEOPROBE) {
                     muiltType = "MuiltItem";
                 }
-                else if(muilt.ClsID == 10) {
+                else if(muilt.ClsID == ObjectFactory.CLSID_DOORORWINDOW) {
                     muiltType = "MuiltDoor";
                 }
 

@@ -295,10 +295,10 @@ namespace GallaTo
             {
                 BaseObject obj = this.selObjs[i];
                 // Only these four classes are grouped, and other selected objects are left out.
-                if ((obj.ClsID == 3) ||  // room
-                    (obj.ClsID == 27) ||  //generator
-                    (obj.ClsID == 25) || // generator cable
-                    (obj.ClsID == 4))  //cabinet
+                if ((obj.ClsID == ObjectFactory.CLSID_PLACEMENT) ||  // room
+                    (obj.ClsID == ObjectFactory.CLSID_FACADE) ||  //generator
+                    (obj.ClsID == ObjectFactory.CLSID_VIDEOPROBE) || // generator cable
+                    (obj.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP))  //cabinet
                 {
                     selObjs.Add(obj.gameObject);
                 }

@@ -28,7 +28,7 @@ namespace GallaTo
                 // Only entries with ClsID 5 are collected. moveCorners and startCornerPosList must
                 // stay index-aligned, because the drag looks up each corner's start position by
                 // the same index.
-                if (selectList[i].ClsID == 5)
+                if (selectList[i].ClsID == ObjectFactory.CLSID_WALLCORNER)
                 {
                     moveCorners.Add(selectList[i] as WallCorner);
                 }

@@ -146,103 +146,103 @@ namespace GallaTo
             BaseObject newObj = null;
             switch (clsId)
             {
-                case 0:
+                case CLSID_WORLD:
                     newObj = obj.AddComponent<World>();
                     break;
-                case 1:
+                case CLSID_BUILDING:
                     newObj = obj.AddComponent<Building>();
                     break;
-                case 2:
+                case CLSID_FLOORPLAN:
                     newObj = obj.AddComponent<FloorPlan>();
                     break;
-                case 3:
+                case CLSID_PLACEMENT:
                     newObj = obj.AddComponent<Dranonor.Placement>();
                     break;
-                case 25:
+                case CLSID_VIDEOPROBE:
                     newObj = obj.AddComponent<Dranonor.VideoProbe>();
                     break;
-                case 4:
+                case CLSID_PLACEMENTGROUP:
                     newObj = obj.AddComponent<Dranonor.PlacementGroup>();
                     break;
-                case 5:
+                case CLSID_WALLCORNER:
                     newObj = obj.AddComponent<WallCorner>();
                     break;
-                case 6:
+                case CLSID_STRAIGHTMANUALWALL:
                     newObj = obj.AddComponent<StraightManualWall>();
                     break;
-                case 7:
+                case CLSID_PREFABWALL:
                     newObj = obj.AddComponent<PrefabWall>();
                     break;
                 // Ids 8 and 9 run opposite to the name order: 9 is SubStraightManualWall and 8 is
                 // SubPrefabWall.
-                case 9:
+                case CLSID_SUBSTRAIGHTMANUALWALL:
                     newObj = obj.AddComponent<SubStraightManualWall>();
                     break;
-                case 8:
+                case CLSID_SUBPREFABWALL:
                     newObj = obj.AddComponent<SubPrefabWall>();
                     break;
-                case 10:
+                case CLSID_DOORORWINDOW:
                     newObj = obj.AddComponent<Dranonor.DoorOrWindow>();
                     break;
-                case 14:
+                case CLSID_ROOM:
                     newObj = obj.AddComponent<Dranonor.Room>();
                     break;
-                case 11:
+                case CLSID_FLOOR:
                     newObj = obj.AddComponent<Dranonor.Floor>();
                     break;
-                case 13:
+                case CLSID_CEILING:
                     newObj = obj.AddComponent<Dranonor.Ceiling>();
                     break;
-                case 40:
+                case CLSID_HUNGCEILING:
                     newObj = obj.AddComponent<Dranonor.HungCeiling>();
                     break;
-                case 12:
+                case CLSID_ROOF:
                     newObj = obj.AddComponent<Dranonor.Roof>();
                     break;
-                case 15:
+                case CLSID_ROUTE:
                     newObj = obj.AddComponent<Dranonor.Route>();
                     break;
-                case 17:
+                case CLSID_TEXT3D:
                     newObj = obj.AddComponent<Dranonor.Text3D>();
                     break;
-                case 18:
+                case CLSID_WAYPOINT:
                     newObj = obj.AddComponent<Dranonor.WayPoint>();
                     break;
-                case 20:
+                case CLSID_HEATMAPOBJ:
                     newObj = obj.AddComponent<Dranonor.HeatmapObj>();
                     break;
-                case 22:
+                case CLSID_LOFT:
                     newObj = obj.AddComponent<Dranonor.Loft>();
                     break;
-                case 23:
+                case CLSID_LOFTPOINT:
                     newObj = obj.AddComponent<Dranonor.LoftPoint>();
                     break;
-                case 24:
+                case CLSID_LEAKWATERLINE:
                     newObj = obj.AddComponent<Dranonor.LeakWaterLine>();
                     break;
-                case 26:
+                case CLSID_LINE:
                     newObj = obj.AddComponent<Dranonor.Line>();
                     break;
-                case 27:
+                case CLSID_FACADE:
                     newObj = obj.AddComponent<Dranonor.Facade>();
                     break;
-                case 28:
+                case CLSID_CURVELINE:
                     newObj = obj.AddComponent<Dranonor.CurveLine>();
                     break;
-                case 29:
+                case CLSID_CURVELINEPOINT:
                     newObj = obj.AddComponent<Dranonor.CurveLinePoint>();
                     break;
-                case 31:
+                case CLSID_ARROWLINE:
                     newObj = obj.AddComponent<Dranonor.ArrowLine>();
                     break;
-                case 32:
+                case CLSID_ARROWDATALINE:
                     newObj = obj.AddComponent<Dranonor.ArrowDataLine>();
                     break;
                 // ArrowDataLinePoint is reachable only by id; the name switch has no case for it.
-                case 33:
+                case CLSID_ARROWDATALINEPOINT:
                     newObj = obj.AddComponent<Dranonor.ArrowDataLinePoint>();
                     break;
-                case 36:
+                case CLSID_CIRCULARAREA:
                     newObj = obj.AddComponent<Dranonor.CircularArea>();
                     break;
                 default:

@@ -333,7 +333,7 @@ public class StraightManualWall : Dranonor.StraightManualWall
     {
         get
         {
-            return 6;
+            return ObjectFactory.CLSID_STRAIGHTMANUALWALL;
         }
     }
 

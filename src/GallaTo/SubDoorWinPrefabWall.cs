@@ -27,7 +27,7 @@ public class SubDoorWinPrefabWall : SubPrefabWall
 
 	public override int ClsID
 	{
-		get{ return 30;}
+		get{ return ObjectFactory.CLSID_SUBDOORWINPREFABWALL;}
 	}
 
 	protected override void BundleCallback(BundleState state, float prog, string msg)

@@ -22,7 +22,7 @@ namespace GallaTo
 		
 		public override int ClsID
 		{
-			get{ return 8;}
+			get{ return ObjectFactory.CLSID_SUBPREFABWALL;}
 		}
 	
         protected override void NotifyParentChanged()

@@ -18,7 +18,7 @@ namespace GallaTo
 		
 		public override int ClsID
 		{
-			get{ return 9;}
+			get{ return ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL;}
 		}
 
         public override void Build()

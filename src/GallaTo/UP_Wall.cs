@@ -140,7 +140,7 @@ namespace GallaTo
             {
                 return;
             }
-            if (wall.ClsID == 8 || wall.ClsID == 9)
+            if (wall.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || wall.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL)
             {
                 target = wall.ParentObject as Wall;
             }
@@ -318,7 +318,7 @@ namespace GallaTo
             Wall w = target;
             // ClsID 7 is read as PrefabWall and all others as StraightManualWall. A type that does
             // not match makes the as-cast return null.
-            if (w.ClsID == 7)
+            if (w.ClsID == ObjectFactory.CLSID_PREFABWALL)
             {
                 var param = (w as PrefabWall).GetDecorateParam() as PrefabWallDecorateParam;
                 // An undo entry is pushed only when something actually differs, so an edit that
@@ -460,7 +460,7 @@ namespace GallaTo
             {
                 return;
             }
-            if (wall.ClsID == 8 || wall.ClsID == 9)
+            if (wall.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || wall.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL)
             {
                 target = wall.ParentObject as Wall;
             }
@@ -618,7 +618,7 @@ namespace GallaTo
             Wall w = target;
             // This has the same type split as WallProp: ClsID 7 is read as PrefabWall and all
             // others as StraightManualWall.
-            if (w.ClsID == 7)
+            if (w.ClsID == ObjectFactory.CLSID_PREFABWALL)
             {
                 var param = (w as PrefabWall).GetDecorateParam() as PrefabWallDecorateParam;
                 if (NeedUpdate(oldParam as PrefabWallDecorateParam, param))

@@ -52,7 +52,7 @@ namespace GallaTo
 		
 		public override int ClsID
 		{
-			get{ return 5;}
+			get{ return ObjectFactory.CLSID_WALLCORNER;}
 		}
 
 		public override string TagString
@@ -148,7 +148,7 @@ namespace GallaTo
 				for (int i = 0; i < mWalls.Count; i++)
 				{
                     Wall wall = mWalls[i];
-					if (wall.ClsID != 8 && wall.ClsID != 9)
+					if (wall.ClsID != ObjectFactory.CLSID_SUBPREFABWALL && wall.ClsID != ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL)
 					{
                         wallList.Add(wall);
 					}

@@ -32,7 +32,7 @@ namespace GallaTo
             {
                 wall = obj as Wall;
                 // A wall's side or section stands for the wall it belongs to.
-                if (wall != null && (wall.ClsID == 8 || wall.ClsID == 9))
+                if (wall != null && (wall.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || wall.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL))
                 {
                     wall = wall.ParentObject as Wall;
                 }

@@ -53,7 +53,7 @@ namespace GallaTo.Export.Class_3
                 Wall wall = uFloorPlan.wallList[i];
                 // ClsID 6 is handled as a straight manual wall and 7 as a prefab wall. Any other
                 // kind adds no wall, but its doors and windows are still exported below.
-                if (wall.ClsID == 6)
+                if (wall.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
                 {
                     //直墙
                     StraightManualWall data = wall as StraightManualWall;
@@ -92,7 +92,7 @@ namespace GallaTo.Export.Class_3
                         leftSideWallMatMap[leftTextureBundleID].Add(child);
                     }
                 }
-                else if (wall.ClsID == 7)
+                else if (wall.ClsID == ObjectFactory.CLSID_PREFABWALL)
                 {
                     //预设墙
                     if (wall.subWallList.Count > 0)

@@ -40,7 +40,7 @@ namespace GallaTo.Export.Class_4
             for (int i = 0; i < uFloorPlan.wallList.Count; i++)
             {
                 Dranonor.Wall wall = uFloorPlan.wallList[i];
-                if (wall.ClsID == 6)
+                if (wall.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
                 {
                     StraightManualWall straightWall = wall as StraightManualWall;
                     string rightTextureBundleID = straightWall.RightTextureBundleID;
@@ -62,7 +62,7 @@ namespace GallaTo.Export.Class_4
                         leftSideWallMatMap[leftTextureBundleID].Add(child);
                     }
                 }
-                else if (wall.ClsID == 7)
+                else if (wall.ClsID == ObjectFactory.CLSID_PREFABWALL)
                 {
                     foreach (Dranonor.Wall piece in Pieces(wall))
                     {

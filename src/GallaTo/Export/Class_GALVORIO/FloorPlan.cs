@@ -30,14 +30,14 @@ namespace GallaTo.Export.Class_GALVORIO
             for (int i = 0; i < uFloorPlan.wallList.Count; i++)
             {
                 Dranonor.Wall wall = uFloorPlan.wallList[i];
-                if (wall.ClsID == 6)
+                if (wall.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
                 {
                     foreach (Dranonor.Wall piece in Pieces(wall))
                     {
                         AddStraightWall(piece, pt);
                     }
                 }
-                else if (wall.ClsID == 7)
+                else if (wall.ClsID == ObjectFactory.CLSID_PREFABWALL)
                 {
                     foreach (Dranonor.Wall piece in Pieces(wall))
                     {
