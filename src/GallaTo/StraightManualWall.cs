@@ -350,7 +350,7 @@ public class StraightManualWall : Dranonor.StraightManualWall
         }
         else
         {
-            mSelectCube.layer = 2;
+            mSelectCube.layer = BaseObject.BaseLyaerCode.LayerMask.IGNORERAYCAST;
         }
 
         for (int i = 0; i < subWallList.Count; i++)
@@ -499,7 +499,7 @@ public class StraightManualWall : Dranonor.StraightManualWall
             int wallCount = subWallRoot.childCount;
             if (wallCount > 0)
             {
-                mSelectCube.layer = 2;
+                mSelectCube.layer = BaseObject.BaseLyaerCode.LayerMask.IGNORERAYCAST;
 
                 if (render != null)
                 {
