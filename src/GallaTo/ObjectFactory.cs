@@ -263,84 +263,84 @@ namespace GallaTo
             int memCls = int.Parse(memType);
             switch (memCls)
             {
-                case 0:
+                case CLSID_WORLD:
                     iMemento = new World.WorldMemento();
                     break;
-                case 1:
+                case CLSID_BUILDING:
                     iMemento = new Building.BuildingMemento();
                     break;
-                case 2:
+                case CLSID_FLOORPLAN:
                     iMemento = new FloorPlan.FloorPlanMemento();
                     break;
-                case 3:
+                case CLSID_PLACEMENT:
                     iMemento = new Dranonor.Placement.PlacementMemento();
                     break;
-                case 25:
+                case CLSID_VIDEOPROBE:
                     iMemento = new Dranonor.VideoProbe.VideoProbeMemento();
                     break;
-                case 4:
+                case CLSID_PLACEMENTGROUP:
                     iMemento = new Dranonor.PlacementGroup.PlacementGroupMemento();
                     break;
-                case 5:
+                case CLSID_WALLCORNER:
                     iMemento = new WallCorner.WallCornerMemento();
                     break;
-                case 6:
+                case CLSID_STRAIGHTMANUALWALL:
                     iMemento = new StraightManualWall.StraightWallMemento();
                     break;
-                case 7:
+                case CLSID_PREFABWALL:
                     iMemento = new PrefabWall.PrefabWallMemento();
                     break;
-                case 10:
+                case CLSID_DOORORWINDOW:
                     iMemento = new Dranonor.DoorOrWindow.DoorOrWindowMemento();
                     break;
-                case 14:
+                case CLSID_ROOM:
                     iMemento = new Dranonor.Room.RoomMemento();
                     break;
                 // Floor, Ceiling, Roof and HungCeiling (ids 11, 13, 12 and 40) all share
                 // FloorMemento.
-                case 11:
+                case CLSID_FLOOR:
                     iMemento = new Dranonor.Floor.FloorMemento();
                     break;
-                case 13:
+                case CLSID_CEILING:
                     iMemento = new Dranonor.Floor.FloorMemento();
                     break;
-                case 40:
+                case CLSID_HUNGCEILING:
                     iMemento = new Dranonor.Floor.FloorMemento();
                     break;
-                case 12:
+                case CLSID_ROOF:
                     iMemento = new Dranonor.Floor.FloorMemento();
                     break;
-                case 15:
+                case CLSID_ROUTE:
                     iMemento = new Dranonor.Route.RouteMemento();
                     break;
-                case 17:
+                case CLSID_TEXT3D:
                     iMemento = new Dranonor.Text3D.Text3DMemento();
                     break;
-                case 18:
+                case CLSID_WAYPOINT:
                     iMemento = new Dranonor.WayPoint.WayPointMemento();
                     break;
-                case 22:
+                case CLSID_LOFT:
                     iMemento = new Dranonor.Loft.LoftMemento();
                     break;
-                case 23:
+                case CLSID_LOFTPOINT:
                     iMemento = new Dranonor.LoftPoint.LoftPointMemento();
                     break;
                 // Ids 23 and 24 both use LoftPointMemento.
-                case 24:
+                case CLSID_LEAKWATERLINE:
                     iMemento = new Dranonor.LoftPoint.LoftPointMemento();
                     break;
                 // Id 27 uses PlacementMemento.
-                case 27:
+                case CLSID_FACADE:
                     iMemento = new Dranonor.Placement.PlacementMemento();
                     break;
-                case 28:
+                case CLSID_CURVELINE:
                     iMemento = new Dranonor.CurveLine.CurveLineMemento();
                     break;
                 // Ids 31 and 32 both use ArrowLineMemento.
-                case 32:
+                case CLSID_ARROWDATALINE:
                     iMemento = new Dranonor.ArrowLine.ArrowLineMemento();
                     break;
-                case 31:
+                case CLSID_ARROWLINE:
                     iMemento = new Dranonor.ArrowLine.ArrowLineMemento();
                     break;
                 // Ids that AddComponent accepts but that have no memento here (8, 9, 20, 26, 29,

@@ -363,7 +363,7 @@ namespace GallaTo
 			{
 				jsonWriter.WritePropertyName("type");	
 				// Type 5 matches WallCorner's ClsID.
-				jsonWriter.Write(5);
+				jsonWriter.Write(ObjectFactory.CLSID_WALLCORNER);
 
 				jsonWriter.WritePropertyName("pos");
 				jsonWriter.Write(StringConverter.ToString(position));

@@ -48,7 +48,7 @@ namespace GallaTo
             {
                 // 序列化类型
                 jsonWriter.WritePropertyName("type");
-                jsonWriter.Write(0);
+                jsonWriter.Write(ObjectFactory.CLSID_WORLD);
                 // 序列化ID		
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(_id);
