@@ -46,29 +46,29 @@ namespace GallaTo
                 {
                     mCmds.Add(new CmdDestoryWallCornerAndReBuildRooms(item.ID));
                 }
-                else if (item.ClsID == (int)ObjClassID.eDoorOrWin)
+                else if (item.ClsID == ObjClassID.eDoorOrWin)
                 {
                     //门窗
                     if (!item.CompareTag("DoorOrWindow"))
                         mCmds.Add(new CmdDestroyDoorOrWin(item.ID));
                 }
-                else if (item.ClsID == (int)ObjClassID.ePipeLine)
+                else if (item.ClsID == ObjClassID.ePipeLine)
                 {   //管线
                     mCmds.Add(new CmdDestroyPipeLine(item.ID));
                 }
-                else if (item.ClsID == (int)ObjClassID.ePipeLine_Leak)
+                else if (item.ClsID == ObjClassID.ePipeLine_Leak)
                 {   //失水管线
                     mCmds.Add(new CmdDestroyLeakWaterLine(item.ID));
                 }
-                else if (item.ClsID == (int)ObjClassID.eRoute)
+                else if (item.ClsID == ObjClassID.eRoute)
                 {   //路线
                     mCmds.Add(new CmdDestroyRoute(item.ID));
                 }
-                else if (item.ClsID == (int)ObjClassID.eCurveLine)
+                else if (item.ClsID == ObjClassID.eCurveLine)
                 {
                     mCmds.Add(new CmdDestoryCurveLine(item.ID));
                 }
-                else if (item.ClsID == (int)ObjClassID.eCurveLinePoint)
+                else if (item.ClsID == ObjClassID.eCurveLinePoint)
                 {
                     // A curve line needs at least two points; deleting one of its last two removes
                     // the whole line.
@@ -83,7 +83,7 @@ namespace GallaTo
                     }
 
                 }
-                else if (item.ClsID == (int)ObjClassID.eTextInstance3D)
+                else if (item.ClsID == ObjClassID.eTextInstance3D)
                 {
                     CurveLine curveLine = item.ParentObject as CurveLine;
                     if (curveLine.Vertices.Count == 2)
@@ -96,7 +96,7 @@ namespace GallaTo
                     }
 
                 }
-                else if (item.ClsID == (int)ObjClassID.eLoftPoint)
+                else if (item.ClsID == ObjClassID.eLoftPoint)
                 {   //星球点
                     LoftPoint loftPoint = item as LoftPoint;
                     Loft loft = item.ParentObject as Loft;
@@ -105,15 +105,15 @@ namespace GallaTo
                     // undoing this command does not bring them back.
                     if (loft.PipePoints.Count == 2)
                     {
-                        if (loft.ClsID == (int)ObjClassID.eRoute)
+                        if (loft.ClsID == ObjClassID.eRoute)
                         {   //路线
                             CommandManager.Instance.Execute(new CmdDestroyRoute(loft.ID));
                         } 
-                        else if (loft.ClsID == (int)ObjClassID.ePipeLine)
+                        else if (loft.ClsID == ObjClassID.ePipeLine)
                         {   //管线
                             CommandManager.Instance.Execute(new CmdDestroyPipeLine(loft.ID));
                         }
-                        else if (loft.ClsID == (int)ObjClassID.ePipeLine_Leak)
+                        else if (loft.ClsID == ObjClassID.ePipeLine_Leak)
                         {   //失水管线
                             CommandManager.Instance.Execute(new CmdDestroyLeakWaterLine(loft.ID));
                         }
@@ -123,7 +123,7 @@ namespace GallaTo
                         mCmds.Add(new CmdDelLoftPoint(item.ID));
                     }
                 }
-                else if (item.ClsID == (int)ObjClassID.eEffectText)
+                else if (item.ClsID == ObjClassID.eEffectText)
                 {
                     //render-text
                     mCmds.Add(new CmdDestoryText3D(item.ID));

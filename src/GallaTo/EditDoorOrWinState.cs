@@ -79,7 +79,7 @@ namespace GallaTo
 			{
 				mAdsorbWall = null;
 			}
-			if (mAdsorbWall!=null&& mAdsorbWall.ClsID == (int)AssemblyType.StraightManualWall)
+			if (mAdsorbWall!=null&& mAdsorbWall.ClsID == AssemblyType.StraightManualWall)
 			{
 				StraightManualWall wall = mAdsorbWall as StraightManualWall;
 				//如果有坡度的话，就计算真正的Position

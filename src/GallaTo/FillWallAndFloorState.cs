@@ -80,15 +80,15 @@ namespace GallaTo
             {
 				Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.PEN, mPickedOrgPos);
             }
-            else if (mPickedObj != null && mPickedObj.ClsID == (int)Dranonor.ClassID.CURVED_WALL)
+            else if (mPickedObj != null && mPickedObj.ClsID == Dranonor.ClassID.CURVED_WALL)
             {
 				Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.FILLWALL, mPickedOrgPos);
             }
-            else if (mPickedObj != null && mPickedObj.ClsID == (int)Dranonor.ClassID.FREE_WALL)
+            else if (mPickedObj != null && mPickedObj.ClsID == Dranonor.ClassID.FREE_WALL)
             {
 				Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.FILLWALL, mPickedOrgPos);
             }
-            else if (mPickedObj != null && (mPickedObj.ClsID == (int)Dranonor.ClassID.ARROWLINE || mPickedObj.ClsID == (int)Dranonor.ClassID.ARROW))
+            else if (mPickedObj != null && (mPickedObj.ClsID == Dranonor.ClassID.ARROWLINE || mPickedObj.ClsID == Dranonor.ClassID.ARROW))
             {
 				Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.FILLWALL, mPickedOrgPos);
             }
@@ -180,15 +180,15 @@ namespace GallaTo
                 {
                     _PlacementUpdate();
                 }
-                else if (mPickedObj != null && mPickedObj.ClsID == (int)Dranonor.ClassID.FREE_WALL)
+                else if (mPickedObj != null && mPickedObj.ClsID == Dranonor.ClassID.FREE_WALL)
                 {
                     _PipeLineUpdate();
                 }
-                else if (mPickedObj != null && mPickedObj.ClsID == (int)Dranonor.ClassID.CURVED_WALL)
+                else if (mPickedObj != null && mPickedObj.ClsID == Dranonor.ClassID.CURVED_WALL)
                 {
                     _CurveLineUpdate();
                 }
-                else if (mPickedObj != null && (mPickedObj.ClsID == (int)Dranonor.ClassID.ARROWLINE || mPickedObj.ClsID == (int)Dranonor.ClassID.ARROW))
+                else if (mPickedObj != null && (mPickedObj.ClsID == Dranonor.ClassID.ARROWLINE || mPickedObj.ClsID == Dranonor.ClassID.ARROW))
                 {
                     _ArrowLineUpdate();
                 }
@@ -409,19 +409,19 @@ namespace GallaTo
             if (bundleObj != null && IsFloor(mPickedObj))
             {
 				Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.FILL, mPickedPos);
-                if (mPickedObj.ClsID == (int)Dranonor.ClassID.FLOOR)
+                if (mPickedObj.ClsID == Dranonor.ClassID.FLOOR)
                 {
 					Dranonor.PromptPanel.Instance.ShowInfo (Language.get (PromptPanelMesg.FillFloorMatMesg));
                 }
-                else if (mPickedObj.ClsID == (int)Dranonor.ClassID.CEILING)
+                else if (mPickedObj.ClsID == Dranonor.ClassID.CEILING)
                 {
 					Dranonor.PromptPanel.Instance.ShowInfo (Language.get (PromptPanelMesg.FillCeilingMatMesg));
                 }
-                else if (mPickedObj.ClsID == (int)Dranonor.ClassID.HUNGCEILING)
+                else if (mPickedObj.ClsID == Dranonor.ClassID.HUNGCEILING)
                 {
 					Dranonor.PromptPanel.Instance.ShowInfo (Language.get (PromptPanelMesg.FillHungCeilingMatMesg));
                 }
-                else if (mPickedObj.ClsID == (int)Dranonor.ClassID.ROOF)
+                else if (mPickedObj.ClsID == Dranonor.ClassID.ROOF)
                 {
 					Dranonor.PromptPanel.Instance.ShowInfo (Language.get (PromptPanelMesg.FillRoofMatMesg));
                 }
@@ -453,7 +453,7 @@ namespace GallaTo
             
             // The prompt and the fill cursor are shown only for the PLACEMENT class id, but a
             // click fills any object carrying the placement tag.
-            if (mPickedObj.ClsID == (int)Dranonor.ClassID.PLACEMENT)
+            if (mPickedObj.ClsID == Dranonor.ClassID.PLACEMENT)
             {
 				Dranonor.PromptPanel.Instance.ShowInfo (Language.get (PromptPanelMesg.FillPlacementWallMesg));
 				Dranonor.PuttingCursor.Instance.Show(true, Dranonor.CursorType.FILLWALL, mPickedOrgPos);
@@ -553,7 +553,7 @@ namespace GallaTo
             }
             
             //If the wall type is StraightManualWall - a cuboid (in other word, the wall type is neither FreeWall nor CircularWall)
-            if (mAdsorbWall != null && mAdsorbWall.ClsID == (int)Dranonor.ClassID.STRAIGHT_WALL)
+            if (mAdsorbWall != null && mAdsorbWall.ClsID == Dranonor.ClassID.STRAIGHT_WALL)
             {
                 StraightManualWall wall = mAdsorbWall as StraightManualWall;
                 //if this wall is Inclined

@@ -191,7 +191,7 @@ namespace GallaTo
                 List<IMemento> mementoList = new List<IMemento>();
 
                 jsonWriter.WritePropertyName("type");
-                jsonWriter.Write((int)GetClassID.FloorPlan);
+                jsonWriter.Write(GetClassID.FloorPlan);
                 jsonWriter.WritePropertyName("id");
                 jsonWriter.Write(_id);
                 jsonWriter.WritePropertyName("pID");
@@ -737,7 +737,7 @@ namespace GallaTo
             // The parent must be a World or a Building. Under a World, this plan becomes the
             // world's single plan. Otherwise the `as` cast gives null for any other type, and the
             // next line throws.
-            if (parentObject.ClsID == (int)GetClassID.World)
+            if (parentObject.ClsID == GetClassID.World)
             {
                 transform.parent = parentObject.transform;
                 World world = parentObject as World;
@@ -1788,17 +1788,17 @@ namespace GallaTo
                     // The entry's clsId decides which type is created. Entries whose clsId is not
                     // Placement, Placement_Group or VideoProbe are skipped without a message.
                     int clsId = int.Parse(data["clsId"].ToString());
-                    if (clsId == (int)GetClassID.Placement)
+                    if (clsId == GetClassID.Placement)
                     {
                         Placement plc = manager.CreateObject<Placement>(id, this);
                         plc.LoadJson(data);
                     }
-                    else if (clsId == (int)GetClassID.Placement_Group)
+                    else if (clsId == GetClassID.Placement_Group)
                     {
                         PlacementGroup group = manager.CreateObject<PlacementGroup>(id, this);
                         group.LoadJson(data);
                     }
-                    else if(clsId == (int)GetClassID.VideoProbe)
+                    else if(clsId == GetClassID.VideoProbe)
 					{
 						VideoProbe vp = manager.CreateObject<VideoProbe>(id, this);
                         vp.LoadJson(data);

@@ -94,7 +94,7 @@ namespace GallaTo
                     Wall w = this.walls[0];
                     // Unit walls of these two kinds take the prefab/straight mode of their parent
                     // wall. Only the first wall decides the mode for the whole selection.
-                    if (w.ClsID == (int)ModelID.wall_unitPerpendicular || w.ClsID == (int)ModelID.wall_unitSeamless)
+                    if (w.ClsID == ModelID.wall_unitPerpendicular || w.ClsID == ModelID.wall_unitSeamless)
                     {
                         w = w.ParentObject as Wall;
                     }

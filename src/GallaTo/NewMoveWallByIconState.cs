@@ -125,8 +125,8 @@ namespace GallaTo
 				// A picked left or right select cube stands for its parent wall. This replaces the
 				// wall read in OnEnable before the icons are positioned.
 				Wall selectedWall = Selector.Instance.SelectedList[0].GetComponent<Wall>();
-				if(selectedWall.ClsID == (int)ClsID.WALL_SELECTCUBE_LEFT 
-					|| selectedWall.ClsID == (int)ClsID.WALL_SELECTCUBE_RIGHT)
+				if(selectedWall.ClsID == ClsID.WALL_SELECTCUBE_LEFT 
+					|| selectedWall.ClsID == ClsID.WALL_SELECTCUBE_RIGHT)
 				{
 					mSelectedWall = selectedWall.ParentObject as Wall;
 				}
@@ -173,8 +173,8 @@ namespace GallaTo
 			if(Selector.Instance.SelectedList.Count > 0)
 			{
 				Wall selectedWall = Selector.Instance.SelectedList[0].GetComponent<Wall>();
-				if(selectedWall.ClsID == (int)ClsID.WALL_SELECTCUBE_LEFT 
-					|| selectedWall.ClsID == (int)ClsID.WALL_SELECTCUBE_RIGHT)
+				if(selectedWall.ClsID == ClsID.WALL_SELECTCUBE_LEFT 
+					|| selectedWall.ClsID == ClsID.WALL_SELECTCUBE_RIGHT)
 				{
 					mSelectedWall = selectedWall.ParentObject as Wall;
 				}

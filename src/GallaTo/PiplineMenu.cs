@@ -29,7 +29,7 @@ namespace GallaTo
 
         public override bool CheckType(BaseObject bo)
         {
-            return bo.ClsID == (int)ModelID.lofting_pipe && this.menuTag == bo.TagString;
+            return bo.ClsID == ModelID.lofting_pipe && this.menuTag == bo.TagString;
         }
 
         protected override void AcceptModify()

@@ -151,7 +151,7 @@ namespace GallaTo
         {
             get
             {
-                return (int)BaseObject.CLSID.PREFABWALL;
+                return BaseObject.CLSID.PREFABWALL;
             }
         }
 
@@ -316,7 +316,7 @@ namespace GallaTo
                 int subWallNum = subWallRoot.childCount;
                 if (subWallNum > 0)
                 {
-                    mSelectCube.layer = (int)(BaseObject.BaseLyaerCode.LayerMask.IGNORERAYCAST);//2;
+                    mSelectCube.layer = BaseObject.BaseLyaerCode.LayerMask.IGNORERAYCAST;//2;
                     for (int i = 0; i < subWallList.Count; i++)
                     {
                         subWallList[i].Show(true);

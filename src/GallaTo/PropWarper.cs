@@ -76,7 +76,7 @@ namespace GallaTo
             {
                 Placement plc = target as Placement;
                 // BIAODAI placements get no wrapper, so the method returns null for them.
-                if (plc.ClsID != (int)CLASS_TYPE.BIAODAI)
+                if (plc.ClsID != CLASS_TYPE.BIAODAI)
                 {
                     plcProp.SetTarget(plc, diff);
                     pp = plcProp;

@@ -57,7 +57,7 @@ namespace GallaTo
         /// </summary>
         public override bool CheckType(BaseObject bo)
         {
-            if (bo.ClsID == (int)eCLS.IDC_ROUTE_POINT)
+            if (bo.ClsID == eCLS.IDC_ROUTE_POINT)
                 return false;
             return this.menuTag == bo.TagString;
         }

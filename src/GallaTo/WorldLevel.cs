@@ -158,7 +158,7 @@ namespace GallaTo
 
 		private Building GetBuildingFromPickedObj(BaseObject obj)
 		{
-			if (obj.ClsID == (int)BaseObject.ClassID.Building) {
+			if (obj.ClsID == BaseObject.ClassID.Building) {
 				return obj as Building;
 			}
 
@@ -249,19 +249,19 @@ namespace GallaTo
 					continue;
 				}
 
-				if (obj.ClsID == (int)BaseObject.ClassID.Building) {
+				if (obj.ClsID == BaseObject.ClassID.Building) {
 					pick = obj;
 					break;
-				} else if (obj.ClsID == (int)BaseObject.ClassID.Marker) {
+				} else if (obj.ClsID == BaseObject.ClassID.Marker) {
 					pick = obj;
 					break;
 				} else if (obj.ParentObject == World.current.plan) {
 					pick = obj;
 					break;
-				} else if (obj.ClsID == (int)BaseObject.ClassID.FixedObject || obj.ClsID == (int)BaseObject.ClassID.Placement) {
+				} else if (obj.ClsID == BaseObject.ClassID.FixedObject || obj.ClsID == BaseObject.ClassID.Placement) {
 					pick = obj;
 					break;
-				} else if (obj.ClsID == (int)BaseObject.ClassID.PlacementGroup) {
+				} else if (obj.ClsID == BaseObject.ClassID.PlacementGroup) {
 					pick = obj;
 					break;
 				} else {
@@ -283,22 +283,22 @@ namespace GallaTo
 					continue;
 				}
 
-				if (obj.ClsID == (int)BaseObject.ClassID.Building) {
+				if (obj.ClsID == BaseObject.ClassID.Building) {
 					pick = obj;
 					break;
-				} else if (obj.ClsID == (int)BaseObject.ClassID.Marker) {
+				} else if (obj.ClsID == BaseObject.ClassID.Marker) {
 					pick = obj;
 					break;
 				} else if (obj.ParentObject == World.current.plan) {
 					pick = obj;
 					break;
-				} else if (obj.ClsID == (int)BaseObject.ClassID.FixedObject) {
+				} else if (obj.ClsID == BaseObject.ClassID.FixedObject) {
 					pick = obj;
 					break;
-				} else if (obj.ClsID == (int)BaseObject.ClassID.Placement) {
+				} else if (obj.ClsID == BaseObject.ClassID.Placement) {
 					pick = obj;
 					break;
-				} else if (obj.ClsID == (int)BaseObject.ClassID.PlacementGroup) {
+				} else if (obj.ClsID == BaseObject.ClassID.PlacementGroup) {
 					pick = obj;
 					break;
 				} else {
