@@ -274,8 +274,8 @@ namespace GallaTo
 
                         // Each floor is shown only if it is the current floor, keeping the visible
                         // contents consistent after the move.
-                        srcPlan.Show((UnityEngine.Object)FloorPlan.current == (UnityEngine.Object)srcPlan);
-                        destPlan.Show((UnityEngine.Object)FloorPlan.current == (UnityEngine.Object)destPlan);
+                        srcPlan.Show(FloorPlan.current == srcPlan);
+                        destPlan.Show(FloorPlan.current == destPlan);
 
                         Util.AddFloorPlanCandidate(FloorPlan.current);
 

@@ -166,7 +166,7 @@ namespace GallaTo
 
             // Panel width comes from the top background texture. If that texture fails to load,
             // this line throws.
-            panelWidth = (int)backgroundStyle.normal.background.width;
+            panelWidth = backgroundStyle.normal.background.width;
             panelHeight = 300;
 
             labelStyle = new GUIStyle();
