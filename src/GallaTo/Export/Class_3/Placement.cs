@@ -133,19 +133,19 @@ namespace GallaTo.Export.Class_3
                     }
                     else if (key.Equals("pickEnable"))
                     {
-                        bool result;
-                        if (Boolean.TryParse(baseObj.PropertyDict[key], out result))
+                        bool parsedPickEnable;
+                        if (Boolean.TryParse(baseObj.PropertyDict[key], out parsedPickEnable))
                         {
-                            pickedEnable = result;
+                            pickedEnable = parsedPickEnable;
                         }
                         extendMap["pickEnabled"] = pickedEnable;
                     }
                     else if (key.Equals("defaultShow"))
                     {
-                        bool result;
-                        if (Boolean.TryParse(baseObj.PropertyDict[key], out result))
+                        bool parsedDefaultShow;
+                        if (Boolean.TryParse(baseObj.PropertyDict[key], out parsedDefaultShow))
                         {
-                            defaultShow = result;
+                            defaultShow = parsedDefaultShow;
                         }
                         extendMap["defaultShow"] = defaultShow;
                     }

@@ -122,20 +122,20 @@ namespace GallaTo.Export.Class_4
                     }
                     else if (item.Equals("pickEnable"))
                     {
-                        bool result;
-                        if (bool.TryParse(baseObj.PropertyDict[item], out result))
+                        bool parsedPickEnable;
+                        if (bool.TryParse(baseObj.PropertyDict[item], out parsedPickEnable))
                         {
-                            pickedEnable = result;
+                            pickedEnable = parsedPickEnable;
                         }
 
                         extendData["pickEnabled"] = pickedEnable;
                     }
                     else if (item.Equals("defaultShow"))
                     {
-                        bool result2;
-                        if (bool.TryParse(baseObj.PropertyDict[item], out result2))
+                        bool parsedDefaultShow;
+                        if (bool.TryParse(baseObj.PropertyDict[item], out parsedDefaultShow))
                         {
-                            defaultShow = result2;
+                            defaultShow = parsedDefaultShow;
                         }
                         extendData["defaultShow"] = defaultShow;
                     }

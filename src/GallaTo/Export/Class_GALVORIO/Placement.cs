@@ -128,19 +128,19 @@ namespace GallaTo.Export.Class_GALVORIO
                     }
                     else if (item.Equals("pickEnable"))
                     {
-                        bool flag;
-                        if (bool.TryParse(baseObj.PropertyDict[item], out flag))
+                        bool parsedPickEnable;
+                        if (bool.TryParse(baseObj.PropertyDict[item], out parsedPickEnable))
                         {
-                            pickedEnable = flag;
+                            pickedEnable = parsedPickEnable;
                         }
                         extendData["pickEnabled"] = pickedEnable;
                     }
                     else if (item.Equals("defaultShow"))
                     {
-                        bool flag;
-                        if (bool.TryParse(baseObj.PropertyDict[item], out flag))
+                        bool parsedDefaultShow;
+                        if (bool.TryParse(baseObj.PropertyDict[item], out parsedDefaultShow))
                         {
-                            defaultShow = flag;
+                            defaultShow = parsedDefaultShow;
                         }
                         extendData["defaultShow"] = defaultShow;
                     }
