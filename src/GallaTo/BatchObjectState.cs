@@ -192,8 +192,7 @@ namespace GallaTo
                 // otherwise the Z length does. For example, objLen 3 over a distance of 10 gives
                 // ceil(3.33) = 4 copies, with endPos 12 from the start.
                 float objLen = increaseRotation % 180.0f == 0.0f ? prefabLenX * Mathf.Abs(currentlenX) : prefabLenZ * Mathf.Abs(currentlenZ);
-                float num = disToStart / objLen;
-                objNum = Mathf.CeilToInt(num);
+                objNum = Mathf.CeilToInt(disToStart / objLen);
                 float realDistanceToStart = objNum * objLen;
                 Vector3 endPos = dragStartPos + dirToStart * realDistanceToStart;
 
@@ -217,8 +216,7 @@ namespace GallaTo
                     rotationDelta = Quaternion.LookRotation(forward, up) * Quaternion.AngleAxis(increaseRotation, Vector3.up);
                 }
 
-                float temp = 0.0f;
-                Vector3 horDelta = rotationDelta * new Vector3(temp, 0.0f, 0.0f);
+                Vector3 horDelta = rotationDelta * new Vector3(0.0f, 0.0f, 0.0f);
 
                 for (int i = 0; i < dragObjList.Count; i++)
                 {

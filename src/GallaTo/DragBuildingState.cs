@@ -37,8 +37,7 @@ namespace GallaTo
                 if (this.puttingObject) {
                     ObjectManager.Instance.DestroyObject(this.puttingObject.GetComponent<BaseObject>());
                 }
-                GameObject obj1 = CreatePlacement();
-				this.puttingObject = obj1;
+				this.puttingObject = CreatePlacement();
 			}
 		}		
 		

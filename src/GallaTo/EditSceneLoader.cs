@@ -374,7 +374,6 @@ namespace GallaTo
             {
                 writer.Write(obj.UserID);
             }
-            BaseObject obj2 = obj;
             string clsStr = null;
             if (obj.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP) {
                 clsStr = "plcs";
@@ -387,9 +386,9 @@ namespace GallaTo
             writer.WriteObjectStart();
             writer.WritePropertyName(clsStr);
             writer.WriteObjectStart();
-            writer.WritePropertyName(obj2.ID);
+            writer.WritePropertyName(obj.ID);
             writer.WriteObjectStart();
-            obj2.SaveJson(writer);
+            obj.SaveJson(writer);
             writer.WriteObjectEnd();
             writer.WriteObjectEnd();
             writer.WriteObjectEnd();
