@@ -143,12 +143,12 @@ namespace GallaTo
             GUI.DrawTexture(oldRect, oldTex);
             GUI.DrawTexture(newRect, newTex);
 
-            string text = GUI.TextField(hexRect, hexText, 8);
-            if (text != hexText)
+            string typedHex = GUI.TextField(hexRect, hexText, 8);
+            if (typedHex != hexText)
             {
-                hexText = text;
+                hexText = typedHex;
                 Color c;
-                if (TryParseHex(text, newColor.a, out c))
+                if (TryParseHex(typedHex, newColor.a, out c))
                 {
                     RGBToHSV(c, out hue, out saturation, out value);
                     SetColor(c);

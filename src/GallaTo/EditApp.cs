@@ -1279,16 +1279,16 @@ namespace GallaTo
         /// </summary>
         override public bool GetSavePanelEnable()
         {
-            bool flag = false;
+            bool isEnabled = false;
             if (SavePanel.Instance)
             {
-                flag = SavePanel.Instance.enabled;
+                isEnabled = SavePanel.Instance.enabled;
             }
             if (SavePanelUdcb.Instance)
             {
-                flag = SavePanelUdcb.Instance.enabled;
+                isEnabled = SavePanelUdcb.Instance.enabled;
             }
-            return flag;
+            return isEnabled;
         }
 
         override public void SetFuncTabPanelEnable(bool b)

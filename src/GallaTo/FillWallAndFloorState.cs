@@ -604,11 +604,11 @@ namespace GallaTo
 				if (!string.IsNullOrEmpty(Dranonor.Brush.WALL_MAT_BUNDLEID)) {
 					StraightWallDecorateParam param;
 					if (pickedWall is PrefabWall) {
-						CmdChangeToManualWall cmd2 = new CmdChangeToManualWall (pickedWall);
-						Dranonor.CommandManager.Instance.Execute (cmd2);
+						CmdChangeToManualWall toManualCmd = new CmdChangeToManualWall (pickedWall);
+						Dranonor.CommandManager.Instance.Execute (toManualCmd);
 						// After conversion the picked wall is replaced by the new manual wall, and
 						// both faces get the texture.
-						pickedWall = cmd2.GetResult () as Dranonor.Wall;
+						pickedWall = toManualCmd.GetResult () as Dranonor.Wall;
 						param = (pickedWall as StraightManualWall).GetDecorateParam () as StraightWallDecorateParam;
 						param.RightTexBundleID = bundleObj.id;
 						param.LeftTexBundleID = bundleObj.id;

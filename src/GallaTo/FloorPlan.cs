@@ -510,9 +510,9 @@ namespace GallaTo
                     // Room is made for exactly two vectors. An array with more entries throws
                     // IndexOutOfRangeException.
                     _camInfo = new Vector3[2];
-                    foreach (JsonData num in (IList)jsonData["camInfo"])
+                    foreach (JsonData camEntry in (IList)jsonData["camInfo"])
                     {
-                        _camInfo[index++] = StringConverter.ParseVector3(num.ToString());
+                        _camInfo[index++] = StringConverter.ParseVector3(camEntry.ToString());
                     }
                 }
             }

@@ -718,7 +718,7 @@ namespace GallaTo
 		public void OnClickSubPorpertyButton()
 		{
 
-			bool flag = false;
+			bool foundSelected = false;
 			// Only the first selected button is removed per click; the list is rebuilt only when
 			// the property was actually removed.
 			for (int i = 0; i < propertyItemTrans.childCount; i++)
@@ -732,14 +732,14 @@ namespace GallaTo
 						canReset = true;
 					}
 					Destroy (pButton.gameObject);
-					flag = true;
+					foundSelected = true;
 					if (canReset) {
 						ResetPropertyButtons ();
 					}
 					break;
 				}
 			}
-			if(!flag)
+			if(!foundSelected)
 			{
 				Debug.Log("请先选择需要移除的属性!");
 			}

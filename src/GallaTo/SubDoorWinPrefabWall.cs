@@ -262,14 +262,14 @@ public class SubDoorWinPrefabWall : SubPrefabWall
 		
 		// The copy count follows coreWall.PrefabNum. The per-copy lists on the core object are
 		// indexed by the same i, so each must hold at least that many entries.
-		int num = coreWall.PrefabNum;
-		if (num > mWallObjList.Count)
+		int prefabCount = coreWall.PrefabNum;
+		if (prefabCount > mWallObjList.Count)
 		{
-			IncreaseWallObjList(num - mWallObjList.Count);
+			IncreaseWallObjList(prefabCount - mWallObjList.Count);
 		}
-		else if (num < mWallObjList.Count)
+		else if (prefabCount < mWallObjList.Count)
 		{
-			DecreaseWallObjList(mWallObjList.Count - num);
+			DecreaseWallObjList(mWallObjList.Count - prefabCount);
 		}
 
         Core_SubDoorWinPrefabWall subPrefab = coreWall as Core_SubDoorWinPrefabWall;
