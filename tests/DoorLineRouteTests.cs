@@ -142,7 +142,7 @@ public class DoorLineRouteTests
     public void FillingWallsAndFloorsWithNoBrushChosenRunsWithoutAnError()
     {
         Harness.Start("edit");
-        // The brushes are static: an earlier job in this process may have chosen one.
+        // The brushes are static: an earlier test in this process may have chosen one.
         Brush.WALL_MAT_BUNDLEID = string.Empty;
         Brush.WALL_PREFAB_BUNDLEID = string.Empty;
         Harness.NoErrorsWhile(() => Harness.Send("SetCommand {\"cmd\":\"ChangeState\",\"name\":\"FillWallAndFloorState\"}"));

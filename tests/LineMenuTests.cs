@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The editor's menus for lines and their points (issue 20): a curve line, a curve-line point, a
+/// The editor's menus for lines and their points: a curve line, a curve-line point, a
 /// route, a pipe, a leak-water line and a line point, each selected by the page, bring up their
 /// menu from the shipped PopupMenuPanel prefab, and the route's menu sets its user id.
 /// </summary>
