@@ -87,8 +87,8 @@ public class BoardTests
         JsonData settings = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "settings.json")));
         settings["sceneId"] = topic;
         settings["mqEnable"] = true;
-        settings["mqtt"] = "127.0.0.1";
-        settings["mqPort"] = 18830;
+        settings["mqtt"] = WebServerTests.BrokerHost;
+        settings["mqPort"] = WebServerTests.BrokerPort;
         settings["scriptLanguageName"] = "Jurassic";
         try
         {

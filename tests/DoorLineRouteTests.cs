@@ -115,7 +115,7 @@ public class DoorLineRouteTests
         BundleTests.CreatePlacement("lib2", "P1");
         Placement a = BundleTests.FindPlacement("lib1");
         Placement b = BundleTests.FindPlacement("lib2");
-        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(a) && BundleTests.HasModel(b), 400), "the bundle's model did not load");
+        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(a) && BundleTests.HasModel(b), BundleTests.LoadFrames), "the bundle's model did not load");
         BundleTests.ChangeColorInPanel(0, Color.red, "lib1");
 
         JsonData scene = SceneModelTests.SavedScene();
@@ -131,7 +131,7 @@ public class DoorLineRouteTests
         Harness.Start("edit", WriteScene(scene), "{\"bundle\":\"" + Path.Combine(art, "lib.json") + "\"}");
 
         Placement loaded = BundleTests.FindPlacement("lib1");
-        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(loaded), 400), "the bundle's model did not load");
+        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(loaded), BundleTests.LoadFrames), "the bundle's model did not load");
         Assert.Equal(Color.red, BundleTests.ModelRenderer(loaded).sharedMaterials[0].color);
         Assert.Equal(new Color(0.9f, 0.9f, 0.9f, 1f), BundleTests.ModelRenderer(loaded).sharedMaterials[1].color);
         Assert.Equal(new Color(0.2f, 0.4f, 0.6f, 1f), BundleTests.ModelRenderer(BundleTests.FindPlacement("lib2")).sharedMaterials[0].color);

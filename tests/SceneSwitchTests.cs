@@ -153,7 +153,7 @@ public class SceneSwitchTests : IDisposable
         foreach (string uid in new[] { "b1", "b2" })
         {
             Placement pm = (Placement)UserObjectManager.Instance.FindObject(uid);
-            Assert.True(EngineLoop.RunUntil(() => pm.transform.Find("RealObject") != null, 400), uid + " got no model");
+            Assert.True(EngineLoop.RunUntil(() => pm.transform.Find("RealObject") != null, BundleTests.LoadFrames), uid + " got no model");
             Assert.Same(entry, pm.GetBundleObj());
         }
         AssertNoException();

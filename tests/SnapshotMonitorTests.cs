@@ -115,7 +115,7 @@ public class SnapshotMonitorTests
     public void ChangeBundleColorRecoloursEveryPlacementOfTheBundleOnly()
     {
         Harness.Start("edit", DataFile("snapmon_scene.json"), SettingsWithTwoModels().ToJson());
-        Assert.True(EngineLoop.RunUntil(() => new[] { "a1", "a2", "b1" }.All(uid => PlacementOf(uid).transform.Find("RealObject") != null), 400),
+        Assert.True(EngineLoop.RunUntil(() => new[] { "a1", "a2", "b1" }.All(uid => PlacementOf(uid).transform.Find("RealObject") != null), BundleTests.LoadFrames),
             "the models did not load");
         Color paint = new Color(0.2f, 0.4f, 0.6f, 1f);
 
@@ -145,8 +145,8 @@ public class SnapshotMonitorTests
         JsonData settings = SettingsWithTwoModels();
         settings["sceneId"] = topic;
         settings["mqEnable"] = true;
-        settings["mqtt"] = "127.0.0.1";
-        settings["mqPort"] = 18830;
+        settings["mqtt"] = WebServerTests.BrokerHost;
+        settings["mqPort"] = WebServerTests.BrokerPort;
         try
         {
             Harness.Start("view", DataFile("snapmon_scene.json"), settings.ToJson());

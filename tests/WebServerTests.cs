@@ -17,8 +17,8 @@ using Xunit;
 /// </summary>
 public class WebServerTests
 {
-    const string BrokerHost = "127.0.0.1";
-    const int BrokerPort = 18830;
+    internal const string BrokerHost = "127.0.0.1";
+    internal const int BrokerPort = 18830;
     const string SceneTopic = "mqtt-test-scene";
 
     [Fact]
