@@ -407,34 +407,34 @@ public class JSManager : MonoBehaviour
         // marks 3D texts. Other IDs set no container flag.
         switch (clsID)
         {
-            case 32:
+            case ObjectFactory.CLSID_ARROWDATALINE:
                 fp.ArrowDataLinesContainerDirty = true;
                 break;
-            case 31:
+            case ObjectFactory.CLSID_ARROWLINE:
                 fp.ArrowLinesContainerDirty = true;
                 break;
-            case 28:
+            case ObjectFactory.CLSID_CURVELINE:
                 fp.CurveLinesContainerDirty = true;
                 break;
-            case 24:
+            case ObjectFactory.CLSID_LEAKWATERLINE:
                 fp.LeakWaterLinesContainerDirty = true;
                 break;
-            case 3:
+            case ObjectFactory.CLSID_PLACEMENT:
                 fp.PlacementsContainerDirty = true;
                 break;
-            case 4:
+            case ObjectFactory.CLSID_PLACEMENTGROUP:
                 fp.GroupsContainerDirty = true;
                 break;
-            case 34:
+            case ObjectFactory.CLSID_POLYGON:
                 fp.PolygonsContainerDirty = true;
                 break;
-            case 15:
+            case ObjectFactory.CLSID_ROUTE:
                 fp.RoutesContainerDirty = true;
                 break;
-            case 17:
+            case ObjectFactory.CLSID_TEXT3D:
                 fp.Text3DsContainerDirty = true;
                 break;
-            case 21:
+            case ObjectFactory.CLSID_PIPELINE:
                 fp.PipeLinesContainerDirty = true;
                 break;
             default: break;

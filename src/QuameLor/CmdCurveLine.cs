@@ -467,7 +467,7 @@ namespace QuameLor
             {
                 // Only objects with ClsID 28 or 31 are treated as a CurveLine; anything else is
                 // ignored.
-                if (obj.ClsID == 28 || obj.ClsID == 31)
+                if (obj.ClsID == ObjectFactory.CLSID_CURVELINE || obj.ClsID == ObjectFactory.CLSID_ARROWLINE)
                 {
                     var curveLine = obj as Dranonor.CurveLine;
                     // Enable flag, speed and repeat are all set before the animation starts.
@@ -508,7 +508,7 @@ namespace QuameLor
             if (obj != null)
             {
                 // Same ClsID filter as the start command.
-                if (obj.ClsID == 28 || obj.ClsID == 31)
+                if (obj.ClsID == ObjectFactory.CLSID_CURVELINE || obj.ClsID == ObjectFactory.CLSID_ARROWLINE)
                 {
                     var curveLine = obj as Dranonor.CurveLine;
                     curveLine.EndDynamicExtensionAnim();
@@ -542,7 +542,7 @@ namespace QuameLor
             var obj = FindObject();
             if (obj != null)
             {
-                if (obj.ClsID == 28 || obj.ClsID == 31)
+                if (obj.ClsID == ObjectFactory.CLSID_CURVELINE || obj.ClsID == ObjectFactory.CLSID_ARROWLINE)
                 {
                     var curveLine = obj as Dranonor.CurveLine;
                     curveLine.IsPauseDynamicExtensionAnim = pause;
@@ -588,7 +588,7 @@ namespace QuameLor
             // UnExecute walks cmdList, which is emptied at the start of every Execute.
             cmdList.Clear();
             var obj = FindObject();
-            if (obj != null && obj.ClsID == 1)
+            if (obj != null && obj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 var building = obj as Building;
                 var planList = building.planList;

@@ -170,7 +170,7 @@ namespace QuameLor
                     }
                     int clsId = int.Parse(wallData["clsId"].ToString());
                     Core_Wall wall = null;
-                    if (clsId == 6)
+                    if (clsId == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
                     {
                         wall = delegateForPreviewCombine.LoadStraightWall(wallId, wallData);
                     }

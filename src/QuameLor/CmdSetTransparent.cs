@@ -25,7 +25,7 @@ namespace QuameLor {
         public override void Execute()
         {
             var obj = FindObject();
-            if (obj != null && obj.ClsID == 1)
+            if (obj != null && obj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 var building = obj as Building;
                 var planList = building.planList;
@@ -80,7 +80,7 @@ namespace QuameLor {
         public override void Execute()
         {
             var obj = FindObject();
-            if (obj != null && obj.ClsID == 1)
+            if (obj != null && obj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 var building = obj as Building;
                 var planList = building.planList;
@@ -119,7 +119,7 @@ namespace QuameLor {
         public override void Execute()
         {
             var obj = FindObject();
-            if (obj != null && obj.ClsID == 1)
+            if (obj != null && obj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 var building = obj as Building;
                 var planList = building.planList;
@@ -168,7 +168,7 @@ namespace QuameLor {
         public override void Execute()
         {
             var obj = FindObject();
-            if (obj != null && obj.ClsID == 1)
+            if (obj != null && obj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 var building = obj as Building;
                 var planList = building.planList;
@@ -207,7 +207,7 @@ namespace QuameLor {
         public override void Execute()
         {
             var obj = FindObject();
-            if (obj != null && obj.ClsID == 1)
+            if (obj != null && obj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 var building = obj as Building;
                 var planList = building.planList;
@@ -256,7 +256,7 @@ namespace QuameLor {
         public override void Execute()
         {
             var obj = FindObject();
-            if (obj != null && obj.ClsID == 1)
+            if (obj != null && obj.ClsID == ObjectFactory.CLSID_BUILDING)
             {
                 var building = obj as Building;
                 var planList = building.planList;

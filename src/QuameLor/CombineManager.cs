@@ -92,7 +92,7 @@ namespace QuameLor
             // IsCombined is set for every plan. Only a parent whose ClsID is not 0 (World in
             // ObjectFactory) gets bounds and a collider cube.
             plan.IsCombined = true;
-            if (plan.ParentObject.ClsID != 0)
+            if (plan.ParentObject.ClsID != ObjectFactory.CLSID_WORLD)
             {
                 //给楼层创建碰撞盒子,以便将物体放置到楼层内
                 plan.ValidBounds = bounds;

@@ -66,7 +66,7 @@ namespace QuameLor
             // stays null.
             return bo.TagString == "CurveLine" 
                 || bo.TagString == "ArrowLine"
-                || bo.ClsID == 32;
+                || bo.ClsID == ObjectFactory.CLSID_ARROWDATALINE;
         }
 
         void Start()

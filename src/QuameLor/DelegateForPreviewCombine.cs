@@ -376,7 +376,7 @@ namespace QuameLor
                     // clsId 3 is a placement, 4 is a group and 25 is a video probe. Entries with
                     // any other clsId in "plcs" are skipped without a warning.
                     int clsID = int.Parse(placementJson["clsId"].ToString());
-                    if (clsID == 3)
+                    if (clsID == ObjectFactory.CLSID_PLACEMENT)
                     {
                         if (!IsPlacementShouldCombine(id, placementJson))
                         {
@@ -391,7 +391,7 @@ namespace QuameLor
                             Core_Placements.Add(newPlacement);
                         }
                     }
-                    else if (clsID == 4)
+                    else if (clsID == ObjectFactory.CLSID_PLACEMENTGROUP)
                     {
                         if (!IsGroupShouldCombine(id, placementJson))
                         {
@@ -404,7 +404,7 @@ namespace QuameLor
                             Core_Groups.Add(newGroup);
                         }
                     }
-                    else if (clsID == 25)
+                    else if (clsID == ObjectFactory.CLSID_VIDEOPROBE)
                     {
                         Dranonor.VideoProbe newItem = Dranonor.ObjectManager.Instance.CreateObject<Dranonor.VideoProbe>(pair.Key.ToString(), Plan);
                         newItem.LoadJson(pair.Value);
@@ -484,7 +484,7 @@ namespace QuameLor
                     int clsID = int.Parse(wallJson["clsId"].ToString());
                     Core_Wall wall;
                     // clsId 6 is a straight wall. Every other class ID is loaded as a prefab wall.
-                    if (clsID == 6)
+                    if (clsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
                     {
                         wall = LoadStraightWall(id, wallJson);
                     }

@@ -76,7 +76,7 @@ namespace QuameLor
 			{
 				return;
 			}
-			if (bo.ClsID == 1)
+			if (bo.ClsID == ObjectFactory.CLSID_BUILDING)
 			{
 				// ClsID 1 objects are not selectable while inside a building plan.
 				if (!LevelManager.Instance.InPlanOfBuilding)
@@ -84,11 +84,11 @@ namespace QuameLor
 					selector.AddCandidate(bo);
 				}
 			}
-			else if (bo.ClsID == 2)
+			else if (bo.ClsID == ObjectFactory.CLSID_FLOORPLAN)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 11 || bo.ClsID == 13 || bo.ClsID == 40 || bo.ClsID == 12)
+			else if (bo.ClsID == ObjectFactory.CLSID_FLOOR || bo.ClsID == ObjectFactory.CLSID_CEILING || bo.ClsID == ObjectFactory.CLSID_HUNGCEILING || bo.ClsID == ObjectFactory.CLSID_ROOF)
 			{
 				// These qualify only when they sit two levels below the current floor plan.
 				if (bo.ParentObject.ParentObject == FloorPlan.current)
@@ -96,23 +96,23 @@ namespace QuameLor
 					selector.AddCandidate(bo);
 				}
 			}
-			else if (bo.ClsID == 10)
+			else if (bo.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 15 || bo.ClsID == 23 || bo.ClsID == 21 || bo.ClsID == 24 || bo.ClsID == 28 || bo.ClsID == 29 || bo.ClsID == 32 || bo.ClsID == 31 || bo.ClsID == 33)
+			else if (bo.ClsID == ObjectFactory.CLSID_ROUTE || bo.ClsID == ObjectFactory.CLSID_LOFTPOINT || bo.ClsID == ObjectFactory.CLSID_PIPELINE || bo.ClsID == ObjectFactory.CLSID_LEAKWATERLINE || bo.ClsID == ObjectFactory.CLSID_CURVELINE || bo.ClsID == ObjectFactory.CLSID_CURVELINEPOINT || bo.ClsID == ObjectFactory.CLSID_ARROWDATALINE || bo.ClsID == ObjectFactory.CLSID_ARROWLINE || bo.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 17)
+			else if (bo.ClsID == ObjectFactory.CLSID_TEXT3D)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 18)
+			else if (bo.ClsID == ObjectFactory.CLSID_WAYPOINT)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 27 || bo.ClsID == 4)
+			else if (bo.ClsID == ObjectFactory.CLSID_FACADE || bo.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
 			{
 				selector.AddCandidate(bo);
 			}
@@ -189,7 +189,7 @@ namespace QuameLor
 					BaseObject component = pickedObj.GetComponent<BaseObject>();
 					// With no current building, a child of a ClsID 1 object drags its parent, so
 					// the parent's selection counts.
-					if (Building.current == null && component.ParentObject.ClsID == 1)
+					if (Building.current == null && component.ParentObject.ClsID == ObjectFactory.CLSID_BUILDING)
 					{
 						component = component.ParentObject;
 					}
@@ -223,7 +223,7 @@ namespace QuameLor
 				if (count == 1)
 				{
 					BaseObject baseObject = selector.SelectedList[0];
-					if (baseObject.ClsID == 11 || baseObject.ClsID == 12 || baseObject.ClsID == 13 || baseObject.ClsID == 40)
+					if (baseObject.ClsID == ObjectFactory.CLSID_FLOOR || baseObject.ClsID == ObjectFactory.CLSID_ROOF || baseObject.ClsID == ObjectFactory.CLSID_CEILING || baseObject.ClsID == ObjectFactory.CLSID_HUNGCEILING)
 					{
 						flag4 = false;
 					}
@@ -248,18 +248,18 @@ namespace QuameLor
 				// Only unselected objects of these classes that have a UserID or Name get a
 				// tooltip. The format is Name(UserID), e.g. "Pump" and "P1" give "Pump(P1)". It
 				// falls back to the UserID alone when the name part is empty.
-				if (component2.ClsID == 3 || component2.ClsID == 11 || component2.ClsID == 4 || component2.ClsID == 27)
+				if (component2.ClsID == ObjectFactory.CLSID_PLACEMENT || component2.ClsID == ObjectFactory.CLSID_FLOOR || component2.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || component2.ClsID == ObjectFactory.CLSID_FACADE)
 				{
 					if (!component2.IsSelected && !string.IsNullOrEmpty(component2.UserID) || !component2.IsSelected && !string.IsNullOrEmpty(component2.Name))
 					{
 						string text = string.Empty;
 						Floor floor = null;
-						if (component2.ClsID == 11)
+						if (component2.ClsID == ObjectFactory.CLSID_FLOOR)
 						{
 							// For ClsID 11 the room's name and UserID are used, but only when the
 							// current base object's ClsID is not 0. Otherwise the object's own
 							// UserID is shown.
-							if ((bool)LevelManager.Instance && (bool)LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID != 0)
+							if ((bool)LevelManager.Instance && (bool)LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID != ObjectFactory.CLSID_WORLD)
 							{
 								floor = (Floor)component2;
 								text = floor.GetRoom().Name;
@@ -309,7 +309,7 @@ namespace QuameLor
 			}
 			// Hovering a wall corner switches state at once, with no click, when several objects
 			// are selected and the first is ClsID 5.
-			if (Selector.Instance.SelectedList.Count > 1 && Selector.Instance.SelectedList[0].ClsID == 5 && pickedObj != null)
+			if (Selector.Instance.SelectedList.Count > 1 && Selector.Instance.SelectedList[0].ClsID == ObjectFactory.CLSID_WALLCORNER && pickedObj != null)
 			{
 				WallCorner component3 = pickedObj.GetComponent<WallCorner>();
 				if (component3 != null)
@@ -386,11 +386,11 @@ namespace QuameLor
 			if (selector.IsSingleSelected())
 			{
 				BaseObject baseObject = selector.SelectedList[0];
-				if (baseObject.ClsID == 3 || baseObject.ClsID == 4 || baseObject.ClsID == 27 || baseObject.ClsID == 25 || baseObject.ClsID == 1)
+				if (baseObject.ClsID == ObjectFactory.CLSID_PLACEMENT || baseObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || baseObject.ClsID == ObjectFactory.CLSID_FACADE || baseObject.ClsID == ObjectFactory.CLSID_VIDEOPROBE || baseObject.ClsID == ObjectFactory.CLSID_BUILDING)
 				{
 					StateManager.Instance.ChangeState("MovePlacementState", pickedPos);
 				}
-				else if (baseObject.ClsID == 10)
+				else if (baseObject.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
 				{
 					StateManager.Instance.ChangeState("EditDoorOrWinState");
 				}
@@ -403,32 +403,32 @@ namespace QuameLor
 					}
 					StateManager.Instance.ChangeState("MoveWallState");
 				}
-				else if (baseObject.ClsID == 28 || baseObject.ClsID == 31 || baseObject.ClsID == 32)
+				else if (baseObject.ClsID == ObjectFactory.CLSID_CURVELINE || baseObject.ClsID == ObjectFactory.CLSID_ARROWLINE || baseObject.ClsID == ObjectFactory.CLSID_ARROWDATALINE)
 				{
 					StateManager.Instance.ChangeState("MoveCurveLineState");
 				}
-				else if (baseObject.ClsID == 29 || baseObject.ClsID == 33)
+				else if (baseObject.ClsID == ObjectFactory.CLSID_CURVELINEPOINT || baseObject.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT)
 				{
 					StateManager.Instance.ChangeState("MoveCurveLinePointState");
 				}
-				if (baseObject.ClsID == 15 || baseObject.ClsID == 21 || baseObject.ClsID == 24)
+				if (baseObject.ClsID == ObjectFactory.CLSID_ROUTE || baseObject.ClsID == ObjectFactory.CLSID_PIPELINE || baseObject.ClsID == ObjectFactory.CLSID_LEAKWATERLINE)
 				{
 					StateManager.Instance.ChangeState("MoveRouteState");
 				}
-				if (baseObject.ClsID == 23)
+				if (baseObject.ClsID == ObjectFactory.CLSID_LOFTPOINT)
 				{
 					StateManager.Instance.ChangeState("MoveRoutePointState");
 				}
-				if (baseObject.ClsID == 17)
+				if (baseObject.ClsID == ObjectFactory.CLSID_TEXT3D)
 				{
 					StateManager.Instance.ChangeState("MoveText3DState");
 				}
-				if (baseObject.ClsID == 18)
+				if (baseObject.ClsID == ObjectFactory.CLSID_WAYPOINT)
 				{
 					StateManager.Instance.ChangeState("EditWayPointState", 1);
 				}
 			}
-			else if (Selector.Instance.SelectedList[0].ClsID == 5)
+			else if (Selector.Instance.SelectedList[0].ClsID == ObjectFactory.CLSID_WALLCORNER)
 			{
 				StateManager.Instance.ChangeState("NewMoveMultiCornerByIconState", pickedPos);
 			}
@@ -532,7 +532,7 @@ namespace QuameLor
 				BaseObject component = pickedObj.GetComponent<BaseObject>();
 				// For a ClsID 6 wall with a top offset or openings, a door or window attached to
 				// it anywhere in the hit list wins. This lets openings be picked through the wall.
-				if (component.ClsID == 6)
+				if (component.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
 				{
 					StraightManualWall straightManualWall = component as StraightManualWall;
 					if (straightManualWall.TopOffSet != Vector3.zero || straightManualWall.doorOrWinList.Count != 0)
@@ -540,7 +540,7 @@ namespace QuameLor
 						for (int j = 0; j < pickedObjList.Count; j++)
 						{
 							BaseObject component2 = pickedObjList[j].GetComponent<BaseObject>();
-							if (component2 != null && component2.ClsID == 10)
+							if (component2 != null && component2.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
 							{
 								DoorOrWindow doorOrWindow = component2 as DoorOrWindow;
 								if (doorOrWindow.AttachWall.ID == straightManualWall.ID)

@@ -137,7 +137,7 @@ namespace QuameLor
         /// </summary>
         protected override void NotifyParentChanged()
         {
-            if (parentObject.ClsID == 0)
+            if (parentObject.ClsID == ObjectFactory.CLSID_WORLD)
             {
                 transform.parent = parentObject.transform;
                 World world = parentObject as World;

@@ -324,11 +324,11 @@ namespace QuameLor
 
                 string sType = "MuiltWall";
                 BaseObject bo = Selector.Instance.SelectedList[0];
-                if (bo.ClsID == 3 || bo.ClsID == 4 || bo.ClsID == 27 || bo.ClsID == 25)
+                if (bo.ClsID == ObjectFactory.CLSID_PLACEMENT || bo.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || bo.ClsID == ObjectFactory.CLSID_FACADE || bo.ClsID == ObjectFactory.CLSID_VIDEOPROBE)
                 {
                     sType = "MuiltItem";
                 }
-                else if (bo.ClsID == 10) // 门
+                else if (bo.ClsID == ObjectFactory.CLSID_DOORORWINDOW) // 门
                 {
                     sType = "MuiltDoor";
                 }

@@ -267,8 +267,8 @@ namespace QuameLor
 			foreach(var obj in selObjs) {
 				// Only these class IDs are grouped and others are dropped silently. No command
 				// runs when none qualify.
-				if (obj.ClsID == 3 || obj.ClsID == 27 ||
-					obj.ClsID == 25 || obj.ClsID == 4) {
+				if (obj.ClsID == ObjectFactory.CLSID_PLACEMENT || obj.ClsID == ObjectFactory.CLSID_FACADE ||
+					obj.ClsID == ObjectFactory.CLSID_VIDEOPROBE || obj.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP) {
 					groupList.Add(((MonoBehaviour)obj).gameObject);
 				}
 			}

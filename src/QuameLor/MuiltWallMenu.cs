@@ -107,7 +107,7 @@ namespace QuameLor {
                     Wall w0 = walls[0];
                     // For walls with ClsID 8 or 9 the parent object decides the type. Only the
                     // first wall is checked, so a mixed selection follows whatever comes first.
-                    if(w0.ClsID == 8 || w0.ClsID == 9) {
+                    if(w0.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || w0.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL) {
                         w0 = w0.ParentObject as Wall;
                     }
                     if(w0 is PrefabWall) {

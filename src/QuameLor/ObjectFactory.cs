@@ -144,119 +144,119 @@ namespace QuameLor
             // apart from their neighbours changes nothing.
             switch (clsId)
             {
-                case 0:
+                case CLSID_WORLD:
                     bObj = obj.AddComponent<World>();
                     break;
-                case 1:
+                case CLSID_BUILDING:
                     bObj = obj.AddComponent<Building>();
                     break;
-                case 2:
+                case CLSID_FLOORPLAN:
                     bObj = obj.AddComponent<FloorPlan>();
                     break;
-                case 3:
+                case CLSID_PLACEMENT:
                     bObj = obj.AddComponent<Dranonor.Placement>();
                     break;
-                case 25:
+                case CLSID_VIDEOPROBE:
                     bObj = obj.AddComponent<Dranonor.VideoProbe>();
                     break;
-                case 4:
+                case CLSID_PLACEMENTGROUP:
                     bObj = obj.AddComponent<Dranonor.PlacementGroup>();
                     break;
-                case 5:
+                case CLSID_WALLCORNER:
                     bObj = obj.AddComponent<Dranonor.WallCorner>();
                     break;
-                case 6:
+                case CLSID_STRAIGHTMANUALWALL:
                     bObj = obj.AddComponent<Dranonor.StraightManualWall>();
                     break;
-                case 7:
+                case CLSID_PREFABWALL:
                     bObj = obj.AddComponent<Dranonor.PrefabWall>();
                     break;
-                case 10:
+                case CLSID_DOORORWINDOW:
                     bObj = obj.AddComponent<Dranonor.DoorOrWindow>();
                     break;
-                case 14:
+                case CLSID_ROOM:
                     bObj = obj.AddComponent<Dranonor.Room>();
                     break;
-                case 11:
+                case CLSID_FLOOR:
                     bObj = obj.AddComponent<Dranonor.Floor>();
                     break;
-                case 13:
+                case CLSID_CEILING:
                     bObj = obj.AddComponent<Dranonor.Ceiling>();
                     break;
-                case 40:
+                case CLSID_HUNGCEILING:
                     bObj = obj.AddComponent<Dranonor.HungCeiling>();
                     break;
-                case 12:
+                case CLSID_ROOF:
                     bObj = obj.AddComponent<Dranonor.Roof>();
                     break;
-                case 15:
+                case CLSID_ROUTE:
                     bObj = obj.AddComponent<Dranonor.Route>();
                     break;
-                case 17:
+                case CLSID_TEXT3D:
                     bObj = obj.AddComponent<Dranonor.Text3D>();
                     break;
-                case 18:
+                case CLSID_WAYPOINT:
                     bObj = obj.AddComponent<Dranonor.WayPoint>();
                     break;
-                case 20:
+                case CLSID_HEATMAPOBJ:
                     bObj = obj.AddComponent<Dranonor.HeatmapObj>();
                     break;
-                case 22:
+                case CLSID_LOFT:
                     bObj = obj.AddComponent<Dranonor.Loft>();
                     break;
-                case 23:
+                case CLSID_LOFTPOINT:
                     bObj = obj.AddComponent<Dranonor.LoftPoint>();
                     break;
-                case 24:
+                case CLSID_LEAKWATERLINE:
                     bObj = obj.AddComponent<Dranonor.LeakWaterLine>();
                     break;
                 //Line
-                case 26:
+                case CLSID_LINE:
                     bObj = obj.AddComponent<Dranonor.Line>();
                     break;
 
                 //Facade
-                case 27:
+                case CLSID_FACADE:
                     bObj = obj.AddComponent<Dranonor.Facade>();
                     break;
 
-                case 28:
+                case CLSID_CURVELINE:
                     bObj = obj.AddComponent<Dranonor.CurveLine>();
                     break;
 
                 //CurveLinePoint
-                case 29:
+                case CLSID_CURVELINEPOINT:
                     bObj = obj.AddComponent<Dranonor.CurveLinePoint>();
                     break;
                 // ArrowLine, ArrowDataLine, ArrowDataLinePoint, PipeLine, CubePolygon and LongLine
                 // exist only in this id table, so they cannot be created by class name.
                 // ArrowDataLine and ArrowDataLinePoint are unqualified and resolve like World
                 // above.
-                case 31:
+                case CLSID_ARROWLINE:
                     bObj = obj.AddComponent<Dranonor.ArrowLine>();
                     break;
-                case 32:
+                case CLSID_ARROWDATALINE:
                     bObj = obj.AddComponent< ArrowDataLine >();
                     break;
-                case 33:
+                case CLSID_ARROWDATALINEPOINT:
                     bObj = obj.AddComponent<ArrowDataLinePoint>();
                     break;
-                case 34:
+                case CLSID_POLYGON:
                     bObj = obj.AddComponent<Dranonor.Polygon>();
                     break;
-                case 21:
+                case CLSID_PIPELINE:
                     bObj = obj.AddComponent<Dranonor.PipeLine>();
                     break;
-                case 36:
+                case CLSID_CIRCULARAREA:
                     bObj = obj.AddComponent<Dranonor.CircularArea>();
                     break;
-                case 37:
+                case CLSID_CUBEPOLYGON:
                     bObj = obj.AddComponent<Dranonor.CubePolygon>();
                     break;
-                case 38:
+                case CLSID_LONGCURVELINE:
                     bObj = obj.AddComponent<Dranonor.LongCurveLine>();
                     break;
-                case 39:
+                case CLSID_LONGLINE:
                     bObj = obj.AddComponent<Dranonor.LongLine>();
                     break;
                 default:

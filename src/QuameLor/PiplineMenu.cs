@@ -14,7 +14,7 @@ namespace QuameLor
         public override bool CheckType(Dranonor.BaseObject bo)
         {
             // Matches only ClsID 21 objects whose tag equals this menu's tag.
-            return bo.ClsID == 21 && menuTag == bo.TagString;
+            return bo.ClsID == ObjectFactory.CLSID_PIPELINE && menuTag == bo.TagString;
         }
 
         protected override void Init()

@@ -191,7 +191,7 @@ namespace QuameLor
 		public override void DrawGUI()
 		{
 			// 摄像机或探针不受选择状态限制
-			if ((target == null || target.ClsID != 19) &&
+			if ((target == null || target.ClsID != ObjectFactory.CLSID_POSPOINT) &&
 				(Dranonor.Selector.Instance.SelectedList.Count == 0 || Dranonor.Selector.Instance.drawRectangle
                 || Dranonor.OrbitCamera.Instance.isControlling || !Dranonor.StateManager.Instance.CompareCurState("SelectState")))
 			{
@@ -522,14 +522,14 @@ namespace QuameLor
 				Dranonor.BaseObject obj = list[i];
 				switch (obj.ClsID)
 				{
-					case 25:
+					case ObjectFactory.CLSID_VIDEOPROBE:
 						Dranonor.VideoProbe videoProbe = obj as Dranonor.VideoProbe;
 						videoProbe.canUpdate = false;
 						break;
 				}
 			}
 
-			if(target != null && target.ClsID == 17)
+			if(target != null && target.ClsID == ObjectFactory.CLSID_TEXT3D)
             {
                 Dranonor.Text3D text3D = target as Dranonor.Text3D;
                 text3DParamMap = text3D.GetParamInfo();
@@ -553,7 +553,7 @@ namespace QuameLor
                     obj.transform.Translate(0, deltaH, 0, Space.World);
                 }
             }
-            else if (target.ClsID == 23)
+            else if (target.ClsID == ObjectFactory.CLSID_LOFTPOINT)
             {// loft点
                 Dranonor.LoftPoint point = target as Dranonor.LoftPoint;
                 Vector3 pt = point.GetPosition();
@@ -562,8 +562,8 @@ namespace QuameLor
                 Dranonor.Loft loft = point.ParentObject as Dranonor.Loft;
                 loft.Build();
             }
-            else if (target.ClsID == 29 ||
-                target.ClsID == 33)
+            else if (target.ClsID == ObjectFactory.CLSID_CURVELINEPOINT ||
+                target.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT)
             {// 曲线点
                 Dranonor.CurveLinePoint point = target as Dranonor.CurveLinePoint;
                 Vector3 pt = point.GetPosition();
@@ -576,16 +576,16 @@ namespace QuameLor
                 line.RefreshVeticesByPoints();
                 line.Build();
             }
-            else if (target.ClsID == 28 ||
-                target.ClsID == 31 ||
-                target.ClsID == 32)
+            else if (target.ClsID == ObjectFactory.CLSID_CURVELINE ||
+                target.ClsID == ObjectFactory.CLSID_ARROWLINE ||
+                target.ClsID == ObjectFactory.CLSID_ARROWDATALINE)
             {// 曲线
                 Dranonor.CurveLine line = target as Dranonor.CurveLine;
                 Vector3 pt = line.transform.position;
                 Vector3 newPt = pt + new Vector3(0, deltaH, 0);
                 line.transform.position = newPt;
             }
-            else if (target.ClsID == 19)
+            else if (target.ClsID == ObjectFactory.CLSID_POSPOINT)
             {// 摄像机或探针
                 Dranonor.PosPoint point = target as Dranonor.PosPoint;
                 point.transform.Translate(0, deltaH, 0, Space.World);
@@ -595,7 +595,7 @@ namespace QuameLor
                     point.updateFunc(21, point.index, point);
                 }
             }
-            else if (target.ClsID == 17)
+            else if (target.ClsID == ObjectFactory.CLSID_TEXT3D)
             {// 文本
                 Dranonor.Text3D txt = target as Dranonor.Text3D;
                 txt.Suspend += deltaH;
@@ -621,7 +621,7 @@ namespace QuameLor
                     obj.transform.Translate(deltaOffset, Space.World);
                 }
             }
-            else if (target.ClsID == 23)
+            else if (target.ClsID == ObjectFactory.CLSID_LOFTPOINT)
             {// loft点
                 Dranonor.LoftPoint point = target as Dranonor.LoftPoint;
                 Vector3 pt = point.GetPosition();
@@ -630,17 +630,17 @@ namespace QuameLor
                 Dranonor.Loft loft = point.ParentObject as Dranonor.Loft;
                 loft.Build();
             }
-            else if (target.ClsID == 28 ||
-                target.ClsID == 31 ||
-                target.ClsID == 32)
+            else if (target.ClsID == ObjectFactory.CLSID_CURVELINE ||
+                target.ClsID == ObjectFactory.CLSID_ARROWLINE ||
+                target.ClsID == ObjectFactory.CLSID_ARROWDATALINE)
             {// 曲线
                 Dranonor.CurveLine line = target as Dranonor.CurveLine;
                 Vector3 pt = line.transform.position;
                 Vector3 newPt = pt + deltaOffset;
                 line.transform.position = newPt;
             }
-            else if (target.ClsID == 29 ||
-                target.ClsID == 33)
+            else if (target.ClsID == ObjectFactory.CLSID_CURVELINEPOINT ||
+                target.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT)
             {// 曲线点
                 Dranonor.CurveLinePoint point = target as Dranonor.CurveLinePoint;
                 Vector3 pt = point.GetPosition();
@@ -651,7 +651,7 @@ namespace QuameLor
                 line.RefreshVeticesByPoints();
                 line.Build();
             }
-            else if (target.ClsID == 19)
+            else if (target.ClsID == ObjectFactory.CLSID_POSPOINT)
             {// 摄像机或探针
                 Dranonor.PosPoint point = target as Dranonor.PosPoint;
                 point.transform.Translate(deltaOffset, Space.World);
@@ -661,7 +661,7 @@ namespace QuameLor
                     point.updateFunc(21, point.index, point);
                 }
             }
-            else if (target.ClsID == 17)
+            else if (target.ClsID == ObjectFactory.CLSID_TEXT3D)
             {// 文本
                 Dranonor.Text3D txt = target as Dranonor.Text3D;
                 txt.SetPosition(txt.GetPosition() + deltaOffset);
@@ -687,7 +687,7 @@ namespace QuameLor
                     obj.transform.RotateAround(anchor, axis, angle);
                 }
             }
-            else if (target.ClsID == 17)
+            else if (target.ClsID == ObjectFactory.CLSID_TEXT3D)
             {// 文本
                 Dranonor.Text3D txt = target as Dranonor.Text3D;
                 txt.RotateY += angle;
@@ -721,8 +721,8 @@ namespace QuameLor
 							new Dranonor.EventParamsDeployObjects(Dranonor.Selector.Instance.SelectedList));
 				}
 			}
-			else if (target.ClsID == 28 ||
-				target.ClsID == 31)
+			else if (target.ClsID == ObjectFactory.CLSID_CURVELINE ||
+				target.ClsID == ObjectFactory.CLSID_ARROWLINE)
 			{// 贝塞尔曲线
 				Dranonor.CurveLine line = target as Dranonor.CurveLine;
 
@@ -736,7 +736,7 @@ namespace QuameLor
 					Dranonor.EventManager.Instance.FireEvent(null, Dranonor.EventType.DeployObjects,
 						new Dranonor.EventParamsDeployObjects(new List<Dranonor.BaseObject>{ target }));
 			}
-			else if (target.ClsID == 29)
+			else if (target.ClsID == ObjectFactory.CLSID_CURVELINEPOINT)
 			{// 贝塞尔点
 				Dranonor.CurveLinePoint point = target as Dranonor.CurveLinePoint;
 
@@ -750,7 +750,7 @@ namespace QuameLor
 					Dranonor.EventManager.Instance.FireEvent(null, Dranonor.EventType.DeployObjects,
 						new Dranonor.EventParamsDeployObjects(new List<Dranonor.BaseObject> { target }));
 			}
-            else if (target.ClsID == 19)
+            else if (target.ClsID == ObjectFactory.CLSID_POSPOINT)
             {// 摄像机或探针
                 Dranonor.PosPoint point = target as Dranonor.PosPoint;
 

@@ -900,17 +900,17 @@ namespace QuameLor
                 // ClsID 0, 1 and 2 use BuildSelf only, because their children are separate entries
                 // in objs. The Wall tag is tested before ClsID 14, so a wall-tagged object never
                 // takes the room branch.
-                if (obj.ClsID == 1)
+                if (obj.ClsID == ObjectFactory.CLSID_BUILDING)
                 {
                     Building building = obj as Building;
                     building.BuildSelf();
                 }
-                else if (obj.ClsID == 0)
+                else if (obj.ClsID == ObjectFactory.CLSID_WORLD)
                 {
                     World world = obj as World;
                     world.BuildSelf();
                 }
-                else if (obj.ClsID == 2)
+                else if (obj.ClsID == ObjectFactory.CLSID_FLOORPLAN)
                 {
                     FloorPlan plan = obj as FloorPlan;
                     plan.BuildSelf();
@@ -921,7 +921,7 @@ namespace QuameLor
                     Wall wall = obj as Wall;
                     wall.BuildAboutDoorOrWinsInfo();
                 }
-                else if (obj.ClsID == 14)
+                else if (obj.ClsID == ObjectFactory.CLSID_ROOM)
                 {
                     if (!IsReplaceWorldByRenderedBundle)
                     {

@@ -99,7 +99,7 @@ namespace QuameLor
 				} else {
 					// For class IDs 8 and 9 the parent wall is edited instead, so visibility and
 					// parameters apply to the parent.
-					if (wall.ClsID == 8 || wall.ClsID == 9)
+					if (wall.ClsID == ObjectFactory.CLSID_SUBPREFABWALL || wall.ClsID == ObjectFactory.CLSID_SUBSTRAIGHTMANUALWALL)
 						wall = wall.ParentObject as Wall;
 
 					hideToggle.isOn = wall.GetDecorateParam ().ShowStatus;
