@@ -161,7 +161,7 @@ public class ReplaceWorldByRenderBundle : MonoBehaviour
             foreach (KeyValuePair<string, JsonData> pchild in jsonData["rooms"].Inst_Object)
             {
                 string ckey = pchild.Key.ToString();
-                idToClsIdDic.Add(ckey, (int)ClassID.Room);
+                idToClsIdDic.Add(ckey, ClassID.Room);
             }
         }
         if (jsonData.Inst_Object.ContainsKey("walls"))
@@ -241,7 +241,7 @@ public class ReplaceWorldByRenderBundle : MonoBehaviour
                     if (idToClsIdDic.ContainsKey(id))
                     {
                         int clsId = idToClsIdDic[id];
-                        if (clsId == (int)ClassID.Room)
+                        if (clsId == ClassID.Room)
                         {                           
                             // Add throws if the same room ID appears twice in the bundle.
                             PlanRoomsDic.Add(id, child);

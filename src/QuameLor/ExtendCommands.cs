@@ -25,7 +25,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if(obj!=null && obj.ClsID == (int)ModelType.FLOOR_PLAN)
+			if(obj!=null && obj.ClsID == ModelType.FLOOR_PLAN)
 			{
 				FloorPlan fp = obj as FloorPlan;
 				List<DoorOrWindow> dows = fp.doorOrWindowList;
@@ -45,7 +45,7 @@ namespace QuameLor
 		public override void UnExecute()
 		{
 			BaseObject obj = FindObject();
-			if(obj!=null && obj.ClsID == (int)ModelType.FLOOR_PLAN)
+			if(obj!=null && obj.ClsID == ModelType.FLOOR_PLAN)
 			{
 				FloorPlan fp = obj as FloorPlan;
 				List<DoorOrWindow> dows = fp.doorOrWindowList;
@@ -278,7 +278,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if (obj == null || obj.ClsID != (int)ModelType.FLOOR_PLAN)
+			if (obj == null || obj.ClsID != ModelType.FLOOR_PLAN)
 			{
 				return;
 			}
@@ -403,7 +403,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if (obj == null || obj.ClsID != (int)ModelType.FLOOR_PLAN)
+			if (obj == null || obj.ClsID != ModelType.FLOOR_PLAN)
 			{
 				return;
 			}
@@ -462,7 +462,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if (obj == null || obj.ClsID != (int)ModelType.FLOOR_PLAN)
+			if (obj == null || obj.ClsID != ModelType.FLOOR_PLAN)
 			{
 				return;
 			}
@@ -535,7 +535,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if (obj == null || obj.ClsID != (int)ModelType.FLOOR_PLAN)
+			if (obj == null || obj.ClsID != ModelType.FLOOR_PLAN)
 			{
 				return;
 			}
@@ -585,7 +585,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if (obj == null || obj.ClsID != (int)ModelType.FLOOR_PLAN)
+			if (obj == null || obj.ClsID != ModelType.FLOOR_PLAN)
 			{
 				return;
 			}
@@ -677,7 +677,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if (obj == null || obj.ClsID != (int)ModelType.FLOOR_PLAN)
+			if (obj == null || obj.ClsID != ModelType.FLOOR_PLAN)
 			{
 				return;
 			}
@@ -818,7 +818,7 @@ namespace QuameLor
 		public override void Execute()
 		{
 			BaseObject obj = FindObject();
-			if(obj == null || obj.ClsID != (int)ModelType.FLOOR_PLAN)
+			if(obj == null || obj.ClsID != ModelType.FLOOR_PLAN)
 			{
 				return;
 			}
@@ -877,7 +877,7 @@ namespace QuameLor
         public override void Execute()
         {
             BaseObject obj = FindObject();
-            if (obj == null || obj.ClsID != (int)ModelType.BUILDING)
+            if (obj == null || obj.ClsID != ModelType.BUILDING)
             {
                 return;
             }
@@ -981,7 +981,7 @@ namespace QuameLor
 			for(int i=0;i<objs.Count;i++)
 			{
 				BaseObject obj = objs[i];
-				if(obj.ClsID == (int)ModelType.MT_PIPE_LINE)
+				if(obj.ClsID == ModelType.MT_PIPE_LINE)
 				{
 					PipeLine pl = obj as PipeLine;
 					pl.SetColor(color);
@@ -1022,7 +1022,7 @@ namespace QuameLor
 			for(int i=0;i<objs.Count;i++)
 			{
 				BaseObject obj = objs[i];
-				if(obj.ClsID == (int)ModelType.MT_PIPE_LINE)
+				if(obj.ClsID == ModelType.MT_PIPE_LINE)
 				{
 					PipeLine pl = obj as PipeLine;
 					// Build runs after the ID is set so that the new texture takes effect.

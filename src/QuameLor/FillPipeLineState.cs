@@ -88,7 +88,7 @@ namespace QuameLor
         protected void _Update()
         {
             PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.StartClickMesg));
-            if (mPickedObj != null && mPickedObj.ClsID == (int)ClsID.Pipe)
+            if (mPickedObj != null && mPickedObj.ClsID == ClsID.Pipe)
             {
                 PuttingCursor.Instance.Show(true, CursorType.FILL, mPickedOrgPos);
             }

@@ -118,7 +118,7 @@ namespace QuameLor
         protected void _Update()
         {
             PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.StartClickMesg));
-            if (mPickedObj != null && mPickedObj.ClsID == (int)ClsID.Route)
+            if (mPickedObj != null && mPickedObj.ClsID == ClsID.Route)
             {
                 PuttingCursor.Instance.Show(true, CursorType.FILL, mPickedOrgPos);
             }

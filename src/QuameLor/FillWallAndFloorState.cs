@@ -73,11 +73,11 @@ namespace QuameLor
             {
                 PuttingCursor.Instance.Show(true, CursorType.PEN, mPickedOrgPos);
             }
-            else if (mPickedObj != null && mPickedObj.ClsID == (int)ClsID.CurveLine)
+            else if (mPickedObj != null && mPickedObj.ClsID == ClsID.CurveLine)
             {
                 PuttingCursor.Instance.Show(true, CursorType.FILLWALL, mPickedOrgPos);
             }
-            else if (mPickedObj != null && (mPickedObj.ClsID == (int)ClsID.RepeatSquareFrame || mPickedObj.ClsID == (int)ClsID.RepeatCircleFrame))
+            else if (mPickedObj != null && (mPickedObj.ClsID == ClsID.RepeatSquareFrame || mPickedObj.ClsID == ClsID.RepeatCircleFrame))
             {
                 PuttingCursor.Instance.Show(true, CursorType.FILLWALL, mPickedOrgPos);
             }
@@ -158,12 +158,12 @@ namespace QuameLor
             {
                 // Curve lines are not frames, so they also fall into the else branch below and its
                 // arrow reset.
-                if (mPickedObj != null && mPickedObj.ClsID == (int)ClsID.CurveLine)
+                if (mPickedObj != null && mPickedObj.ClsID == ClsID.CurveLine)
                 {
                     _CurveLineUpdate();
                 }
 
-                if (mPickedObj != null && (mPickedObj.ClsID == (int)ClsID.RepeatSquareFrame || mPickedObj.ClsID == (int)ClsID.RepeatCircleFrame))
+                if (mPickedObj != null && (mPickedObj.ClsID == ClsID.RepeatSquareFrame || mPickedObj.ClsID == ClsID.RepeatCircleFrame))
                 {
                     _ArrowLineUpdate();
                 }
@@ -345,19 +345,19 @@ namespace QuameLor
             if (bundleObj != null && IsFloor(mPickedObj))
             {
                 PuttingCursor.Instance.Show(true, CursorType.FILL, mPickedPos);
-                if (mPickedObj.ClsID == (int)ClsID.Floor)
+                if (mPickedObj.ClsID == ClsID.Floor)
                 {
                     PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.FillFloorMatMesg));
                 }
-                else if (mPickedObj.ClsID == (int)ClsID.Ceiling)
+                else if (mPickedObj.ClsID == ClsID.Ceiling)
                 {
                     PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.FillCeilingMatMesg));
                 }
-                else if (mPickedObj.ClsID == (int)ClsID.HungCeiling)
+                else if (mPickedObj.ClsID == ClsID.HungCeiling)
                 {
                     PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.FillHungCeilingMatMesg));
                 }
-                else if (mPickedObj.ClsID == (int)ClsID.Roof)
+                else if (mPickedObj.ClsID == ClsID.Roof)
                 {
                     PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.FillRoofMatMesg));
                 }
@@ -386,7 +386,7 @@ namespace QuameLor
         protected void _PlacementUpdate()
         {
             this.ProcessPickLoft();
-            if (mPickedObj.ClsID == (int)ClsID.Wall)
+            if (mPickedObj.ClsID == ClsID.Wall)
             {
                 PromptPanel.Instance.ShowInfo(Language.@get(PromptPanelMesg.FillPlacementWallMesg));
                 PuttingCursor.Instance.Show(true, CursorType.FILLWALL, mPickedOrgPos);

@@ -227,14 +227,14 @@ namespace QuameLor
                 string key = pair.Key.ToString();
                 JsonData childJsonData = pair.Value;
                 int clsId = (int)childJsonData["clsId"];
-                if (clsId == (int)ClassID.Placement)
+                if (clsId == ClassID.Placement)
                 {
                     if (!IsPlacementShouldCombine(childJsonData))
                     {
                         return false;
                     }
                 }
-                else if (clsId == (int)ClassID.PlacementGroup)
+                else if (clsId == ClassID.PlacementGroup)
                 {
                     if (!IsGroupShouldCombine(childJsonData))
                     {

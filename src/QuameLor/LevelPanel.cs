@@ -192,7 +192,7 @@ namespace QuameLor
             int posX = 0;
 
             //楼层
-            if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == (int)CLS.FLOOR)
+            if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == CLS.FLOOR)
             {
                 posX = BackButton(posX, "floor");
                 posX = BuildingButton(posX);
@@ -207,7 +207,7 @@ namespace QuameLor
                 posX = BackgroundBox(posX);
             }
             //建筑
-            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == (int)CLS.BUILDING)
+            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == CLS.BUILDING)
             {
                 posX = BackButton(posX, "building");
                 posX = BuildingButton(posX);
@@ -219,7 +219,7 @@ namespace QuameLor
                 posX = BackgroundBox(posX);
             }
             //房间
-            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == (int)CLS.ROOM)
+            else if (LevelManager.Instance && LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID == CLS.ROOM)
             {
                 posX = BackButton(posX, "room");
                 posX = BuildingButton(posX);

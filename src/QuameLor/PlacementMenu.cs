@@ -141,7 +141,7 @@ namespace QuameLor
         public override bool CheckType(BaseObject bo)
         {
             // GuideRobot objects also use this menu.
-            return bo.ClsID == (int)E_ClassType.Placement || bo.ClsID == (int)E_ClassType.GuideRobot;
+            return bo.ClsID == E_ClassType.Placement || bo.ClsID == E_ClassType.GuideRobot;
         }
 
 
@@ -472,7 +472,7 @@ namespace QuameLor
             {
                 VideoProbe probe = placement as VideoProbe;
                 // The check is on ClsID, not on the cast result.
-                if (placement.ClsID == (int)E_ClassType.Video_Probe)
+                if (placement.ClsID == E_ClassType.Video_Probe)
                     probe.HideFrustumBody();
             }
 

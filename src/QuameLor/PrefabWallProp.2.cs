@@ -22,7 +22,7 @@ namespace QuameLor{
 			target = wall;
 			if(target == null) return;
 			// A side or section edits its parent wall here too.
-			if(wall.ClsID == (int) ObjCls.WALLSIDE || wall.ClsID == (int) ObjCls.WALLSECTION) target = wall.ParentObject as Wall;
+			if(wall.ClsID == ObjCls.WALLSIDE || wall.ClsID == ObjCls.WALLSECTION) target = wall.ParentObject as Wall;
 			smParam = target.GetDecorateParam();
 		}
 

@@ -67,7 +67,7 @@ namespace QuameLor
         public override Boolean CheckType(BaseObject bo)
         {
             // Objects of class IDC_ROUTE_POINT never get this menu, even when their tag matches.
-            if (bo.ClsID == (int)eCLS.IDC_ROUTE_POINT) return false;
+            if (bo.ClsID == eCLS.IDC_ROUTE_POINT) return false;
             return menuTag == bo.TagString;
         }
 

@@ -51,7 +51,7 @@ namespace QuameLor
         public override Boolean CheckType(BaseObject bo)
         {
             // Both the tag and the class ID must match.
-            return menuTag == bo.TagString && bo.ClsID == (int)eCLS.IDC_VIDEOPROBE;
+            return menuTag == bo.TagString && bo.ClsID == eCLS.IDC_VIDEOPROBE;
         }
 
         public override Boolean Show(Boolean show, BaseObject obj)

@@ -21,7 +21,7 @@ namespace QuameLor{
 			if(target == null) return;
 			// A selected side or section is swapped for its parent wall, whose parameters are then
 			// edited.
-			if(wall.ClsID == (int) ObjCls.WALLSIDE || wall.ClsID == (int) ObjCls.WALLSECTION) target = wall.ParentObject as Wall;
+			if(wall.ClsID == ObjCls.WALLSIDE || wall.ClsID == ObjCls.WALLSECTION) target = wall.ParentObject as Wall;
 			
 			WallDecorateParam param = target.GetDecorateParam();
 			// This panel expects straight-wall parameters; with any other kind the cast yields
