@@ -136,12 +136,12 @@ namespace QuameLor
 			}
 			// True while the pointer is over any GUI or measure UI. It blocks drag start and the
 			// selection command, and clears mouseDownObj.
-			bool flag = GUIManager.Instance.IsMouseOverAny();
+			bool overUI = GUIManager.Instance.IsMouseOverAny();
 			// Taken before anything below can change the selection; Delete uses this count.
 			int count = selector.SelectedList.Count;
-			if (!flag)
+			if (!overUI)
 			{
-				flag = BaseApp.Instance.OnMeasureUI();
+				overUI = BaseApp.Instance.OnMeasureUI();
 			}
 			if (showHandle)
 			{
@@ -169,10 +169,10 @@ namespace QuameLor
 				StateManager.Instance.ChangeState("MeasureState", new LineDrawParam(RuleLineType.Distance));
 			}
 			Pick();
-			float axis = Input.GetAxis("Mouse X");
-			float axis2 = Input.GetAxis("Mouse Y");
+			float mouseX = Input.GetAxis("Mouse X");
+			float mouseY = Input.GetAxis("Mouse Y");
 			// True when the mouse moved at all this frame.
-			bool flag2 = (!axis.Equals(0f) || !axis2.Equals(0f)) ? true : false;
+			bool mouseMoved = (!mouseX.Equals(0f) || !mouseY.Equals(0f)) ? true : false;
 			if (Input.GetMouseButtonDown(0))
 			{
 				mouseDownPos = Input.mousePosition;
@@ -181,10 +181,10 @@ namespace QuameLor
 			// A drag starts only with the button held and the mouse moving. The object must be the
 			// one under the cursor at press, and no rubber-band rectangle may be active. A press
 			// that began over UI cannot start one.
-			if (!flag && Input.GetMouseButton(0) && flag2 && (bool)pickedObj && pickedObj == mouseDownObj && !selector.drawRectangle)
+			if (!overUI && Input.GetMouseButton(0) && mouseMoved && (bool)pickedObj && pickedObj == mouseDownObj && !selector.drawRectangle)
 			{
-				bool flag3 = pickedObj.CompareTag("Placement") || pickedObj.CompareTag("PlacementGroup") || pickedObj.CompareTag("Facade") || pickedObj.CompareTag("Wall") || pickedObj.CompareTag("WallCorner") || pickedObj.CompareTag("Loft") || pickedObj.CompareTag("LoftPoint") || pickedObj.CompareTag("Text3D") || pickedObj.CompareTag("Building") || pickedObj.CompareTag("DoorOrWindow") || pickedObj.CompareTag("WayPoint") || pickedObj.CompareTag("CurveLine") || pickedObj.CompareTag("CurveLinePoint") || pickedObj.CompareTag("ArrowLine") || pickedObj.CompareTag("ArrowDataLine") || pickedObj.CompareTag("PosPoint");
-				if (flag3)
+				bool isDragTarget = pickedObj.CompareTag("Placement") || pickedObj.CompareTag("PlacementGroup") || pickedObj.CompareTag("Facade") || pickedObj.CompareTag("Wall") || pickedObj.CompareTag("WallCorner") || pickedObj.CompareTag("Loft") || pickedObj.CompareTag("LoftPoint") || pickedObj.CompareTag("Text3D") || pickedObj.CompareTag("Building") || pickedObj.CompareTag("DoorOrWindow") || pickedObj.CompareTag("WayPoint") || pickedObj.CompareTag("CurveLine") || pickedObj.CompareTag("CurveLinePoint") || pickedObj.CompareTag("ArrowLine") || pickedObj.CompareTag("ArrowDataLine") || pickedObj.CompareTag("PosPoint");
+				if (isDragTarget)
 				{
 					BaseObject component = pickedObj.GetComponent<BaseObject>();
 					// With no current building, a child of a ClsID 1 object drags its parent, so
@@ -199,13 +199,13 @@ namespace QuameLor
 					}
 				}
 			}
-			if (flag)
+			if (overUI)
 			{
 				mouseDownObj = null;
 			}
 			// When CompareSnapshot reports true, the old and new selection are pushed as one
 			// command. The snapshot is then retaken so the next change compares against this one.
-			if (Input.GetMouseButtonUp(0) && !flag && selector.CompareSnapshot())
+			if (Input.GetMouseButtonUp(0) && !overUI && selector.CompareSnapshot())
 			{
 				bool isEditing = BaseApp.Instance.IsEditing;
 				if (isEditing)
@@ -219,20 +219,20 @@ namespace QuameLor
 			// 12, 13 or 40 object.
 			if (GUIUtility.hotControl == 0 && Input.GetKeyUp(KeyCode.Delete) && count > 0)
 			{
-				bool flag4 = true;
+				bool canDelete = true;
 				if (count == 1)
 				{
 					BaseObject baseObject = selector.SelectedList[0];
 					if (baseObject.ClsID == ObjectFactory.CLSID_FLOOR || baseObject.ClsID == ObjectFactory.CLSID_ROOF || baseObject.ClsID == ObjectFactory.CLSID_CEILING || baseObject.ClsID == ObjectFactory.CLSID_HUNGCEILING)
 					{
-						flag4 = false;
+						canDelete = false;
 					}
 				}
 				if (EventSystem.current.IsPointerOverGameObject())
 				{
-					flag4 = false;
+					canDelete = false;
 				}
-				if (flag4)
+				if (canDelete)
 				{
 					BaseApp.Instance.DestroySelectionByCmd();
 				}
@@ -244,54 +244,54 @@ namespace QuameLor
 			}
 			else if (pickedObj != null && !pickedObj.CompareTag("Untagged"))
 			{
-				BaseObject component2 = pickedObj.GetComponent<BaseObject>();
+				BaseObject hovered = pickedObj.GetComponent<BaseObject>();
 				// Only unselected objects of these classes that have a UserID or Name get a
 				// tooltip. The format is Name(UserID), e.g. "Pump" and "P1" give "Pump(P1)". It
 				// falls back to the UserID alone when the name part is empty.
-				if (component2.ClsID == ObjectFactory.CLSID_PLACEMENT || component2.ClsID == ObjectFactory.CLSID_FLOOR || component2.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || component2.ClsID == ObjectFactory.CLSID_FACADE)
+				if (hovered.ClsID == ObjectFactory.CLSID_PLACEMENT || hovered.ClsID == ObjectFactory.CLSID_FLOOR || hovered.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || hovered.ClsID == ObjectFactory.CLSID_FACADE)
 				{
-					if (!component2.IsSelected && !string.IsNullOrEmpty(component2.UserID) || !component2.IsSelected && !string.IsNullOrEmpty(component2.Name))
+					if (!hovered.IsSelected && !string.IsNullOrEmpty(hovered.UserID) || !hovered.IsSelected && !string.IsNullOrEmpty(hovered.Name))
 					{
-						string text = string.Empty;
+						string tooltip = string.Empty;
 						Floor floor = null;
-						if (component2.ClsID == ObjectFactory.CLSID_FLOOR)
+						if (hovered.ClsID == ObjectFactory.CLSID_FLOOR)
 						{
 							// For ClsID 11 the room's name and UserID are used, but only when the
 							// current base object's ClsID is not 0. Otherwise the object's own
 							// UserID is shown.
 							if ((bool)LevelManager.Instance && (bool)LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID != ObjectFactory.CLSID_WORLD)
 							{
-								floor = (Floor)component2;
-								text = floor.GetRoom().Name;
+								floor = (Floor)hovered;
+								tooltip = floor.GetRoom().Name;
 							}
 						}
 						else
 						{
-							text = component2.Name;
+							tooltip = hovered.Name;
 						}
-						if (text != string.Empty)
+						if (tooltip != string.Empty)
 						{
 							if (floor == null)
 							{
-								if (!string.IsNullOrEmpty(component2.UserID))
+								if (!string.IsNullOrEmpty(hovered.UserID))
 								{
-									text = text + "(" + component2.UserID + ")";
+									tooltip = tooltip + "(" + hovered.UserID + ")";
 								}
 							}
 							else if (!string.IsNullOrEmpty(floor.GetRoom().UserID))
 							{
-								text = text + "(" + floor.GetRoom().UserID + ")";
+								tooltip = tooltip + "(" + floor.GetRoom().UserID + ")";
 							}
 						}
 						else if (floor == null)
 						{
-							text = component2.UserID;
+							tooltip = hovered.UserID;
 						}
 						else
 						{
-							text = floor.GetRoom().UserID;
+							tooltip = floor.GetRoom().UserID;
 						}
-						TooltipPanel.Instance.Description = text;
+						TooltipPanel.Instance.Description = tooltip;
 					}
 					else
 					{
@@ -311,10 +311,10 @@ namespace QuameLor
 			// are selected and the first is ClsID 5.
 			if (Selector.Instance.SelectedList.Count > 1 && Selector.Instance.SelectedList[0].ClsID == ObjectFactory.CLSID_WALLCORNER && pickedObj != null)
 			{
-				WallCorner component3 = pickedObj.GetComponent<WallCorner>();
-				if (component3 != null)
+				WallCorner corner = pickedObj.GetComponent<WallCorner>();
+				if (corner != null)
 				{
-					StateManager.Instance.ChangeState("SelectMoveMultiCornerIconState", component3);
+					StateManager.Instance.ChangeState("SelectMoveMultiCornerIconState", corner);
 				}
 			}
 		}
@@ -325,30 +325,30 @@ namespace QuameLor
 		/// </summary>
 		private void UpdateArrowKey()
 		{
-			bool flag = false;
-			Vector3 zero = Vector3.zero;
+			bool isArrowHeld = false;
+			Vector3 offset = Vector3.zero;
 			float d = 0.1f;
 			if (Input.GetKey(KeyCode.UpArrow))
 			{
-				zero.z = d * Time.deltaTime;
-				flag = true;
+				offset.z = d * Time.deltaTime;
+				isArrowHeld = true;
 			}
 			if (Input.GetKey(KeyCode.DownArrow))
 			{
-				zero.z = (0f - d) * Time.deltaTime;
-				flag = true;
+				offset.z = (0f - d) * Time.deltaTime;
+				isArrowHeld = true;
 			}
 			if (Input.GetKey(KeyCode.LeftArrow))
 			{
-				zero.x = (0f - d) * Time.deltaTime;
-				flag = true;
+				offset.x = (0f - d) * Time.deltaTime;
+				isArrowHeld = true;
 			}
 			if (Input.GetKey(KeyCode.RightArrow))
 			{
-				zero.x = d * Time.deltaTime;
-				flag = true;
+				offset.x = d * Time.deltaTime;
+				isArrowHeld = true;
 			}
-			if (flag)
+			if (isArrowHeld)
 			{
 				int count = selector.SelectedList.Count;
 				for (int i = 0; i < count; i++)
@@ -360,7 +360,7 @@ namespace QuameLor
 					{
 						continue;
 					}
-					Vector3 position = baseObject.transform.position + zero;
+					Vector3 position = baseObject.transform.position + offset;
 					baseObject.transform.position = position;
 				}
 				if ((bool)DeployManager.Instance && DeployManager.Instance.IsDeploying)
@@ -445,30 +445,30 @@ namespace QuameLor
 		/// </summary>
 		private BaseObject GetAvailableBaseObj(Transform trans)
 		{
-			Transform transform = trans;
-			bool flag = false;
-			while (transform != null)
+			Transform node = trans;
+			bool found = false;
+			while (node != null)
 			{
-				if (transform.CompareTag("Placement") || transform.CompareTag("PlacementGroup") || transform.CompareTag("Facade") || transform.CompareTag("DoorOrWindow"))
+				if (node.CompareTag("Placement") || node.CompareTag("PlacementGroup") || node.CompareTag("Facade") || node.CompareTag("DoorOrWindow"))
 				{
-					if (!transform.parent.CompareTag("Untagged"))
+					if (!node.parent.CompareTag("Untagged"))
 					{
-						transform = transform.parent;
+						node = node.parent;
 						continue;
 					}
 				}
-				if (selector.IsCandidate(transform))
+				if (selector.IsCandidate(node))
 				{
-					flag = true;
+					found = true;
 					break;
 				}
-				transform = transform.parent;
+				node = node.parent;
 			}
-			if (!flag)
+			if (!found)
 			{
 				return null;
 			}
-			BaseObject component = transform.GetComponent<BaseObject>();
+			BaseObject component = node.GetComponent<BaseObject>();
 			if ((bool)component && !component.PickEnabled)
 			{
 				return null;
