@@ -520,12 +520,12 @@ namespace TorveLin
 		}
 
 		/// <summary>
-		/// With flag true this copies start corners 0 and 1; with false it copies end corners 2 and
+		/// With fromStart true this copies start corners 0 and 1; with false it copies end corners 2 and
 		/// 3. Both are re-expressed relative to the piece's Position.
 		/// </summary>
-		void SetCornerVertices (Core_StraightManualWall wall, bool flag)
+		void SetCornerVertices (Core_StraightManualWall wall, bool fromStart)
         {
-			if (flag) {
+			if (fromStart) {
 				wall.CornersVertices [0] = this.CornersVertices [0] + this.Position - wall.Position;
 				wall.CornersVertices [1] = this.CornersVertices [1] + this.Position - wall.Position;
             } else {

@@ -87,14 +87,14 @@ namespace TorveLin
 
             Vector3 dir = GetDirection();
             float remainLength = Length;
-            // Example: Length 2.5 and mPrefabLen 1 give num 2.5, num2 2 and num3 3, so three
-            // pieces are placed and the last one covers 0.5.
-            float num = remainLength / mPrefabLen;
-            int num2 = (int) (num);
-            int num3 = Mathf.CeilToInt(num);
-            PrefabNum = num3;
-            float num4 = num3 * mPrefabLen;
-            Vector3 endPosOfPrefabWall = StartCorner.Position + dir * num4;
+            // Example: Length 2.5 and mPrefabLen 1 give exactPieces 2.5, wholePieces 2 and pieceCount
+            // 3, so three pieces are placed and the last one covers 0.5.
+            float exactPieces = remainLength / mPrefabLen;
+            int wholePieces = (int) (exactPieces);
+            int pieceCount = Mathf.CeilToInt(exactPieces);
+            PrefabNum = pieceCount;
+            float coveredLength = pieceCount * mPrefabLen;
+            Vector3 endPosOfPrefabWall = StartCorner.Position + dir * coveredLength;
             // Horizontal normal of the wall. It is zero when dir is vertical or zero, and then the
             // rotation stays identity.
             Vector3 wallScale = Vector3.Cross(dir, Vector3.up);
@@ -110,8 +110,8 @@ namespace TorveLin
             float heightRatio = HeightRatio;
             // Vertical scale that lets the body and the scaled frame fill Height together.
             // Example: Height 2.4, frame 0.2, ratio 1 and body 1 give 2.2.
-            float num5 = (Height - frameSize.y * heightRatio) / bodySize.y;
-            float num6 = frameSize.y * heightRatio;
+            float bodyScaleY = (Height - frameSize.y * heightRatio) / bodySize.y;
+            float frameHeight = frameSize.y * heightRatio;
             Vector3 wallPosition = Position;
             for (int i = 0; i < PrefabNum; i++)
             {
@@ -125,28 +125,28 @@ namespace TorveLin
                 SplitBodyObjPosList.Add(wallNewInitProportPos);
                 SplitBodyObjLocalPosList.Add(wallNewInitProportPos - wallPosition);
                 FrameObjScaleList.Add(new Vector3(1, heightRatio, 1));
-                SplitBodyObjScaleList.Add(new Vector3(1, num5, 1));
+                SplitBodyObjScaleList.Add(new Vector3(1, bodyScaleY, 1));
                 // On every piece but a shortened last one, a raised wall puts the frame on top of
                 // the body; otherwise the body is lifted above the frame.
-                if (i != PrefabNum - 1 || num2 == num3)
+                if (i != PrefabNum - 1 || wholePieces == pieceCount)
                 {
                     if (Suspend > 0f)
                     {
-                        FrameObjPosList[i] += new Vector3(0, bodySize.y * num5, 0);
+                        FrameObjPosList[i] += new Vector3(0, bodySize.y * bodyScaleY, 0);
                         FrameObjLocalPosList[i] = FrameObjPosList[i] - wallPosition;
                     }
                     else
                     {
-                        SplitBodyObjPosList[i] += new Vector3(0, num6, 0);
+                        SplitBodyObjPosList[i] += new Vector3(0, frameHeight, 0);
                         SplitBodyObjLocalPosList[i] = SplitBodyObjPosList[i] - wallPosition;
                     }
                 }
             }
 
-            // Leftover length of the last piece. Example: num 2.5 and mPrefabLen 1 give 0.5.
-            float remainSize = (num - num2) * mPrefabLen;
+            // Leftover length of the last piece. Example: exactPieces 2.5 and mPrefabLen 1 give 0.5.
+            float remainSize = (exactPieces - wholePieces) * mPrefabLen;
             float lastWallUvPercent = remainSize / mPrefabLen;
-            if (num3 > 0 && remainSize > 0)
+            if (pieceCount > 0 && remainSize > 0)
             {
                 var remainHalfLen = mPrefabLen * 0.5f;
                 // Moves the last piece back toward the start by half its missing length and
@@ -154,23 +154,23 @@ namespace TorveLin
                 // of 0.5.
                 Vector3 lastOffset = new Vector3(-remainHalfLen * (1 - lastWallUvPercent), 0f,
                     0f);
-                FrameObjPosList[num3 - 1] += rotation * lastOffset;
-                FrameObjLocalPosList[num3 - 1] = FrameObjPosList[num3 - 1] - wallPosition;
-                SplitBodyObjPosList[num3 - 1] += rotation * lastOffset;
-                SplitBodyObjLocalPosList[num3 - 1] = SplitBodyObjPosList[num3 - 1] - wallPosition;
+                FrameObjPosList[pieceCount - 1] += rotation * lastOffset;
+                FrameObjLocalPosList[pieceCount - 1] = FrameObjPosList[pieceCount - 1] - wallPosition;
+                SplitBodyObjPosList[pieceCount - 1] += rotation * lastOffset;
+                SplitBodyObjLocalPosList[pieceCount - 1] = SplitBodyObjPosList[pieceCount - 1] - wallPosition;
 
-                SplitBodyObjScaleList[num3 - 1] = new Vector3(lastWallUvPercent, num5, 1);
+                SplitBodyObjScaleList[pieceCount - 1] = new Vector3(lastWallUvPercent, bodyScaleY, 1);
                 if (Suspend > 0f)
                 {
-                    FrameObjPosList[num3 - 1] += new Vector3(0, bodySize.y * num5, 0);
-                    FrameObjLocalPosList[num3 - 1] = FrameObjPosList[num3 - 1] - wallPosition;
+                    FrameObjPosList[pieceCount - 1] += new Vector3(0, bodySize.y * bodyScaleY, 0);
+                    FrameObjLocalPosList[pieceCount - 1] = FrameObjPosList[pieceCount - 1] - wallPosition;
                 }
                 else
                 {
-                    SplitBodyObjPosList[num3 - 1] += new Vector3(0, num6, 0);
-                    SplitBodyObjLocalPosList[num3 - 1] = SplitBodyObjPosList[num3 - 1] - wallPosition;
+                    SplitBodyObjPosList[pieceCount - 1] += new Vector3(0, frameHeight, 0);
+                    SplitBodyObjLocalPosList[pieceCount - 1] = SplitBodyObjPosList[pieceCount - 1] - wallPosition;
                 }
-                FrameObjScaleList[num3 - 1] = new Vector3(lastWallUvPercent, heightRatio, 1);
+                FrameObjScaleList[pieceCount - 1] = new Vector3(lastWallUvPercent, heightRatio, 1);
             }
         }
         #endregion

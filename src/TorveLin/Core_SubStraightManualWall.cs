@@ -98,8 +98,8 @@ namespace TorveLin
             // is used, so the direction of the offset is lost.
             float proportionX = Vector3.Project(StartTopOffSet, GetDirection()).magnitude / FloorPlanHeight;
             float proportionY = Vector3.Project(EndTopOffSet, GetDirection()).magnitude / FloorPlanHeight;
-            int num = 0;
-            UnityEngine.Vector2[] array = mMeshUV;
+            int uvIndex = 0;
+            UnityEngine.Vector2[] uvs = mMeshUV;
             float u;
             float v2;
             float u2;
@@ -128,43 +128,43 @@ namespace TorveLin
             {
                 if (StartTopOffSet != Vector3.zero)
                 {
-                    SetVector2Value(u + proportionX, v, ref array[num++]);
+                    SetVector2Value(u + proportionX, v, ref uvs[uvIndex++]);
                 }
                 else
                 {
-                    SetVector2Value(u, v, ref array[num++]);
+                    SetVector2Value(u, v, ref uvs[uvIndex++]);
                 }
 
                 if (EndTopOffSet != Vector3.zero)
                 {
-                    SetVector2Value(u2 + proportionY, v, ref array[num++]);
+                    SetVector2Value(u2 + proportionY, v, ref uvs[uvIndex++]);
                 }
                 else
                 {
-                    SetVector2Value(u2, v, ref array[num++]);
+                    SetVector2Value(u2, v, ref uvs[uvIndex++]);
                 }
-                SetVector2Value(u2, v2, ref array[num++]);
+                SetVector2Value(u2, v2, ref uvs[uvIndex++]);
 
                 if (StartTopOffSet != Vector3.zero)
                 {
-                    SetVector2Value(u + proportionX, v, ref array[num++]);
+                    SetVector2Value(u + proportionX, v, ref uvs[uvIndex++]);
                 }
                 else
                 {
-                    SetVector2Value(u, v, ref array[num++]);
+                    SetVector2Value(u, v, ref uvs[uvIndex++]);
                 }
-                SetVector2Value(u2, v2, ref array[num++]);
+                SetVector2Value(u2, v2, ref uvs[uvIndex++]);
 
-                SetVector2Value(u, v2, ref array[num++]);
+                SetVector2Value(u, v2, ref uvs[uvIndex++]);
             }
             else
             {
-                SetVector2Value(u, v, ref array[num++]);
-                SetVector2Value(u2, v, ref array[num++]);
-                SetVector2Value(u2, v2, ref array[num++]);
-                SetVector2Value(u, v, ref array[num++]);
-                SetVector2Value(u2, v2, ref array[num++]);
-                SetVector2Value(u, v2, ref array[num++]);
+                SetVector2Value(u, v, ref uvs[uvIndex++]);
+                SetVector2Value(u2, v, ref uvs[uvIndex++]);
+                SetVector2Value(u2, v2, ref uvs[uvIndex++]);
+                SetVector2Value(u, v, ref uvs[uvIndex++]);
+                SetVector2Value(u2, v2, ref uvs[uvIndex++]);
+                SetVector2Value(u, v2, ref uvs[uvIndex++]);
             }
 
             if (DefaultWallBundleID.Equals(mLeftTextureBundleID))
@@ -187,80 +187,80 @@ namespace TorveLin
             {
                 if (EndTopOffSet != Vector3.zero)
                 {
-                    SetVector2Value(u2 + proportionY, v, ref array[num++]);
+                    SetVector2Value(u2 + proportionY, v, ref uvs[uvIndex++]);
                 }
                 else
                 {
-                    SetVector2Value(u2, v, ref array[num++]);
+                    SetVector2Value(u2, v, ref uvs[uvIndex++]);
                 }
 
                 if (StartTopOffSet != Vector3.zero)
                 {
-                    SetVector2Value(u + proportionX, v, ref array[num++]);
+                    SetVector2Value(u + proportionX, v, ref uvs[uvIndex++]);
                 }
                 else
                 {
-                    SetVector2Value(u, v, ref array[num++]);
+                    SetVector2Value(u, v, ref uvs[uvIndex++]);
                 }
-                SetVector2Value(u, v2, ref array[num++]);
+                SetVector2Value(u, v2, ref uvs[uvIndex++]);
 
                 if (EndTopOffSet != Vector3.zero)
                 {
-                    SetVector2Value(u2 + proportionY, v, ref array[num++]);
+                    SetVector2Value(u2 + proportionY, v, ref uvs[uvIndex++]);
                 }
                 else
                 {
-                    SetVector2Value(u2, v, ref array[num++]);
+                    SetVector2Value(u2, v, ref uvs[uvIndex++]);
                 }
 
-                SetVector2Value(u, v2, ref array[num++]);
-                SetVector2Value(u2, v2, ref array[num++]);
+                SetVector2Value(u, v2, ref uvs[uvIndex++]);
+                SetVector2Value(u2, v2, ref uvs[uvIndex++]);
             }
             else
             {
-                SetVector2Value(u2, v, ref array[num++]);
-                SetVector2Value(u, v, ref array[num++]);
-                SetVector2Value(u, v2, ref array[num++]);
-                SetVector2Value(u2, v, ref array[num++]);
-                SetVector2Value(u, v2, ref array[num++]);
-                SetVector2Value(u2, v2, ref array[num++]);
+                SetVector2Value(u2, v, ref uvs[uvIndex++]);
+                SetVector2Value(u, v, ref uvs[uvIndex++]);
+                SetVector2Value(u, v2, ref uvs[uvIndex++]);
+                SetVector2Value(u2, v, ref uvs[uvIndex++]);
+                SetVector2Value(u, v2, ref uvs[uvIndex++]);
+                SetVector2Value(u2, v2, ref uvs[uvIndex++]);
             }
             // The remaining faces use fixed unit UVs. The six extra entries are written only when
             // Suspend is non-zero, so mMeshUV needs room for them.
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(1f, 1f, ref array[num++]);
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(1f, 1f, ref array[num++]);
-            SetVector2Value(1f, 0f, ref array[num++]);
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 0f, ref uvs[uvIndex++]);
             if (!Suspend.Equals(0f))
             {
-                SetVector2Value(0f, 1f, ref array[num++]);
-                SetVector2Value(1f, 1f, ref array[num++]);
-                SetVector2Value(0f, 1f, ref array[num++]);
-                SetVector2Value(0f, 1f, ref array[num++]);
-                SetVector2Value(1f, 0f, ref array[num++]);
-                SetVector2Value(1f, 1f, ref array[num++]);
+                SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+                SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+                SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+                SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+                SetVector2Value(1f, 0f, ref uvs[uvIndex++]);
+                SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
             }
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(1f, 1f, ref array[num++]);
-            SetVector2Value(1f, 0f, ref array[num++]);
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(1f, 0f, ref array[num++]);
-            SetVector2Value(0f, 0f, ref array[num++]);
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(1f, 1f, ref array[num++]);
-            SetVector2Value(0f, 0f, ref array[num++]);
-            SetVector2Value(1f, 1f, ref array[num++]);
-            SetVector2Value(1f, 0f, ref array[num++]);
-            SetVector2Value(0f, 0f, ref array[num++]);
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(1f, 1f, ref array[num++]);
-            SetVector2Value(0f, 0f, ref array[num++]);
-            SetVector2Value(0f, 1f, ref array[num++]);
-            SetVector2Value(1f, 1f, ref array[num++]);
-            SetVector2Value(0f, 0f, ref array[num++]);
-            num = 0;
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 0f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 0f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 0f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 0f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 0f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 0f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 0f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(1f, 1f, ref uvs[uvIndex++]);
+            SetVector2Value(0f, 0f, ref uvs[uvIndex++]);
+            uvIndex = 0;
             
             float x, y, x2, y2;
             // Without mLightUV, the light map falls back to the right-face percentages.
@@ -291,18 +291,18 @@ namespace TorveLin
             }
             
             // Top vertices use the start or end shift, and bottom vertices use SuspendUMoveOffSet.
-            SetVector2Value(x - TopLightUVStartMoveOffSet, y2, ref mMeshLightUV[num++]);
-            SetVector2Value(x2 - TopLightUVEndMoveOffSet, y2, ref mMeshLightUV[num++]);
-            SetVector2Value(x2 - suspendMovePosX, y, ref mMeshLightUV[num++]);
-            SetVector2Value(x - TopLightUVStartMoveOffSet, y2, ref mMeshLightUV[num++]);
-            SetVector2Value(x2 - suspendMovePosX, y, ref mMeshLightUV[num++]);
-            SetVector2Value(x - suspendMovePosX, y, ref mMeshLightUV[num++]);
-            SetVector2Value(x2 - TopLightUVEndMoveOffSet, y2, ref mMeshLightUV[num++]);
-            SetVector2Value(x - TopLightUVStartMoveOffSet, y2, ref mMeshLightUV[num++]);
-            SetVector2Value(x - suspendMovePosX, y, ref mMeshLightUV[num++]);
-            SetVector2Value(x2 - TopLightUVEndMoveOffSet, y2, ref mMeshLightUV[num++]);
-            SetVector2Value(x - suspendMovePosX, y, ref mMeshLightUV[num++]);
-            SetVector2Value(x2 - suspendMovePosX, y, ref mMeshLightUV[num++]);
+            SetVector2Value(x - TopLightUVStartMoveOffSet, y2, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x2 - TopLightUVEndMoveOffSet, y2, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x2 - suspendMovePosX, y, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x - TopLightUVStartMoveOffSet, y2, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x2 - suspendMovePosX, y, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x - suspendMovePosX, y, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x2 - TopLightUVEndMoveOffSet, y2, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x - TopLightUVStartMoveOffSet, y2, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x - suspendMovePosX, y, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x2 - TopLightUVEndMoveOffSet, y2, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x - suspendMovePosX, y, ref mMeshLightUV[uvIndex++]);
+            SetVector2Value(x2 - suspendMovePosX, y, ref mMeshLightUV[uvIndex++]);
         }
         #endregion
     }

@@ -124,8 +124,7 @@ namespace TorveLin
             // only on the walls' directions out of this corner.
             Vector3 v_1 = GetWallOtherCalPoint(wall_1) - Position;
             Vector3 v_2 = GetWallOtherCalPoint(wall_2) - Position;
-            float val = Dranonor.GraphicAlgorithm.CalAngle(v_1, v_2);
-            return val;
+            return Dranonor.GraphicAlgorithm.CalAngle(v_1, v_2);
         }
         /// <summary>
         /// 顺时针排序
@@ -203,7 +202,7 @@ namespace TorveLin
         /// <summary>
         /// 墙面角顶点默认计算(单墙或边界墙)
         /// </summary>
-        protected void SetDefaultCornerVertices(Core_Wall wall, bool flag)
+        protected void SetDefaultCornerVertices(Core_Wall wall, bool firstSlot)
         {
             // Square end. The corner is offset half the thickness to each side of the wall, across
             // it in the XZ plane. For a wall toward +X with Thick 0.2, Cross(up, dir) is (0,0,-1),
@@ -219,8 +218,8 @@ namespace TorveLin
             
             // SetCornersVertices dereferences the wall, so callers must pass only straight walls.
             Core_StraightManualWall CWall = wall as Core_StraightManualWall;
-            // Writes only one side: dis to the flag-true slot, or dis1 to the flag-false slot.
-            if (flag)
+            // Writes only one side: dis to the first slot, or dis1 to the second slot.
+            if (firstSlot)
             {
                 SetCornersVertices(ref CWall, ref dis, true);
             }
@@ -456,17 +455,17 @@ namespace TorveLin
         /// </summary>
         /// <param name="wall"></param>
         /// <param name="pos"></param>
-        /// <param name="flag"></param>
-        protected void SetCornersVertices(ref Core_StraightManualWall wall, ref Vector3 pos, bool flag)
+        /// <param name="firstSlot"></param>
+        protected void SetCornersVertices(ref Core_StraightManualWall wall, ref Vector3 pos, bool firstSlot)
         {
             // Vertices are stored relative to wall.Position. For pos (2,0,1) and wall at (1,0,1),
             // the stored value is (1,0,0). Slots 0/1 belong to the start corner and 2/3 to the end
-            // corner, with flag choosing the first slot of each pair.
+            // corner, with firstSlot choosing the first slot of each pair.
             var temp = pos - wall.Position;
             // Any corner that is not the start corner is treated as the end corner.
             if (wall.StartCorner.Equals(this))
             {
-                if (flag)
+                if (firstSlot)
                 {
                     Dranonor.Util.SetVector3Value(ref temp, ref wall.CornersVertices[0]);
                 }
@@ -477,7 +476,7 @@ namespace TorveLin
             }
             else
             {
-                if (flag)
+                if (firstSlot)
                 {
                     Dranonor.Util.SetVector3Value(ref temp, ref wall.CornersVertices[2]);
                 }
@@ -491,11 +490,11 @@ namespace TorveLin
         /// Same slot layout, but x, y and z are written as given, not made relative to
         /// wall.Position.
         /// </summary>
-        private void SetCornersVertices(ref Core_StraightManualWall wall, float x, float y, float z, bool flag)
+        private void SetCornersVertices(ref Core_StraightManualWall wall, float x, float y, float z, bool firstSlot)
         {
             if (wall.StartCorner.Equals(this))
             {
-                if (flag)
+                if (firstSlot)
                 {
                     wall.CornersVertices[0].x = x;
                     wall.CornersVertices[0].y = y;
@@ -510,7 +509,7 @@ namespace TorveLin
             }
             else
             {
-                if (flag)
+                if (firstSlot)
                 {
                     wall.CornersVertices[2].x = x;
                     wall.CornersVertices[2].y = y;
