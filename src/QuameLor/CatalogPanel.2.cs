@@ -244,15 +244,15 @@ namespace QuameLor
         void SetIconSize()
         {
             // Passes false at the minimum size, i.e. list mode.
-            bool flag = true;
+            bool grid = true;
             if (iconSize <= MIN_ICONSIZE)
             {
-                flag = false;
+                grid = false;
             }
 
             for (int i = 0; i < familyList.Count; i++)
             {
-                familyList[i].SetIconSize(iconSize, flag);
+                familyList[i].SetIconSize(iconSize, grid);
             }
         }
 

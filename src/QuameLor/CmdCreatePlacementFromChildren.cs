@@ -21,17 +21,17 @@ namespace QuameLor
 
 		public override void Execute()
 		{
-			List<BaseObject> list = FindObjects();
-			List<BaseObject> list2 = new List<BaseObject>();
+			List<BaseObject> sources = FindObjects();
+			List<BaseObject> createdList = new List<BaseObject>();
 			ObjectManager instance = ObjectManager.Instance;
 			int i = 0;
-			for (int count = list.Count; i < count; i++)
+			for (int count = sources.Count; i < count; i++)
 			{
 				int j = 0;
 				for (int count2 = childNameList.Count; j < count2; j++)
 				{
 					string childName = childNameList[j];
-					BaseObject baseObject = list[i];
+					BaseObject baseObject = sources[i];
 					Placement placement = baseObject as Placement;
 					// Objects that are not Placements are skipped.
 					if (placement == null)
@@ -56,7 +56,7 @@ namespace QuameLor
 						Placement placement2 = instance.CreateObjectFrom<Placement>(iD, baseObject.ParentObject, gameObject);
 						// Example: source UserID "Pump1" and child "Motor" give "Pump1_Motor",
 						// used as both the object name and the UserID.
-						string text = (placement2.name = baseObject.UserID + "_" + childName);
+						string userID = (placement2.name = baseObject.UserID + "_" + childName);
 						// Passing true also caches inactive renderers.
 						Renderer[] componentsInChildren2 = placement2.GetComponentsInChildren<Renderer>(true);
 						placement2.cachedRenderers = new RendererWrapper[componentsInChildren2.Length];
@@ -67,9 +67,9 @@ namespace QuameLor
 						}
 						placement2.BundleObj = placement.BundleObj;
 						placement2.BundleId = placement.BundleId;
-						placement2.UserID = text;
+						placement2.UserID = userID;
 						placement2.ReceiveDataEnabled = receiveData;
-						list2.Add(placement2);
+						createdList.Add(placement2);
 					}
 					// Rebuilt after moving children out, so the source's cache drops their
 					// renderers. This runs once per child name, even when nothing matched.
@@ -83,9 +83,9 @@ namespace QuameLor
 				}
 			}
 			// The buffer is written only when at least one placement was created.
-			if (list2.Count > 0)
+			if (createdList.Count > 0)
 			{
-				SaveToBuffer(base.toBuffer, list2);
+				SaveToBuffer(base.toBuffer, createdList);
 			}
 		}
 

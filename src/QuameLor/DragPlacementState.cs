@@ -182,7 +182,7 @@ namespace QuameLor
 
 		private void Update()
 		{
-			bool flag = GUIManager.Instance.IsMouseOverAny();
+			bool overUI = GUIManager.Instance.IsMouseOverAny();
 			// Right-click cancels only when released within 100 pixels of the press, so
 			// right-drags do not cancel.
 			if (Input.GetMouseButtonDown(1))
@@ -190,7 +190,7 @@ namespace QuameLor
 				this.mouseDownPos = Input.mousePosition;
 			}
 			// Over GUI the preview is hidden and a left release places nothing.
-			if (flag)
+			if (overUI)
 			{
 				if (this.puttingObject && this.puttingObject.activeSelf)
 				{
@@ -244,7 +244,7 @@ namespace QuameLor
 			Vector3 mousePosition = Input.mousePosition;
 			mousePosition.z = 0f;
 			Ray ray = Camera.main.ScreenPointToRay(mousePosition);
-			bool flag = true;
+			bool useFallbackPlane = true;
 			this.pickedObj = null;
 			// In absorb modes, a hit counts only if it or an ancestor is tagged Placement or Wall.
 			if (this.absorbPlacement || this.absorbNormal || this.absorbPivot)
@@ -252,17 +252,17 @@ namespace QuameLor
 				RaycastHit raycastHit;
 				if (Physics.Raycast(ray, out raycastHit))
 				{
-					Transform transform = raycastHit.transform;
-					while (transform != null)
+					Transform node = raycastHit.transform;
+					while (node != null)
 					{
-						if (transform.CompareTag("Placement") || transform.CompareTag("Wall"))
+						if (node.CompareTag("Placement") || node.CompareTag("Wall"))
 						{
-							flag = false;
+							useFallbackPlane = false;
 							break;
 						}
-						transform = transform.parent;
+						node = node.parent;
 					}
-					if (!flag)
+					if (!useFallbackPlane)
 					{
 						this.pickedObj = raycastHit.transform.gameObject;
 						this.pickNormal = raycastHit.normal;
@@ -271,7 +271,7 @@ namespace QuameLor
 					}
 				}
 			}
-			if (flag)
+			if (useFallbackPlane)
 			{
 				// The fallback plane sits at floor plan y plus Floor.DefaultHeight, or at y = 0
 				// without one. E.g. a floor plan at y 2 and a height of 0.1 give y 2.1, then

@@ -55,8 +55,8 @@ namespace QuameLor
 			this.mPickedOrgPos = this.mPickedInfo.PickedOrgPos;
 			this.mPickedObj = this.mPickedInfo.PickedObj;
 			this.mHitNormal = this.mPickedInfo.PickedNormal;
-			bool flag = GUIManager.Instance.IsMouseOverAny();
-			if (!flag)
+			bool overUI = GUIManager.Instance.IsMouseOverAny();
+			if (!overUI)
 			{
 				this._Update();
 			}

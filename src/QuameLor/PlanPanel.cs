@@ -138,13 +138,13 @@ namespace QuameLor
 
         public override void OnDraw()
         {
-            int num = 0;
+            int rowCount = 0;
             int hideCount = 0;
             List<Dranonor.Building> bldList = null;
 
             if (planType == "building")
             {
-                num = World.current.buildingList.Count;
+                rowCount = World.current.buildingList.Count;
                 // bldList is the same list object as World.current.buildingList, so this sort
                 // reorders the world's own list, and index i below picks the same building in both
                 // the label and the click handler.
@@ -153,32 +153,32 @@ namespace QuameLor
             }
             else if (planType == "floor" && Building.current)
             {
-                // num stays 0 when the current building or floor is missing, so the loop bodies
+                // rowCount stays 0 when the current building or floor is missing, so the loop bodies
                 // that read Building.current or FloorPlan.current do not run. The panel is then 10
                 // pixels high.
-                num = Building.current.planList.Count;
+                rowCount = Building.current.planList.Count;
             }
             else if (planType == "room" && FloorPlan.current)
             {
                 // The room list is rebuilt on every draw, so changes to the floor's rooms show up
                 // at once.
                 curRoomList = GetRoomList();
-                num = curRoomList.Count;
+                rowCount = curRoomList.Count;
             }
             else if (planType == "tools")
             {
-                num = ShowHideTools.Length;
+                rowCount = ShowHideTools.Length;
                 
-                // hideCount starts at the full count and drops for each shown entry, so num -
+                // hideCount starts at the full count and drops for each shown entry, so rowCount -
                 // hideCount is the number of visible rows across built-in and added tools.
-                hideCount = num;
-                for (int i = 0; i < num; i++)
+                hideCount = rowCount;
+                for (int i = 0; i < rowCount; i++)
                 {
                     if (ShowHideTools[i])
                         hideCount--;
                 }
 
-                num += toolItemList.Count;
+                rowCount += toolItemList.Count;
                 hideCount += toolItemList.Count;
                 for (int k = 0; k < toolItemList.Count; k++)
                 {
@@ -189,7 +189,7 @@ namespace QuameLor
 
             // Visible rows times 26 plus 10, e.g. 5 rows give 140. Twelve rows would give 322,
             // which the cap below cuts to 312, and the scroll view then scrolls.
-            panelHeight = (num - hideCount) * textHeight + 10;
+            panelHeight = (rowCount - hideCount) * textHeight + 10;
 
             //panelHeight太高会被遮住模式按钮，所以定最高高度
             if (panelHeight > 312)
@@ -218,12 +218,12 @@ namespace QuameLor
             GUI.skin = guiSkin;
             // Content height is rows * 26 - 2, e.g. 15 rows give 388 against a 300 viewport (312 -
             // 12). Inside the loop this field is reused as the row height.
-            practicalPanelHeight = (num - hideCount) * textHeight - 2;//实际的panel高
+            practicalPanelHeight = (rowCount - hideCount) * textHeight - 2;//实际的panel高
             float padding = 5.2f;
             scrollViewVector = GUI.BeginScrollView(new Rect(padding, 0, panelWidth - 9f, panelHeight - 12f), scrollViewVector, new Rect(0, 0, practicalPanelWidth, practicalPanelHeight), false, false);
 
             int j = 0;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < rowCount; i++)
             {
                 string hintTxt = null;
                 string txt = null;

@@ -80,13 +80,13 @@ namespace QuameLor
         void GetTargetProperty()
         {
             // With two or more objects selected, the previous target stays displayed.
-            int num = Selector.Instance.SelectedList.Count;
+            int count = Selector.Instance.SelectedList.Count;
 
-            if (num == 0)
+            if (count == 0)
             {
                 target = null;
             }
-            else if (num == 1)
+            else if (count == 1)
             {
                 target = Selector.Instance.SelectedList[0];
             }

@@ -165,17 +165,17 @@ namespace QuameLor
         private Bounds CalculateWorldBound()
         {
             Bounds bounds = new Bounds();
-            bool flag = true;
+            bool isFirst = true;
             if (Dranonor.World.current.buildingList.Count > 0)
             {
                 for (int i = 0; i < Dranonor.World.current.buildingList.Count; ++i)
                 {
                     Building building = Dranonor.World.current.buildingList[i] as Building;
                     Bounds cur_bound = building.ValidBounds;
-                    if (flag == true)
+                    if (isFirst == true)
                     {
                         bounds.center = cur_bound.center;
-                        flag = false;
+                        isFirst = false;
                     }
                     bounds.Encapsulate(building.ValidBounds);
                 }
