@@ -141,14 +141,14 @@ namespace QuameLor
                 LitJson.JsonData childJson = pair.Value;
                 // Here clsId is cast straight from JsonData, so a child's clsId must be stored as
                 // a JSON integer. LoadJson parses the string form instead.
-                if ((int)childJson["clsId"] == 3)
+                if ((int)childJson["clsId"] == ObjectFactory.CLSID_PLACEMENT)
                 {
                     if (!IsGroupPlacementShouldCombine(childID, childJson))
                     {
                         return false;
                     }
                 }
-                else if ((int)childJson["clsId"] == 4)
+                else if ((int)childJson["clsId"] == ObjectFactory.CLSID_PLACEMENTGROUP)
                 {
                     if (!IsGroupShouldCombine(childID, childJson))
                     {
@@ -542,11 +542,11 @@ namespace QuameLor
             {
                 string childID = pair.Key.ToString();
                 LitJson.JsonData childJson = pair.Value;
-                if ((int)childJson["clsId"] == 3)
+                if ((int)childJson["clsId"] == ObjectFactory.CLSID_PLACEMENT)
                 {
                     placementGroup.PlacementList.Add(LoadPlacement(childID, childJson));
                 }
-                else if ((int)childJson["clsId"] == 4)
+                else if ((int)childJson["clsId"] == ObjectFactory.CLSID_PLACEMENTGROUP)
                 {
                     placementGroup.GroupList.Add(LoadPlacementGroup(childID, childJson));
                 }
