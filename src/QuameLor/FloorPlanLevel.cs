@@ -163,7 +163,7 @@ namespace QuameLor
 
                 // Moving between floors of the same building uses a shorter flight (0.32) than
                 // arriving from elsewhere (0.5).
-                if (pre_baseobj != null && pre_baseobj.ClsID == (int)Dranonor.ObjClsID.kPlan && pre_baseobj.ParentObject.ID.Equals(plan.ParentObject.ID))
+                if (pre_baseobj != null && pre_baseobj.ClsID == Dranonor.ObjClsID.kPlan && pre_baseobj.ParentObject.ID.Equals(plan.ParentObject.ID))
                 {
                     if (plan.CamInfo != null)
                     {
@@ -256,7 +256,7 @@ namespace QuameLor
         {
             yield return new WaitForSeconds(0.5f);
             Dranonor.BaseObject obj = Dranonor.LevelManager.Instance.PreBaseObj;
-            if (obj.ClsID == (int)Dranonor.ObjClsID.kBuilding || obj.ClsID == (int)Dranonor.ObjClsID.kWorld)
+            if (obj.ClsID == Dranonor.ObjClsID.kBuilding || obj.ClsID == Dranonor.ObjClsID.kWorld)
             {
                 if (Dranonor.FloorPlan.current != null && Dranonor.FloorPlan.current.ParentObject is Building)
                 {
@@ -311,7 +311,7 @@ namespace QuameLor
         /// </summary>
         Dranonor.Room GetRoom(Dranonor.BaseObject obj)
         {
-            if (obj.ClsID == (int)Dranonor.ObjClsID.kWall || obj.ClsID == (int)Dranonor.ObjClsID.kDoor || obj.ClsID == (int)Dranonor.ObjClsID.kWindow || obj.ClsID == (int)Dranonor.ObjClsID.kPlacement)
+            if (obj.ClsID == Dranonor.ObjClsID.kWall || obj.ClsID == Dranonor.ObjClsID.kDoor || obj.ClsID == Dranonor.ObjClsID.kWindow || obj.ClsID == Dranonor.ObjClsID.kPlacement)
             {
                 return obj.ParentObject as Dranonor.Room;
             }
@@ -382,7 +382,7 @@ namespace QuameLor
                     continue;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kWall || baseObj.ClsID == (int)Dranonor.ObjClsID.kDoor || baseObj.ClsID == (int)Dranonor.ObjClsID.kWindow || baseObj.ClsID == (int)Dranonor.ObjClsID.kPlacement || baseObj.ClsID == (int)Dranonor.ObjClsID.kScreen || baseObj.ClsID == (int)Dranonor.ObjClsID.kFunctionalArea || baseObj.ClsID == (int)Dranonor.ObjClsID.kSprinkler)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kWall || baseObj.ClsID == Dranonor.ObjClsID.kDoor || baseObj.ClsID == Dranonor.ObjClsID.kWindow || baseObj.ClsID == Dranonor.ObjClsID.kPlacement || baseObj.ClsID == Dranonor.ObjClsID.kScreen || baseObj.ClsID == Dranonor.ObjClsID.kFunctionalArea || baseObj.ClsID == Dranonor.ObjClsID.kSprinkler)
                 {
                     obj = baseObj;
                     break;

@@ -192,7 +192,7 @@ namespace QuameLor
         /// </summary>
         Building GetBuildingFromPickedObj(Dranonor.BaseObject obj)
         {
-            if (obj.ClsID == (int)Dranonor.ObjClsID.kBuilding)
+            if (obj.ClsID == Dranonor.ObjClsID.kBuilding)
             {
                 return obj as Building;
             }
@@ -314,13 +314,13 @@ namespace QuameLor
                     continue;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kBuilding)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kBuilding)
                 {
                     obj = baseObj;
                     break;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kWall)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kWall)
                 {
                     obj = baseObj;
                     break;
@@ -332,7 +332,7 @@ namespace QuameLor
                     break;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kScreen || baseObj.ClsID == (int)Dranonor.ObjClsID.kFunctionalArea || baseObj.ClsID == (int)Dranonor.ObjClsID.kStretch)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kScreen || baseObj.ClsID == Dranonor.ObjClsID.kFunctionalArea || baseObj.ClsID == Dranonor.ObjClsID.kStretch)
                 {
                     obj = baseObj;
                     break;
@@ -361,13 +361,13 @@ namespace QuameLor
                     continue;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kBuilding)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kBuilding)
                 {
                     obj = baseObj;
                     break;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kWall)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kWall)
                 {
                     obj = baseObj;
                     break;
@@ -379,13 +379,13 @@ namespace QuameLor
                     break;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kSprinkler)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kSprinkler)
                 {
                     obj = baseObj;
                     break;
                 }
 
-                if (baseObj.ClsID == (int)Dranonor.ObjClsID.kScreen || baseObj.ClsID == (int)Dranonor.ObjClsID.kPipeLine || baseObj.ClsID == (int)Dranonor.ObjClsID.kFunctionalArea)
+                if (baseObj.ClsID == Dranonor.ObjClsID.kScreen || baseObj.ClsID == Dranonor.ObjClsID.kPipeLine || baseObj.ClsID == Dranonor.ObjClsID.kFunctionalArea)
                 {
                     obj = baseObj;
                     break;
