@@ -150,8 +150,7 @@ public class JSDownloader : MonoBehaviour{
 	public static JSDownloader CreateDownloaderObj( string nm )
 	{
 		GameObject obj = new GameObject( nm );
-		JSDownloader comp = obj.AddComponent<JSDownloader>();
-		return comp;
+		return obj.AddComponent<JSDownloader>();
 	}
 	
 	

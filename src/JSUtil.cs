@@ -47,14 +47,12 @@ public class JSUtil {
 
     public static Texture2D LoadResourceTexture2D(String path)
     {
-        Texture2D tex = Resources.Load(path, typeof(Texture2D)) as Texture2D;
-        return tex;
+        return Resources.Load(path, typeof(Texture2D)) as Texture2D;
     }
 
     public static GUISkin LoadResourceSkin(String path)
     {
-        GUISkin skin = Resources.Load(path, typeof(GUISkin)) as GUISkin;
-        return skin;
+        return Resources.Load(path, typeof(GUISkin)) as GUISkin;
     }
 
     /// <summary>

@@ -188,8 +188,7 @@ public class ReplaceWorldByRenderBundle : MonoBehaviour
         if(name.IndexOf("ID") != -1)
         {
             string[] infos = name.Split('_');
-            string id = infos[1];
-            return id; 
+            return infos[1];
         }
         return null;
     }

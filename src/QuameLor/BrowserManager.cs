@@ -57,8 +57,7 @@ namespace QuameLor
             }
             else
             {
-                Browser cbrowser = img.gameObject.GetComponent<Browser>();
-                return cbrowser;
+                return img.gameObject.GetComponent<Browser>();
             }
         }
 
@@ -72,8 +71,7 @@ namespace QuameLor
             RawImage img = go.GetComponent<RawImage>();
             if (img != null)
             {
-                Browser browser1 =AddBrowser(img);
-                return browser1;
+                return AddBrowser(img);
             }
             Browser browser = go.GetComponent<Browser>();
             if (null == browser)

@@ -80,8 +80,7 @@ namespace QuameLor
             {
                 if(!t.CompareTag("Untagged"))
                 {
-                    FloorPlan plan = t.gameObject.GetComponent<FloorPlan>();
-                    return plan;
+                    return t.gameObject.GetComponent<FloorPlan>();
                 }
             }
             return null;

@@ -174,13 +174,11 @@ namespace QuameLor
 		/// </summary>
 		bool NeedUpdate(PrefabWallDecorateParam w1,PrefabWallDecorateParam w2)
 		{
-			bool ret = (w1.ShowStatus!=w2.ShowStatus||w1.Height!=w2.Height||w1.Thick!=w2.Thick||w1.Type!=w2.Type||w1.PrefabBundleID != w2.PrefabBundleID);
-			return ret;
+			return (w1.ShowStatus!=w2.ShowStatus||w1.Height!=w2.Height||w1.Thick!=w2.Thick||w1.Type!=w2.Type||w1.PrefabBundleID != w2.PrefabBundleID);
 		}
 		bool NeedUpdate(StraightWallDecorateParam w1,StraightWallDecorateParam w2)
 		{
-			bool ret = (w1.ShowStatus!=w2.ShowStatus||w1.Height!=w2.Height||w1.Thick!=w2.Thick||w1.Type!=w2.Type||w1.UseShadow!=w2.UseShadow||w1.EnableLeftShadow!=w2.EnableLeftShadow||w1.EnableRightShadow!=w2.EnableRightShadow||w1.RightTexBundleID!=w2.RightTexBundleID||w1.LeftTexBundleID != w2.LeftTexBundleID ||w1.UVMultiple[0]!=w2.UVMultiple[0]||w1.UVMultiple[1]!=w2.UVMultiple[1]||w1.LocalTopOffSet.x!=w2.LocalTopOffSet.x||w1.LocalTopOffSet.z!=w2.LocalTopOffSet.z);
-			return ret;
+			return (w1.ShowStatus!=w2.ShowStatus||w1.Height!=w2.Height||w1.Thick!=w2.Thick||w1.Type!=w2.Type||w1.UseShadow!=w2.UseShadow||w1.EnableLeftShadow!=w2.EnableLeftShadow||w1.EnableRightShadow!=w2.EnableRightShadow||w1.RightTexBundleID!=w2.RightTexBundleID||w1.LeftTexBundleID != w2.LeftTexBundleID ||w1.UVMultiple[0]!=w2.UVMultiple[0]||w1.UVMultiple[1]!=w2.UVMultiple[1]||w1.LocalTopOffSet.x!=w2.LocalTopOffSet.x||w1.LocalTopOffSet.z!=w2.LocalTopOffSet.z);
 		}
 
 
