@@ -47,38 +47,38 @@ namespace QuameLor
 						{
 							continue;
 						}
-						string iD = instance.GenObjectID();
+						string newID = instance.GenObjectID();
 						GameObject gameObject = new GameObject(transform.name);
 						// The wrapper keeps the child's original name, and the child itself
 						// becomes "RealObject".
 						transform.parent = gameObject.transform;
 						transform.name = "RealObject";
-						Placement placement2 = instance.CreateObjectFrom<Placement>(iD, baseObject.ParentObject, gameObject);
+						Placement newPlacement = instance.CreateObjectFrom<Placement>(newID, baseObject.ParentObject, gameObject);
 						// Example: source UserID "Pump1" and child "Motor" give "Pump1_Motor",
 						// used as both the object name and the UserID.
-						string userID = (placement2.name = baseObject.UserID + "_" + childName);
+						string userID = (newPlacement.name = baseObject.UserID + "_" + childName);
 						// Passing true also caches inactive renderers.
-						Renderer[] componentsInChildren2 = placement2.GetComponentsInChildren<Renderer>(true);
-						placement2.cachedRenderers = new RendererWrapper[componentsInChildren2.Length];
-						for (int k = 0; k < placement2.cachedRenderers.Length; k++)
+						Renderer[] newRenderers = newPlacement.GetComponentsInChildren<Renderer>(true);
+						newPlacement.cachedRenderers = new RendererWrapper[newRenderers.Length];
+						for (int k = 0; k < newPlacement.cachedRenderers.Length; k++)
 						{
-							placement2.cachedRenderers[k] = new RendererWrapper();
-							placement2.cachedRenderers[k].Init(componentsInChildren2[k]);
+							newPlacement.cachedRenderers[k] = new RendererWrapper();
+							newPlacement.cachedRenderers[k].Init(newRenderers[k]);
 						}
-						placement2.BundleObj = placement.BundleObj;
-						placement2.BundleId = placement.BundleId;
-						placement2.UserID = userID;
-						placement2.ReceiveDataEnabled = receiveData;
-						createdList.Add(placement2);
+						newPlacement.BundleObj = placement.BundleObj;
+						newPlacement.BundleId = placement.BundleId;
+						newPlacement.UserID = userID;
+						newPlacement.ReceiveDataEnabled = receiveData;
+						createdList.Add(newPlacement);
 					}
 					// Rebuilt after moving children out, so the source's cache drops their
 					// renderers. This runs once per child name, even when nothing matched.
-					Renderer[] componentsInChildren3 = placement.GetComponentsInChildren<Renderer>(true);
-					placement.cachedRenderers = new RendererWrapper[componentsInChildren3.Length];
+					Renderer[] remainingRenderers = placement.GetComponentsInChildren<Renderer>(true);
+					placement.cachedRenderers = new RendererWrapper[remainingRenderers.Length];
 					for (int l = 0; l < placement.cachedRenderers.Length; l++)
 					{
 						placement.cachedRenderers[l] = new RendererWrapper();
-						placement.cachedRenderers[l].Init(componentsInChildren3[l]);
+						placement.cachedRenderers[l].Init(remainingRenderers[l]);
 					}
 				}
 			}

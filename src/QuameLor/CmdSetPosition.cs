@@ -46,11 +46,11 @@ namespace QuameLor
 				}
 				else
 				{
-					BaseObject baseObject2 = UserObjectManager.Instance.FindObject(target);
+					BaseObject targetObject = UserObjectManager.Instance.FindObject(target);
 					// If the target is not found, the object stays where it is.
-					if (baseObject2 != null)
+					if (targetObject != null)
 					{
-						baseObject.transform.position = baseObject2.transform.position;
+						baseObject.transform.position = targetObject.transform.position;
 					}
 				}
 			}

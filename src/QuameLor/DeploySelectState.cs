@@ -529,20 +529,20 @@ namespace QuameLor
 			}
 			if (pickedObj != null)
 			{
-				BaseObject component = pickedObj.GetComponent<BaseObject>();
+				BaseObject picked = pickedObj.GetComponent<BaseObject>();
 				// For a ClsID 6 wall with a top offset or openings, a door or window attached to
 				// it anywhere in the hit list wins. This lets openings be picked through the wall.
-				if (component.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
+				if (picked.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
 				{
-					StraightManualWall straightManualWall = component as StraightManualWall;
+					StraightManualWall straightManualWall = picked as StraightManualWall;
 					if (straightManualWall.TopOffSet != Vector3.zero || straightManualWall.doorOrWinList.Count != 0)
 					{
 						for (int j = 0; j < pickedObjList.Count; j++)
 						{
-							BaseObject component2 = pickedObjList[j].GetComponent<BaseObject>();
-							if (component2 != null && component2.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
+							BaseObject hitObj = pickedObjList[j].GetComponent<BaseObject>();
+							if (hitObj != null && hitObj.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
 							{
-								DoorOrWindow doorOrWindow = component2 as DoorOrWindow;
+								DoorOrWindow doorOrWindow = hitObj as DoorOrWindow;
 								if (doorOrWindow.AttachWall.ID == straightManualWall.ID)
 								{
 									pickedObj = doorOrWindow.gameObject;
