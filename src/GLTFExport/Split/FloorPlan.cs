@@ -95,7 +95,7 @@ namespace GLTFExport.Split
                 // Class ID 3 forces a Placement, so the as cast cannot give null. These come
                 // already combined and skip the renderer and core checks applied to scene
                 // placements below.
-                Placement cPlacement = ObjectManager.Instance.CreateObject(corePlacement.ID, 3) as Placement;
+                Placement cPlacement = ObjectManager.Instance.CreateObject(corePlacement.ID, Dranonor.ObjectFactory.CLSID_PLACEMENT) as Placement;
                 cPlacement.CorePlacement = corePlacement;
                 placements.Add(cPlacement);
             }
@@ -105,7 +105,7 @@ namespace GLTFExport.Split
                 TorveLin.Core_PlacementGroup coreGroup = (floorPlan as QuameLor.FloorPlan).delegateForPreviewCombine.Core_Groups[i];
                 // Class ID 4 forces a PlacementGroup. ParseCoreGroup then builds its nested
                 // placements and groups from core data, with ParentPosition starting at zero.
-                PlacementGroup cGroup = ObjectManager.Instance.CreateObject(coreGroup.ID, 4) as PlacementGroup;
+                PlacementGroup cGroup = ObjectManager.Instance.CreateObject(coreGroup.ID, Dranonor.ObjectFactory.CLSID_PLACEMENTGROUP) as PlacementGroup;
                 cGroup.CoreGroup = coreGroup;
                 cGroup.ParseCoreGroup();
                 groups.Add(cGroup);
@@ -143,7 +143,7 @@ namespace GLTFExport.Split
             {
                 TorveLin.Core_PlacementGroup groupCore = QuameLor.CombineManager.Instance.InitCorePlacementGroup(floorPlan.groupList[i]);
                 // Created by the core ID with class 4, whatever the scene group's ClsID is.
-                PlacementGroup groupPlacement = ObjectManager.Instance.CreateObject(groupCore.ID, 4) as PlacementGroup;
+                PlacementGroup groupPlacement = ObjectManager.Instance.CreateObject(groupCore.ID, Dranonor.ObjectFactory.CLSID_PLACEMENTGROUP) as PlacementGroup;
                 groupPlacement.CoreGroup = groupCore;
                 groupPlacement.Parse(floorPlan.groupList[i]);
                 groups.Add(groupPlacement);

@@ -40,58 +40,58 @@ namespace GLTFExport.Split
 
             switch (uBaseObject.ClsID)
             {
-                case 0:
+                case ObjectFactory.CLSID_WORLD:
                     baseObject = new World();
                     break;
-                case 1:
+                case ObjectFactory.CLSID_BUILDING:
                     baseObject = new Building();
                     break;
-                case 2:
+                case ObjectFactory.CLSID_FLOORPLAN:
                     baseObject = new FloorPlan();
                     break;
-                case 3:
+                case ObjectFactory.CLSID_PLACEMENT:
                     baseObject = new Placement();
                     break;
-                case 4:
+                case ObjectFactory.CLSID_PLACEMENTGROUP:
                     baseObject = new PlacementGroup();
                     break;
-                case 14:
+                case ObjectFactory.CLSID_ROOM:
                     baseObject = new Room();
                     break;
-                case 12:
+                case ObjectFactory.CLSID_ROOF:
                     baseObject = new Roof();
                     break;
-                case 13:
+                case ObjectFactory.CLSID_CEILING:
                     baseObject = new Ceiling();
                     break;
-                case 11:
+                case ObjectFactory.CLSID_FLOOR:
                     baseObject = new Floor();
                     break;
-                case 25:
+                case ObjectFactory.CLSID_VIDEOPROBE:
                     baseObject = new VideoProbe();
                     break;
-                case 10:
+                case ObjectFactory.CLSID_DOORORWINDOW:
                     baseObject = new DoorOrWindow();
                     break;
-                case 27:
+                case ObjectFactory.CLSID_FACADE:
                     baseObject = new Facade();
                     break;
-                case 32:
+                case ObjectFactory.CLSID_ARROWDATALINE:
                     baseObject = new ArrowDataLine();
                     break;
-                case 31:
+                case ObjectFactory.CLSID_ARROWLINE:
                     baseObject = new ArrowLine();
                     break;
-                case 21:
+                case ObjectFactory.CLSID_PIPELINE:
                     baseObject = new PipeLine();
                     break;
-                case 28:
+                case ObjectFactory.CLSID_CURVELINE:
                     baseObject = new CurveLine();
                     break;
-                case 15:
+                case ObjectFactory.CLSID_ROUTE:
                     baseObject = new Route();
                     break;
-                case 24:
+                case ObjectFactory.CLSID_LEAKWATERLINE:
                     baseObject = new LeakWaterLine();
                     break;
                 default:
@@ -126,37 +126,37 @@ namespace GLTFExport.Split
 
             switch (clsID)
             {
-                case 0:
+                case ObjectFactory.CLSID_WORLD:
                     baseObject = new World();
                     break;
-                case 1:
+                case ObjectFactory.CLSID_BUILDING:
                     baseObject = new Building();
                     break;
-                case 2:
+                case ObjectFactory.CLSID_FLOORPLAN:
                     baseObject = new FloorPlan();
                     break;
-                case 3:
+                case ObjectFactory.CLSID_PLACEMENT:
                     baseObject = new Placement();
                     break;
-                case 4:
+                case ObjectFactory.CLSID_PLACEMENTGROUP:
                     baseObject = new PlacementGroup();
                     break;
-                case 14:
+                case ObjectFactory.CLSID_ROOM:
                     baseObject = new Room();
                     break;
-                case 12:
+                case ObjectFactory.CLSID_ROOF:
                     baseObject = new Roof();
                     break;
-                case 13:
+                case ObjectFactory.CLSID_CEILING:
                     baseObject = new Ceiling();
                     break;
-                case 11:
+                case ObjectFactory.CLSID_FLOOR:
                     baseObject = new Floor();
                     break;
-                case 25:
+                case ObjectFactory.CLSID_VIDEOPROBE:
                     baseObject = new VideoProbe();
                     break;
-                case 10:
+                case ObjectFactory.CLSID_DOORORWINDOW:
                     baseObject = new DoorOrWindow();
                     break;
                 default:

@@ -39,7 +39,7 @@ namespace GLTFExport.Split
 			for (int i = 0; i < CoreGroup.PlacementList.Count; i++)
 			{
                 TorveLin.Core_Placement placement = CoreGroup.PlacementList[i];
-                Placement cPlacement = ObjectManager.Instance.CreateObject(placement.ID, 3) as Placement;
+                Placement cPlacement = ObjectManager.Instance.CreateObject(placement.ID, Dranonor.ObjectFactory.CLSID_PLACEMENT) as Placement;
                 cPlacement.CorePlacement = placement;
                 cPlacement.ParentPosition = ParentPosition + CoreGroup.LocalPosition;
                 placements.Add(cPlacement);
@@ -47,7 +47,7 @@ namespace GLTFExport.Split
 			for (int i = 0; i < CoreGroup.GroupList.Count; i++)
 			{
                 TorveLin.Core_PlacementGroup group = CoreGroup.GroupList[i];
-                PlacementGroup cGroup = ObjectManager.Instance.CreateObject(group.ID, 4) as PlacementGroup;
+                PlacementGroup cGroup = ObjectManager.Instance.CreateObject(group.ID, Dranonor.ObjectFactory.CLSID_PLACEMENTGROUP) as PlacementGroup;
                 cGroup.CoreGroup = group;
                 // Set before the recursive call, which reads it.
                 cGroup.ParentPosition = ParentPosition + CoreGroup.LocalPosition;
