@@ -27,12 +27,12 @@ public class SliceData
             // Anchors come in (index, colour) pairs. Entry 30 lies halfway between blue at 20 and
             // green at 40, so it gets r 0, g 0.5, b 0.5.
             Init(
-                (int)0, Color.blue,
-                (int)20, Color.blue,
-                (int)40, Color.green,
-                (int)60, Color.yellow,
-                (int)80, Color.red,
-                (int)99, Color.white
+                0, Color.blue,
+                20, Color.blue,
+                40, Color.green,
+                60, Color.yellow,
+                80, Color.red,
+                99, Color.white
                 );
         }
 
