@@ -97,12 +97,12 @@ namespace TorveLin
             Vector3 endPosOfPrefabWall = StartCorner.Position + dir * coveredLength;
             // Horizontal normal of the wall. It is zero when dir is vertical or zero, and then the
             // rotation stays identity.
-            Vector3 wallScale = Vector3.Cross(dir, Vector3.up);
-            wallScale.Normalize();
+            Vector3 wallNormal = Vector3.Cross(dir, Vector3.up);
+            wallNormal.Normalize();
             Quaternion rotation = Quaternion.identity;
-            if (!wallScale.Equals(Vector3.zero))
+            if (!wallNormal.Equals(Vector3.zero))
             {
-                rotation = Quaternion.LookRotation(wallScale, Vector3.up);
+                rotation = Quaternion.LookRotation(wallNormal, Vector3.up);
             }
 
             float halfPrefabWallLength = mPrefabLen * 0.5f;
