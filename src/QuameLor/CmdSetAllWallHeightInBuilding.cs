@@ -80,8 +80,7 @@ namespace QuameLor
             {
                 if(!t.CompareTag("Untagged"))
                 {
-                    FloorPlan plan = t.gameObject.GetComponent<FloorPlan>();
-                    return plan;
+                    return t.gameObject.GetComponent<FloorPlan>();
                 }
             }
             return null;
@@ -170,7 +169,7 @@ namespace QuameLor
                     }
                     int clsId = int.Parse(wallData["clsId"].ToString());
                     Core_Wall wall = null;
-                    if (clsId == 6)
+                    if (clsId == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
                     {
                         wall = delegateForPreviewCombine.LoadStraightWall(wallId, wallData);
                     }

@@ -76,7 +76,7 @@ namespace QuameLor
 			{
 				return;
 			}
-			if (bo.ClsID == 1)
+			if (bo.ClsID == ObjectFactory.CLSID_BUILDING)
 			{
 				// ClsID 1 objects are not selectable while inside a building plan.
 				if (!LevelManager.Instance.InPlanOfBuilding)
@@ -84,11 +84,11 @@ namespace QuameLor
 					selector.AddCandidate(bo);
 				}
 			}
-			else if (bo.ClsID == 2)
+			else if (bo.ClsID == ObjectFactory.CLSID_FLOORPLAN)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 11 || bo.ClsID == 13 || bo.ClsID == 40 || bo.ClsID == 12)
+			else if (bo.ClsID == ObjectFactory.CLSID_FLOOR || bo.ClsID == ObjectFactory.CLSID_CEILING || bo.ClsID == ObjectFactory.CLSID_HUNGCEILING || bo.ClsID == ObjectFactory.CLSID_ROOF)
 			{
 				// These qualify only when they sit two levels below the current floor plan.
 				if (bo.ParentObject.ParentObject == FloorPlan.current)
@@ -96,23 +96,23 @@ namespace QuameLor
 					selector.AddCandidate(bo);
 				}
 			}
-			else if (bo.ClsID == 10)
+			else if (bo.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 15 || bo.ClsID == 23 || bo.ClsID == 21 || bo.ClsID == 24 || bo.ClsID == 28 || bo.ClsID == 29 || bo.ClsID == 32 || bo.ClsID == 31 || bo.ClsID == 33)
+			else if (bo.ClsID == ObjectFactory.CLSID_ROUTE || bo.ClsID == ObjectFactory.CLSID_LOFTPOINT || bo.ClsID == ObjectFactory.CLSID_PIPELINE || bo.ClsID == ObjectFactory.CLSID_LEAKWATERLINE || bo.ClsID == ObjectFactory.CLSID_CURVELINE || bo.ClsID == ObjectFactory.CLSID_CURVELINEPOINT || bo.ClsID == ObjectFactory.CLSID_ARROWDATALINE || bo.ClsID == ObjectFactory.CLSID_ARROWLINE || bo.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 17)
+			else if (bo.ClsID == ObjectFactory.CLSID_TEXT3D)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 18)
+			else if (bo.ClsID == ObjectFactory.CLSID_WAYPOINT)
 			{
 				selector.AddCandidate(bo);
 			}
-			else if (bo.ClsID == 27 || bo.ClsID == 4)
+			else if (bo.ClsID == ObjectFactory.CLSID_FACADE || bo.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP)
 			{
 				selector.AddCandidate(bo);
 			}
@@ -136,12 +136,12 @@ namespace QuameLor
 			}
 			// True while the pointer is over any GUI or measure UI. It blocks drag start and the
 			// selection command, and clears mouseDownObj.
-			bool flag = GUIManager.Instance.IsMouseOverAny();
+			bool overUI = GUIManager.Instance.IsMouseOverAny();
 			// Taken before anything below can change the selection; Delete uses this count.
 			int count = selector.SelectedList.Count;
-			if (!flag)
+			if (!overUI)
 			{
-				flag = BaseApp.Instance.OnMeasureUI();
+				overUI = BaseApp.Instance.OnMeasureUI();
 			}
 			if (showHandle)
 			{
@@ -169,10 +169,10 @@ namespace QuameLor
 				StateManager.Instance.ChangeState("MeasureState", new LineDrawParam(RuleLineType.Distance));
 			}
 			Pick();
-			float axis = Input.GetAxis("Mouse X");
-			float axis2 = Input.GetAxis("Mouse Y");
+			float mouseX = Input.GetAxis("Mouse X");
+			float mouseY = Input.GetAxis("Mouse Y");
 			// True when the mouse moved at all this frame.
-			bool flag2 = (!axis.Equals(0f) || !axis2.Equals(0f)) ? true : false;
+			bool mouseMoved = (!mouseX.Equals(0f) || !mouseY.Equals(0f)) ? true : false;
 			if (Input.GetMouseButtonDown(0))
 			{
 				mouseDownPos = Input.mousePosition;
@@ -181,15 +181,15 @@ namespace QuameLor
 			// A drag starts only with the button held and the mouse moving. The object must be the
 			// one under the cursor at press, and no rubber-band rectangle may be active. A press
 			// that began over UI cannot start one.
-			if (!flag && Input.GetMouseButton(0) && flag2 && (bool)pickedObj && pickedObj == mouseDownObj && !selector.drawRectangle)
+			if (!overUI && Input.GetMouseButton(0) && mouseMoved && (bool)pickedObj && pickedObj == mouseDownObj && !selector.drawRectangle)
 			{
-				bool flag3 = pickedObj.CompareTag("Placement") || pickedObj.CompareTag("PlacementGroup") || pickedObj.CompareTag("Facade") || pickedObj.CompareTag("Wall") || pickedObj.CompareTag("WallCorner") || pickedObj.CompareTag("Loft") || pickedObj.CompareTag("LoftPoint") || pickedObj.CompareTag("Text3D") || pickedObj.CompareTag("Building") || pickedObj.CompareTag("DoorOrWindow") || pickedObj.CompareTag("WayPoint") || pickedObj.CompareTag("CurveLine") || pickedObj.CompareTag("CurveLinePoint") || pickedObj.CompareTag("ArrowLine") || pickedObj.CompareTag("ArrowDataLine") || pickedObj.CompareTag("PosPoint");
-				if (flag3)
+				bool isDragTarget = pickedObj.CompareTag("Placement") || pickedObj.CompareTag("PlacementGroup") || pickedObj.CompareTag("Facade") || pickedObj.CompareTag("Wall") || pickedObj.CompareTag("WallCorner") || pickedObj.CompareTag("Loft") || pickedObj.CompareTag("LoftPoint") || pickedObj.CompareTag("Text3D") || pickedObj.CompareTag("Building") || pickedObj.CompareTag("DoorOrWindow") || pickedObj.CompareTag("WayPoint") || pickedObj.CompareTag("CurveLine") || pickedObj.CompareTag("CurveLinePoint") || pickedObj.CompareTag("ArrowLine") || pickedObj.CompareTag("ArrowDataLine") || pickedObj.CompareTag("PosPoint");
+				if (isDragTarget)
 				{
 					BaseObject component = pickedObj.GetComponent<BaseObject>();
 					// With no current building, a child of a ClsID 1 object drags its parent, so
 					// the parent's selection counts.
-					if (Building.current == null && component.ParentObject.ClsID == 1)
+					if (Building.current == null && component.ParentObject.ClsID == ObjectFactory.CLSID_BUILDING)
 					{
 						component = component.ParentObject;
 					}
@@ -199,13 +199,13 @@ namespace QuameLor
 					}
 				}
 			}
-			if (flag)
+			if (overUI)
 			{
 				mouseDownObj = null;
 			}
 			// When CompareSnapshot reports true, the old and new selection are pushed as one
 			// command. The snapshot is then retaken so the next change compares against this one.
-			if (Input.GetMouseButtonUp(0) && !flag && selector.CompareSnapshot())
+			if (Input.GetMouseButtonUp(0) && !overUI && selector.CompareSnapshot())
 			{
 				bool isEditing = BaseApp.Instance.IsEditing;
 				if (isEditing)
@@ -219,20 +219,20 @@ namespace QuameLor
 			// 12, 13 or 40 object.
 			if (GUIUtility.hotControl == 0 && Input.GetKeyUp(KeyCode.Delete) && count > 0)
 			{
-				bool flag4 = true;
+				bool canDelete = true;
 				if (count == 1)
 				{
 					BaseObject baseObject = selector.SelectedList[0];
-					if (baseObject.ClsID == 11 || baseObject.ClsID == 12 || baseObject.ClsID == 13 || baseObject.ClsID == 40)
+					if (baseObject.ClsID == ObjectFactory.CLSID_FLOOR || baseObject.ClsID == ObjectFactory.CLSID_ROOF || baseObject.ClsID == ObjectFactory.CLSID_CEILING || baseObject.ClsID == ObjectFactory.CLSID_HUNGCEILING)
 					{
-						flag4 = false;
+						canDelete = false;
 					}
 				}
 				if (EventSystem.current.IsPointerOverGameObject())
 				{
-					flag4 = false;
+					canDelete = false;
 				}
-				if (flag4)
+				if (canDelete)
 				{
 					BaseApp.Instance.DestroySelectionByCmd();
 				}
@@ -244,54 +244,54 @@ namespace QuameLor
 			}
 			else if (pickedObj != null && !pickedObj.CompareTag("Untagged"))
 			{
-				BaseObject component2 = pickedObj.GetComponent<BaseObject>();
+				BaseObject hovered = pickedObj.GetComponent<BaseObject>();
 				// Only unselected objects of these classes that have a UserID or Name get a
 				// tooltip. The format is Name(UserID), e.g. "Pump" and "P1" give "Pump(P1)". It
 				// falls back to the UserID alone when the name part is empty.
-				if (component2.ClsID == 3 || component2.ClsID == 11 || component2.ClsID == 4 || component2.ClsID == 27)
+				if (hovered.ClsID == ObjectFactory.CLSID_PLACEMENT || hovered.ClsID == ObjectFactory.CLSID_FLOOR || hovered.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || hovered.ClsID == ObjectFactory.CLSID_FACADE)
 				{
-					if (!component2.IsSelected && !string.IsNullOrEmpty(component2.UserID) || !component2.IsSelected && !string.IsNullOrEmpty(component2.Name))
+					if (!hovered.IsSelected && !string.IsNullOrEmpty(hovered.UserID) || !hovered.IsSelected && !string.IsNullOrEmpty(hovered.Name))
 					{
-						string text = string.Empty;
+						string tooltip = string.Empty;
 						Floor floor = null;
-						if (component2.ClsID == 11)
+						if (hovered.ClsID == ObjectFactory.CLSID_FLOOR)
 						{
 							// For ClsID 11 the room's name and UserID are used, but only when the
 							// current base object's ClsID is not 0. Otherwise the object's own
 							// UserID is shown.
-							if ((bool)LevelManager.Instance && (bool)LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID != 0)
+							if ((bool)LevelManager.Instance && (bool)LevelManager.Instance.CurBaseObj && LevelManager.Instance.CurBaseObj.ClsID != ObjectFactory.CLSID_WORLD)
 							{
-								floor = (Floor)component2;
-								text = floor.GetRoom().Name;
+								floor = (Floor)hovered;
+								tooltip = floor.GetRoom().Name;
 							}
 						}
 						else
 						{
-							text = component2.Name;
+							tooltip = hovered.Name;
 						}
-						if (text != string.Empty)
+						if (tooltip != string.Empty)
 						{
 							if (floor == null)
 							{
-								if (!string.IsNullOrEmpty(component2.UserID))
+								if (!string.IsNullOrEmpty(hovered.UserID))
 								{
-									text = text + "(" + component2.UserID + ")";
+									tooltip = tooltip + "(" + hovered.UserID + ")";
 								}
 							}
 							else if (!string.IsNullOrEmpty(floor.GetRoom().UserID))
 							{
-								text = text + "(" + floor.GetRoom().UserID + ")";
+								tooltip = tooltip + "(" + floor.GetRoom().UserID + ")";
 							}
 						}
 						else if (floor == null)
 						{
-							text = component2.UserID;
+							tooltip = hovered.UserID;
 						}
 						else
 						{
-							text = floor.GetRoom().UserID;
+							tooltip = floor.GetRoom().UserID;
 						}
-						TooltipPanel.Instance.Description = text;
+						TooltipPanel.Instance.Description = tooltip;
 					}
 					else
 					{
@@ -309,12 +309,12 @@ namespace QuameLor
 			}
 			// Hovering a wall corner switches state at once, with no click, when several objects
 			// are selected and the first is ClsID 5.
-			if (Selector.Instance.SelectedList.Count > 1 && Selector.Instance.SelectedList[0].ClsID == 5 && pickedObj != null)
+			if (Selector.Instance.SelectedList.Count > 1 && Selector.Instance.SelectedList[0].ClsID == ObjectFactory.CLSID_WALLCORNER && pickedObj != null)
 			{
-				WallCorner component3 = pickedObj.GetComponent<WallCorner>();
-				if (component3 != null)
+				WallCorner corner = pickedObj.GetComponent<WallCorner>();
+				if (corner != null)
 				{
-					StateManager.Instance.ChangeState("SelectMoveMultiCornerIconState", component3);
+					StateManager.Instance.ChangeState("SelectMoveMultiCornerIconState", corner);
 				}
 			}
 		}
@@ -325,30 +325,30 @@ namespace QuameLor
 		/// </summary>
 		private void UpdateArrowKey()
 		{
-			bool flag = false;
-			Vector3 zero = Vector3.zero;
+			bool isArrowHeld = false;
+			Vector3 offset = Vector3.zero;
 			float d = 0.1f;
 			if (Input.GetKey(KeyCode.UpArrow))
 			{
-				zero.z = d * Time.deltaTime;
-				flag = true;
+				offset.z = d * Time.deltaTime;
+				isArrowHeld = true;
 			}
 			if (Input.GetKey(KeyCode.DownArrow))
 			{
-				zero.z = (0f - d) * Time.deltaTime;
-				flag = true;
+				offset.z = (0f - d) * Time.deltaTime;
+				isArrowHeld = true;
 			}
 			if (Input.GetKey(KeyCode.LeftArrow))
 			{
-				zero.x = (0f - d) * Time.deltaTime;
-				flag = true;
+				offset.x = (0f - d) * Time.deltaTime;
+				isArrowHeld = true;
 			}
 			if (Input.GetKey(KeyCode.RightArrow))
 			{
-				zero.x = d * Time.deltaTime;
-				flag = true;
+				offset.x = d * Time.deltaTime;
+				isArrowHeld = true;
 			}
-			if (flag)
+			if (isArrowHeld)
 			{
 				int count = selector.SelectedList.Count;
 				for (int i = 0; i < count; i++)
@@ -360,7 +360,7 @@ namespace QuameLor
 					{
 						continue;
 					}
-					Vector3 position = baseObject.transform.position + zero;
+					Vector3 position = baseObject.transform.position + offset;
 					baseObject.transform.position = position;
 				}
 				if ((bool)DeployManager.Instance && DeployManager.Instance.IsDeploying)
@@ -386,11 +386,11 @@ namespace QuameLor
 			if (selector.IsSingleSelected())
 			{
 				BaseObject baseObject = selector.SelectedList[0];
-				if (baseObject.ClsID == 3 || baseObject.ClsID == 4 || baseObject.ClsID == 27 || baseObject.ClsID == 25 || baseObject.ClsID == 1)
+				if (baseObject.ClsID == ObjectFactory.CLSID_PLACEMENT || baseObject.ClsID == ObjectFactory.CLSID_PLACEMENTGROUP || baseObject.ClsID == ObjectFactory.CLSID_FACADE || baseObject.ClsID == ObjectFactory.CLSID_VIDEOPROBE || baseObject.ClsID == ObjectFactory.CLSID_BUILDING)
 				{
 					StateManager.Instance.ChangeState("MovePlacementState", pickedPos);
 				}
-				else if (baseObject.ClsID == 10)
+				else if (baseObject.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
 				{
 					StateManager.Instance.ChangeState("EditDoorOrWinState");
 				}
@@ -403,32 +403,32 @@ namespace QuameLor
 					}
 					StateManager.Instance.ChangeState("MoveWallState");
 				}
-				else if (baseObject.ClsID == 28 || baseObject.ClsID == 31 || baseObject.ClsID == 32)
+				else if (baseObject.ClsID == ObjectFactory.CLSID_CURVELINE || baseObject.ClsID == ObjectFactory.CLSID_ARROWLINE || baseObject.ClsID == ObjectFactory.CLSID_ARROWDATALINE)
 				{
 					StateManager.Instance.ChangeState("MoveCurveLineState");
 				}
-				else if (baseObject.ClsID == 29 || baseObject.ClsID == 33)
+				else if (baseObject.ClsID == ObjectFactory.CLSID_CURVELINEPOINT || baseObject.ClsID == ObjectFactory.CLSID_ARROWDATALINEPOINT)
 				{
 					StateManager.Instance.ChangeState("MoveCurveLinePointState");
 				}
-				if (baseObject.ClsID == 15 || baseObject.ClsID == 21 || baseObject.ClsID == 24)
+				if (baseObject.ClsID == ObjectFactory.CLSID_ROUTE || baseObject.ClsID == ObjectFactory.CLSID_PIPELINE || baseObject.ClsID == ObjectFactory.CLSID_LEAKWATERLINE)
 				{
 					StateManager.Instance.ChangeState("MoveRouteState");
 				}
-				if (baseObject.ClsID == 23)
+				if (baseObject.ClsID == ObjectFactory.CLSID_LOFTPOINT)
 				{
 					StateManager.Instance.ChangeState("MoveRoutePointState");
 				}
-				if (baseObject.ClsID == 17)
+				if (baseObject.ClsID == ObjectFactory.CLSID_TEXT3D)
 				{
 					StateManager.Instance.ChangeState("MoveText3DState");
 				}
-				if (baseObject.ClsID == 18)
+				if (baseObject.ClsID == ObjectFactory.CLSID_WAYPOINT)
 				{
 					StateManager.Instance.ChangeState("EditWayPointState", 1);
 				}
 			}
-			else if (Selector.Instance.SelectedList[0].ClsID == 5)
+			else if (Selector.Instance.SelectedList[0].ClsID == ObjectFactory.CLSID_WALLCORNER)
 			{
 				StateManager.Instance.ChangeState("NewMoveMultiCornerByIconState", pickedPos);
 			}
@@ -445,30 +445,30 @@ namespace QuameLor
 		/// </summary>
 		private BaseObject GetAvailableBaseObj(Transform trans)
 		{
-			Transform transform = trans;
-			bool flag = false;
-			while (transform != null)
+			Transform node = trans;
+			bool found = false;
+			while (node != null)
 			{
-				if (transform.CompareTag("Placement") || transform.CompareTag("PlacementGroup") || transform.CompareTag("Facade") || transform.CompareTag("DoorOrWindow"))
+				if (node.CompareTag("Placement") || node.CompareTag("PlacementGroup") || node.CompareTag("Facade") || node.CompareTag("DoorOrWindow"))
 				{
-					if (!transform.parent.CompareTag("Untagged"))
+					if (!node.parent.CompareTag("Untagged"))
 					{
-						transform = transform.parent;
+						node = node.parent;
 						continue;
 					}
 				}
-				if (selector.IsCandidate(transform))
+				if (selector.IsCandidate(node))
 				{
-					flag = true;
+					found = true;
 					break;
 				}
-				transform = transform.parent;
+				node = node.parent;
 			}
-			if (!flag)
+			if (!found)
 			{
 				return null;
 			}
-			BaseObject component = transform.GetComponent<BaseObject>();
+			BaseObject component = node.GetComponent<BaseObject>();
 			if ((bool)component && !component.PickEnabled)
 			{
 				return null;
@@ -529,20 +529,20 @@ namespace QuameLor
 			}
 			if (pickedObj != null)
 			{
-				BaseObject component = pickedObj.GetComponent<BaseObject>();
+				BaseObject picked = pickedObj.GetComponent<BaseObject>();
 				// For a ClsID 6 wall with a top offset or openings, a door or window attached to
 				// it anywhere in the hit list wins. This lets openings be picked through the wall.
-				if (component.ClsID == 6)
+				if (picked.ClsID == ObjectFactory.CLSID_STRAIGHTMANUALWALL)
 				{
-					StraightManualWall straightManualWall = component as StraightManualWall;
+					StraightManualWall straightManualWall = picked as StraightManualWall;
 					if (straightManualWall.TopOffSet != Vector3.zero || straightManualWall.doorOrWinList.Count != 0)
 					{
 						for (int j = 0; j < pickedObjList.Count; j++)
 						{
-							BaseObject component2 = pickedObjList[j].GetComponent<BaseObject>();
-							if (component2 != null && component2.ClsID == 10)
+							BaseObject hitObj = pickedObjList[j].GetComponent<BaseObject>();
+							if (hitObj != null && hitObj.ClsID == ObjectFactory.CLSID_DOORORWINDOW)
 							{
-								DoorOrWindow doorOrWindow = component2 as DoorOrWindow;
+								DoorOrWindow doorOrWindow = hitObj as DoorOrWindow;
 								if (doorOrWindow.AttachWall.ID == straightManualWall.ID)
 								{
 									pickedObj = doorOrWindow.gameObject;
