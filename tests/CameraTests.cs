@@ -49,7 +49,7 @@ public class CameraTests
     [Fact]
     public void AVideoProbeSeesAPointInFrontWithinItsLengthAndNotOneBehind()
     {
-        Harness.Start("edit", "i17_probe.json");
+        Harness.Start("edit", "probe_scene.json");
         VideoProbe probe = (VideoProbe)UserObjectManager.Instance.FindObject("cam1");
 
         Harness.Send("""SetCommand {"cmd":"SetVideoProbeParam","uid":"cam1","videoProbe":{"field":"40","length":"20"}}""");
