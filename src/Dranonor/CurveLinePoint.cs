@@ -107,11 +107,11 @@ namespace Dranonor
             parentLine.IsEditing = false;
         }
 
-        public override void Show(bool b)
+        public override void Show(bool bShow)
         {
             if (anchor != null) 
             {
-                anchor.SetActive(b);
+                anchor.SetActive(bShow);
             }
         
         }

@@ -715,30 +715,30 @@ namespace GallaTo
             mBound = new Rect(min.x + transform.position.x, min.z + transform.position.z, width, height);
         }
 
-        public override void Show(bool flag)
+        public override void Show(bool bShow)
         {
             // While EnableActive is false, the wall always hides.
-            flag = EnableActive ? flag : false;
+            bShow = EnableActive ? bShow : false;
             if (EnableReferenceMode)
                 return;
-            base.Show(flag);
-            mPrefabWalls.gameObject.SetActive(flag);
+            base.Show(bShow);
+            mPrefabWalls.gameObject.SetActive(bShow);
             int subWallNum = subWallRoot.childCount;
             for (int i = 0; i < subWallList.Count; i++)
             {
                 Dranonor.Wall subWall = subWallList[i];
-                subWall.Show(flag);
+                subWall.Show(bShow);
             }
             for (int i = 0; i < subCornerList.Count; i++)
             {
-                subCornerList[i].Show(flag);
+                subCornerList[i].Show(bShow);
             }
             for (int i = 0; i < doorOrWinList.Count; i++)
             {
-                doorOrWinList[i].Show(flag);
+                doorOrWinList[i].Show(bShow);
                 // Doors and windows follow the camera: orthographic means the 2D view.
                 doorOrWinList[i].Switch3D(!Global.mainCamera.orthographic);
-                doorOrWinList[i].EnableCollide = flag;
+                doorOrWinList[i].EnableCollide = bShow;
             }
             _Switch3D(!Global.mainCamera.orthographic);
         }

@@ -409,19 +409,19 @@ public class StraightManualWall : Dranonor.StraightManualWall
     /// When EnableActive is false the wall is always hidden. In reference mode Show has no effect.
     /// Doors and windows follow the camera: an orthographic camera means 2D.
     /// </summary>
-    public override void Show(bool flag)
+    public override void Show(bool bShow)
     {
-        flag = EnableActive ? flag : false;
+        bShow = EnableActive ? bShow : false;
         if (EnableReferenceMode)
         {
             return;
         }
-        base.Show(flag);
+        base.Show(bShow);
 
         for (int i = 0; i < doorOrWinList.Count; i++)
         {
-            doorOrWinList[i].Show(flag);
-            doorOrWinList[i].EnableCollide = flag;
+            doorOrWinList[i].Show(bShow);
+            doorOrWinList[i].EnableCollide = bShow;
             if (Global.mainCamera != null)
             {
                 doorOrWinList[i].Switch3D(!Global.mainCamera.orthographic);
@@ -430,12 +430,12 @@ public class StraightManualWall : Dranonor.StraightManualWall
 
         for (int i = 0; i < subWallList.Count; i++)
         {
-            subWallList[i].Show(flag);
+            subWallList[i].Show(bShow);
         }
 
         for (int i = 0; i < subCornerList.Count; i++)
         {
-            subCornerList[i].Show(flag);
+            subCornerList[i].Show(bShow);
         }
 
         if (Global.mainCamera != null)

@@ -218,7 +218,7 @@ namespace GallaTo
 				MatChanger.SetEnable(cachedRenderers[0],flag);
 			}
 		}
-		public override void Show(bool flag)
+		public override void Show(bool bShow)
 		{
 			//场景中点击的关联物体被此次屏蔽
 			if (EnableReferenceMode)
@@ -226,26 +226,26 @@ namespace GallaTo
 				return;
 			}
 			
-			base.Show(flag);
+			base.Show(bShow);
 
-			// AlwaysHide overrides the flag after base.Show has run. The icon shows only under an
+			// AlwaysHide overrides bShow after base.Show has run. The icon shows only under an
 			// orthographic camera.
 			if (AlwaysHide)
 			{
-				flag = false;
+				bShow = false;
 			}
 			
 			if (Global.mainCamera.orthographic)
 			{
-				ShowIcon(flag);
+				ShowIcon(bShow);
 			}
 			else
 			{
 				ShowIcon(false);
 			}
 
-			// Switch3D reads isShown, so it must hold the final flag.
-			isShown = flag;
+			// Switch3D reads isShown, so it must hold the final value.
+			isShown = bShow;
 		}
 
 		public override void Switch3D (bool flag)
