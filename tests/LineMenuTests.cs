@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Dranonor;
 using GallaTo;
@@ -102,5 +104,48 @@ public class LineMenuTests
             Assert.True(hints.activeSelf);
             Assert.Equal("Gate", p1.name);
         });
+    }
+
+    /// <summary>
+    /// A leak-water line's alarm length changes only when one is typed: opening and closing the
+    /// panel of lw1 (one segment, sqrt(17) long, shown as 4.12) leaves it exact; lw2 (segments 4
+    /// and 5), shown after it and its panel not opened, keeps its first length when its second
+    /// segment is picked; a length typed in the panel is the segment's.
+    /// </summary>
+    [Fact]
+    public void LeakWaterLineMenuChangesTheAlarmLengthOnlyWhenTyped()
+    {
+        string scene = Path.Combine(Path.GetTempPath(), "linemenu-leak-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(scene, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "linemenu_scene.json")).Replace(
+            "\"col\":\"0 0 1 1\"}}", "\"col\":\"0 0 1 1\"},\"lw2\":{\"name\":\"LeakWaterLine\",\"clsId\":24,\"pos\":\"0,0,0\",\"path\":[\"0 0 8\",\"4 0 8\",\"4 0 13\"],\"col\":\"0 0 1 1\"}}"));
+        try
+        {
+            Harness.Start("edit", scene);
+            LeakWaterLine lw1 = ObjectManager.Instance.FindObject<LeakWaterLine>("lw1");
+            LeakWaterLine lw2 = ObjectManager.Instance.FindObject<LeakWaterLine>("lw2");
+            float exact = lw1.GetAlarmLengthBySegIndex(0);
+            GameObject toggle = Menu("LeakWaterLineMenu/menu/tgl_param").gameObject;
+            Harness.NoErrorsWhile(() =>
+            {
+                Select("lw1");
+                Harness.Click(toggle);
+                Harness.Click(toggle);
+                Assert.Equal(exact, lw1.GetAlarmLengthBySegIndex(0));
+
+                Select("lw2");
+                lw2.SegmentSelectedIndex = 1; // the user's pick of its second segment
+                EngineLoop.RunFrames(Harness.FramesPerLine);
+                Assert.Equal(4f, lw2.GetAlarmLengthBySegIndex(0));
+
+                Harness.Click(toggle);
+                Harness.Type(Menu("LeakWaterLineMenu/panelParam/txt_warmlen/input").GetComponent<InputField>(), "6.5");
+                Harness.Click(toggle);
+                Assert.Equal(6.5f, lw2.GetAlarmLengthBySegIndex(1));
+            });
+        }
+        finally
+        {
+            File.Delete(scene);
+        }
     }
 }

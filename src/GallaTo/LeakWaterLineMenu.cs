@@ -84,6 +84,8 @@ namespace GallaTo {
 
             if (this.waterLine != null) {
                 this.oldSeg = this.waterLine.SegmentSelectedIndex;
+                this.oldLen = this.waterLine.GetAlarmLengthBySegIndex(this.oldSeg);
+                this.txtLen.text = this.oldLen.ToString("F2");
                 return true;
             }
 
@@ -107,8 +109,9 @@ namespace GallaTo {
                 return;
             }
 
-            // Compares exact floats. Any difference issues an undoable change command.
-            if (NeedUpdate(fval, waterLine.GetAlarmLengthBySegIndex(oldSeg))) {
+            // Compares with the stored length as the field shows it (two decimals), so an unedited
+            // field changes nothing. Any difference issues an undoable change command.
+            if (NeedUpdate(fval, float.Parse(waterLine.GetAlarmLengthBySegIndex(oldSeg).ToString("F2")))) {
                 CommandManager.Instance.Execute(new CmdChangeLeakWaterLineAlarmLength(this.waterLine, oldSeg, fval));
             }
         }
