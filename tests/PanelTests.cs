@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using Dranonor;
 using UnityEngine;
@@ -235,5 +237,60 @@ public class PanelTests
         {
             Screen.SetResolution(width, height, false);
         }
+    }
+
+    /// <summary>
+    /// The catalog's custom family keeps the custom textures it has when a later fetch of them
+    /// (the page's NotifyMessage CustomTexture) is answered with an error page.
+    /// </summary>
+    [Fact]
+    public void CatalogKeepsItsCustomTexturesWhenTheServerAnswersAnErrorPage()
+    {
+        string reply = "{\"custom\":[{\"title\":\"Walls\",\"children\":[{\"id\":\"brick.png\",\"title\":\"Brick\",\"type\":\"Custom\"}]}]}";
+        string host;
+        System.Net.HttpListener server = LocalServer.Start(ctx =>
+        {
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(reply);
+            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        }, out host);
+        string oldHost = UserInfo.hostUrl;
+        bool answered = false;
+        Application.LogCallback onLog = (message, stack, type) => answered |= message.StartsWith("CustomJson is Error");
+        try
+        {
+            Harness.Start("edit", "export_scene.json", "{\"bundle\":\"bundles/lib.json\",\"hostUrl\":\"" + host + "\",\"userId\":\"u7\"}");
+            Harness.Send("NotifyMessage CustomTexture");
+            Assert.True(EngineLoop.RunUntil(() => CustomIds().Count > 0, 600), "the custom textures were not fetched");
+
+            reply = "<html>Server Error</html>";
+            Application.logMessageReceived += onLog;
+            Harness.Send("NotifyMessage CustomTexture");
+            Assert.True(EngineLoop.RunUntil(() => answered, 600), "the error page was not fetched");
+
+            Assert.Equal(new[] { "brick.png" }, CustomIds());
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+            UserInfo.hostUrl = oldHost;
+            server.Close();
+        }
+    }
+
+    /// <summary>The ids the catalog lists under its custom family, all its genera.</summary>
+    static List<string> CustomIds()
+    {
+        List<string> ids = new List<string>();
+        IEnumerable families = (IEnumerable)typeof(GallaTo.CatalogPanel)
+            .GetField("familyList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GallaTo.CatalogPanel.Instance);
+        foreach (object f in families)
+        {
+            if ((string)f.GetType().GetMethod("GetFamilyName").Invoke(f, null) != "custom") continue;
+            IEnumerable genera = (IEnumerable)f.GetType().GetField("genusList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+            foreach (object g in genera)
+                foreach (GallaTo.ClassInfo c in (List<GallaTo.ClassInfo>)g.GetType().GetMethod("GetSpeciesClassInfo").Invoke(g, null))
+                    ids.Add(c.id);
+        }
+        return ids;
     }
 }

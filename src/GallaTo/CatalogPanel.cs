@@ -844,17 +844,6 @@ public class CatalogPanel : Dranonor.GUIPanel
         //加载图片不卡顿
         yield return new WaitForEndOfFrame();
 
-        // The custom family is emptied only after the request succeeds, so a failed download
-        // leaves the old list in place.
-        for (int i = 0; i < familyList.Count; i++)
-        {
-            if (familyList[i].GetFamilyName() == "custom")
-            {
-                familyList[i].Clear();
-                break;
-            }
-        }
-
         //解析json
         string jsonString = www.text;
         // A reply starting with "<" is treated as an error page and not parsed.
@@ -867,6 +856,17 @@ public class CatalogPanel : Dranonor.GUIPanel
         JsonData genusCustom = JsonMapper.ToObject(jsonString);
         if (null == genusCustom || !genusCustom.ContainsKey("custom"))
             yield break;
+
+        // The custom family is emptied only once the reply reads as a custom list, so a failed
+        // download or a bad reply leaves the old list in place.
+        for (int i = 0; i < familyList.Count; i++)
+        {
+            if (familyList[i].GetFamilyName() == "custom")
+            {
+                familyList[i].Clear();
+                break;
+            }
+        }
 
         JsonData genusArray = genusCustom["custom"];
         // An empty custom array still adds the custom family with no genus, so its tab exists.
