@@ -87,6 +87,12 @@ namespace QuameLor
 			{
 				parentId = jsonData["pID"].ToString();
 			}
+			// The memento's "type" (its class id) picks the memento class before its data is read.
+			if (jsonData.ContainsKey("mem"))
+			{
+				mem = GallaTo.ObjectFactory.CreateMemento(jsonData["mem"]["type"].ToString());
+				mem.DeseriallizeFromJson(jsonData["mem"]);
+			}
 		}
 	}
 }
