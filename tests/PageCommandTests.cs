@@ -170,4 +170,46 @@ public class PageCommandTests
         Assert.True(nearestToMiddle < 1e-3f, "nearest to the middle point: " + nearestToMiddle);
         Assert.True((box.transform.position - last).magnitude < 1e-3f, "box0 ends at " + box.transform.position);
     }
+
+    /// <summary>
+    /// The viewer's destroy and clone commands, each made anew from the JSON another wrote (as the
+    /// command task makes them), keep their mementos: undoing a destroy brings box0 back at its
+    /// place, and the clone list makes its clone.
+    /// </summary>
+    [Fact]
+    public void ViewerCommandsMadeFromTheirJsonKeepTheirMementos()
+    {
+        Harness.Start("view");
+        Placement box = ByUid("box0");
+        string id = box.ID;
+        Func<string, string, BaseCommand> fromJson = (name, json) =>
+        {
+            Type type = Type.GetType("QuameLor.Cmd" + name + ", Assembly-CSharp");
+            BaseCommand made = (BaseCommand)Activator.CreateInstance(type);
+            made.FromJson(JsonMapper.ToObject(json));
+            return made;
+        };
+
+        NoExceptionWhile(() =>
+        {
+            BaseCommand destroy = fromJson("DestroyObject", new QuameLor.CmdDestroyObject(box).ToJson());
+            destroy.Execute();
+            Assert.Null(ObjectManager.Instance.FindObject(id));
+            destroy.UnExecute();
+            Assert.Equal(new Vector3(2, 0, 3), ObjectManager.Instance.FindObject(id).transform.position);
+            Assert.Contains("\"mem\":{\"type\":3", destroy.ToJson());
+
+            Type listType = Type.GetType("QuameLor.CmdDestroyObjectList, Assembly-CSharp");
+            BaseCommand made = (BaseCommand)Activator.CreateInstance(listType, new List<BaseObject> { ObjectManager.Instance.FindObject(id) });
+            BaseCommand destroyList = fromJson("DestroyObjectList", made.ToJson());
+            destroyList.Execute();
+            Assert.Null(ObjectManager.Instance.FindObject(id));
+            destroyList.UnExecute();
+            Assert.Equal(new Vector3(2, 0, 3), ObjectManager.Instance.FindObject(id).transform.position);
+
+            fromJson("CloneObjectList", "{\"cmd\":\"CLoneObjectList\",\"pID\":\"1\",\"idx0\":{\"id\":\"c1\",\"mem\":{\"type\":3,\"id\":\"" + id
+                + "\",\"pID\":\"1\",\"bID\":\"P1\",\"name\":\"Object\",\"pos\":\"2,0,3\",\"rot\":\"0,0,0,1\",\"scl\":\"1,1,1\",\"receiveData\":\"False\"}}}").Execute();
+            Assert.NotNull(ObjectManager.Instance.FindObject<Placement>("c1"));
+        });
+    }
 }

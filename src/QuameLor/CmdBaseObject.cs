@@ -113,10 +113,13 @@ namespace QuameLor
             while (jsonData.ContainsKey(key))
             {
                 var jsTypeInfo = jsonData[key];
-                // Only "id" and "pID" are read here; memList is left empty even though ToJson
-                // writes "mem".
                 idList.Add(jsTypeInfo["id"].ToString());
                 parentIdList.Add(jsTypeInfo["pID"].ToString());
+                // The memento's "type" (its class id) picks the memento class before its data is
+                // read.
+                var mem = GallaTo.ObjectFactory.CreateMemento(jsTypeInfo["mem"]["type"].ToString());
+                mem.DeseriallizeFromJson(jsTypeInfo["mem"]);
+                memList.Add(mem);
                 ++i;
                 key = "idx" + i.ToString();
             }
@@ -361,8 +364,7 @@ namespace QuameLor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            // "pID" must be present, or this lookup fails. The mementos are not read back, so
-            // cloneMems stays empty after loading.
+            // "pID" must be present, or this lookup fails.
             parentID = jsonData["pID"].ToString();
             cloneMems.Clear();
             int i = 0;
@@ -370,6 +372,9 @@ namespace QuameLor
             while (jsonData.ContainsKey(key))
             {
                 var jsTypeInfo = jsonData[key];
+                var mem = GallaTo.ObjectFactory.CreateMemento(jsTypeInfo["mem"]["type"].ToString());
+                mem.DeseriallizeFromJson(jsTypeInfo["mem"]);
+                cloneMems.Add(jsTypeInfo["id"].ToString(), mem);
                 ++i;
                 key = "idx" + i.ToString();
             }
