@@ -212,4 +212,18 @@ public class PageCommandTests
             Assert.NotNull(ObjectManager.Instance.FindObject<Placement>("c1"));
         });
     }
+
+    /// <summary>The viewer's bundle change to an id the library lacks is logged and leaves box0 with its bundle.</summary>
+    [Fact]
+    public void ViewerBundleChangeToAnUnknownIdLeavesThePlacementsBundle()
+    {
+        Harness.Start("view");
+        QuameLor.CmdChangePlacementBundle change = new QuameLor.CmdChangePlacementBundle();
+        change.FromJson(JsonMapper.ToObject("{\"uid\":\"box0\",\"bundleId\":\"NoSuchBundle\"}"));
+
+        List<string> errors = NoExceptionWhile(change.Execute);
+
+        Assert.Contains(errors, e => e.Contains("NoSuchBundle"));
+        Assert.Equal("P1", ByUid("box0").BundleObj.id);
+    }
 }

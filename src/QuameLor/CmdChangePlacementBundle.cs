@@ -21,10 +21,11 @@ namespace QuameLor
 		{
 			List<BaseObject> list = FindObjects();
 			BundleObj bundleObj = BundleLibrary.Instance.FindBundleObj(bundleId);
-			// A missing bundle is only logged and does not stop the loop below.
+			// An unknown id is logged, and the placements keep their bundle.
 			if (bundleObj == null)
 			{
 				Debug.LogError("Bundle Id " + bundleId + " not found");
+				return;
 			}
 			for (int i = 0; i < list.Count; i++)
 			{
