@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Dranonor;
 using UnityEngine;
 using Xunit;
@@ -84,5 +86,37 @@ public class StartTests
         Assert.Contains("GetInfoo", errors);
 
         Assert.Contains("box0", Harness.SendAndCapture("GetInfo SceneJson"));
+    }
+
+    /// <summary>
+    /// With Jurassic as the script language, the viewer's InitScriptFilesInWeb runs config.js, which
+    /// lists the scripts in _jsManager_.loadScriptArrayInstance, then the script it lists.
+    /// </summary>
+    [Fact]
+    public void TheViewersScriptConfigRunsTheScriptItLists()
+    {
+        string assets = Path.Combine(Path.GetTempPath(), "starttests_" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(assets, "Scripts"));
+        File.WriteAllText(Path.Combine(assets, "Scripts", "config.js"), "_jsManager_.loadScriptArrayInstance = ['one.js'];");
+        File.WriteAllText(Path.Combine(assets, "Scripts", "one.js"), "var oneLoaded = 1;");
+        try
+        {
+            Harness.Start("view", null, """{"scriptLanguageName":"Jurassic"}""");
+            Application.streamingAssetsPath = assets;
+
+            Harness.NoErrorsWhile(() =>
+            {
+                BaseApp.Instance.StartCoroutine(((QuameLor.ViewApp)BaseApp.Instance).InitScriptFilesInWeb());
+                EngineLoop.RunFrames(Harness.FramesPerLine);
+            });
+
+            Assert.Equal(1, Convert.ToInt32(JSManager.Instance.engine.GetGlobalValue("oneLoaded")));
+        }
+        finally
+        {
+            Application.streamingAssetsPath = null;
+            UserInfo.usedScriptLanguageName = "Scropio";
+            Directory.Delete(assets, true);
+        }
     }
 }

@@ -527,6 +527,8 @@ namespace QuameLor
                 
                 Debug.LogError(e.JavaScriptStackTrace);
             }
+            // config.js lists the scripts in _jsManager_.loadScriptArrayInstance.
+            loadScriptArrayInstance = JSManager.Instance.loadScriptArrayInstance;
 
             List<string> scripts = new List<string>();
             var ait = loadScriptArrayInstance.Properties.GetEnumerator();
