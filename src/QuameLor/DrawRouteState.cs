@@ -148,6 +148,11 @@ namespace QuameLor
                     mCreatingRoute = newRoute;
 
                 }
+                else
+                {
+                    // The moving end stays at the clicked point, and a new moving end is added.
+                    mCreatingRoute.AddPoint(mPickedPos);
+                }
                 mLastPickPos = mPickedPos;
                 mCreateing = true;
             }
