@@ -80,13 +80,10 @@ namespace Dranonor
                 }
                 else
                 {
+                    // An unfinished command keeps its place at the head of the queue, so the
+                    // commands after it wait until it is done.
                     if (cmd.Update()) {
                         cmdQueue.Dequeue();
-                    }else {
-                        // An unfinished command goes to the back of the queue, so ongoing commands
-                        // take turns across calls instead of keeping their place.
-                        cmdQueue.Dequeue();
-                        cmdQueue.Enqueue(cmd);
                     }
                     break;
                 }
