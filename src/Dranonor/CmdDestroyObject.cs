@@ -95,9 +95,13 @@ namespace Dranonor
         public override void FromJson(JsonData jsonData)
         {
             base.FromJson(jsonData);
-            // The id comes from the base parse. Only the parent id is read here.
+            // The id comes from the base parse. The parent id and the memento are read here.
             if(jsonData.ContainsKey("pID")) {
                 this.parentId = jsonData["pID"].ToString();
+            }
+            if(jsonData.ContainsKey("mem")) {
+                this.mem = GallaTo.ObjectFactory.CreateMemento(jsonData["mem"]["type"].ToString());
+                this.mem.DeseriallizeFromJson(jsonData["mem"]);
             }
         }
     }
