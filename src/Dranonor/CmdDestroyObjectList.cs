@@ -135,6 +135,9 @@ namespace Dranonor
                 this.idList.Add(id);
                 string pID = jd["pID"].ToString();
                 this.parentIdList.Add(pID);
+                IMemento mem = GallaTo.ObjectFactory.CreateMemento(jd["mem"]["type"].ToString());
+                mem.DeseriallizeFromJson(jd["mem"]);
+                this.memList.Add(mem);
 
                 ++count;
                 strName = "idx" + count;
