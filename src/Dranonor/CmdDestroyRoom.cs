@@ -82,6 +82,7 @@ namespace Dranonor
             base.FromJson(jsonData);
             mID = jsonData["id"].ToString();
             mParentId = jsonData["pID"].ToString();
+            mRoomMemo = new Room.RoomMemento();
             mRoomMemo.DeseriallizeFromJson(jsonData["mem"]);
         }
     }
