@@ -246,6 +246,9 @@ namespace Dranonor
             while(jsonData.ContainsKey(key))
             {
                 JsonData jd = jsonData[key];
+                IMemento memento = GallaTo.ObjectFactory.CreateMemento(jd["mem"]["type"].ToString());
+                memento.DeseriallizeFromJson(jd["mem"]);
+                this.cloneMems.Add(jd["id"].ToString(), memento);
 
 				++count;
 				key = "idx" + count;
