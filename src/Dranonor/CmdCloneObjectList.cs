@@ -10,7 +10,7 @@ namespace Dranonor
 	/// </summary>
 	public class CmdCloneObjectList : BaseCommand
 	{
-        public static string CmdName = "CLoneObjectList"; //类名
+        public static string CmdName = "CloneObjectList"; //类名
 
         private string parentID; //克隆的父节点ID
         private Dictionary<string, IMemento> cloneMems = new Dictionary<string, IMemento>();

@@ -248,10 +248,10 @@ namespace QuameLor
         }
 
         /// <summary>
-        /// The serialized command name is written with this exact spelling, including its
-        /// capitalization.
+        /// The serialized command name, the class name after "Cmd", by which the command is made
+        /// again from its JSON.
         /// </summary>
-        public static string CmdName = "CLoneObjectList";
+        public static string CmdName = "CloneObjectList";
 
         public List<BaseObject> GetResultList()
         {
