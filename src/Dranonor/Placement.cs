@@ -2353,6 +2353,10 @@ namespace Dranonor
 				jsonWriter.Write(_bundleId);
 				jsonWriter.WritePropertyName("name");
 				jsonWriter.Write(_name);
+				if (!string.IsNullOrEmpty(_userId)) {
+					jsonWriter.WritePropertyName("uid");
+					jsonWriter.Write(_userId);
+				}
 				jsonWriter.WritePropertyName("pos");
 				jsonWriter.Write(StringConverter.ToString(_pos));
 				jsonWriter.WritePropertyName("rot");
@@ -2378,6 +2382,9 @@ namespace Dranonor
 				_parentId = jsonData["pID"].ToString();
 				_bundleId = jsonData["bID"].ToString();
 				_name = jsonData["name"].ToString();
+				if (jsonData.ContainsKey("uid")) {
+					_userId = jsonData["uid"].ToString();
+				}
 				_pos = StringConverter.ParseVector3(jsonData["pos"].ToString());
 				_rot = StringConverter.ParseQuaternion(jsonData["rot"].ToString());
 				_scl = StringConverter.ParseVector3(jsonData["scl"].ToString());
