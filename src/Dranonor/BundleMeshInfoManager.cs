@@ -222,6 +222,11 @@ namespace Dranonor
                         retChild.Normals.Add(totalRot * tmpNormals[normalIndex]);
                     }
                 }
+                // The chain is shared with the recursion, which appends this object's transform
+                // again for each child, so its own entries come off here.
+                rotList.RemoveAt(rotList.Count - 1);
+                scaleList.RemoveAt(scaleList.Count - 1);
+                posList.RemoveAt(posList.Count - 1);
                 retChild.ChangeTrianglesListToArray();
                 curAddingMeshInfoList.Add(retChild);
             }
@@ -285,12 +290,10 @@ namespace Dranonor
         
         private void FillBundleMeshInfo(GameObject prefab, ref List<Quaternion> rotList, ref List<Vector3> scaleList, ref List<Vector3> posList)
         {
-            // The chain starts with the prefab root's own local transform, so the results include
-            // the root's placement.
+            // The chain starts empty: the recursion adds the prefab root's own local transform
+            // (FillMeshInfo for the root's mesh, and before each child), so the results include
+            // the root's placement once.
             curAddingObjSubMeshCount = 0;
-            rotList.Add(prefab.transform.localRotation);
-            scaleList.Add(prefab.transform.localScale);
-            posList.Add(prefab.transform.localPosition);
             RecursionProcessMeshInfo(prefab, ref rotList, ref scaleList, ref posList);
         }
     }
