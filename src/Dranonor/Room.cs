@@ -1398,6 +1398,31 @@ namespace Dranonor
                 jsonWriter.WritePropertyName("pos");
                 jsonWriter.Write(StringConverter.ToString(localPos));
 
+                jsonWriter.WritePropertyName("rot");
+                jsonWriter.Write(StringConverter.ToString(localRot));
+
+                // The outline data in CmdCreateRoom's "data" form.
+                jsonWriter.WritePropertyName("data");
+                jsonWriter.WriteObjectStart();
+                jsonWriter.WritePropertyName("build");
+                jsonWriter.Write(roomData.mShouldBuild ? "1" : "0");
+                jsonWriter.WritePropertyName("pts");
+                jsonWriter.WriteArrayStart();
+                List<Vector3> pts = roomData.SurroundPointsV3;
+                for (int i = 0; i < pts.Count; ++i)
+                {
+                    jsonWriter.Write(StringConverter.ToString(pts[i]));
+                }
+                jsonWriter.WriteArrayEnd();
+                jsonWriter.WritePropertyName("corners");
+                jsonWriter.WriteArrayStart();
+                for (int i = 0; i < roomData.mSurroundCorners.Count; ++i)
+                {
+                    jsonWriter.Write(roomData.mSurroundCorners[i]);
+                }
+                jsonWriter.WriteArrayEnd();
+                jsonWriter.WriteObjectEnd();
+
                 jsonWriter.WritePropertyName("floor");
                 jsonWriter.WriteObjectStart();
                 jsonWriter.WritePropertyName("id");
@@ -1444,6 +1469,21 @@ namespace Dranonor
                 mID = jsonData["id"].ToString();
                 mParentID = jsonData["pID"].ToString();
                 localPos = StringConverter.ParseVector3(jsonData["pos"].ToString());
+                localRot = StringConverter.ParseQuaternion(jsonData["rot"].ToString());
+
+                LitJson.JsonData dataDesc = jsonData["data"];
+                roomData = new RoomAlgoritmData();
+                roomData.mShouldBuild = dataDesc["build"].ToString() == "1";
+                LitJson.JsonData pts = dataDesc["pts"];
+                for (int i = 0; i < pts.Count; ++i)
+                {
+                    roomData.mSurroundPoints.Add(StringConverter.ParseDVector3(pts[i].ToString()));
+                }
+                LitJson.JsonData corners = dataDesc["corners"];
+                for (int i = 0; i < corners.Count; ++i)
+                {
+                    roomData.mSurroundCorners.Add(corners[i].ToString());
+                }
 
                 LitJson.JsonData floorJson = jsonData["floor"];
                 floorID = floorJson["id"].ToString();
