@@ -1307,7 +1307,7 @@ namespace Dranonor
             }
 
             /// <summary>
-            /// The mem entries are counted but not read, so _childDic stays empty after this call.
+            /// Each mem entry is read into a snapshot of the type its "type" names, keyed by its ID.
             /// </summary>
             public void DeseriallizeFromJson(JsonData jsonData)
             {
@@ -1336,6 +1336,10 @@ namespace Dranonor
                     {
                         break;
                     }
+                    JsonData memData = jsonData["mem" + i.ToString()];
+                    IMemento childMem = GallaTo.ObjectFactory.CreateMemento(memData["type"].ToString());
+                    childMem.DeseriallizeFromJson(memData);
+                    _childDic.Add(childMem.GetID(), childMem);
                     i++;
                 }
             }
