@@ -367,4 +367,52 @@ public class SceneModelTests
             CultureInfo.CurrentCulture = old;
         }
     }
+
+    /// <summary>
+    /// A floor plan's clone, undone and then sent again by the page as its JSON command (the plan's
+    /// snapshot holding its room, its group with two placements and its label), comes back whole:
+    /// the room with its outline, the group with its children, the label at its size.
+    /// </summary>
+    [Fact]
+    public void AFloorPlanCloneSentAsJsonBringsBackItsRoomGroupChildrenAndLabel()
+    {
+        Harness.Start("edit", Path.Combine(AppContext.BaseDirectory, "data", "scene_rooms.json"));
+        Harness.Send("""SetCommand [{"cmd":"CreatePlacement","id":"box1","bundleId":"P1","parentId":"fp1","pos":[1,0,1]},{"cmd":"CreatePlacement","id":"box2","bundleId":"P1","parentId":"fp1","pos":[3,0,2]},{"cmd":"Group","id":"g1","pID":"fp1","childs":["box1","box2"]},{"cmd":"CreateText3D","id":"t1","pID":"fp1","pos":"1,0,1"}]""");
+        Dranonor.FloorPlan source = Find<Dranonor.FloorPlan>("fp1");
+        Dranonor.FloorPlan clone = BaseApp.Instance.CloneFloorPlanByCmd(source.ParentObject as Building, 3f, source);
+        Vector3 labelScale = Assert.Single(clone.text3DList).transform.localScale;
+
+        // The plan's snapshot as the page sends it: the plan's own entries (an empty plan's, under
+        // the clone's id) and, in its lists, each object's snapshot as that object writes it.
+        JsonData mem = MementoJson(Find<Dranonor.FloorPlan>("1").CreateMemento());
+        mem["id"] = clone.ID;
+        mem["pID"] = source.ParentObject.ID;
+        mem["_roomMemList"].Add(MementoJson(Assert.Single(clone.roomList).CreateMemento()));
+        mem["_groupMemList"].Add(MementoJson(Assert.Single(clone.groupList).CreateMemento()));
+        mem["_text3DMemList"].Add(MementoJson(clone.text3DList[0].CreateMemento()));
+        string cloneId = clone.ID;
+        CommandManager.Instance.Undo();
+        Assert.Null(Find<Dranonor.FloorPlan>(cloneId));
+
+        Harness.Send("SetCommand {\"cmd\":\"CloneFloorPlan\",\"sID\":\"fp1\",\"dID\":\"" + cloneId + "\",\"bID\":\"bd1\",\"h\":3,\"mem\":" + mem.ToJson() + "}");
+
+        clone = Find<Dranonor.FloorPlan>(cloneId);
+        Room room = Assert.Single(clone.roomList);
+        Assert.True(room.ShouldBuild);
+        Assert.Equal(4, room.room_algorithm_data.mSurroundPoints.Count);
+        PlacementGroup group = Assert.Single(clone.groupList);
+        Assert.Equal(2, group.childIDs.Count);
+        Assert.All(group.childIDs, id => Assert.Same(group, Find<Placement>(id).ParentObject));
+        AssertNear(labelScale, Assert.Single(clone.text3DList).transform.localScale);
+    }
+
+    /// <summary>An object's snapshot as it writes itself, read as JSON.</summary>
+    static JsonData MementoJson(IMemento memento)
+    {
+        JsonWriter writer = new JsonWriter();
+        writer.WriteObjectStart();
+        memento.SerializeToJson(writer);
+        writer.WriteObjectEnd();
+        return JsonMapper.ToObject(writer.ToString());
+    }
 }

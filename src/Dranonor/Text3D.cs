@@ -428,6 +428,9 @@ namespace Dranonor
                 jsonWriter.WritePropertyName("isVert");
                 jsonWriter.Write(isVertical);
 
+                jsonWriter.WritePropertyName("scl");
+                jsonWriter.Write(StringConverter.ToString(scale));
+
                 if (mFontSize != DEFAULTFONTSIZE)
                 {
                     jsonWriter.WritePropertyName("fontSize");
@@ -446,6 +449,7 @@ namespace Dranonor
                 mFontSize = DEFAULTFONTSIZE;
                 mColor = DEFAULTCOLOR;
                 mTextContent = DEFAULTTEXT;
+                scale = Vector2.one;
 
                 mID = jsonData["id"].ToString();
                 mParentID = jsonData["pID"].ToString();
@@ -473,6 +477,10 @@ namespace Dranonor
                 if (jsonData.ContainsKey("isVert"))
                 {
                     isVertical = bool.Parse(jsonData["isVert"].ToString());
+                }
+                if (jsonData.ContainsKey("scl"))
+                {
+                    scale = StringConverter.ParseVector2(jsonData["scl"].ToString());
                 }
             }
         }
@@ -531,7 +539,7 @@ namespace Dranonor
             if (data.ContainsKey("color"))
             {
                 Color c = (Color)data[COLOR];
-                mTextMesh.color = c;
+                SetColor(c);
             }
             if (data.ContainsKey(FONTSIZE))
             {
