@@ -256,8 +256,8 @@ namespace Dranonor
 
 
         /// <summary>
-        /// Only placements are shown again here. Groups, texts, pipelines, leak lines and routes
-        /// keep the visibility HideOtherObjs gave them.
+        /// Everything HideOtherObjs hid is shown again: placements, groups, texts, pipelines, leak
+        /// lines and routes.
         /// </summary>
         public override void OnLeave()
         {
@@ -268,6 +268,26 @@ namespace Dranonor
             {
                 Dranonor.Placement placement = placementList[i];
                 placement.Show(true);
+            }
+            for (int i = 0; i < Dranonor.FloorPlan.current.groupList.Count; ++i)
+            {
+                Dranonor.FloorPlan.current.groupList[i].Show(true);
+            }
+            for (int i = 0; i < Dranonor.FloorPlan.current.text3DList.Count; ++i)
+            {
+                Dranonor.FloorPlan.current.text3DList[i].Show(true);
+            }
+            for (int i = 0; i < Dranonor.FloorPlan.current.pipeLineList.Count; ++i)
+            {
+                Dranonor.FloorPlan.current.pipeLineList[i].Show(true);
+            }
+            for (int i = 0; i < Dranonor.FloorPlan.current.leakWaterLineList.Count; ++i)
+            {
+                Dranonor.FloorPlan.current.leakWaterLineList[i].Show(true);
+            }
+            for (int i = 0; i < Dranonor.FloorPlan.current.routeList.Count; ++i)
+            {
+                Dranonor.FloorPlan.current.routeList[i].Show(true);
             }
 
             Dranonor.Room.current.PickEnabled = true;
