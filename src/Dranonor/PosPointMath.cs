@@ -61,7 +61,7 @@ namespace Dranonor
     {
         /// <summary>
         /// epsilon is compared with the squared distance, then each axis is bounded by the segment
-        /// ends without margin.
+        /// ends widened by the distance epsilon allows, as PosEdge.PointOnLine does.
         /// </summary>
         public static bool PointOnLine(Vector3 pt, Vector3 lineS, Vector3 lineE, float epsilon)
         {
@@ -70,11 +70,12 @@ namespace Dranonor
 			if (d < epsilon)
 			{
                 // Pick Range
+				float margin = Mathf.Sqrt(epsilon);
 				for (int i = 0; i < 3; i++)
 				{
 					float minVal = Mathf.Min(lineS[i], lineE[i]);
 					float maxVal = Mathf.Max(lineS[i], lineE[i]);
-					if (pt[i] < minVal || pt[i] > maxVal)
+					if (pt[i] < minVal - margin || pt[i] > maxVal + margin)
 						return false;
 				}
 
