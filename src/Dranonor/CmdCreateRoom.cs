@@ -118,24 +118,7 @@ namespace Dranonor
 
             // Loading clears any memento, so the next Execute builds from data.
             roomMemo = null; 
-            LitJson.JsonData dataDesc = jsonData["data"];
-            // "1" means build; any other text reads as false.
-            roomData.mShouldBuild = dataDesc["build"].ToString() == "1" ? true : false;
-
-            roomData.mSurroundPoints.Clear();
-            LitJson.JsonData pts = dataDesc["pts"];
-            for (int i = 0; i < pts.Count;++i )
-            {
-                // Each point is a string parsed by StringConverter, kept in the order written.
-                roomData.mSurroundPoints.Add(StringConverter.ParseDVector3(pts[i].ToString()));
-            }
-
-            roomData.mSurroundCorners.Clear();
-            LitJson.JsonData corners = dataDesc["corners"];
-            for (int i = 0; i < corners.Count; ++i)
-            {
-                roomData.mSurroundCorners.Add(corners[i].ToString());
-            }
+            roomData.ReadJson(jsonData["data"]);
 
         }
 
@@ -179,31 +162,7 @@ namespace Dranonor
                 jsonWriter.WriteObjectEnd();
             }
 
-            jsonWriter.WritePropertyName("data");
-            jsonWriter.WriteObjectStart();
-
-            jsonWriter.WritePropertyName("build");
-            jsonWriter.Write(roomData.mShouldBuild ? "1" : "0");
-
-            jsonWriter.WritePropertyName("pts");
-            jsonWriter.WriteArrayStart();
-            List<Vector3> pts = roomData.SurroundPointsV3;
-            for (int i = 0; i < pts.Count; ++i)
-            {
-                jsonWriter.Write(StringConverter.ToString(pts[i]));
-            }
-            jsonWriter.WriteArrayEnd();
-
-            jsonWriter.WritePropertyName("corners");
-            jsonWriter.WriteArrayStart();
-            for (int i = 0; i < roomData.mSurroundCorners.Count; ++i)
-            {
-                jsonWriter.Write(roomData.mSurroundCorners[i]);
-            }
-            jsonWriter.WriteArrayEnd();
-
-            jsonWriter.WriteObjectEnd();
-
+            roomData.WriteJson(jsonWriter);
             jsonWriter.WriteObjectEnd();
 
             return jsonWriter.ToString();

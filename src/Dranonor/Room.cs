@@ -1401,27 +1401,7 @@ namespace Dranonor
                 jsonWriter.WritePropertyName("rot");
                 jsonWriter.Write(StringConverter.ToString(localRot));
 
-                // The outline data in CmdCreateRoom's "data" form.
-                jsonWriter.WritePropertyName("data");
-                jsonWriter.WriteObjectStart();
-                jsonWriter.WritePropertyName("build");
-                jsonWriter.Write(roomData.mShouldBuild ? "1" : "0");
-                jsonWriter.WritePropertyName("pts");
-                jsonWriter.WriteArrayStart();
-                List<Vector3> pts = roomData.SurroundPointsV3;
-                for (int i = 0; i < pts.Count; ++i)
-                {
-                    jsonWriter.Write(StringConverter.ToString(pts[i]));
-                }
-                jsonWriter.WriteArrayEnd();
-                jsonWriter.WritePropertyName("corners");
-                jsonWriter.WriteArrayStart();
-                for (int i = 0; i < roomData.mSurroundCorners.Count; ++i)
-                {
-                    jsonWriter.Write(roomData.mSurroundCorners[i]);
-                }
-                jsonWriter.WriteArrayEnd();
-                jsonWriter.WriteObjectEnd();
+                roomData.WriteJson(jsonWriter);
 
                 jsonWriter.WritePropertyName("floor");
                 jsonWriter.WriteObjectStart();
@@ -1471,19 +1451,8 @@ namespace Dranonor
                 localPos = StringConverter.ParseVector3(jsonData["pos"].ToString());
                 localRot = StringConverter.ParseQuaternion(jsonData["rot"].ToString());
 
-                LitJson.JsonData dataDesc = jsonData["data"];
                 roomData = new RoomAlgoritmData();
-                roomData.mShouldBuild = dataDesc["build"].ToString() == "1";
-                LitJson.JsonData pts = dataDesc["pts"];
-                for (int i = 0; i < pts.Count; ++i)
-                {
-                    roomData.mSurroundPoints.Add(StringConverter.ParseDVector3(pts[i].ToString()));
-                }
-                LitJson.JsonData corners = dataDesc["corners"];
-                for (int i = 0; i < corners.Count; ++i)
-                {
-                    roomData.mSurroundCorners.Add(corners[i].ToString());
-                }
+                roomData.ReadJson(jsonData["data"]);
 
                 LitJson.JsonData floorJson = jsonData["floor"];
                 floorID = floorJson["id"].ToString();

@@ -49,6 +49,62 @@ namespace Dranonor
         }
 
         /// <summary>
+        /// Writes the outline as the "data" object that CmdCreateRoom and the room's memento
+        /// carry: "build" ("1" or "0"), "pts" (each point a StringConverter string) and "corners".
+        /// </summary>
+        public void WriteJson(LitJson.JsonWriter jsonWriter)
+        {
+            jsonWriter.WritePropertyName("data");
+            jsonWriter.WriteObjectStart();
+
+            jsonWriter.WritePropertyName("build");
+            jsonWriter.Write(mShouldBuild ? "1" : "0");
+
+            jsonWriter.WritePropertyName("pts");
+            jsonWriter.WriteArrayStart();
+            List<Vector3> pts = SurroundPointsV3;
+            for (int i = 0; i < pts.Count; ++i)
+            {
+                jsonWriter.Write(StringConverter.ToString(pts[i]));
+            }
+            jsonWriter.WriteArrayEnd();
+
+            jsonWriter.WritePropertyName("corners");
+            jsonWriter.WriteArrayStart();
+            for (int i = 0; i < mSurroundCorners.Count; ++i)
+            {
+                jsonWriter.Write(mSurroundCorners[i]);
+            }
+            jsonWriter.WriteArrayEnd();
+
+            jsonWriter.WriteObjectEnd();
+        }
+
+        /// <summary>
+        /// Reads the "data" object that WriteJson writes, in place of the outline held before.
+        /// </summary>
+        public void ReadJson(LitJson.JsonData dataDesc)
+        {
+            // "1" means build; any other text reads as false.
+            mShouldBuild = dataDesc["build"].ToString() == "1" ? true : false;
+
+            mSurroundPoints.Clear();
+            LitJson.JsonData pts = dataDesc["pts"];
+            for (int i = 0; i < pts.Count;++i )
+            {
+                // Each point is a string parsed by StringConverter, kept in the order written.
+                mSurroundPoints.Add(StringConverter.ParseDVector3(pts[i].ToString()));
+            }
+
+            mSurroundCorners.Clear();
+            LitJson.JsonData corners = dataDesc["corners"];
+            for (int i = 0; i < corners.Count; ++i)
+            {
+                mSurroundCorners.Add(corners[i].ToString());
+            }
+        }
+
+        /// <summary>
         /// Ids of the plan's wall corners that sit on the outline points, in outline order. A point
         /// with no corner within a centimetre is skipped. The points are compared on x and z with
         /// the corners' positions relative to the plan.
