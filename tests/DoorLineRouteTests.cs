@@ -137,6 +137,28 @@ public class DoorLineRouteTests
         Assert.Equal(new Color(0.2f, 0.4f, 0.6f, 1f), BundleTests.ModelRenderer(BundleTests.FindPlacement("lib2")).sharedMaterials[0].color);
     }
 
+    /// <summary>
+    /// A curve-line group whose path goes from the world's plan to the building's floor plan for one
+    /// placement and back makes a line for each part with two or more placements; destroying the
+    /// group removes every one of them.
+    /// </summary>
+    [Fact]
+    public void CurveLineGroupWithASinglePlacementPartIsDestroyedWhole()
+    {
+        Harness.Start("view", "doorwall_scene.json");
+        Harness.Send("SetCommand [{\"cmd\":\"CreatePlacement\",\"id\":\"a1\",\"uid\":\"a1\",\"bundleId\":\"P1\",\"pos\":[1,0,1]},"
+            + "{\"cmd\":\"CreatePlacement\",\"id\":\"a2\",\"uid\":\"a2\",\"bundleId\":\"P1\",\"pos\":[2,0,1]},"
+            + "{\"cmd\":\"CreatePlacement\",\"id\":\"c1\",\"uid\":\"c1\",\"bundleId\":\"P1\",\"parentId\":\"fp1\",\"pos\":[3,0,1]},"
+            + "{\"cmd\":\"CreatePlacement\",\"id\":\"e1\",\"uid\":\"e1\",\"bundleId\":\"P1\",\"pos\":[4,0,1]},"
+            + "{\"cmd\":\"CreatePlacement\",\"id\":\"e2\",\"uid\":\"e2\",\"bundleId\":\"P1\",\"pos\":[5,0,1]}]");
+        Harness.Send("SetCommand {\"cmd\":\"CreateCurveLineForBuilding\",\"uid\":\"grp\",\"objectPath\":[\"a1\",\"a2\",\"c1\",\"e1\",\"e2\"]}");
+        Assert.Equal(2, SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"]["arrowLines"].Count);
+
+        Harness.Send("SetCommand {\"cmd\":\"DestoryCurveLineForBuilding\",\"uid\":\"grp\"}");
+        JsonData plan = SceneModelTests.SavedScene()["objects"]["0"]["plan"]["1"];
+        Assert.True(!plan.ContainsKey("arrowLines") || plan["arrowLines"].Count == 0, "a line of the group is left: " + plan.ToJson());
+    }
+
     /// <summary>The wall and floor fill state, entered before any brush is chosen, runs its frames without an error.</summary>
     [Fact]
     public void FillingWallsAndFloorsWithNoBrushChosenRunsWithoutAnError()

@@ -194,8 +194,8 @@ namespace QuameLor
     {
         /// <summary>
         /// Splits the path wherever consecutive objects have different parents, and draws one
-        /// ArrowLine per segment. Segment lines get UserIDs userId_0, userId_1 and so on, by
-        /// segment index.
+        /// ArrowLine per segment of two or more objects. The lines get UserIDs userId_0, userId_1
+        /// and so on, in order.
         /// </summary>
         string[]                                          objectUidPath; //路径节点对象数组
         Dranonor.ArrowLineDecorateParam                     param;
@@ -242,18 +242,21 @@ namespace QuameLor
                     }
                 }
             }
+            // Numbers the lines made, so show and destroy, which stop at the first id not found,
+            // reach them all.
+            var lineCount = 0;
             for (var i = 0; i < linesOjbectList.Count; i++)
             {
                 var data = linesOjbectList[i];
                 LineRenderer conLine = null;
-                // A segment with a single object gets no line and no connector, but still uses up
-                // its index. For example, [[A,B],[C],[D,E]] creates userId_0 and userId_2.
+                // A segment with a single object gets no line and no connector, and uses up no
+                // index. For example, [[A,B],[C],[D,E]] creates userId_0 and userId_1.
                 if (data.Count > 1)
                 {
                     FloorPlan floorPlan = Dranonor.ObjectManager.Instance.FindObject<FloorPlan>(linesOjbectList[i][0].ParentObject.ID);
                     Dranonor.ArrowLine result = Dranonor.ObjectManager.Instance.CreateObject<Dranonor.ArrowLine>(Dranonor.ObjectManager.Instance.GenObjectID(), floorPlan);
                     result.SetDecorateParam(param);
-                    result.UserID = userId + "_" + i;
+                    result.UserID = userId + "_" + lineCount++;
                     for (var vIndex = 0; vIndex < data.Count; vIndex++)
                     {
                         result.AddPoint(data[vIndex].transform.position);
@@ -597,6 +600,7 @@ namespace QuameLor
                     var floorPlan = planList[i] as FloorPlan;
                     var cmd = new CmdEnableOpenedDoorOrWinColliderInFloorPlan(floorPlan.ID, enable);
                     cmd.Execute();
+                    cmdList.Add(cmd);
                 }
             }
         }
