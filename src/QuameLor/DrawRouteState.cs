@@ -179,6 +179,9 @@ namespace QuameLor
 
                             mCreateing = false;
                         }
+                        // The route's "Create Route" group is closed, so later commands are not
+                        // recorded into it.
+                        CommandManager.Instance.Commit();
                     }
                 }
             }
