@@ -107,6 +107,35 @@ public class LineMenuTests
     }
 
     /// <summary>
+    /// A pipe's user id typed in the property panel that another object holds (box0) is refused and
+    /// the field goes back to the pipe's own id when the user goes straight on to the radius field.
+    /// </summary>
+    [Fact]
+    public void PropertyPanelUserIdTakenElsewhereRevertsWhenTheNextFieldIsFocused()
+    {
+        Harness.Start("edit", "data/linemenu_scene.json");
+        Select("pl1");
+        BaseApp.Instance.ShowPropPanel(true);
+        object warper = GallaTo.PropWarper.GetPropWarper(ObjectManager.Instance.FindObject<PipeLine>("pl1"));
+        System.Func<string, string> field = member => Language.get(((PropAttribute)warper.GetType().GetProperty(member).GetCustomAttributes(typeof(PropAttribute), false)[0]).Title);
+        try
+        {
+            GUI.FocusControl(field("UserID"));
+            GallaTo.PropPanel.Instance.DrawPanel();
+            warper.GetType().GetProperty("UserID").SetValue(warper, "box0");
+            GallaTo.PropPanel.Instance.DrawPanel();
+            GUI.FocusControl(field("Rauis"));
+            GallaTo.PropPanel.Instance.DrawPanel();
+            GallaTo.PropPanel.Instance.DrawPanel();
+        }
+        finally
+        {
+            GUI.FocusControl(string.Empty);
+        }
+        Assert.Equal(string.Empty, warper.GetType().GetProperty("UserID").GetValue(warper));
+    }
+
+    /// <summary>
     /// A leak-water line's alarm length changes only when one is typed: opening and closing the
     /// panel of lw1 (one segment, sqrt(17) long, shown as 4.12) leaves it exact; lw2 (segments 4
     /// and 5), shown after it and its panel not opened, keeps its first length when its second

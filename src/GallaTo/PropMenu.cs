@@ -72,6 +72,12 @@ namespace GallaTo
             public MethodInfo beginDelegate;
             public object value;
             public object obj;
+            /// <summary>
+            /// A control whose edit ended as focus went straight on to another one, and what its
+            /// callback returned: the control takes that as its value when it is drawn next.
+            /// </summary>
+            public string endedName;
+            public object endedValue;
             public void Reset()
             {
                 ctrlName = string.Empty;
@@ -81,9 +87,9 @@ namespace GallaTo
             }
             /// <summary>
             /// With no end callback the stored value comes back as is. Otherwise the method named
-            /// by EditEndCallback is called on obj with the value as its only argument. In the blur
-            /// branches its return becomes the field's new value, so it must return the field's own
-            /// type: a null return cannot be unboxed to float, double, int or the vector types.
+            /// by EditEndCallback is called on obj with the value as its only argument. Its return
+            /// becomes the field's new value, so it must return the field's own type: a null return
+            /// cannot be unboxed to float, double, int or the vector types.
             /// </summary>
             public object CallEnd()
             {
@@ -92,6 +98,20 @@ namespace GallaTo
                     return endDelegate.Invoke(obj, new object[] { value });
                 }
                 return value;
+            }
+            /// <summary>
+            /// Ends this control's edit as focus goes straight on to another control: the callback
+            /// runs now, and its return waits for this control's next draw (TakeEnded).
+            /// </summary>
+            public void CallEndOnLeave()
+            {
+                endedName = ctrlName;
+                endedValue = CallEnd();
+            }
+            public object TakeEnded()
+            {
+                endedName = null;
+                return endedValue;
             }
         }
         /// <summary>
@@ -413,16 +433,18 @@ namespace GallaTo
 
             //编辑控件的回调通知
             string focusedCtrl = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == ctrlName)
+                n_result = prevCtrl.TakeEnded();
             //ctrlName为focuse
             if (ctrlName == focusedCtrl && prevCtrl.ctrlName != ctrlName)
             {
                 // Focus went straight from another tracked control to this one. That control's
-                // callback runs now, but its return value is not used; only the blur branch below
-                // writes a callback result back. Before the first focus ctrlName is null rather
-                // than empty, which passes this check, and CallEnd then just returns null.
+                // callback runs now, and that control takes its return when it is drawn next.
+                // Before the first focus ctrlName is null rather than empty, which passes this
+                // check, and CallEnd then just returns null.
                 if (prevCtrl.ctrlName != string.Empty)
                 {
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
                 }
                 prevCtrl.ctrlName = ctrlName;
                 prevCtrl.obj = obj;
@@ -499,12 +521,14 @@ namespace GallaTo
             n_result = (float)newResult;
 
             string focusedCtrl = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == ctrlName)
+                n_result = (float)prevCtrl.TakeEnded();
             if (ctrlName == focusedCtrl && prevCtrl.ctrlName != ctrlName)
             {
                 // Same focus handling as DrawStringField.
                 if (prevCtrl.ctrlName != string.Empty)
                 {
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
                 }
                 prevCtrl.ctrlName = ctrlName;
                 prevCtrl.obj = obj;
@@ -557,11 +581,13 @@ namespace GallaTo
             n_result = (double)newResult;
 
             string focusedCtrl = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == ctrlName)
+                n_result = (double)prevCtrl.TakeEnded();
             if (ctrlName == focusedCtrl && prevCtrl.ctrlName != ctrlName)
             {
                 if (prevCtrl.ctrlName != string.Empty)
                 {
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
                 }
                 prevCtrl.ctrlName = ctrlName;
                 prevCtrl.obj = obj;
@@ -619,11 +645,13 @@ namespace GallaTo
             n_result = (int)newResult;
 
             string focusedCtrl = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == ctrlName)
+                n_result = (int)prevCtrl.TakeEnded();
             if (ctrlName == focusedCtrl && prevCtrl.ctrlName != ctrlName)
             {
                 if (prevCtrl.ctrlName != string.Empty)
                 {
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
                 }
                 prevCtrl.ctrlName = ctrlName;
                 prevCtrl.obj = obj;
@@ -693,11 +721,13 @@ namespace GallaTo
             string focusedCtrl = GUI.GetNameOfFocusedControl();
             for (int i = 0; i < ctrlName.Length; i++)
             {
+                if (prevCtrl.endedName == ctrlName[i])
+                    n_result = (Vector3)prevCtrl.TakeEnded();
                 if (ctrlName[i] == focusedCtrl && prevCtrl.ctrlName != ctrlName[i])
                 {
                     if (prevCtrl.ctrlName != string.Empty)
                     {
-                        prevCtrl.CallEnd();
+                        prevCtrl.CallEndOnLeave();
                     }
                     prevCtrl.ctrlName = ctrlName[i];
                     prevCtrl.obj = obj;
@@ -757,11 +787,13 @@ namespace GallaTo
             string focusedCtrl = GUI.GetNameOfFocusedControl();
             for (int i = 0; i < ctrlName.Length; i++)
             {
+                if (prevCtrl.endedName == ctrlName[i])
+                    n_result = (Vector2)prevCtrl.TakeEnded();
                 if (ctrlName[i] == focusedCtrl && prevCtrl.ctrlName != ctrlName[i])
                 {
                     if (prevCtrl.ctrlName != string.Empty)
                     {
-                        prevCtrl.CallEnd();
+                        prevCtrl.CallEndOnLeave();
                     }
                     prevCtrl.ctrlName = ctrlName[i];
                     prevCtrl.obj = obj;
@@ -846,11 +878,13 @@ namespace GallaTo
             string focusedCtrl = GUI.GetNameOfFocusedControl();
             for (int i = 0; i < ctrlName.Length; i++)
             {
+                if (prevCtrl.endedName == ctrlName[i])
+                    n_result = (Rect)prevCtrl.TakeEnded();
                 if (ctrlName[i] == focusedCtrl && prevCtrl.ctrlName != ctrlName[i])
                 {
                     if (prevCtrl.ctrlName != string.Empty)
                     {
-                        prevCtrl.CallEnd();
+                        prevCtrl.CallEndOnLeave();
                     }
                     prevCtrl.ctrlName = ctrlName[i];
                     prevCtrl.obj = obj;

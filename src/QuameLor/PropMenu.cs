@@ -83,6 +83,12 @@ namespace QuameLor
             public object value;
             public object obj;
             /// <summary>
+            /// A control whose edit ended as focus went straight on to another one, and what its
+            /// callback returned: the control takes that as its value when it is drawn next.
+            /// </summary>
+            public string endedName;
+            public object endedValue;
+            /// <summary>
             /// obj is left as it was; it is overwritten the next time a control gains focus.
             /// </summary>
             public void Reset()
@@ -105,6 +111,22 @@ namespace QuameLor
                     return this.endDelegate.Invoke(this.obj, new object[] { this.value });
                 else
                     return value;
+            }
+
+            /// <summary>
+            /// Ends this control's edit as focus goes straight on to another control: the callback
+            /// runs now, and its return waits for this control's next draw (TakeEnded).
+            /// </summary>
+            public void CallEndOnLeave()
+            {
+                this.endedName = this.ctrlName;
+                this.endedValue = CallEnd();
+            }
+
+            public object TakeEnded()
+            {
+                this.endedName = null;
+                return this.endedValue;
             }
         }
 
@@ -410,13 +432,15 @@ namespace QuameLor
             GUI.SetNextControlName(name);
             result = GUI.TextField(new Rect(rect.x + myformat.leftaligned + rect.width / 4, rect.yMax + 5, widgetWidth, myformat.widgetHeight), (string)value);
             string FocusedName = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == name)
+                result = prevCtrl.TakeEnded();
             // Focus has just moved onto this control. The callback of the control that had focus
-            // runs first. Then this control becomes the tracked one, with its own callback looked
-            // up by name on obj.
+            // runs first, and that control takes its return when drawn next. Then this control
+            // becomes the tracked one, with its own callback looked up by name on obj.
             if (name == FocusedName && prevCtrl.ctrlName != name)
             {
                 if (prevCtrl.ctrlName != string.Empty)
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
 
                 prevCtrl.ctrlName = name;
                 prevCtrl.obj = obj;
@@ -482,10 +506,12 @@ namespace QuameLor
             result = temp;
 
             string FocusedName = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == name)
+                result = (float)prevCtrl.TakeEnded();
             if (name == FocusedName && prevCtrl.ctrlName != name)
             {
                 if (prevCtrl.ctrlName != string.Empty)
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
 
                 prevCtrl.ctrlName = name;
                 prevCtrl.obj = obj;
@@ -528,10 +554,12 @@ namespace QuameLor
             result = temp;
 
             string FocusedName = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == name)
+                result = (double)prevCtrl.TakeEnded();
             if (name == FocusedName && prevCtrl.ctrlName != name)
             {
                 if (prevCtrl.ctrlName != string.Empty)
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
 
                 prevCtrl.ctrlName = name;
                 prevCtrl.obj = obj;
@@ -578,10 +606,12 @@ namespace QuameLor
 
 
             string FocusedName = GUI.GetNameOfFocusedControl();
+            if (prevCtrl.endedName == name)
+                result = (int)prevCtrl.TakeEnded();
             if (name == FocusedName && prevCtrl.ctrlName != name)
             {
                 if (prevCtrl.ctrlName != string.Empty)
-                    prevCtrl.CallEnd();
+                    prevCtrl.CallEndOnLeave();
 
                 prevCtrl.ctrlName = name;
                 prevCtrl.obj = obj;
@@ -645,10 +675,12 @@ namespace QuameLor
             string FocusedName = GUI.GetNameOfFocusedControl();
             for (int i = 0; i < name.Length; i++)
             {
+                if (prevCtrl.endedName == name[i])
+                    result = (Vector3)prevCtrl.TakeEnded();
                 if (name[i] == FocusedName && prevCtrl.ctrlName != name[i])
                 {
                     if (prevCtrl.ctrlName != string.Empty)
-                        prevCtrl.CallEnd();
+                        prevCtrl.CallEndOnLeave();
 
                     prevCtrl.ctrlName = name[i];
                     prevCtrl.obj = obj;
@@ -705,10 +737,12 @@ namespace QuameLor
             string FocusedName = GUI.GetNameOfFocusedControl();
             for (int i = 0; i < name.Length; i++)
             {
+                if (prevCtrl.endedName == name[i])
+                    result = (Vector2)prevCtrl.TakeEnded();
                 if (name[i] == FocusedName && prevCtrl.ctrlName != name[i])
                 {
                     if (prevCtrl.ctrlName != string.Empty)
-                        prevCtrl.CallEnd();
+                        prevCtrl.CallEndOnLeave();
 
                     prevCtrl.ctrlName = name[i];
                     prevCtrl.obj = obj;
@@ -786,10 +820,12 @@ namespace QuameLor
             string FocusedName = GUI.GetNameOfFocusedControl();
             for (int i = 0; i < name.Length; i++)
             {
+                if (prevCtrl.endedName == name[i])
+                    result = (Rect)prevCtrl.TakeEnded();
                 if (name[i] == FocusedName && prevCtrl.ctrlName != name[i])
                 {
                     if (prevCtrl.ctrlName != string.Empty)
-                        prevCtrl.CallEnd();
+                        prevCtrl.CallEndOnLeave();
 
                     prevCtrl.ctrlName = name[i];
                     prevCtrl.obj = obj;
