@@ -78,8 +78,8 @@ namespace GallaTo
         string planId;
         bool savedCube;
         /// <summary>
-        /// Only planId is written by ToJson, so FromJson builds the list from the plan's contents
-        /// when the command is read.
+        /// ToJson writes the child commands under "cmds" and FromJson reads them back; for JSON
+        /// without "cmds" FromJson builds the list from the plan's contents when it is read.
         /// </summary>
         List<BaseCommand> cmdList = new List<BaseCommand>();
 
@@ -118,6 +118,12 @@ namespace GallaTo
             writer.WritePropertyName("id");
             writer.Write(planId);
 
+            writer.WritePropertyName("cmds");
+            writer.WriteArrayStart();
+            for (int i = 0; i < cmdList.Count; i++)
+                LitJson.JsonMapper.ToObject(cmdList[i].ToJson()).ToJson(writer);
+            writer.WriteArrayEnd();
+
             writer.WriteObjectEnd();
 
 
@@ -128,7 +134,28 @@ namespace GallaTo
         {
             base.FromJson(jsonData);
             planId = jsonData["id"].ToString();
-            cmdList = new CmdClearFloorPlan(ObjectManager.Instance.FindObject<FloorPlan>(planId)).cmdList;
+            if (!jsonData.ContainsKey("cmds"))
+            {
+                cmdList = new CmdClearFloorPlan(ObjectManager.Instance.FindObject<FloorPlan>(planId)).cmdList;
+                return;
+            }
+            cmdList = new List<BaseCommand>();
+            JsonData jsonCmds = jsonData["cmds"];
+            for (int i = 0; i < jsonCmds.Count; i++)
+            {
+                BaseCommand cmd = null;
+                string cmdName = jsonCmds[i]["cmd"].ToString();
+                if (cmdName == CmdDestroyObject.CmdName) cmd = new CmdDestroyObject();
+                else if (cmdName == CmdDestroyWall.CmdName) cmd = new CmdDestroyWall();
+                else if (cmdName == CmdDestroyRoom.CmdName) cmd = new CmdDestroyRoom();
+                else if (cmdName == CmdDestoryText3D.CmdName) cmd = new CmdDestoryText3D();
+                else if (cmdName == CmdDestroyPipeLine.CmdName) cmd = new CmdDestroyPipeLine();
+                else if (cmdName == CmdDestroyRoute.CmdName) cmd = new CmdDestroyRoute();
+                else if (cmdName == CmdDestroyLeakWaterLine.CmdName) cmd = new CmdDestroyLeakWaterLine();
+
+                cmd.FromJson(jsonCmds[i]);
+                cmdList.Add(cmd);
+            }
         }
     }
 }
