@@ -229,6 +229,14 @@ namespace GallaTo
                 {
                     iCmd = new CmdDestroyRoute();
                 }
+                else if (type == CmdDestroyPipeLine.CmdName)
+                {
+                    iCmd = new CmdDestroyPipeLine();
+                }
+                else if (type == CmdDestroyLeakWaterLine.CmdName)
+                {
+                    iCmd = new CmdDestroyLeakWaterLine();
+                }
                 else if (type == CmdDelLoftPoint.CmdName)
                 {
                     iCmd = new CmdDelLoftPoint();
