@@ -84,9 +84,9 @@ namespace GallaTo
             mID = jsonData["id"].ToString();
             mParentID = jsonData["pID"].ToString();
 
-            // The concrete PipeLineMemento type must be created before deserializing, since the
-            // interface alone cannot choose one.
-            mRouteMem = new PipeLine.PipeLineMemento();
+            // The memento is given the type CreateMemento gives a pipeline, the LoftMemento that
+            // RestoreMemento reads, before it can be read from JSON.
+            mRouteMem = new Loft.LoftMemento();
             mRouteMem.DeseriallizeFromJson(jsonData["mem"]);
         }
     }

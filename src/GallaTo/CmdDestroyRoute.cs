@@ -86,8 +86,9 @@ namespace GallaTo
             mID = jsonData["id"].ToString();
             mParentID = jsonData["pID"].ToString();
 
-            // The memento must be given its concrete type before it can be read from JSON.
-            mRouteMem = new Route.RouteMemento();
+            // The memento must be given its concrete type before it can be read from JSON: the
+            // LoftMemento that a route's CreateMemento gives and its RestoreMemento reads.
+            mRouteMem = new Loft.LoftMemento();
             mRouteMem.DeseriallizeFromJson(jsonData["mem"]);
         }
     }
