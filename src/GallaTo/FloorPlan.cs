@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 using Dranonor;
@@ -1474,7 +1475,7 @@ namespace GallaTo
             if (!Mathf.Approximately(offset, 0))
             {
                 jsonWriter.WritePropertyName("offset");
-                jsonWriter.Write(offset.ToString("F3"));
+                jsonWriter.Write(offset.ToString("F3", CultureInfo.InvariantCulture));
             }
 
             // This is an exact float comparison: any height that differs from DefaultHeight,
@@ -1482,7 +1483,7 @@ namespace GallaTo
             if (height != DefaultHeight)
             {
                 jsonWriter.WritePropertyName("ht");
-                jsonWriter.Write(height.ToString("F3"));
+                jsonWriter.Write(height.ToString("F3", CultureInfo.InvariantCulture));
             }
             //SavePlacemens
             if (placementList.Count > 0 || groupList.Count > 0)
@@ -1770,12 +1771,12 @@ namespace GallaTo
 
             if (jsonData.Inst_Object.ContainsKey("offset"))
             {
-                offset = float.Parse(jsonData["offset"].ToString());
+                offset = float.Parse(jsonData["offset"].ToString(), CultureInfo.InvariantCulture);
             }
 
             if (jsonData.Inst_Object.ContainsKey("ht"))
             {
-                height = float.Parse(jsonData["ht"].ToString());
+                height = float.Parse(jsonData["ht"].ToString(), CultureInfo.InvariantCulture);
             }
 
             if (jsonData.Inst_Object.ContainsKey("plcs"))
