@@ -2,6 +2,7 @@ using Dranonor;
 using UnityEngine;
 using LitJson;
 using System.Collections.Generic;
+using System.Globalization;
 using Vectrosity;
 
 namespace QuameLor
@@ -334,11 +335,11 @@ namespace QuameLor
             }
             if (jsonData.Inst_Object.ContainsKey("offset"))
             {
-                offset = float.Parse(jsonData["offset"].ToString());
+                offset = float.Parse(jsonData["offset"].ToString(), CultureInfo.InvariantCulture);
             }
             if (jsonData.Inst_Object.ContainsKey("ht"))
             {
-                height = float.Parse(jsonData["ht"].ToString());
+                height = float.Parse(jsonData["ht"].ToString(), CultureInfo.InvariantCulture);
             }
 
             // Without an "offset" key the current field value is used, so a value set before
