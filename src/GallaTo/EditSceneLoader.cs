@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Dranonor;
 using LitJson;
 using UnityEngine;
@@ -943,7 +944,7 @@ namespace GallaTo
             // A floor without "offset" contributes 0 to the height.
             if (jsonData.Inst_Object.ContainsKey("offset"))
             {
-                offset = float.Parse(jsonData["offset"].ToString());
+                offset = float.Parse(jsonData["offset"].ToString(), CultureInfo.InvariantCulture);
             }
             if (jsonData.Inst_Object.ContainsKey("plcs"))
             {
