@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using Dranonor;
+using LitJson;
 using Version = GallaTo.Export.Version;
 using UnityEngine;
 using Xunit;
@@ -140,6 +142,32 @@ public class ExportTests
         finally
         {
             File.Delete(scene);
+        }
+    }
+
+    /// <summary>
+    /// On a machine whose decimal separator is a comma, the scene's floor offset "3.000" still
+    /// puts floor fp1 3 above its building in the bake export, and the export tree's floor reads
+    /// it as 3 too.
+    /// </summary>
+    [Fact]
+    public void FloorOffsetReadsTheSameOnAMachineWithADecimalComma()
+    {
+        CultureInfo old = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Harness.Start("edit", Scene);
+            JsonElement export = JsonDocument.Parse(BaseApp.Instance.ExportToMax()).RootElement;
+            Assert.Equal("(0, 3, 0)", export.GetProperty("fp1").GetProperty("pos").GetString());
+
+            GLTFExport.Json.FloorPlan plan = new GLTFExport.Json.FloorPlan();
+            plan.LoadJson(JsonMapper.ToObject("{\"name\":\"F1\",\"offset\":\"3.000\"}"));
+            Assert.Equal(3f, plan.Position.y);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = old;
         }
     }
 }

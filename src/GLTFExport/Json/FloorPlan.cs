@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Dranonor;
 using LitJson;
@@ -227,15 +228,15 @@ namespace GLTFExport.Json
 
             if (jsonData.Inst_Object.ContainsKey("offset"))
             {
-                // float.Parse uses the current culture, so the stored text must match its decimal
-                // separator. Non-numeric text throws FormatException.
-                offset = float.Parse(jsonData["offset"].ToString());
+                // The scene writes numbers in the invariant culture, so they are read in it too.
+                // Non-numeric text throws FormatException.
+                offset = float.Parse(jsonData["offset"].ToString(), CultureInfo.InvariantCulture);
                 Position.y = offset;
             }
 
             if (jsonData.Inst_Object.ContainsKey("ht"))
             {
-                height = float.Parse(jsonData["ht"].ToString());
+                height = float.Parse(jsonData["ht"].ToString(), CultureInfo.InvariantCulture);
             }
 
             if (jsonData.Inst_Object.ContainsKey("plcs"))
