@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Net;
 using System.Text;
 using Dranonor;
@@ -123,6 +125,32 @@ public class ViewPointLineTests
         Harness.Send("SetCommand {\"cmd\":\"DestoryCurveLine\",\"uid\":\"route1\"}");
         Harness.Send("SetCommand {\"cmd\":\"DestoryCurveLine\",\"uid\":\"route1\"}");
         Assert.Equal(new[] { "route2" }, SavedPaths(SavedPlan(), "curveLines").Keys);
+    }
+
+    /// <summary>
+    /// On a machine whose decimal separator is a comma, a scene's curve line keeps the points of
+    /// its path as written ("1.5 0 2.25"), and the saved scene gives them back in the same form.
+    /// </summary>
+    [Fact]
+    public void CurveLinePathReadsTheSameOnAMachineWithADecimalComma()
+    {
+        string scene = Path.Combine(Path.GetTempPath(), "vpl-tests-comma-" + Guid.NewGuid().ToString("N") + ".json");
+        string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "linemenu_scene.json"));
+        File.WriteAllText(scene, text.Replace("\"3 0 4\"", "\"1.5 0 2.25\""));
+        CultureInfo old = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Harness.Start("edit", scene);
+
+            Assert.Equal(new Vector3(1.5f, 0, 2.25f), ObjectManager.Instance.FindObject<CurveLine>("cl1").Vertices[2]);
+            Assert.Equal("[\"0 0 0\",\"3 0 0\",\"1.5 0 2.25\"]", SavedPlan()["curveLines"]["cl1"]["path"].ToJson());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = old;
+            File.Delete(scene);
+        }
     }
 
     /// <summary>

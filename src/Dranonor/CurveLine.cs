@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 
 namespace Dranonor
@@ -1337,9 +1338,9 @@ namespace Dranonor
             for (int i = 0; i < this.Vertices.Count; i++)
             {
                 Vector3 vertex = this.Vertices[i];
-                // Numbers are written with float.ToString and read back with float.Parse, both in
-                // the current culture, so the two must stay paired.
-                jsonWriter.Write(vertex.x + " " + vertex.y + " " + vertex.z);
+                // Numbers are written and read back in the invariant culture, so a scene loads the
+                // same on any machine.
+                jsonWriter.Write(vertex.x.ToString(CultureInfo.InvariantCulture) + " " + vertex.y.ToString(CultureInfo.InvariantCulture) + " " + vertex.z.ToString(CultureInfo.InvariantCulture));
             }
             jsonWriter.WriteArrayEnd();
             // The texture is stored as the scene's used-bundle index, not as the id.
@@ -1364,7 +1365,7 @@ namespace Dranonor
             if (this.width != DefaultTexWidth)
             {
                 jsonWriter.WritePropertyName("wd");
-                jsonWriter.Write(this.width.ToString());
+                jsonWriter.Write(this.width.ToString(CultureInfo.InvariantCulture));
             }
             if (this.enableAnim == true)
             {
@@ -1410,7 +1411,7 @@ namespace Dranonor
                 for (int i = 0; i < arrPath.Count; i++)
                 {
                     string[] pathStr = arrPath[i].ToString().Split(' ');
-                    Vector3 vertex = new Vector3(float.Parse(pathStr[0]), float.Parse(pathStr[1]), float.Parse(pathStr[2]));
+                    Vector3 vertex = new Vector3(float.Parse(pathStr[0], CultureInfo.InvariantCulture), float.Parse(pathStr[1], CultureInfo.InvariantCulture), float.Parse(pathStr[2], CultureInfo.InvariantCulture));
                     verticesList.Add(vertex);
                 }
             }
@@ -1424,7 +1425,7 @@ namespace Dranonor
             }
             if (jsonData.ContainsKey("wd"))
             {
-                this.width = float.Parse(jsonData["wd"].ToString());
+                this.width = float.Parse(jsonData["wd"].ToString(), CultureInfo.InvariantCulture);
             }
             if (jsonData.ContainsKey("col"))
             {
