@@ -3,6 +3,7 @@ namespace Dranonor
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using UnityEngine;
     using LitJson;
@@ -439,13 +440,13 @@ namespace Dranonor
                                 // and written back in the same form. They are converted like room
                                 // points and then made relative to the line's new position.
                                 string[] point = pathsData[jlp].ToString().Split(' ');
-                                Vector3 pPos = new Vector3(float.Parse(point[0]), float.Parse(point[1]), float.Parse(point[2]));
+                                Vector3 pPos = new Vector3(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture), float.Parse(point[2], CultureInfo.InvariantCulture));
                                 pPos = pPos + alPos + bdPos - bdFacadePos;
                                 pPos = bdRot * bdFacadeRot * pPos;
                                 // 更改到成柜子、墙、楼板(客户端编辑对象)相同的坐标系，其他的(floor,ceiling等)已经是正确的了
                                 pPos += facadeCenPos - buildingCenPos;
                                 pPos -= alNewPos;
-                                pathsData[jlp] = pPos.x + " " + pPos.y + " " + pPos.z;
+                                pathsData[jlp] = pPos.x.ToString(CultureInfo.InvariantCulture) + " " + pPos.y.ToString(CultureInfo.InvariantCulture) + " " + pPos.z.ToString(CultureInfo.InvariantCulture);
                             }
                         }
                     }
