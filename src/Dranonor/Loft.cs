@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using LitJson;
 namespace Dranonor
@@ -653,7 +654,7 @@ namespace Dranonor
             for (int i = 0; i < PathPoints.Count; i++)
 			{
                 Vector3 pos = PathPoints[i];
-				jsonWriter.Write(pos.x + " " + pos.y + " " + pos.z);
+				jsonWriter.Write(pos.x.ToString(CultureInfo.InvariantCulture) + " " + pos.y.ToString(CultureInfo.InvariantCulture) + " " + pos.z.ToString(CultureInfo.InvariantCulture));
 			}
 			jsonWriter.WriteArrayEnd();
 			if (mTextureBundleID != null)
@@ -739,7 +740,7 @@ namespace Dranonor
 					{
 						// Each entry is an "x y z" string relative to the loaded position.
 						string[] item = path[i].ToString().Split(' ');
-                        Vector3 pos = new Vector3(float.Parse(item[0]), float.Parse(item[1]), float.Parse(item[2]));
+                        Vector3 pos = new Vector3(float.Parse(item[0], CultureInfo.InvariantCulture), float.Parse(item[1], CultureInfo.InvariantCulture), float.Parse(item[2], CultureInfo.InvariantCulture));
 						mLoadedPathPoints.Add(pos);
 					}
 
