@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Dranonor
@@ -384,7 +385,7 @@ namespace Dranonor
             if (width != DefaultTexWidth)
             {
                 jsonWriter.WritePropertyName("wd");
-                jsonWriter.Write(width.ToString());
+                jsonWriter.Write(width.ToString(CultureInfo.InvariantCulture));
             }
             // Only true is written, as the text of bool.ToString, which bool.Parse reads back.
             if (enableAnim)
@@ -444,9 +445,8 @@ namespace Dranonor
             }
             if (jsonData.ContainsKey("wd"))
             {
-                // float.Parse and float.ToString both use the current culture, so "wd" reads back
-                // only under a matching one.
-                width = float.Parse(jsonData["wd"].ToString());
+                // Written and read in the invariant culture, so "wd" reads back on any machine.
+                width = float.Parse(jsonData["wd"].ToString(), CultureInfo.InvariantCulture);
             }
             if (jsonData.ContainsKey("col"))
             {
