@@ -478,6 +478,8 @@ namespace Dranonor
 
             string jsonTxt = string.Empty;
             WWW www = new WWW(webServiceURL);
+            // Load cannot yield, so it waits here for the request to finish.
+            while (!www.isDone) { }
 
             if (www.error != null)
             {
