@@ -60,4 +60,19 @@ public class CameraTests
         Assert.Equal(new BaseObject[] { probe }, (List<BaseObject>)ObjectManager.Instance.RunBuffer["front"]);
         Assert.Empty((List<BaseObject>)ObjectManager.Instance.RunBuffer["behind"]);
     }
+
+    /// <summary>
+    /// CheckViewFrustumOnPath whose object buffer holds an empty list (what CheckViewFrustum
+    /// left for a point no probe sees) finds nothing and leaves its buffer unset; nothing throws.
+    /// </summary>
+    [Fact]
+    public void ViewFrustumOnPathWithAnEmptyObjectBufferFindsNothing()
+    {
+        Harness.Start("edit", "probe_scene.json");
+        Harness.Send("""SetCommand {"cmd":"CheckViewFrustum","viewFrustumOwerUid":"cam1","targetPoint":[0,2,-5],"toBuffer":"behind"}""");
+
+        Harness.NoErrorsWhile(() => Harness.Send("""SetCommand {"cmd":"CheckViewFrustumOnPath","viewFrustumOwerUid":"cam1","targetObjectFromBuffer":"behind","pathData":[[0,2,5]],"toBuffer":"onPath"}"""));
+
+        Assert.False(ObjectManager.Instance.RunBuffer.ContainsKey("onPath"));
+    }
 }

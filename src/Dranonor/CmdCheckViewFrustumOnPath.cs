@@ -207,7 +207,7 @@ namespace Dranonor {
         }
 
         /// <summary>
-        /// Only the first object in the list shapes the box, so the list must not be empty.
+        /// Only the first object in the list shapes the box. A missing or empty list gives null.
         /// </summary>
         private List<BaseObject> CheckViewFrustumOnPath(List<VideoProbe> probeList, KeyValuePair<string, string> buffer)
         {
@@ -229,7 +229,7 @@ namespace Dranonor {
                     throw new System.Exception("Command " + this.GetType().Name + " parse \"fromBuffer\", but cann't find " + fromBuffer.Key);
                 }
             }
-            if (objs == null)
+            if (objs == null || objs.Count == 0)
             {
                 return null;
             }
