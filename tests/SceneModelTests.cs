@@ -406,6 +406,27 @@ public class SceneModelTests
         AssertNear(labelScale, Assert.Single(clone.text3DList).transform.localScale);
     }
 
+    /// <summary>
+    /// A label turned and scaled (as the label's angle and size handles set it) is cloned by the
+    /// page's CloneSelection: the clone is turned and scaled as its source.
+    /// </summary>
+    [Fact]
+    public void AClonedLabelKeepsItsTurnAndScale()
+    {
+        Harness.Start("edit", "scene.json");
+        Harness.Send("""SetCommand {"cmd":"CreateText3D","id":"t1","pID":"1","pos":"1,0,2"}""");
+        Text3D label = Find<Text3D>("t1");
+        label.RotateY = 30f;
+        label.Scale = new Vector2(2f, 3f);
+        label.Build();
+
+        Harness.Send("""SetCommand {"cmd":"CloneSelection","sourceIdList":["t1"],"cloneIdList":["t2"],"groupCloneCmds":[],"buildCloneCmds":[]}""");
+
+        Transform clone = Find<Text3D>("t2").transform;
+        Assert.True(Quaternion.Angle(label.transform.localRotation, clone.localRotation) < 0.01f, "the clone is turned to " + clone.localRotation.eulerAngles);
+        AssertNear(label.transform.localScale, clone.localScale);
+    }
+
     /// <summary>An object's snapshot as it writes itself, read as JSON.</summary>
     static JsonData MementoJson(IMemento memento)
     {

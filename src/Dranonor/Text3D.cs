@@ -497,6 +497,8 @@ namespace Dranonor
             clone.mSuspend = this.mSuspend;
             clone.mText = this.mText;
             clone.isVertical = this.isVertical;
+            clone.rotateY = this.rotateY;
+            clone.scale = this.scale;
 
             return clone;
         }
