@@ -160,7 +160,8 @@ namespace Dranonor
                 Vector2[] tmpUV2s           = filterMesh.uv2;
                 Vector3[] tmpNormals        = filterMesh.normals;
                 
-                for (int subMeshIndex = 0; subMeshIndex < filterMesh.subMeshCount; subMeshIndex++)
+                // Sub-meshes past the renderer's materials are not drawn, so they are left out.
+                for (int subMeshIndex = 0; subMeshIndex < filterMesh.subMeshCount && subMeshIndex < render.sharedMaterials.Length; subMeshIndex++)
                 {
                     // Each sub-mesh appends the whole vertex, UV and normal arrays again, so its
                     // indices are offset past the earlier copies. For example, 3 sub-meshes of a
