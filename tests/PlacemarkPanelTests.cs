@@ -149,4 +149,28 @@ public class PlacemarkPanelTests
             Assert.Null(FindPlacemark(box.ID));
         });
     }
+
+    /// <summary>
+    /// A screen label at a point behind the camera is hidden; moved by the page to a point in
+    /// front of the camera, it is shown there, sorted by its distance to that point.
+    /// </summary>
+    [Fact]
+    public void AScreenLabelMovedInFrontOfTheCameraIsShown()
+    {
+        Harness.Start("view");
+        Transform cam = Global.mainCamera.transform;
+        Vector3 behind = cam.position - cam.forward * 10f, front = cam.position + cam.forward * 20.5f;
+        OnlyTheseErrorsWhile(() =>
+        {
+            Harness.Send("SetCommand {\"cmd\":\"CreatePlacemark\",\"placemarkId\":\"pm1\",\"templateName\":\"template_text\",\"presetPos\":[" + behind.x + "," + behind.y + "," + behind.z + "]}");
+            Placemark label = FindPlacemark("pm1");
+            Assert.False(label.GetMarkObject().activeSelf);
+
+            Harness.Send("SetCommand {\"cmd\":\"SetPlacemarkProperty\",\"placemarkId\":\"pm1\",\"property\":\"PresetPos\",\"value\":[" + front.x + "," + front.y + "," + front.z + "]}");
+
+            Assert.Equal(front, label.ExternalPresetPos);
+            Assert.True(label.GetMarkObject().activeSelf);
+            Assert.Equal(-20, label.GetSort());
+        });
+    }
 }

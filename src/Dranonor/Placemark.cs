@@ -379,7 +379,7 @@ namespace Dranonor {
                 // truncated to an int.
                 if (trackPos2d == false) {
 
-                    Vector3 pos = parentGameObject != null ? ObjectUtil.CalculateColliderBounds(parentGameObject.transform).center : trackPos;
+                    Vector3 pos = parentGameObject != null ? ObjectUtil.CalculateColliderBounds(parentGameObject.transform).center : presetPos;
                     Vector3 screenPos = RectTransformUtility.WorldToScreenPoint(Global.mainCamera, pos);
 
                     float _z = Global.mainCamera.WorldToScreenPoint(pos).z;
