@@ -427,6 +427,32 @@ public class SceneModelTests
         AssertNear(label.transform.localScale, clone.localScale);
     }
 
+    /// <summary>
+    /// A placement with a property, a custom texture and a slot's colour changed in the material
+    /// panel, cloned by the page's ClonePlacement that carries its snapshot as JSON: the clone has
+    /// them all.
+    /// </summary>
+    [Fact]
+    public void APlacementClonedFromItsJsonSnapshotKeepsItsPropertyTextureAndMaterial()
+    {
+        Harness.Start("edit");
+        BundleTests.UseModelFolderWithArt();
+        BundleTests.CreatePlacement("lib1", "P1");
+        Placement pm = BundleTests.FindPlacement("lib1");
+        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(pm), BundleTests.LoadFrames), "the bundle's model did not load");
+        pm.addProperty("kind", "pump");
+        Harness.Send("SetCommand {\"cmd\":\"CustomTexture\",\"id\":\"" + pm.ID + "\",\"nTID\":\"oak.png\"}");
+        BundleTests.ChangeColorInPanel(0, Color.red, "lib1");
+
+        Harness.Send("SetCommand {\"cmd\":\"ClonePlacement\",\"sID\":\"" + pm.ID + "\",\"dID\":\"copy1\",\"pID\":\"1\",\"bID\":\"P1\",\"name\":\"copy\",\"mem\":" + MementoJson(pm.CreateMemento()).ToJson() + "}");
+
+        Placement copy = Find<Placement>("copy1");
+        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(copy), BundleTests.LoadFrames), "the clone's model did not load");
+        Assert.Equal("pump", copy.getProperty("kind"));
+        Assert.Equal("oak", copy.GetCustomTextureID());
+        Assert.Equal(Color.red, BundleTests.ModelRenderer(copy).sharedMaterials[0].color);
+    }
+
     /// <summary>An object's snapshot as it writes itself, read as JSON.</summary>
     static JsonData MementoJson(IMemento memento)
     {

@@ -2374,6 +2374,38 @@ namespace Dranonor
 					jsonWriter.Write(StringConverter.ToString(_camInfo[1]));
 					jsonWriter.WriteArrayEnd();
 				}
+
+				if (!string.IsNullOrEmpty(_customTex)) {
+					jsonWriter.WritePropertyName("cusTex");
+					jsonWriter.Write(_customTex);
+				}
+
+				// Each slot as [material hash, cast shadow, receive shadow, reflection]. The hashes
+				// name materials of this session, so the JSON restores them only here.
+				if (matCfgInfo != null && matCfgInfo.Count != 0) {
+					jsonWriter.WritePropertyName("matCfg");
+					jsonWriter.WriteObjectStart();
+					foreach (KeyValuePair<string, MatManager.MatConfig> kv in matCfgInfo) {
+						jsonWriter.WritePropertyName(kv.Key);
+						jsonWriter.WriteArrayStart();
+						jsonWriter.Write(kv.Value.matHash);
+						jsonWriter.Write(kv.Value.castShadow);
+						jsonWriter.Write(kv.Value.recieveShadow);
+						jsonWriter.Write(kv.Value.reflection);
+						jsonWriter.WriteArrayEnd();
+					}
+					jsonWriter.WriteObjectEnd();
+				}
+
+				if (propertyDict.Count != 0) {
+					jsonWriter.WritePropertyName("prop");
+					jsonWriter.WriteObjectStart();
+					foreach (KeyValuePair<string, string> kv in propertyDict) {
+						jsonWriter.WritePropertyName(kv.Key);
+						jsonWriter.Write(kv.Value);
+					}
+					jsonWriter.WriteObjectEnd();
+				}
 			}
 			
 			public void DeseriallizeFromJson(JsonData jsonData)
@@ -2395,6 +2427,21 @@ namespace Dranonor
 					_camInfo = new Vector3[2];
 					foreach (JsonData cam in jsonData["camInfo"]) {
 						_camInfo[i++] = StringConverter.ParseVector3(cam.ToString());
+					}
+				}
+
+				if (jsonData.ContainsKey("cusTex")) {
+					_customTex = jsonData["cusTex"].ToString();
+				}
+				if (jsonData.ContainsKey("matCfg")) {
+					foreach (KeyValuePair<string, JsonData> kv in jsonData["matCfg"].Inst_Object) {
+						JsonData cfg = kv.Value;
+						matCfgInfo.Add(kv.Key, new MatManager.MatConfig(cfg[0].ToString(), int.Parse(cfg[1].ToString()), int.Parse(cfg[2].ToString()), int.Parse(cfg[3].ToString())));
+					}
+				}
+				if (jsonData.ContainsKey("prop")) {
+					foreach (KeyValuePair<string, JsonData> kv in jsonData["prop"].Inst_Object) {
+						propertyDict.Add(kv.Key, kv.Value.ToString());
 					}
 				}
 			}
