@@ -453,6 +453,31 @@ public class SceneModelTests
         Assert.Equal(Color.red, BundleTests.ModelRenderer(copy).sharedMaterials[0].color);
     }
 
+    /// <summary>
+    /// A placement cloned, then deleted and brought back by undo, all before its model has loaded:
+    /// the model then loads on the clone and on the placement without an error.
+    /// </summary>
+    [Fact]
+    public void APlacementClonedOrDeletedBeforeItsModelLoadsGetsItsModel()
+    {
+        Harness.Start("edit");
+        BundleTests.UseModelFolderWithArt();
+        Program.Send("SetCommand {\"cmd\":\"CreatePlacement\",\"uid\":\"lib1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}");
+        EngineLoop.RunFrames(2);
+        Placement pm = BundleTests.FindPlacement("lib1");
+        Assert.False(BundleTests.HasModel(pm));
+
+        Harness.NoErrorsWhile(() =>
+        {
+            CmdClonePlacement clone = new CmdClonePlacement(pm);
+            CommandManager.Instance.Execute(clone);
+            CommandManager.Instance.Execute(new CmdDestroyObject(pm));
+            CommandManager.Instance.Undo();
+            Placement back = Find<Placement>(pm.ID);
+            Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(back) && BundleTests.HasModel(clone.GetResult()), BundleTests.LoadFrames), "the models did not load");
+        });
+    }
+
     /// <summary>An object's snapshot as it writes itself, read as JSON.</summary>
     static JsonData MementoJson(IMemento memento)
     {

@@ -971,8 +971,8 @@ namespace Dranonor
 			newPlc.isFromClone = true;
 
 			// Material state is taken from the source's current renderers and applied in
-			// AfterSetup.
-			newPlc.matCfgInfo = MatManager.FillMaterialConfig(this.cachedRenderers);
+			// AfterSetup; a source whose model is not loaded yet gives none.
+			newPlc.matCfgInfo = MatManager.FillMaterialConfig(this.cachedRenderers) ?? new Dictionary<string, MatManager.MatConfig>();
 			newPlc.Billboard3D = Billboard3D;
 			newPlc.BillboardIdx = BillboardIdx;
 			newPlc.BillboardTag = BillboardTag;
@@ -2318,7 +2318,7 @@ namespace Dranonor
 				_camInfo = m.CamInfo;
 
 				// material
-				matCfgInfo = MatManager.FillMaterialConfig(m.cachedRenderers);
+				matCfgInfo = MatManager.FillMaterialConfig(m.cachedRenderers) ?? new Dictionary<string, MatManager.MatConfig>();
 
 				// Holds the same dictionary instance as the placement, so later edits to it show
 				// here; matCfgInfo is a fresh snapshot.
