@@ -406,6 +406,78 @@ public class SceneModelTests
         AssertNear(labelScale, Assert.Single(clone.text3DList).transform.localScale);
     }
 
+    /// <summary>
+    /// A label turned and scaled (as the label's angle and size handles set it) is cloned by the
+    /// page's CloneSelection: the clone is turned and scaled as its source.
+    /// </summary>
+    [Fact]
+    public void AClonedLabelKeepsItsTurnAndScale()
+    {
+        Harness.Start("edit", "scene.json");
+        Harness.Send("""SetCommand {"cmd":"CreateText3D","id":"t1","pID":"1","pos":"1,0,2"}""");
+        Text3D label = Find<Text3D>("t1");
+        label.RotateY = 30f;
+        label.Scale = new Vector2(2f, 3f);
+        label.Build();
+
+        Harness.Send("""SetCommand {"cmd":"CloneSelection","sourceIdList":["t1"],"cloneIdList":["t2"],"groupCloneCmds":[],"buildCloneCmds":[]}""");
+
+        Transform clone = Find<Text3D>("t2").transform;
+        Assert.True(Quaternion.Angle(label.transform.localRotation, clone.localRotation) < 0.01f, "the clone is turned to " + clone.localRotation.eulerAngles);
+        AssertNear(label.transform.localScale, clone.localScale);
+    }
+
+    /// <summary>
+    /// A placement with a property, a custom texture and a slot's colour changed in the material
+    /// panel, cloned by the page's ClonePlacement that carries its snapshot as JSON: the clone has
+    /// them all.
+    /// </summary>
+    [Fact]
+    public void APlacementClonedFromItsJsonSnapshotKeepsItsPropertyTextureAndMaterial()
+    {
+        Harness.Start("edit");
+        BundleTests.UseModelFolderWithArt();
+        BundleTests.CreatePlacement("lib1", "P1");
+        Placement pm = BundleTests.FindPlacement("lib1");
+        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(pm), BundleTests.LoadFrames), "the bundle's model did not load");
+        pm.addProperty("kind", "pump");
+        Harness.Send("SetCommand {\"cmd\":\"CustomTexture\",\"id\":\"" + pm.ID + "\",\"nTID\":\"oak.png\"}");
+        BundleTests.ChangeColorInPanel(0, Color.red, "lib1");
+
+        Harness.Send("SetCommand {\"cmd\":\"ClonePlacement\",\"sID\":\"" + pm.ID + "\",\"dID\":\"copy1\",\"pID\":\"1\",\"bID\":\"P1\",\"name\":\"copy\",\"mem\":" + MementoJson(pm.CreateMemento()).ToJson() + "}");
+
+        Placement copy = Find<Placement>("copy1");
+        Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(copy), BundleTests.LoadFrames), "the clone's model did not load");
+        Assert.Equal("pump", copy.getProperty("kind"));
+        Assert.Equal("oak", copy.GetCustomTextureID());
+        Assert.Equal(Color.red, BundleTests.ModelRenderer(copy).sharedMaterials[0].color);
+    }
+
+    /// <summary>
+    /// A placement cloned, then deleted and brought back by undo, all before its model has loaded:
+    /// the model then loads on the clone and on the placement without an error.
+    /// </summary>
+    [Fact]
+    public void APlacementClonedOrDeletedBeforeItsModelLoadsGetsItsModel()
+    {
+        Harness.Start("edit");
+        BundleTests.UseModelFolderWithArt();
+        Program.Send("SetCommand {\"cmd\":\"CreatePlacement\",\"uid\":\"lib1\",\"bundleId\":\"P1\",\"pos\":[1,0,2]}");
+        EngineLoop.RunFrames(2);
+        Placement pm = BundleTests.FindPlacement("lib1");
+        Assert.False(BundleTests.HasModel(pm));
+
+        Harness.NoErrorsWhile(() =>
+        {
+            CmdClonePlacement clone = new CmdClonePlacement(pm);
+            CommandManager.Instance.Execute(clone);
+            CommandManager.Instance.Execute(new CmdDestroyObject(pm));
+            CommandManager.Instance.Undo();
+            Placement back = Find<Placement>(pm.ID);
+            Assert.True(EngineLoop.RunUntil(() => BundleTests.HasModel(back) && BundleTests.HasModel(clone.GetResult()), BundleTests.LoadFrames), "the models did not load");
+        });
+    }
+
     /// <summary>An object's snapshot as it writes itself, read as JSON.</summary>
     static JsonData MementoJson(IMemento memento)
     {
