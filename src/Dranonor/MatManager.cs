@@ -1302,7 +1302,8 @@ namespace Dranonor
         }
         /// <summary>
         /// Builds the same slot-id keys as saving, but with current material hashes, for
-        /// ReadyCloneMaterial. Returns null when there are no renderers.
+        /// ReadyCloneMaterial. Gives an empty table when there are no renderers, as before a model
+        /// has loaded.
         /// </summary>
         public static Dictionary<string, MatConfig> FillMaterialConfig(RendererWrapper[] cachedRenderers)
         {
@@ -1344,7 +1345,7 @@ namespace Dranonor
             }
 
             
-            return null;
+            return new Dictionary<string, MatConfig>();
         }
 
         /// <summary>

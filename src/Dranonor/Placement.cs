@@ -972,7 +972,7 @@ namespace Dranonor
 
 			// Material state is taken from the source's current renderers and applied in
 			// AfterSetup; a source whose model is not loaded yet gives none.
-			newPlc.matCfgInfo = MatManager.FillMaterialConfig(this.cachedRenderers) ?? new Dictionary<string, MatManager.MatConfig>();
+			newPlc.matCfgInfo = MatManager.FillMaterialConfig(this.cachedRenderers);
 			newPlc.Billboard3D = Billboard3D;
 			newPlc.BillboardIdx = BillboardIdx;
 			newPlc.BillboardTag = BillboardTag;
@@ -2318,7 +2318,7 @@ namespace Dranonor
 				_camInfo = m.CamInfo;
 
 				// material
-				matCfgInfo = MatManager.FillMaterialConfig(m.cachedRenderers) ?? new Dictionary<string, MatManager.MatConfig>();
+				matCfgInfo = MatManager.FillMaterialConfig(m.cachedRenderers);
 
 				// Holds the same dictionary instance as the placement, so later edits to it show
 				// here; matCfgInfo is a fresh snapshot.
@@ -2382,7 +2382,7 @@ namespace Dranonor
 
 				// Each slot as [material hash, cast shadow, receive shadow, reflection]. The hashes
 				// name materials of this session, so the JSON restores them only here.
-				if (matCfgInfo != null && matCfgInfo.Count != 0) {
+				if (matCfgInfo.Count != 0) {
 					jsonWriter.WritePropertyName("matCfg");
 					jsonWriter.WriteObjectStart();
 					foreach (KeyValuePair<string, MatManager.MatConfig> kv in matCfgInfo) {
