@@ -24,6 +24,7 @@ static class Harness
     {
         EngineLoop.Reset();
         CombineManagerReset.Reset();
+        LineEditMode.Expect();
         Program.Boot(mode, sceneFile);
         if (settings != null) Program.Send("SetSceneParam " + settings);
         bool started = EngineLoop.RunUntil(() => BaseApp.Instance != null && BaseApp.Instance.IsInited, 6000);
@@ -110,6 +111,27 @@ class CombineManagerReset : CombineManager
 }
 
 /// <summary>
+/// The line classes read the app's editing state once, when the class is first used: one process runs
+/// one mode, the tests run both, so the first app that each start makes sets it again, as a new process would.
+/// </summary>
+static class LineEditMode
+{
+    static bool pending;
+
+    static LineEditMode()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, loadMode) =>
+        {
+            if (!pending || (scene.name != "EditScene" && scene.name != "ViewScene")) return;
+            pending = false;
+            CurveLine.IsEditMode = LongCurveLine.IsEditMode = BaseApp.Instance.IsEditing;
+        };
+    }
+
+    public static void Expect() { pending = true; }
+}
+
+/// <summary>
 /// A server on this machine (127.0.0.1) on a free port, for the tests whose job talks to one: each
 /// request is answered by the given handler on a background thread until the server is closed.
 /// </summary>
@@ -133,8 +155,13 @@ static class LocalServer
                 HttpListenerContext ctx;
                 try { ctx = server.GetContext(); }
                 catch (Exception) { return; }
-                answer(ctx);
-                ctx.Response.Close();
+                // A request still open when the test closes the server fails here; it must not end the test run.
+                try
+                {
+                    answer(ctx);
+                    ctx.Response.Close();
+                }
+                catch (Exception) { }
             }
         });
         thread.IsBackground = true;
